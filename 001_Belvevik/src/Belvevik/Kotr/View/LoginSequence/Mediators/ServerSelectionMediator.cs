@@ -1,0 +1,34 @@
+using Belvevik.Kotr.Services;
+using Belvevik.Kotr.View.DynamicLoading.UI;
+using Belvevik.Kotr.View.Mediators;
+using Belvevik.Kotr.Services.Context;
+using Belvevik.RoboPuppy;
+
+namespace Belvevik.Kotr.View.LoginSequence.Mediators
+{
+	public class ServerSelectionMediator : BaseMediator
+	{
+		private IServerSelector _ui;
+
+		public ServerSelectionMediator(IServerSelector serverSelector)
+		{
+			_ui = serverSelector;
+			_ui.AddServerSelectionListener (this.ServerSelected);
+		}
+
+		private void ServerSelected(string accountsServerUrl, string gameServerUrl, string chatServerurl, string paymentsServerUrl, string platformServicesUrl, string assetsUrl, string endpointsUrl, string buildVersion)
+		{
+			(ClientSingleton.Instance.GameConfig).GameServerUrl = gameServerUrl;
+			(ClientSingleton.Instance.GameConfig).ChatServerUrl = chatServerurl;
+			(ClientSingleton.Instance.GameConfig).AuthServerUrl = accountsServerUrl;
+			(ClientSingleton.Instance.GameConfig).PlatformServicesServerUrl = platformServicesUrl;
+			(ClientSingleton.Instance.GameConfig).AssetBundleUrl = assetsUrl;
+			(ClientSingleton.Instance.GameConfig).PaymentsServerUrl = paymentsServerUrl;
+			(ClientSingleton.Instance.GameConfig).EndpointUrl = endpointsUrl;
+			(ClientSingleton.Instance.GameConfig).Version = buildVersion;
+
+			ContextHandler.Instance.InitialiseNetwork(accountsServerUrl, paymentsServerUrl, platformServicesUrl);
+            (ClientSingleton.Instance.TransitionManager as Kotr.Services.KotrTransitionManager).LoadScene("dynamicloading", true);
+        }
+	}
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// Powers of two, so values combine as bits; for example, Open | Path is 36.
+/// </summary>
+public enum PathFinderNodeType
+{
+	Start = 1,
+	End = 2,
+	Open = 4,
+	Close = 8,
+	Current = 16,
+	Path = 32
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using Belvevik.Kotr.Api;
+using ui_state_manager;
+using Belvevik.Kotr.Model.Platform;
+
+/// <summary>
+/// Holds only the label for a tournament's long description text.
+/// </summary>
+public class TournamentLongDescription : MonoBehaviour {
+
+    [SerializeField]
+    private UILabel _label;
+
+    public string Text {
+        set {
+            _label.text = value;
+        }
+    }
+
+}

@@ -1,0 +1,3 @@
+using Belvevik.Kotr.Api;
+using Belvevik.RoboPuppy;
+namespace Belvevik.Kotr.Context.Events { }

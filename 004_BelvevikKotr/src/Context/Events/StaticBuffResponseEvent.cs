@@ -1,0 +1,10 @@
+namespace Belvevik.Kotr.Context.Events
+{
+	public class StaticBuffResponseEvent : ResponseEvent
+	{
+		/// <summary>
+		/// Reply to StaticBuffSyncEvent with no fields of its own.
+		/// </summary>
+		public StaticBuffResponseEvent() : base("STATIC_BUFF_RESPONSE") {}
+	}
+}

@@ -1,0 +1,26 @@
+#region
+
+using Json = fastJSON.JSON;
+using Lumberjack;
+using Anotar.Lumberjack;
+using Belvevik.Kotr.Api;
+using Belvevik.Kotr.Model.Updaters;
+
+#endregion
+
+namespace Belvevik.Kotr.Model {
+    /// <summary>
+    /// The states a commander moves through between travelling, combat, and recovery.
+    /// </summary>
+    public enum CommanderState {
+        IDLE,
+        TRAVELLING,
+        ATTACKING,
+        GATHERING,
+        RETURNING,
+        DEFENDING,
+        HOLDING,
+        HEALING,
+        INJURED
+    }
+}

@@ -1,0 +1,7 @@
+#region
+
+using Belvevik.Kotr.Api;
+
+#endregion
+
+namespace Belvevik.Kotr.Model {}

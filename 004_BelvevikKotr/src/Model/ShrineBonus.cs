@@ -1,0 +1,18 @@
+#region
+
+using System;
+using Belvevik.Kotr.Api;
+using Belvevik.Kotr.Model.Buffs;
+using Belvevik.Kotr.Model.WorldMap;
+using UnityEngine;
+using Random = System.Random;
+using Belvevik.Kotr.Service;
+using Lumberjack;
+using Anotar.Lumberjack;
+using Belvevik.Kotr.Model.Info;
+using Belvevik.Kotr.Model.ShrineTiles;
+
+#endregion
+
+namespace Belvevik.Kotr.Model {
+}
