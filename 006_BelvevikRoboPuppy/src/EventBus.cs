@@ -46,7 +46,7 @@ namespace Belvevik.RoboPuppy
 			}
 			catch (Exception e)
 			{
-				Logger.LogCommand(LogLevel.Error, String.Format("In Robopuppy unhandled exception calling dispatch : {0}", e));
+				Logger.LogCommand(LogLevel.ERROR, String.Format("In Robopuppy unhandled exception calling dispatch : {0}", e));
 			}
 		}
 
