@@ -106,7 +106,7 @@ namespace Belvevik.StateManager.Client
             }
         }
 
-        private IUIStateManager DefaultStateManager()
+        private API.IUIStateManager DefaultStateManager()
         {
             return _stateManager;
         }

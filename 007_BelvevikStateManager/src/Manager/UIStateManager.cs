@@ -468,7 +468,7 @@ namespace Belvevik.StateManager.Manager
             foreach (UIController uiController in Stack)
             {
                 // Full-screen fixed UIs don't count, even when HasBgCollider is set.
-                if ((uiController.TypeOfUI != UITypes.FIXED_FULL_SCREEN_UI) &&
+                if ((uiController.TypeOfUI != UITypes.EXCLUSIVE_PANEL) &&
                     (uiController.HasBgCollider))
                 {
                     return true;
