@@ -12,12 +12,12 @@ namespace Belvevik.Tests
 	[Collection("Engine")]
 	public class StateManagerTests
 	{
-		/// <summary>A screen that takes its arguments and never calls back, so the controller's timeouts complete it.</summary>
+		/// <summary>A screen that takes its arguments, finishes showing at once and never calls back on hide, so the controller's timeout completes that.</summary>
 		class FakeScreen : MonoBehaviour, IUIManaged
 		{
 			public object[] Args;
 			public void InitUI(params object[] args) { Args = args; }
-			public void ShowUI(OnAnimationCompleted callback) { }
+			public void ShowUI(OnAnimationCompleted callback) { callback(this); }
 			public void HideUI(OnAnimationCompleted callback) { }
 		}
 
@@ -118,7 +118,7 @@ namespace Belvevik.Tests
 
 			Assert.Equal(new[] { "Map" }, _manager.GetStackPanelIds());
 			Assert.Contains("show:Map", _actions);
-			Assert.Contains("show:Shop", _actions);
+			Assert.Single(_actions.FindAll(a => a == "show:Shop"));
 			Assert.Contains("hide:Shop", _actions);
 			Assert.DoesNotContain("hide:Map", _actions);
 			Assert.False(shop.activeSelf);

@@ -295,24 +295,22 @@ namespace Belvevik.StateManager.Client
 			{
 				_showing = true;
 				
+				CancelInvoke("ShowTimeout");
+				CancelInvoke("HideTimeout");
+				// The timeout makes sure ShowCompleted runs even if the UI never calls back. When
+				// the UI is not animated, it completes after 0.01 seconds. It is armed before the
+				// request, so a UI that finishes at once cancels it in ShowCompleted.
+				Invoke("ShowTimeout", (_animated ? StateManagerUtils.MaxShowHideTimeout : 0.01f));
+
 				// Request state change
 				try
 				{
-					// ShowCompleted may run inside this call if the UI finishes at once. The
-					// Invoke below then arms a timeout that is never cancelled, so ShowCompleted
-					// runs a second time.
 					_ui.ShowUI(ShowCompleted);
 				}
 				catch (Exception ex)
 				{
 					_context.Log(SMLogLevel.ERROR, string.Format("UIController::ShowUI(): The UI {0} threw an error ({1})", gameObject.name, ex.ToString()));	
 				}
-				
-				CancelInvoke("ShowTimeout");
-				CancelInvoke("HideTimeout");
-				// The timeout makes sure ShowCompleted runs even if the UI never calls back. When
-				// the UI is not animated, it completes after 0.01 seconds.
-				Invoke("ShowTimeout", (_animated ? StateManagerUtils.MaxShowHideTimeout : 0.01f));
 			}
 		}
 
@@ -322,6 +320,10 @@ namespace Belvevik.StateManager.Client
 			{
 				_hiding = true;
 				
+				CancelInvoke("ShowTimeout");
+				CancelInvoke("HideTimeout");
+				Invoke("HideTimeout", (_animated ? StateManagerUtils.MaxShowHideTimeout : 0.01f));
+
 				// Request state change
 				try
 				{
@@ -331,10 +333,6 @@ namespace Belvevik.StateManager.Client
 				{
 					_context.Log(SMLogLevel.ERROR, string.Format("UIController::HideUI(): The UI {0} threw an error ({1})", gameObject.name, ex.ToString()));	
 				}
-				
-				CancelInvoke("ShowTimeout");
-				CancelInvoke("HideTimeout");
-				Invoke("HideTimeout", (_animated ? StateManagerUtils.MaxShowHideTimeout : 0.01f));
 			}
 
             // History is cleared even when the hide request was dropped because of the busy check.
