@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Threading;
 using Belvevik.Kotr.Context;
-using Belvevik.Kotr.Query;
 using Belvevik.Kotr.Utility.CrossPlatform;
 using Belvevik.Lumberjack;
 using UnityEngine;

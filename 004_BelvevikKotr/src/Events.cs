@@ -3,8 +3,6 @@
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Context.Events;
 using Belvevik.Kotr.Context.Events.Info;
-using Belvevik.Kotr.Data;
-using Belvevik.Kotr.Map;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Buffs;
 using Belvevik.Kotr.Model.Info;
@@ -14,15 +12,8 @@ using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.ResourceTiles.Events;
 using Belvevik.Kotr.Service;
 using Belvevik.RoboPuppy;
-using Belvevik.RoboPuppy.Logging;
-using Mail;
-using Message;
-using SRPG;
 using UnityEngine;
 using Event = Belvevik.RoboPuppy.Event;
-using Lumberjack;
-using Anotar.Lumberjack;
-using Messaging;
 
 
 #endregion

@@ -1,6 +1,4 @@
-using Digit.Thirdparty;
 using Belvevik.Kotr.Context;
-using Belvevik.Kotr.Controller.Map;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.Events;

@@ -15,9 +15,9 @@ public class QueueSyncContext : SynchronizationContext
 	/// The queue is supplied by the caller, so several contexts can share one queue and whoever
 	/// drains it decides which thread runs the callbacks.
 	/// </summary>
-	private readonly System.Collections.Concurrent.ConcurrentQueue<QueueSyncContext.CallBackData> queue;
+	private readonly ConcurrentQueue<QueueSyncContext.CallBackData> queue;
 
-	public QueueSyncContext (System.Collections.Concurrent.ConcurrentQueue<QueueSyncContext.CallBackData> queue)
+	public QueueSyncContext (ConcurrentQueue<QueueSyncContext.CallBackData> queue)
 	{
 		this.queue = queue;
 	}

@@ -1,8 +1,6 @@
 #region
 
-using Belvevik.Kotr.Api.Web;
 using Belvevik.Kotr.Service;
-using RngDigitAccountApi;
 
 #endregion
 

@@ -2,8 +2,6 @@
 
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Info;
-using Ring.Api;
-using RngDigitAccountApi;
 
 #endregion
 

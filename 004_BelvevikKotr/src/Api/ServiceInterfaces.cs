@@ -207,7 +207,7 @@ namespace Belvevik.Kotr.Api
 		IUpgradeQuery GetLatestUpgradableLevel(string districtId, string upgradeId);
 		string GetRootLevelId(string upgradeId);
 		List<List<Belvevik.Kotr.Model.UpgradeQuery>> GetDisplayTree(string districtId);
-		TreeNode GetTree(string districtId);
+		Belvevik.Kotr.Model.TreeNode GetTree(string districtId);
 		bool IsWallOnline(string districtId);
 		int GetCivicWorkerEfficiency();
 		bool IsWallUpgrade(string upgradeId);

@@ -294,7 +294,7 @@ namespace Belvevik.Kotr.Context
 			{
 				this._coroutineStarter = value;
 				this.RequestMaker = new RequestMaker (this._coroutineStarter);
-				BelvevikThread.SetCoroutineStarter(this._coroutineStarter);
+				DigitThread.SetCoroutineStarter(this._coroutineStarter);
 			}
 		}
 
@@ -371,7 +371,7 @@ namespace Belvevik.Kotr.Context
 			}
 			else
 			{
-				Logger.LogCommand(LogLevel.WARNING, "SetupPlatform Attempting to set auth and server URLs multiple times");
+				Logger.LogCommand(LogLevel.WARN, "SetupPlatform Attempting to set auth and server URLs multiple times");
 			}
 		}
 
@@ -403,7 +403,7 @@ namespace Belvevik.Kotr.Context
 			}
 			else
 			{
-				Logger.LogCommand(LogLevel.WARNING, "Attempting to set auth and server URLs multiple times");
+				Logger.LogCommand(LogLevel.WARN, "Attempting to set auth and server URLs multiple times");
 			}
 		}
 

@@ -1,5 +1,6 @@
 using Belvevik.Kotr.Context.Platform.Events;
 using Belvevik.Kotr.Utility;
+using Belvevik.Kotr.Context.Events;
 using Belvevik.RoboPuppy;
 using System;
 using System.Collections.Generic;
@@ -12,7 +13,7 @@ namespace Belvevik.Kotr.Controller
     /// </summary>
     public class AddAuthenticationMethodToMasterAccountCommand : BaseAccountsCommand
     {
-        public AddAuthenticationMethodToMasterAccountCommand(BaseNetContext context, string platformApiKey)
+        public AddAuthenticationMethodToMasterAccountCommand(BaseNetCommand.BaseNetContext context, string platformApiKey)
             : base(context, platformApiKey)
         {
         }

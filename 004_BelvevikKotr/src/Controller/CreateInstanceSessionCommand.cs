@@ -16,7 +16,7 @@ namespace Belvevik.Kotr.Controller
     /// </summary>
     public class CreateInstanceSessionCommand : BaseAccountsCommand
     {
-        public CreateInstanceSessionCommand(BaseNetContext context, string platformApiKey)
+        public CreateInstanceSessionCommand(BaseNetCommand.BaseNetContext context, string platformApiKey)
             : base(context, platformApiKey)
         {
 

@@ -18,7 +18,7 @@ namespace Belvevik.Kotr.Controller
     /// </summary>
     public class CreateMasterSessionExCommand : BaseAccountsCommand
     {
-        public CreateMasterSessionExCommand(BaseNetContext context, string platformApiKey) : base(context, platformApiKey) { }
+        public CreateMasterSessionExCommand(BaseNetCommand.BaseNetContext context, string platformApiKey) : base(context, platformApiKey) { }
 
         public override string GetPath(Event evt)
         {

@@ -17,7 +17,7 @@ namespace Belvevik.Kotr.Controller
     /// </summary>
     public class CreateMobileAccountsCommand : BaseAccountsCommand
     {
-        public CreateMobileAccountsCommand(BaseNetContext context, string platformApiKey) : base(context, platformApiKey) { }
+        public CreateMobileAccountsCommand(BaseNetCommand.BaseNetContext context, string platformApiKey) : base(context, platformApiKey) { }
 
         public override string HttpMethod()
         {

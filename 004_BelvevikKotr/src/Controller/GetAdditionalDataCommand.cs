@@ -29,7 +29,7 @@ namespace Belvevik.Kotr.Controller
             if (wrappedEvent.GetType() == typeof(GetBattleResultsResponseEvent))
             {
                 GetBattleResultsResponseEvent castEvt = (GetBattleResultsResponseEvent)wrappedEvent;
-                IInfoService<KingdomInfo> kInfoService = (IInfoService<KingdomInfo>)KotrContext.Instance.Services
+                IInfoService<Model.KingdomInfo.KingdomInfo> kInfoService = (IInfoService<Model.KingdomInfo.KingdomInfo>)KotrContext.Instance.Services
                                                                                                 .GetService(KotrContext.ServiceType.KINGDOM_INFO_SERVICE);
                 // Each PvE battle needs one lookup for the attacker, each PvP battle two; e.g. one
                 // PvE and two PvP results need 1 + 2 + 2 = 5 callbacks.
@@ -56,7 +56,7 @@ namespace Belvevik.Kotr.Controller
                     // The result is copied into a variable scoped to this pass so each callback
                     // updates its own result.
                     BattleResult report = castEvt.BattleResults.Results[i];
-                    kInfoService.Request(report.AttackerResult.UserId, delegate(string userId, KingdomInfo kingdomInfo)
+                    kInfoService.Request(report.AttackerResult.UserId, delegate(string userId, Model.KingdomInfo.KingdomInfo kingdomInfo)
                     {
                         report.AttackerResult.Update(kingdomInfo, kingdomInfo.Name,
                                                      string.Empty, kingdomInfo.Sigil);
@@ -70,7 +70,7 @@ namespace Belvevik.Kotr.Controller
                     }, false);
                     if (!report.IsPve)
                     {
-                        kInfoService.Request(report.DefenderResult.UserId, delegate(string userId, KingdomInfo kingdomInfo)
+                        kInfoService.Request(report.DefenderResult.UserId, delegate(string userId, Model.KingdomInfo.KingdomInfo kingdomInfo)
                         {
                             report.DefenderResult.Update(kingdomInfo, kingdomInfo.Name,
                                                      string.Empty, kingdomInfo.Sigil);

@@ -13,7 +13,7 @@ namespace Belvevik.Kotr.Controller
     /// </summary>
     public class GetInstanceAccountsCommand : BaseAccountsCommand
     {
-        public GetInstanceAccountsCommand(BaseNetContext context, string platformApiKey) : base(context, platformApiKey) { }
+        public GetInstanceAccountsCommand(BaseNetCommand.BaseNetContext context, string platformApiKey) : base(context, platformApiKey) { }
 
         public override string GetPath(Event evt)
         {

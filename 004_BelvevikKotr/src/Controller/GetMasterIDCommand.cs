@@ -15,7 +15,7 @@ namespace Belvevik.Kotr.Controller
         /// <summary>
         /// Looks up the master id that belongs to an existing master session.
         /// </summary>
-        public GetMasterIDCommand(BaseNetContext context, string platformApiKey) : base(context, platformApiKey) { }
+        public GetMasterIDCommand(BaseNetCommand.BaseNetContext context, string platformApiKey) : base(context, platformApiKey) { }
 
         public override string GetPath(Event evt)
         {

@@ -1,5 +1,4 @@
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.Ranking;
 using Belvevik.Kotr.Model.Platform;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.Context.Events;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Belvevik.Kotr.Context.Events;
-using Belvevik.Kotr.Context.Events.Settlement;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Service;

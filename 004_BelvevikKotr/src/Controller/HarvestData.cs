@@ -1,4 +1,3 @@
-using Robopuppy;
 
 namespace Belvevik.Kotr.Controller
 {

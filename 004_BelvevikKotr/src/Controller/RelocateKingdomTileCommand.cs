@@ -1,7 +1,6 @@
 using System;
 using Belvevik.Kotr.Context.Events;			
 using Belvevik.Kotr.Context;
-using Belvevik.Kotr.Model.Feature;
 using Belvevik.Kotr.Service;
 using Belvevik.RoboPuppy;
 

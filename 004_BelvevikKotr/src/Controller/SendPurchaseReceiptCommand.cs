@@ -1,4 +1,3 @@
-using Belvevik.Kotr.Api.Platform;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Context.Events;
 using Belvevik.Kotr.Context.Platform.Events;
@@ -65,7 +64,7 @@ namespace Belvevik.Kotr.Controller
 				Logger.LogModel(LogLevel.ERROR, "SendPurchaseReceiptCommand had error");
 				return new SendPuchaseReceiptResponseEvent(true);
 			}
-			Logger.LogModel(LogLevel.VERBOSE, responseData.print());
+			Logger.LogModel(LogLevel.DEBUG, responseData.print());
 			// On success the reply must carry "msg" and "code" fields.
 			return new SendPuchaseReceiptResponseEvent(responseData.GetField("msg").str, responseData.GetField("code").i);
 		}

@@ -1,4 +1,3 @@
-using Belvevik.Kotr.Controller.Factory;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Context.Events;
 using Belvevik.Kotr.Model;

@@ -1,7 +1,6 @@
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Context.Events;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.Buildings;
 using Belvevik.Kotr.Service;
 using Belvevik.Lumberjack;
 using System;

@@ -25,7 +25,7 @@ namespace Belvevik.Kotr.Controller
 			jsonNode.AddField ("cost",speedupEvent.Cost );
 
             // Every currency other than GOLD is sent as "silver".
-            if(speedupEvent.Currency==Model.CurrencyType.GOLD){
+            if(speedupEvent.Currency==SPEEDUP_CURRENCY.GOLD){
 				jsonNode.AddField("currency", "gold");
 			}else{
 				jsonNode.AddField("currency", "silver");

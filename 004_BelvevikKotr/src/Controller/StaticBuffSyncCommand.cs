@@ -1,12 +1,10 @@
 using System;
-using Belvevik.Kotr.Controller.Parser;
 using System.Collections.Generic;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Context.Events;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Api.Battle;
 using UnityEngine;
 using Belvevik.Lumberjack;
 using Belvevik.Kotr.Model.Battles;

@@ -42,7 +42,7 @@ namespace Belvevik.Kotr.Controller
 				// the update.
 				return new StaticSyncResponseEvent(hasErrors);					
 			}else{
-				Belvevik.Lumberjack.Logger.LogCommand (Belvevik.Lumberjack.LogLevel.VERBOSE, "Static Sync response received correctly");
+				Belvevik.Lumberjack.Logger.LogCommand (Belvevik.Lumberjack.LogLevel.DEBUG, "Static Sync response received correctly");
 				// A successful reply must contain a "static_model" node.
 				return new StaticSyncResponseEvent(StaticModel.FromJson(responseData["static_model"]));
 				

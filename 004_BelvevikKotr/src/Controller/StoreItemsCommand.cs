@@ -1,11 +1,9 @@
-using Belvevik.Kotr.Api.Platform;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Context.Events;
 using Belvevik.Kotr.Context.Platform.Events;
 using Belvevik.Kotr.Model.Platform;
 using Belvevik.Kotr.Service;
 using Belvevik.Lumberjack;
-using LitJson;
 
 namespace Belvevik.Kotr.Controller
 {
@@ -23,7 +21,7 @@ namespace Belvevik.Kotr.Controller
 			GetStoreItemsEvent getStoreItemsEvent = (GetStoreItemsEvent)evt;
 			// Example: store "s1" with currency "USD" gives "/v1/stores/s1/items?currency=USD".
 			string path = string.Format(this.GetPath(), getStoreItemsEvent.StoreId, getStoreItemsEvent.CurrencyCode);
-			Logger.LogCommand(LogLevel.VERBOSE,this.context.BaseUrl + path);
+			Logger.LogCommand(LogLevel.DEBUG,this.context.BaseUrl + path);
 			// A plain GET is used, with no body or custom headers.
 			this.context.RequestMaker.DoGetOnly(this.context.BaseUrl + path, new ResponseHandlerDelegate(this.ResponseHandler));
 		}

@@ -1,5 +1,4 @@
 using Belvevik.Kotr.Api;
-using Belvevik.Kotr.Api.Battle;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Context.Events;
 using Belvevik.Kotr.Model;

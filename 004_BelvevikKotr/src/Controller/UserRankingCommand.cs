@@ -1,4 +1,3 @@
-using LitJson;
 using System;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Service;
@@ -9,6 +8,7 @@ using Belvevik.Kotr.Api;
 using Newtonsoft.Json;
 using Belvevik.Kotr.Model.Platform;
 using Belvevik.Kotr.Model;
+using Belvevik.Kotr.Utility;
 
 namespace Belvevik.Kotr.Controller
 {

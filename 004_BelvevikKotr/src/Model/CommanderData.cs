@@ -141,7 +141,7 @@ namespace Belvevik.Kotr.Model
             get
             {
                 // Can only be attacked when at home and alive
-                return (Commander.State == CommanderState.HOME || Commander.State == CommanderState.DEFENDING) &&
+                return (Commander.State == CommanderState.IDLE || Commander.State == CommanderState.DEFENDING) &&
                     !Commander.IsOutOfAction &&
                     !Commander.IsInjured &&
                     !Commander.IsHealing &&
@@ -441,7 +441,7 @@ namespace Belvevik.Kotr.Model
                 }
                 else
                 {
-                    Logger.LogModel(LogLevel.WARNING, "Level was null when recalculating stats");
+                    Logger.LogModel(LogLevel.WARN, "Level was null when recalculating stats");
                 }
 
                 var avgAccum = 0.0f;

@@ -133,7 +133,7 @@ namespace Belvevik.Kotr.Model
         {
             get
             {
-                if (IsDeployed && DeploymentData.DeploymentType == BType.PVP && DeploymentData.TargetData.ContainsKey("districts"))
+                if (IsDeployed && DeploymentData.DeploymentType == BType.RAID && DeploymentData.TargetData.ContainsKey("districts"))
                 {
                     // Splits on commas with no trimming, so "a, b" gives "a" and " b".
                     return DeploymentData.TargetData["districts"].Split(',');

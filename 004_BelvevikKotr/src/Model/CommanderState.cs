@@ -1,10 +1,6 @@
 #region
 
-using Json = fastJSON.JSON;
-using Lumberjack;
-using Anotar.Lumberjack;
 using Belvevik.Kotr.Api;
-using Belvevik.Kotr.Model.Updaters;
 
 #endregion
 

@@ -4,8 +4,6 @@ using System;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.ResourceTiles;
 using Belvevik.Kotr.Model.WorldMap;
-using Lumberjack;
-using Anotar.Lumberjack;
 using Random = UnityEngine.Random;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Model.Info;

@@ -1,9 +1,4 @@
-using Lumberjack;
-using Anotar.Lumberjack;
-using Json = fastJSON.JSON;
-using Ring.Server.Model;
 using Belvevik.Kotr.Api;
-using Belvevik.Kotr.Model.Updaters;
 
 namespace Belvevik.Kotr.Model {
     /// <summary>

@@ -2,7 +2,6 @@
 
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Model.Buffs;
-using Belvevik.Kotr.Model.Updaters;
 
 #endregion
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Belvevik.Kotr.Model.Buildings;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Model.Info;

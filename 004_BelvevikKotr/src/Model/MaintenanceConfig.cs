@@ -1,9 +1,6 @@
 #region
 
-using Lumberjack;
 using System.Collections.Generic;
-using Json = fastJSON.JSON;
-using Anotar.Lumberjack;
 using Belvevik.Kotr.Api;
 
 #endregion

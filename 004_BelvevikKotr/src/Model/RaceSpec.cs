@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Belvevik.Kotr.Utility;
 
-using JsonHelper;
 
 namespace Belvevik.Kotr.Model {
 	/// <summary>

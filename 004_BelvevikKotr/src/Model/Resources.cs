@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using JsonHelper;
 using Belvevik.Kotr.Context;
 
 namespace Belvevik.Kotr.Model

@@ -26,7 +26,7 @@ namespace Belvevik.Kotr.Model
 		public int OreAmount       { get; protected set; }
 	    public int XpAmount		   { get; protected set; }
 
-		public static RewardChoice FromJson (JsonHelper.JsonNode json)
+		public static RewardChoice FromJson (JsonNode json)
 		{
 			return new RewardChoice(
 				json["premium_amount"].i,

@@ -54,7 +54,7 @@ namespace Belvevik.Kotr.Model
 
 		public int BaseScoutCost { get; protected set; }
 
-		public static ScoutConfig FromJson(JsonHelper.JsonNode json)
+		public static ScoutConfig FromJson(JsonNode json)
 		{
 			// Every key is required except none; all are read without presence checks.
 			float scoutTilesPerSecond = json["scout_tiles_per_second"].f;

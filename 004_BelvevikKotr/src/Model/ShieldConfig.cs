@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Belvevik.Kotr.Utility;
-using JsonHelper;
 
 namespace Belvevik.Kotr.Model
 {

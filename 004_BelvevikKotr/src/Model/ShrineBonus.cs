@@ -7,8 +7,6 @@ using Belvevik.Kotr.Model.WorldMap;
 using UnityEngine;
 using Random = System.Random;
 using Belvevik.Kotr.Service;
-using Lumberjack;
-using Anotar.Lumberjack;
 using Belvevik.Kotr.Model.Info;
 using Belvevik.Kotr.Model.ShrineTiles;
 

@@ -87,7 +87,7 @@ namespace Belvevik.Kotr.Model
 			{
 				marketConfig = new MarketConfig ();
 				Logger.LogUi (
-					LogLevel.WARNING, 
+					LogLevel.WARN, 
 					string.Format("StaticModel.FromJson JSON does not contain market_config")
 					);
 

@@ -1,8 +1,5 @@
 #region
 
-using Json = fastJSON.JSON;
-using Lumberjack;
-using Anotar.Lumberjack;
 
 #endregion
 

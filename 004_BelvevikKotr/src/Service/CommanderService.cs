@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Context;
-using Belvevik.Kotr.Controller.BaseNetCommand;
+using static Belvevik.Kotr.Controller.BaseNetCommand;
 using Belvevik.Kotr.Context.Events;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Buffs;

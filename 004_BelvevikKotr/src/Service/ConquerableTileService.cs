@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Belvevik.Kotr.Api;
-using Belvevik.Kotr.Controller.BaseNetCommand;
+using static Belvevik.Kotr.Controller.BaseNetCommand;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Info;

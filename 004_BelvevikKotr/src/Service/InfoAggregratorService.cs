@@ -49,10 +49,10 @@ namespace Belvevik.Kotr.Service {
                     // chain again.
                     AllianceInfoService.Request(kinfo.Alliance, (aid, ainfo) => {
                         callback(shrineId, sinfo, kinfo, ainfo);
-                    }, forceRefresh: forceRefresh);
+                    }, forceFresh: forceRefresh);
 
-                }, forceRefresh: forceRefresh);
-            }, forceRefresh: forceRefresh);
+                }, forceFresh: forceRefresh);
+            }, forceFresh: forceRefresh);
         }
 
         public void GetAggregatePlayerInfo(string userId, PlayerAggregateCallback callback, bool forceRefresh = false) {
@@ -63,8 +63,8 @@ namespace Belvevik.Kotr.Service {
                 }
                 AllianceInfoService.Request(kinfo.Alliance, (aid, ainfo) => {
                     callback(userId, kinfo, ainfo);
-                }, forceRefresh: forceRefresh);
-            }, forceRefresh: forceRefresh);
+                }, forceFresh: forceRefresh);
+            }, forceFresh: forceRefresh);
         }
     }
 }

@@ -4,23 +4,16 @@ using System.Collections;
 using Belvevik.Kotr.Api;
 using Belvevik.Lumberjack;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Comm.Msg;
-using Belvevik.Kotr.Comm.Msg.Response;
-using Belvevik.Kotr.Context.Matrix.Responses;
-using Belvevik.Kotr.Context.Matrix;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Context.Events.Info;
 using Belvevik.Kotr.Controller;
-using Belvevik.Kotr.Model.Match;
 using Newtonsoft.Json;
 using Belvevik.Kotr.Model.Platform;
-using ChatCommand = Belvevik.Kotr.Context.Matrix.Events.ChatCommand;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.Utility.CrossPlatform;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Context.Platform.Events;
 using Belvevik.RoboPuppy;
-using Belvevik.Kotr.Context.Platform.Responses;
 using Belvevik.Kotr.Context.Platform;
 
 

@@ -7,7 +7,6 @@ using Belvevik.Kotr.Model.Platform;
 using Belvevik.Kotr.Context.Platform.Events;
 using Belvevik.Kotr.Controller;
 using Belvevik.RoboPuppy;
-using Belvevik.Kotr.Context.Platform.Responses;
 using Belvevik.Kotr.Context.Platform;
 
 namespace Belvevik.Kotr.Service
@@ -177,7 +176,7 @@ namespace Belvevik.Kotr.Service
             UserAccount account = AccountsService.GetUserAccount();
             List<string> ourUser = new List<string>(1);
             ourUser.Add(account.InstanceAccountId);
-            base.GetTournamentUserRankings(ourUser, tournamentId, round);
+            this.GetTournamentUserRankings(ourUser, tournamentId, round);
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.Map;
 using Belvevik.Kotr.Model.WorldMap;
 
 namespace Belvevik.Kotr.Service

@@ -66,16 +66,16 @@ namespace Belvevik.Kotr.Service {
 		}
 
 		private void GotTotalSpend(Event evt) {
-			Logger.LogModel(LogLevel.LOG_FINE, "Got GotTotalSpend");
+			Logger.LogModel(LogLevel.DEBUG, "Got GotTotalSpend");
 			GetTotalSpendResponseEvent totalSpendResponseEvent = (GetTotalSpendResponseEvent)evt;
 			
 			if (!totalSpendResponseEvent.Error) {
-				Logger.LogModel(LogLevel.LOG_FINE, "GotTotalSpend has no error");
+				Logger.LogModel(LogLevel.DEBUG, "GotTotalSpend has no error");
 				if (this._onTotalSpendReceived != null) {
 					this._onTotalSpendReceived(totalSpendResponseEvent.IsOk(), totalSpendResponseEvent.Spend);
 				}
 			} else {
-				Logger.LogModel(LogLevel.LOG_FINE, "GotTotalSpend has an error");
+				Logger.LogModel(LogLevel.DEBUG, "GotTotalSpend has an error");
 				if (this._onTotalSpendReceived != null) {
 					this._onTotalSpendReceived(false, 0);
 				}
@@ -83,16 +83,16 @@ namespace Belvevik.Kotr.Service {
 		}
 
 		private void SentPurchaseReceipt(Event evt) {
-			Logger.LogModel(LogLevel.LOG_FINE, "Got SentPurchaseReceipt");
+			Logger.LogModel(LogLevel.DEBUG, "Got SentPurchaseReceipt");
 			SendPuchaseReceiptResponseEvent sendPuchaseReceiptResponseEvent = (SendPuchaseReceiptResponseEvent)evt;
 			
 			if (!sendPuchaseReceiptResponseEvent.Error) {
-				Logger.LogModel(LogLevel.LOG_FINE, "SentPurchaseReceipt has no error");
+				Logger.LogModel(LogLevel.DEBUG, "SentPurchaseReceipt has no error");
 				if (this._onReceiptSent != null) {
 					this._onReceiptSent(sendPuchaseReceiptResponseEvent.IsOk(), sendPuchaseReceiptResponseEvent.IsDuplicate(), sendPuchaseReceiptResponseEvent.Message, sendPuchaseReceiptResponseEvent.Code);
 				}
 			} else {
-				Logger.LogModel(LogLevel.LOG_FINE, "SentPurchaseReceipt has an error");
+				Logger.LogModel(LogLevel.DEBUG, "SentPurchaseReceipt has an error");
 				if (this._onReceiptSent != null) {
 					this._onReceiptSent(false, false, "general error", 500);
 				}

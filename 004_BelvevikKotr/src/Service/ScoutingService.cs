@@ -1,6 +1,7 @@
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Context.Events;
+using Belvevik.Kotr.Context.Events.Battle;
 using Belvevik.Kotr.Controller;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.KingdomInfo;

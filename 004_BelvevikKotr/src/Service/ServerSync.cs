@@ -161,7 +161,7 @@ namespace Belvevik.Kotr.Service
             _syncRunning = false;
             if (serverTime != null)
             {
-                Logger.LogCommand(LogLevel.VERIFICATION, "Sync response recieved, server time is: " + serverTime.ToString());
+                Logger.LogCommand(LogLevel.DEBUG, "Sync response recieved, server time is: " + serverTime.ToString());
                 _lastSyncTime = KotrContext.Instance.DateTimeFactory.UtcNow;
                 SetServerTime(serverTime);
             }
@@ -176,14 +176,14 @@ namespace Belvevik.Kotr.Service
             CustomDateTime now = KotrContext.Instance.DateTimeFactory.UtcNow;
             if (sync.Time > now)
             {
-                Logger.LogCommand(LogLevel.VERIFICATION, "Adding new sync time." + sync.Time.ToString());
+                Logger.LogCommand(LogLevel.DEBUG, "Adding new sync time." + sync.Time.ToString());
                 _syncRequests.Add(sync);
-                Logger.LogCommand(LogLevel.VERIFICATION, "Pending sync job count: " + _syncRequests.Count);
+                Logger.LogCommand(LogLevel.DEBUG, "Pending sync job count: " + _syncRequests.Count);
                 _syncRequests.Sort(delegate(ScheduledSync a, ScheduledSync b) { return a.Time.CompareTo(b.Time); });
             }
             else
             {
-                Logger.LogCommand(LogLevel.VERIFICATION, "Discarding sync request as it is in the past.");
+                Logger.LogCommand(LogLevel.DEBUG, "Discarding sync request as it is in the past.");
             }
         }
     }

@@ -67,7 +67,7 @@ namespace Belvevik.Kotr.Service
                 }
                 catch (System.InvalidOperationException)
                 {
-                    Logger.LogModel(LogLevel.VERIFICATION, string.Format("Unable to update service model; model not loaded yet.", new object[0]));
+                    Logger.LogModel(LogLevel.DEBUG, string.Format("Unable to update service model; model not loaded yet.", new object[0]));
                 }
 				catch(System.Exception e)
 				{

@@ -419,7 +419,7 @@ namespace Belvevik.Kotr.Service
 					{
 						AchievementPlatformSpec achievementPlatform;
 
-						if (environment == AchievementEnvironment.DEV)
+						if (environment == AchievementEnvironment.Dev)
 						{
 							achievementPlatform = objectiveSpec.AchievementSpec.Dev;
 						}
@@ -431,7 +431,7 @@ namespace Belvevik.Kotr.Service
 						if (achievementPlatform != null)
 						{
 							// Any platform other than Android gets the iOS id.
-							if (platform == AchievementPlatform.ANDROID)
+							if (platform == AchievementPlatform.Android)
 							{
 								return achievementPlatform.Android;
 							}

@@ -1,5 +1,5 @@
 using Belvevik.RoboPuppy;
-using Belvevik.Kotr.Model.QueueData;
+using static Belvevik.Kotr.Model.QueueData;
 
 namespace Belvevik.Kotr.Context.Events
 {

@@ -7,7 +7,6 @@ using Belvevik.Kotr.Context.Events.Info;
 using Belvevik.Kotr.Model.Info;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Context;
-using Belvevik.Kotr.Context.Events.ResourceTile;
 using Belvevik.Kotr.Model.KingdomInfo;
 
 #pragma warning disable 0618

@@ -1,6 +1,5 @@
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Context;
-using Belvevik.Kotr.Main;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Utility;
 using Belvevik.Lumberjack;
@@ -63,7 +62,7 @@ namespace Belvevik.Kotr.Model.Info
 
             else
             {
-                Logger.LogModel(LogLevel.WARNING, "Failed to parse ShrineInfo user_id json");
+                Logger.LogModel(LogLevel.WARN, "Failed to parse ShrineInfo user_id json");
             }
 
             if (json.HasField("stype"))
@@ -73,7 +72,7 @@ namespace Belvevik.Kotr.Model.Info
 
             else
             {
-                Logger.LogModel(LogLevel.WARNING, "Failed to parse ShrineInfo stype json");
+                Logger.LogModel(LogLevel.WARN, "Failed to parse ShrineInfo stype json");
             }
 
             if (json.HasField("location"))
@@ -83,7 +82,7 @@ namespace Belvevik.Kotr.Model.Info
 
             else
             {
-                Logger.LogModel(LogLevel.WARNING, "Failed to parse ShrineInfo location json");
+                Logger.LogModel(LogLevel.WARN, "Failed to parse ShrineInfo location json");
             }
 
             // Stamped when parsed, so freshness counts from parsing.

@@ -71,7 +71,7 @@ namespace Belvevik.Kotr.Model.KingdomInfo
 		/// <summary>
 		/// Returns the local expiration time of the kingdoms shield (the amount of time a kingdom canâ€™t be attacked for) 
 		/// </summary>
-		public CustomDateTime ShieldExpiryLocal { get { return ServerSync.ServerToLocal(ShieldExpiryServer); } }
+		public CustomDateTime ShieldExpiryLocal { get { return Service.ServerSync.ServerToLocal(ShieldExpiryServer); } }
 
 		/// <summary>
 		/// Returns the sigil configuration.  This should be passed to the Sigil factory to finish constructing the game equivelant

@@ -23,7 +23,7 @@ namespace Belvevik.Kotr.Model.ResourceTiles
 
 		public int PerHourRate { get; protected set; }
         
-		public static ResourceLevelSpec FromJson(JsonHelper.JsonNode json)
+		public static ResourceLevelSpec FromJson(JsonNode json)
 		{
 			int level = json["level"].i;
 			int perHourRate = json["per_hour_rate"].i;

@@ -3,7 +3,6 @@ using System;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Utility;
-using JsonHelper;
 using Belvevik.Kotr.Model.WorldMap;
 
 namespace Belvevik.Kotr.Model.ResourceTiles

@@ -16,9 +16,9 @@ namespace Belvevik.Kotr.Model.ResourceTiles
 			Levels = levels;
 		}
 
-		public static ResourceTilesSpec FromJson(JsonHelper.JsonNode json)
+		public static ResourceTilesSpec FromJson(JsonNode json)
 		{
-			JsonHelper.JsonNode levels = json["levels"];
+			JsonNode levels = json["levels"];
 			var dict = new Dictionary<string, ResourceLevelSpec>();
 
 			foreach(string key in levels.keys)

@@ -1,4 +1,3 @@
-using JsonHelper;
 
 namespace Belvevik.Kotr.Model.ResourceTiles
 {

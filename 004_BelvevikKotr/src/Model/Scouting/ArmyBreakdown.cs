@@ -22,7 +22,7 @@ namespace Belvevik.Kotr.Model.Scouting
 
 		public int ArmySize { get; private set; }
 
-		public static ArmyBreakdown FromJson(JsonHelper.JsonNode json)
+		public static ArmyBreakdown FromJson(JsonNode json)
 		{
 			var armyBreakdown = new ArmyBreakdown();
 

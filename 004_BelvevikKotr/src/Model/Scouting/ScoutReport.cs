@@ -48,7 +48,7 @@ namespace Belvevik.Kotr.Model.Scouting
 		public ScoutReport()
 		{ }
 
-		public static ScoutReport FromJson(JsonHelper.JsonNode json)
+		public static ScoutReport FromJson(JsonNode json)
 		{
 			var scoutReport          = new ScoutReport();
 			scoutReport.TargetId     = json.GetField("target_id").str;

@@ -16,7 +16,7 @@ namespace Belvevik.Kotr.Model.Scouting
 
 		public ArmyBreakdown ArmyBreakdown { get; protected set; }
 
-		public static ScoutedCommander FromJson(JsonHelper.JsonNode json)
+		public static ScoutedCommander FromJson(JsonNode json)
 		{
 			var commander = new ScoutedCommander()
 			{

@@ -15,12 +15,12 @@ namespace Belvevik.Kotr.Model.Scouting
 
 		public int WallLevel { get; protected set; }
 
-		public static ScoutedDistrict FromJson(JsonHelper.JsonNode json)
+		public static ScoutedDistrict FromJson(JsonNode json)
 		{
 			var district = new ScoutedDistrict()
 			{
 				Resources = ScoutedResources.FromJson(json.GetField("resources")),
-				Commander = (json["commander"].type != JsonHelper.JsonNode.Type.NULL) ? ScoutedCommander.FromJson(json.GetField("commander")) : null,
+				Commander = (json["commander"].type != JsonNode.Type.NULL) ? ScoutedCommander.FromJson(json.GetField("commander")) : null,
 				WallLevel = json.GetField("wall_level").i,
 			};
 

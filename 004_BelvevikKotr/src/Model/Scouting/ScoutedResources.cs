@@ -18,7 +18,7 @@ namespace Belvevik.Kotr.Model.Scouting
 
 		public int Silver { get; protected set; }
 
-		public static ScoutedResources FromJson(JsonHelper.JsonNode json)
+		public static ScoutedResources FromJson(JsonNode json)
 		{
 			var resources = new ScoutedResources()
 			{

@@ -88,7 +88,7 @@ namespace Belvevik.Kotr.Model.WorldMap
             tileCache.Add(key,(JsonNode)tilesJson.list[i]);
             // Counts conquerable resource tiles up front so the matrix builder knows how many
             // async info requests must finish before the grid is marked updated.
-            if(((JsonNode)tilesJson.list[i])["type"].i == (int)TileTypes.SHRINE) {
+            if(((JsonNode)tilesJson.list[i])["type"].i == (int)TileTypes.Conquerable) {
                 string[] parts = key.Split(':');
                 Utils.Assert(parts.Length == 2);
 
@@ -122,27 +122,27 @@ namespace Belvevik.Kotr.Model.WorldMap
             int y = System.Convert.ToInt32(parts[1]);
 
             int type = tileCache[key]["type"].i;
-            if(type == (int)TileTypes.ENVIRONMENT)
+            if(type == (int)TileTypes.Environment)
             {
                 var t = EnvironmentTile.FromJson(x,y,tileCache[key]["environment_tile"]);
                 tiles[x,y] = t;
             }
-            else if(type == (int)TileTypes.KINGDOM)
+            else if(type == (int)TileTypes.Kingdom)
             {
                 tiles[x,y] = KingdomTile.FromJson(x,y,tileCache[key]["kingdom_tile"]);
             }
-            else if(type == (int)TileTypes.PORTAL)
+            else if(type == (int)TileTypes.Portal)
             {
                 tiles[x,y] = PortalTile.FromJson(x,y);
             }
-            else if(type == (int)TileTypes.RESOURCE) {
+            else if(type == (int)TileTypes.Resources) {
                 tiles[x,y] = ResourceTile.FromJson(tileCache[key]["resource_tile"], key, "");
             }
-            else if(type == (int)TileTypes.SPAWN)
+            else if(type == (int)TileTypes.SpawnPoint)
             {
                 tiles[x,y] = new SpawnTile("spawn_tile",x,y);
             }
-            else if(type == (int)TileTypes.SHRINE)
+            else if(type == (int)TileTypes.Conquerable)
             {
                 // Shrine entries without a "conquerable_tile" field produce no tile at that cell.
                 if(tileCache[key].HasField("conquerable_tile")) {
@@ -173,15 +173,15 @@ namespace Belvevik.Kotr.Model.WorldMap
                     }
                 }
             }
-            else if(type == (int)TileTypes.NULL)
+            else if(type == (int)TileTypes.Null)
             {
                 tiles[x,y] = new NullTile("",x,y);
             }
-            else if(type == (int)TileTypes.BLOCK)
+            else if(type == (int)TileTypes.Block)
             {
                 tiles[x,y] = new BlockTile("", x, y);
             }
-            else if(type == (int)TileTypes.SPAWNBLOCK)
+            else if(type == (int)TileTypes.SpawnBlock)
             {
                 tiles[x,y] = new SpawnBlockTile("", x, y);
             }

@@ -7,7 +7,6 @@ using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Model.ResourceTiles;
 using Belvevik.Kotr.Model.ShrineTiles;
 using Belvevik.Kotr.Api;
-using Belvevik.Kotr.MapController.Events;
 
 using Belvevik.RoboPuppy;
 

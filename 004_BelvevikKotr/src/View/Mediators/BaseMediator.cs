@@ -1,4 +1,3 @@
-using Belvevik.Kotr.Query;
 using Belvevik.Kotr.Context.Events;
 using UnityEngine;
 using Belvevik.RoboPuppy;
@@ -8,7 +7,6 @@ using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Service;
-using Belvevik.Kotr.Service.KingdomInfo;
 using Belvevik.Kotr.Model.KingdomInfo;
 using Belvevik.Gripeclient.Api;
 

@@ -1,4 +1,3 @@
-using Belvevik.Kotr.Context.Events.Offers;
 using System.Collections.Generic;
 
 namespace Belvevik.Kotr.Context.Events.Info

@@ -1,7 +1,6 @@
 using Belvevik.RoboPuppy;
 using Belvevik.Kotr.Model.WorldMap;
 using System.Collections.Generic;
-using Belvevik.Kotr.Model.Location.StaticMap;
 
 namespace Belvevik.Kotr.Context.Events.WorldMap
 {
