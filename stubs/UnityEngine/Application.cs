@@ -47,6 +47,11 @@ namespace UnityEngine
 			EngineLoop.QuitRequested = true;
 		}
 
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+		internal static LogCallback s_logCallback;
+		/// <summary>The handler gets every Debug.Log/LogWarning/LogError message after it is written.</summary>
+		public static void RegisterLogCallback(LogCallback handler) { s_logCallback = handler; }
+
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 		public static void ExternalCall(string functionName, params object[] args) { }
 		public static void ExternalEval(string script) { }
@@ -66,11 +71,11 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static void Log(object message) { Console.WriteLine(message); }
+		public static void Log(object message) { Console.WriteLine(message); Application.s_logCallback?.Invoke("" + message, "", LogType.Log); }
 		public static void Log(object message, Object context) { Log(message); }
-		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
+		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); Application.s_logCallback?.Invoke("" + message, "", LogType.Warning); }
 		public static void LogWarning(object message, Object context) { LogWarning(message); }
-		public static void LogError(object message) { Console.WriteLine("Error: " + message); }
+		public static void LogError(object message) { Console.WriteLine("Error: " + message); Application.s_logCallback?.Invoke("" + message, "", LogType.Error); }
 		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); }
 		public static void LogException(Exception exception, Object context) { LogException(exception); }

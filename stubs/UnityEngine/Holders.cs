@@ -56,6 +56,7 @@ namespace UnityEngine
 	{
 		public int fingerId;
 		public Vector2 position, deltaPosition;
+		public float deltaTime;
 		public TouchPhase phase;
 	}
 }

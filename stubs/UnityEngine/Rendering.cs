@@ -53,6 +53,9 @@ namespace UnityEngine
 		public Color GetColor(string name) { return _colors.TryGetValue(name, out Color c) ? c : Color.black; }
 		public void SetVector(string name, Vector4 value) { _vectors[name] = value; }
 		public Vector4 GetVector(string name) { return _vectors.TryGetValue(name, out Vector4 v) ? v : Vector4.zero; }
+		readonly Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
+		public void SetTexture(string name, Texture value) { _textures[name] = value; }
+		public Texture GetTexture(string name) { return _textures.TryGetValue(name, out Texture t) ? t : null; }
 	}
 
 	public class Renderer : Component
@@ -75,6 +78,8 @@ namespace UnityEngine
 		public Vector3[] normals { get; set; } = new Vector3[0];
 		public Vector2[] uv { get; set; } = new Vector2[0];
 		public int[] triangles { get; set; } = new int[0];
+		public Color[] colors { get; set; } = new Color[0];
+		public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; colors = new Color[0]; }
 		public void RecalculateBounds() { }
 		public void Optimize() { }
 
@@ -112,6 +117,11 @@ namespace UnityEngine
 		public void SetWidth(float start, float end) { }
 		public void SetPosition(int index, Vector3 position) { }
 		public void SetColors(Color start, Color end) { }
+	}
+
+	/// <summary>The legacy particle's holder.</summary>
+	public struct Particle
+	{
 	}
 
 	public class ParticleSystem : Component

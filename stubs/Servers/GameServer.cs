@@ -1,0 +1,486 @@
+// Stand-in for the game server: each path a BaseNetCommand of 004 posts to (BaseUrl + GetPath()) answers in
+// the shape its GetResponseEvent reads, built from the request and the caller's player state. Battle outcomes,
+// production and costs are not rebuilt; a request naming a district, commander, task, unit or user the player
+// does not have answers an "errors" array.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace Servers
+{
+	public static class GameServer
+	{
+		public static List<Route> Routes(State s)
+		{
+			Func<string, Func<Req, JsonObject, object>, Route> R = (path, h) => new Route(path, r => h(r, s.Player(r)));
+			return new List<Route>
+			{
+				// sync
+				R("get_player_state", (r, p) => PlayerState(p)),
+				new Route("static_model", r => new JsonObject { ["static_model"] = State.StaticModel.DeepClone() }),
+				new Route("static_buffs", r => new Text("id,type,target,value,source,start,end\n")),
+				// kingdom set-up
+				R("create_kingdom", (r, p) => Set(p["kingdom"], "name", r.Json["kingdom_name"])),
+				R("set_kingdom_race", (r, p) => State.StaticModel["race_specs"][(string)r.Json["race_id"]] == null ? State.NotFound("race") : Set(p["kingdom"], "race_spec", r.Json["race_id"])),
+				R("set_kingdom_gender", (r, p) => Set(p["kingdom"], "gender_id", r.Json["gender_id"])),
+				R("update_sigil", (r, p) => Set(p["kingdom"], "sigil", r.Json["sigil"])),
+				R("skip_tutorial", (r, p) => Set(p["kingdom"], "tutorial_stage", -1)),
+				// settlement
+				R("harvest_district", Harvest),
+				R("modify_workers", ModifyWorkers),
+				R("repair_district", (r, p) => District(p, r.Json["district_id"]) == null ? State.NotFound("district")
+					: new JsonObject { ["district_id"] = (string)r.Json["district_id"], ["upgrade_id"] = r.Json["upgrade_id"]?.ToString() }),
+				R("repair_wall", (r, p) => District(p, r.Json["district_id"]) == null ? State.NotFound("district") : State.Ok()),
+				R("start_task", (r, p) => StartTask(s, r, p)),
+				R("speedup_task", CompleteTask),
+				R("awk_task", CompleteTask),
+				R("unlock_queue_slot", UnlockQueueSlot),
+				// military and commanders
+				R("update_squad", UpdateSquad),
+				R("update_defenses", (r, p) => State.Ok()),
+				R("disband_troops", Disband),
+				R("heal_army", Heal),
+				R("speedup_healing", Heal),
+				R("unlock_commander", UnlockCommander),
+				R("activate_commander", Activate),
+				R("deactivate_commander", Deactivate),
+				R("set_army_name", (r, p) => WithCommander(p, r, c => c["army"]["name"] = (string)r.Json["name"])),
+				R("buy_commander_exp", (r, p) => WithCommander(p, r, c => c["exp"] = (int)c["level_up_cost"]["next_level_xp"])),
+				R("recall_commander", (r, p) => WithCommander(p, r, c => { c["state"] = 0; c["deployment_data"] = null; })),
+				R("commander_breakdown", (r, p) => CommanderInfo(s, r)),
+				// world map and info
+				R("get_static_grid", (r, p) => StaticGrid(r)),
+				R("get_grid", (r, p) => Grid(s, r)),
+				R("get_public_paths", (r, p) => new JsonObject { ["paths"] = new JsonArray(s.Battles.Select(PublicPath).ToArray()) }),
+				R("relocate_kingdom_position", Relocate),
+				R("kingdom_info", (r, p) => ById(r, id => KingdomInfo(s.PlayerById(id)))),
+				R("alliance/list", (r, p) => ById(r, id => s.Alliances.TryGetValue(id, out JsonObject a) ? a.DeepClone() : null)),
+				R("shrine", (r, p) => ById(r, id => new JsonObject { ["user_id"] = Holder(s, id, true), ["stype"] = 0, ["location"] = Point(id) })),
+				R("resource_tile", (r, p) => ById(r, id => new JsonObject { ["level"] = 1, ["rtype"] = 0, ["count"] = 0, ["collectable_amount"] = 0, ["production_start_time"] = null })),
+				R("alliance", (r, p) => CreateAlliance(s, r, p)),
+				R("alliance/*/join", (r, p) => Alliance(s, r.Segs[1], a => a["pending_members"].AsArray().Add(State.Id(p)))),
+				R("alliance/accept/*", (r, p) => Alliance(s, (string)p["kingdom"]["alliance"], a => Accept(s, a, r.Segs[2]))),
+				R("alliance/reject/*", (r, p) => Alliance(s, (string)p["kingdom"]["alliance"], a => Remove(a["pending_members"], r.Segs[2]))),
+				R("alliance/kick/*", (r, p) => Alliance(s, (string)p["kingdom"]["alliance"], a => Leave(s, a, r.Segs[2]))),
+				R("alliance/leave", (r, p) => { Alliance(s, (string)p["kingdom"]["alliance"], a => Leave(s, a, State.Id(p))); return new JsonObject { ["alliance_id"] = null }; }),
+				// battles, scouting, tiles
+				R("create_battle", (r, p) => CreateBattle(s, r, p)),
+				R("get_battles", (r, p) => new JsonObject { ["pending_battles"] = new JsonArray(s.Battles.Where(b => Involves(b, p)).Select(b => b.DeepClone()).ToArray()) }),
+				R("get_battle_results", (r, p) => Results(p, (int)r.Json["start_index"], (int)r.Json["end_index"])),
+				R("mark_battle_results", MarkResults),
+				R("initiate_pve_attack", (r, p) => Deploy(p, r, 2)),
+				R("initiate_scout", (r, p) => Scout(s, r, p)),
+				R("get_scout_reports", (r, p) => new JsonObject { ["reports"] = p["scout_reports"].DeepClone() }),
+				R("conquer_resource_tile", (r, p) => Hold(s, r, p, false)),
+				R("conquer_shrine_tile", (r, p) => Hold(s, r, p, true)),
+				R("recall_stationed_squad", (r, p) => Unhold(s, r, p)),
+				// market, rewards, notifications
+				R("get_prices", (r, p) => State.Ok(State.StaticModel["market_config"]["prices"].DeepClone())),
+				R("buy_silver", (r, p) => Resource(p, (string)r.Json["resource"]) == null ? State.NotFound("resource") : State.Ok()),
+				R("sell_silver", (r, p) => Resource(p, (string)r.Json["resource"]) == null ? State.NotFound("resource") : State.Ok()),
+				R("buy_res", (r, p) => r.Json["resources"].AsObject().All(kv => Resource(p, kv.Key) != null) ? State.Ok() : State.NotFound("resource")),
+				R("claim_reward", ClaimReward),
+				R("acknowledge_notifications", Acknowledge),
+			};
+		}
+
+		static readonly string[] ModelParts = { "kingdom", "districts", "resources", "military", "pending_tasks", "pve_targets", "notifications" };
+
+		/// <summary>What ModelParse reads into the model, plus the server time ServerSync takes.</summary>
+		static JsonObject PlayerState(JsonObject p)
+		{
+			var o = new JsonObject { ["server_time"] = State.Now };
+			foreach (string part in ModelParts) o[part] = p[part].DeepClone();
+			return o;
+		}
+
+		static JsonObject Set(JsonNode target, string field, JsonNode value)
+		{
+			target[field] = value?.DeepClone();
+			return State.Ok();
+		}
+
+		static JsonObject District(JsonObject p, JsonNode id)
+		{
+			return id != null && p["districts"][(string)id] is JsonObject d ? d : null;
+		}
+
+		static JsonNode Resource(JsonObject p, string name)
+		{
+			return name == null ? null : p["resources"][name == "timber" ? "wood" : name];
+		}
+
+		/// <summary>Each district gives what it holds (item_count) and is emptied.</summary>
+		static object Harvest(Req r, JsonObject p)
+		{
+			var result = new JsonObject();
+			foreach (var kv in r.Json["districts"].AsObject())
+			{
+				JsonObject d = District(p, kv.Key);
+				if (d == null || d["item_count"] == null) return State.NotFound("producer district " + kv.Key);
+				result[kv.Key] = new JsonObject { ["harvest_amount"] = (int)(double)d["item_count"] };
+				d["item_count"] = 0;
+			}
+			return State.Ok(result);
+		}
+
+		static object ModifyWorkers(Req r, JsonObject p)
+		{
+			var result = new JsonObject();
+			foreach (JsonNode change in r.Json.AsArray())
+			{
+				JsonObject d = District(p, change["district_id"]);
+				if (d == null) return State.NotFound("district " + change["district_id"]);
+				result[(string)change["district_id"]] = new JsonObject { ["from"] = (int)d["num_workers"], ["to"] = (int)change["num_workers"] };
+				d["num_workers"] = (int)change["num_workers"];
+			}
+			return State.Ok(result);
+		}
+
+		/// <summary>Queues a task under "queue:task_id"; its duration is a fixed minute, not the game's build time.</summary>
+		static object StartTask(State s, Req r, JsonObject p)
+		{
+			int queue = (int)r.Json["queue_id"];
+			int taskId = int.Parse(s.NewId(""));
+			var task = new JsonObject
+			{
+				["task_id"] = taskId, ["item_id"] = (int)r.Json["item_id"], ["item_count"] = (int)r.Json["amount"],
+				["district_name"] = (string)r.Json["district_id"], ["duration"] = 60, ["start_time"] = State.Now
+			};
+			p["pending_tasks"][queue + ":" + taskId] = task;
+			return State.Ok(new JsonObject { ["new_task"] = task.DeepClone(), ["queue"] = queue });
+		}
+
+		/// <summary>Speed-up and acknowledge both finish the task and hand it back as completed.</summary>
+		static object CompleteTask(Req r, JsonObject p)
+		{
+			string key = (int)r.Json["queue_id"] + ":" + (int)r.Json["task_id"];
+			JsonObject tasks = p["pending_tasks"].AsObject();
+			if (!tasks.ContainsKey(key)) return State.NotFound("task " + key);
+			JsonNode task = tasks[key];
+			tasks.Remove(key);
+			return State.Ok(new JsonObject { ["completed_task"] = task, ["queue"] = (int)r.Json["queue_id"] });
+		}
+
+		static object UnlockQueueSlot(Req r, JsonObject p)
+		{
+			string field = (int)r.Json["queue_id"] switch { 1 => "num_recruiters", 2 => "num_researchers", 3 => "num_builders", _ => null };
+			if (field == null) return State.NotFound("queue");
+			p["kingdom"][field] = (int)p["kingdom"][field] + 1;
+			return State.Ok();
+		}
+
+		static object WithCommander(JsonObject p, Req r, Action<JsonObject> change, string idField = "commander_id")
+		{
+			JsonObject c = State.Commander(p, (int)r.Json[idField]);
+			if (c == null) return State.NotFound("commander");
+			change(c);
+			return State.Ok();
+		}
+
+		static object UpdateSquad(Req r, JsonObject p)
+		{
+			return WithCommander(p, r, c =>
+			{
+				var troops = new JsonArray();
+				foreach (JsonNode t in r.Json["troops"].AsArray())
+					troops.Add(new JsonObject { ["unit_id"] = (int)t["unit_id"], ["count"] = (int)t["count"], ["injured_count"] = 0, ["equipment"] = t["equipment"].DeepClone() });
+				c["army"]["troops"] = troops;
+			}, "squad_id");
+		}
+
+		static object Disband(Req r, JsonObject p)
+		{
+			JsonNode pool = p["military"]["troop_pool"][r.Json["unit_id"].ToString()];
+			if (pool == null) return State.NotFound("unit");
+			pool["count"] = Math.Max(0, (int)pool["count"] - (int)r.Json["count"]);
+			return State.Ok();
+		}
+
+		static object Heal(Req r, JsonObject p)
+		{
+			return WithCommander(p, r, c => { c["is_injured"] = false; c["is_healing"] = false; });
+		}
+
+		static object UnlockCommander(Req r, JsonObject p)
+		{
+			int id = (int)r.Json["commander_id"];
+			if (State.Commander(p, id) == null)
+			{
+				JsonObject c = p["military"]["commanders"][0].DeepClone().AsObject();
+				c["id"] = id;
+				c["army"] = new JsonObject { ["name"] = "", ["troops"] = new JsonArray() };
+				p["military"]["commanders"].AsArray().Add(c);
+			}
+			return State.Ok(new JsonObject { ["commander_id"] = id });
+		}
+
+		static object Activate(Req r, JsonObject p)
+		{
+			int id = (int)r.Json["commander_id"];
+			if (State.Commander(p, id) == null) return Merge(State.NotFound("commander"), id);
+			JsonArray roster = (bool)r.Json["defensive"] ? p["military"]["defences"]["commander_roster"].AsArray() : p["military"]["commander_roster"].AsArray();
+			if (!State.Ints(roster).Contains(id)) roster.Insert(Math.Min((int)r.Json["slot_idx"], roster.Count), id);
+			if ((bool)r.Json["defensive"]) State.Commander(p, id)["state"] = 5;
+			return State.Ok(new JsonObject { ["commander_id"] = id });
+		}
+
+		/// <summary>The client reads handler_response.commander_id even from an error reply.</summary>
+		static JsonObject Merge(JsonObject error, int id)
+		{
+			error["handler_response"] = new JsonObject { ["commander_id"] = id };
+			return error;
+		}
+
+		static object Deactivate(Req r, JsonObject p)
+		{
+			JsonArray roster = (bool)r.Json["defensive"] ? p["military"]["defences"]["commander_roster"].AsArray() : p["military"]["commander_roster"].AsArray();
+			foreach (int id in State.Ints(r.Json["commander_ids"]))
+			{
+				if (State.Commander(p, id) == null) return State.NotFound("commander");
+				foreach (JsonNode n in roster.Where(n => (int)n == id).ToList()) roster.Remove(n);
+				if ((bool)r.Json["defensive"]) State.Commander(p, id)["state"] = 0;
+			}
+			return State.Ok();
+		}
+
+		static object CommanderInfo(State s, Req r)
+		{
+			JsonObject owner = s.PlayerById((string)r.Json["user_id"]);
+			JsonObject c = owner == null ? null : State.Commander(owner, (int)r.Json["commander_id"]);
+			if (c == null) return State.NotFound("commander");
+			int size = c["army"]["troops"].AsArray().Sum(t => (int)t["count"]);
+			return new JsonObject
+			{
+				["commander_info"] = new JsonObject
+				{
+					["user_id"] = State.Id(owner), ["commander_id"] = (int)c["id"], ["state"] = (int)c["state"], ["level"] = 1,
+					["deployment_data"] = c["deployment_data"]?.DeepClone(),
+					["breakdown"] = new JsonObject { ["infantry"] = 0, ["ranged"] = 0, ["cavalry"] = 0, ["monster"] = 0, ["hunter"] = 0, ["army_size"] = size }
+				}
+			};
+		}
+
+		static int ChunkSize { get { return (int)State.StaticModel["map_data"]["chunk_size"]; } }
+
+		/// <summary>The static layer: one empty (null) tile at each requested chunk's corner.</summary>
+		static object StaticGrid(Req r)
+		{
+			var tiles = new JsonObject();
+			foreach (JsonNode c in r.Json.AsArray())
+				tiles[(int)c["x"] * ChunkSize + ":" + (int)c["y"] * ChunkSize] = new JsonObject { ["type"] = 7 };
+			return new Text(new JsonObject { ["grid"] = new JsonObject { ["tiles"] = tiles } }.ToJsonString());
+		}
+
+		/// <summary>The live layer: every kingdom inside the requested chunks, a null tile at empty chunks' corners.</summary>
+		static object Grid(State s, Req r)
+		{
+			var tiles = new JsonObject();
+			foreach (JsonNode c in r.Json.AsArray())
+			{
+				int cx = (int)c["x"], cy = (int)c["y"];
+				foreach (JsonObject p in s.Players.Values)
+				{
+					int x = (int)p["kingdom"]["location"]["x"], y = (int)p["kingdom"]["location"]["y"];
+					if (x / ChunkSize == cx && y / ChunkSize == cy)
+						tiles[x + ":" + y] = new JsonObject { ["type"] = 1, ["kingdom_tile"] = new JsonObject { ["user_id"] = State.Id(p) } };
+				}
+				string corner = cx * ChunkSize + ":" + cy * ChunkSize;
+				if (!tiles.ContainsKey(corner)) tiles[corner] = new JsonObject { ["type"] = 7 };
+			}
+			return new JsonObject
+			{
+				["server_time"] = State.Now, ["grid"] = new JsonObject { ["tiles"] = tiles },
+				["open_regions"] = new JsonArray(new JsonObject { ["x"] = 0, ["y"] = 0 })
+			};
+		}
+
+		static JsonNode PublicPath(JsonObject b)
+		{
+			return new JsonObject
+			{
+				["uid"] = (string)b["_id"], ["attacker"] = (string)b["attacker_id"], ["defender"] = (string)b["defender_id"],
+				["path_type"] = 0, ["travel_time"] = (int)b["attacker_travel_duration"], ["travel_start"] = (string)b["created"],
+				["travel_path"] = b["attacker_path"].DeepClone(), ["commander_id"] = (int)b["attacking_commanders"][0]
+			};
+		}
+
+		static object Relocate(Req r, JsonObject p)
+		{
+			p["kingdom"]["location"] = new JsonObject { ["x"] = (int)r.Json["tile_x"], ["y"] = (int)r.Json["tile_y"] };
+			p["kingdom"]["last_moved"] = State.Now;
+			return State.Ok();
+		}
+
+		/// <summary>Info replies are keyed by the requested ids; an unknown id answers null.</summary>
+		static object ById(Req r, Func<string, JsonNode> info)
+		{
+			var o = new JsonObject();
+			foreach (JsonNode id in r.Json["ids"].AsArray()) o[(string)id] = info((string)id);
+			return o;
+		}
+
+		static JsonNode KingdomInfo(JsonObject p)
+		{
+			if (p == null) return null;
+			JsonNode k = p["kingdom"];
+			return new JsonObject
+			{
+				["position"] = k["location"].DeepClone(), ["kingdom_name"] = (string)k["name"], ["build_rating"] = (int)k["build_rating"],
+				["sigil"] = (string)k["sigil"], ["shield_expiry"] = (string)k["shield_expiry"], ["level"] = (int)k["level"],
+				["alliance"] = k["alliance"]?.DeepClone(), ["protected"] = (bool)k["protected"],
+				["shrines"] = new JsonArray(), ["realm_towers"] = new JsonArray()
+			};
+		}
+
+		static string Holder(State s, string tile, bool shrine)
+		{
+			return s.HeldTiles.TryGetValue(tile, out JsonObject h) && (bool)h["shrine"] == shrine ? (string)h["user_id"] : null;
+		}
+
+		static JsonNode Point(string id)
+		{
+			string[] xy = id.Split(':');
+			return xy.Length == 2 && int.TryParse(xy[0], out int x) && int.TryParse(xy[1], out int y) ? new JsonObject { ["x"] = x, ["y"] = y } : null;
+		}
+
+		static object CreateAlliance(State s, Req r, JsonObject p)
+		{
+			string id = s.NewId("alliance");
+			s.Alliances[id] = new JsonObject
+			{
+				["name"] = (string)r.Json["alliance_name"], ["sigil"] = null,
+				["members"] = new JsonArray(State.Id(p)), ["pending_members"] = new JsonArray(), ["shrines"] = new JsonArray()
+			};
+			p["kingdom"]["alliance"] = id;
+			return new JsonObject { ["alliance_id"] = id };
+		}
+
+		static object Alliance(State s, string id, Action<JsonObject> change)
+		{
+			if (id == null || !s.Alliances.TryGetValue(id, out JsonObject a)) return State.NotFound("alliance");
+			change(a);
+			return State.Ok();
+		}
+
+		static void Remove(JsonNode list, string user)
+		{
+			foreach (JsonNode n in list.AsArray().Where(n => (string)n == user).ToList()) list.AsArray().Remove(n);
+		}
+
+		static void Accept(State s, JsonObject a, string user)
+		{
+			Remove(a["pending_members"], user);
+			a["members"].AsArray().Add(user);
+			JsonObject p = s.PlayerById(user);
+			if (p != null) p["kingdom"]["alliance"] = s.Alliances.First(kv => kv.Value == a).Key;
+		}
+
+		static void Leave(State s, JsonObject a, string user)
+		{
+			Remove(a["members"], user);
+			JsonObject p = s.PlayerById(user);
+			if (p != null) p["kingdom"]["alliance"] = null;
+		}
+
+		static bool Involves(JsonObject b, JsonObject p)
+		{
+			return (string)b["attacker_id"] == State.Id(p) || (string)b["defender_id"] == State.Id(p);
+		}
+
+		/// <summary>Records a pending battle against the target; it stays pending, as no outcome is computed.</summary>
+		static object CreateBattle(State s, Req r, JsonObject p)
+		{
+			if (s.PlayerById((string)r.Json["target_user_id"]) == null) return State.NotFound("target");
+			JsonObject c = State.Commander(p, (int)r.Json["commander_id"]);
+			if (c == null) return State.NotFound("commander");
+			c["state"] = 2;
+			s.Battles.Add(new JsonObject
+			{
+				["_id"] = s.NewId("battle"), ["attacker_id"] = State.Id(p), ["defender_id"] = (string)r.Json["target_user_id"],
+				["battle_type"] = 0, ["created"] = State.Now, ["attacker_travel_duration"] = r.Json["path"]["points"].AsArray().Count,
+				["defender_warning_delta"] = 0, ["attacking_commanders"] = new JsonArray((int)r.Json["commander_id"]),
+				["attacker_path"] = r.Json["path"].DeepClone()
+			});
+			return State.Ok();
+		}
+
+		static object Results(JsonObject p, int start, int end)
+		{
+			JsonArray all = p["battle_results"].AsArray();
+			var slice = all.Skip(Math.Max(0, start)).Take(Math.Max(0, end - start)).Select(n => n.DeepClone()).ToArray();
+			return new JsonObject { ["battle_results"] = new JsonArray(slice) };
+		}
+
+		static object MarkResults(Req r, JsonObject p)
+		{
+			foreach (JsonNode mark in r.Json["results"].AsArray())
+				foreach (JsonNode res in p["battle_results"].AsArray().Where(x => (string)x["_id"] == (string)mark["result_id"]))
+					res["viewed"] = (bool)mark["viewed"];
+			return new JsonObject { ["battle_results"] = p["battle_results"].DeepClone() };
+		}
+
+		static object Deploy(JsonObject p, Req r, int state)
+		{
+			return WithCommander(p, r, c => c["state"] = state, "squad_id");
+		}
+
+		/// <summary>A report of what the target holds now: its districts, resources and wall levels.</summary>
+		static object Scout(State s, Req r, JsonObject p)
+		{
+			JsonObject target = s.PlayerById((string)r.Json["target_user_id"]);
+			if (target == null) return State.NotFound("target");
+			JsonNode res = target["resources"];
+			var districts = new JsonObject();
+			foreach (var d in target["districts"].AsObject())
+				districts[d.Key] = new JsonObject
+				{
+					["resources"] = new JsonObject { ["food"] = (int)res["food"], ["stone"] = (int)res["stone"], ["timber"] = (int)res["wood"], ["ore"] = (int)res["ore"], ["silver"] = (int)res["silver"] },
+					["commander"] = null, ["wall_level"] = target["military"]["walls"][d.Key] is JsonNode w ? (int)w["level"] : 0
+				};
+			var report = new JsonObject
+			{
+				["target_id"] = State.Id(target), ["districts"] = districts, ["scout_time"] = State.Now,
+				["spotted"] = false, ["target_level"] = (int)target["kingdom"]["level"]
+			};
+			p["scout_reports"].AsArray().Add(report.DeepClone());
+			return State.Ok(report);
+		}
+
+		/// <summary>The squad holds the tile at its path's end until it is recalled.</summary>
+		static object Hold(State s, Req r, JsonObject p, bool shrine)
+		{
+			if (State.Commander(p, (int)r.Json["squad_id"]) == null) return State.NotFound("commander");
+			string tile = State.PathEnd(r.Json["path"]);
+			if (tile == null) return State.NotFound("path");
+			s.HeldTiles[tile] = new JsonObject { ["user_id"] = State.Id(p), ["squad_id"] = (int)r.Json["squad_id"], ["shrine"] = shrine };
+			return State.Ok();
+		}
+
+		static object Unhold(State s, Req r, JsonObject p)
+		{
+			var held = s.HeldTiles.Where(kv => (string)kv.Value["user_id"] == State.Id(p) && (int)kv.Value["squad_id"] == (int)r.Json["squad_id"]).ToList();
+			if (held.Count == 0) return State.NotFound("stationed squad");
+			foreach (var kv in held) s.HeldTiles.Remove(kv.Key);
+			return State.Ok();
+		}
+
+		static object ClaimReward(Req r, JsonObject p)
+		{
+			JsonObject rewards = p["kingdom"]["unclaimed_rewards"].AsObject();
+			string id = r.Json["reward_id"].ToString();
+			if (!rewards.ContainsKey(id)) return State.NotFound("reward");
+			rewards.Remove(id);
+			return State.Ok(new JsonObject { ["reward_id"] = id, ["reward_choice"] = r.Json["reward_choice"].ToString() });
+		}
+
+		static object Acknowledge(Req r, JsonObject p)
+		{
+			var uuids = r.Json["notifications"].AsArray().Select(n => (string)n).ToList();
+			foreach (JsonNode n in p["notifications"].AsArray().Where(n => uuids.Contains((string)n["uuid"])).ToList())
+				p["notifications"].AsArray().Remove(n);
+			return State.Ok();
+		}
+	}
+}
