@@ -1,11 +1,8 @@
-using Alert;
 using Belvevik.Kotr;
 using Belvevik.Kotr.Api.Extensions;
 using Belvevik.Kotr.Context.Events.Info;
 using Belvevik.Kotr.Model.Info;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Util;
-using Belvevik.Shared.Config;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
@@ -201,7 +198,7 @@ public class AllianceDialogMediatedUI : MediatedUi, IUIManaged
         // minimum level and its dismissal re-enables the buttons.
         if (!AllianceInfoService.CanJoinAlliance<AllianceInfo>())
         {
-            Utilities.ShowAlert(AlertType.confirmOnly, L10NUtils.Localize("alliances_title"), string.Format(L10NUtils.Localize("alliances_error"), KotrModel.StaticModel.Config.AllianceConfig.AllianceLevelMin), ConfirmDismissedCallBack);
+            Utilities.ShowAlert(Alert.AlertType.confirmOnly, L10NUtils.Localize("alliances_title"), string.Format(L10NUtils.Localize("alliances_error"), KotrModel.StaticModel.Config.AllianceConfig.AllianceLevelMin), ConfirmDismissedCallBack);
             return;
         }
 
@@ -222,7 +219,7 @@ public class AllianceDialogMediatedUI : MediatedUi, IUIManaged
                 }
                 else
                 {
-                    Utilities.ShowAlert(AlertType.confirmOnly, L10NUtils.Localize("alliances_title"), L10NUtils.Localize("alliances_profanity_error"));
+                    Utilities.ShowAlert(Alert.AlertType.confirmOnly, L10NUtils.Localize("alliances_title"), L10NUtils.Localize("alliances_profanity_error"));
                     ResetButtons();
                 }
                 break;

@@ -50,40 +50,40 @@ public class AllianceMembersRow : LeaderboardRow {
         _playerLevelWidget.UseLevel = true;
 
         GameObject divider = AddDivider();
-        _unselectedCombo.Add(new GameObjectBoolCombo(divider, true));
-        _selectedCombo.Add(new GameObjectBoolCombo(divider, true));
+        _unselectedCombo.Add(new DigitWidgetContainer.GameObjectBoolCombo(divider, true));
+        _selectedCombo.Add(new DigitWidgetContainer.GameObjectBoolCombo(divider, true));
         
 
         _roleWidget = Utilities.InstantiatePrefab("SingleLineTextWidget").GetComponent<SingleLineTextWidget>();
-        _roleWidget.Init(new Rect(0, 0, 130, 50), SingleLineTextWidget.LabelName.SIMPLE_ROW_ONE, -14);
+        _roleWidget.Init(new Rect(0, 0, 130, 50), 7, -14);
         _colItems.Add(_roleWidget.gameObject);
-        _unselectedCombo.Add(new GameObjectBoolCombo(_roleWidget.gameObject, true));
-        _selectedCombo.Add(new GameObjectBoolCombo(_roleWidget.gameObject, true));
+        _unselectedCombo.Add(new DigitWidgetContainer.GameObjectBoolCombo(_roleWidget.gameObject, true));
+        _selectedCombo.Add(new DigitWidgetContainer.GameObjectBoolCombo(_roleWidget.gameObject, true));
 
 
         divider = AddDivider();
-        _unselectedCombo.Add(new GameObjectBoolCombo(divider, true));
-        _selectedCombo.Add(new GameObjectBoolCombo(divider, true));
+        _unselectedCombo.Add(new DigitWidgetContainer.GameObjectBoolCombo(divider, true));
+        _selectedCombo.Add(new DigitWidgetContainer.GameObjectBoolCombo(divider, true));
 
         _locationWidget = Utilities.InstantiatePrefab("SingleLineTextWidget").GetComponent<SingleLineTextWidget>();
-        _locationWidget.Init(new Rect(0, 0, 130, 50), SingleLineTextWidget.LabelName.SIMPLE_ROW_ONE, -14);
+        _locationWidget.Init(new Rect(0, 0, 130, 50), 7, -14);
         _colItems.Add(_locationWidget.gameObject);
-        _unselectedCombo.Add(new GameObjectBoolCombo(_locationWidget.gameObject, true));
-        _selectedCombo.Add(new GameObjectBoolCombo(_locationWidget.gameObject, true));
+        _unselectedCombo.Add(new DigitWidgetContainer.GameObjectBoolCombo(_locationWidget.gameObject, true));
+        _selectedCombo.Add(new DigitWidgetContainer.GameObjectBoolCombo(_locationWidget.gameObject, true));
 
 
         divider = AddDivider();
-        _unselectedCombo.Add(new GameObjectBoolCombo(divider, true));
-        _selectedCombo.Add(new GameObjectBoolCombo(divider, true));
+        _unselectedCombo.Add(new DigitWidgetContainer.GameObjectBoolCombo(divider, true));
+        _selectedCombo.Add(new DigitWidgetContainer.GameObjectBoolCombo(divider, true));
 
 
         _battleWidget = Utilities.InstantiatePrefab("SingleLineTextWidget").GetComponent<SingleLineTextWidget>();
-        _battleWidget.Init(new Rect(0, 0, 130, 50), SingleLineTextWidget.LabelName.SIMPLE_ROW_ONE, -14);
+        _battleWidget.Init(new Rect(0, 0, 130, 50), 7, -14);
         _colItems.Add(_battleWidget.gameObject);
-        _unselectedCombo.Add(new GameObjectBoolCombo(_battleWidget.gameObject, true));
+        _unselectedCombo.Add(new DigitWidgetContainer.GameObjectBoolCombo(_battleWidget.gameObject, true));
         // The battle score and the map button take opposite flags in the selected and unselected
         // sets. They swap as the row is selected.
-        _selectedCombo.Add(new GameObjectBoolCombo(_battleWidget.gameObject, false));
+        _selectedCombo.Add(new DigitWidgetContainer.GameObjectBoolCombo(_battleWidget.gameObject, false));
 
 
 
@@ -93,7 +93,7 @@ public class AllianceMembersRow : LeaderboardRow {
         _buttonWidget.Button = LeaderboardButtonWidget.ButtonType.VIEW_ON_MAP;
         _buttonWidget.Label = "leaderboards_screen_viewmap_button".Localize();
         _colItems.Add(_buttonWidget.gameObject);
-        _unselectedCombo.Add(new GameObjectBoolCombo(_buttonWidget.gameObject, false));
-        _selectedCombo.Add(new GameObjectBoolCombo(_buttonWidget.gameObject, true));
+        _unselectedCombo.Add(new DigitWidgetContainer.GameObjectBoolCombo(_buttonWidget.gameObject, false));
+        _selectedCombo.Add(new DigitWidgetContainer.GameObjectBoolCombo(_buttonWidget.gameObject, true));
     }
 }

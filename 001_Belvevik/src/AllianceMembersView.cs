@@ -1,15 +1,12 @@
 using UnityEngine;
+using Belvevik.Kotr.Api;
 using System.Collections.Generic;
-using UnityEngine.Events;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Info;
 using Belvevik.Kotr.Model.Platform;
 using Belvevik.Kotr.Model.WorldMap;
-using Belvevik.Kotr.Signal;
-using Belvevik.Shared.Manager.Server;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Shared.Utility.Logging;
 
 /// <summary>
 /// Lists one alliance's members in a single scrolling table. Set AllianceToViewId before data is

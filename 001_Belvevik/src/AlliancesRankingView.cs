@@ -1,16 +1,12 @@
 using UnityEngine;
 using System.Collections.Generic;
-using UnityEngine.Events;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Info;
 using Belvevik.Kotr.Model.Platform;
 using Belvevik.Kotr.Model.WorldMap;
-using Belvevik.Kotr.Signal;
-using Belvevik.Shared.Manager.Server;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Shared.Utility.Logging;
 
 /// <summary>
 /// Ranks alliances by battle score. Positions 1 to 3 go into the top-three table and all other
@@ -120,8 +116,8 @@ data.heldTime = "?";
 
 public override void OnLeaderboardUpdate(LeaderboardData leaderboard, int ourPosition) {
 // Entry keys are the lowercase names of the leaderboard type values.
-string battleKey = LeaderboardType.LEADERBOARD_WAR_SCORE.ToString().ToLower();
-string shrinesKey = LeaderboardType.LEADERBOARD_SHINE.ToString().ToLower();
+string battleKey = LeaderboardType.BATTLE_RATING.ToString().ToLower();
+string shrinesKey = LeaderboardType.SHRINES_CAPTURED.ToString().ToLower();
 
 LeaderboardEntry battle = null;
 LeaderboardEntry shrines = null;

@@ -1,4 +1,3 @@
-using Belvevik.Kotr.Msg;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Model;
 using Belvevik.Shared.Utility.Locale;

@@ -98,11 +98,11 @@ public class AttackPlayerScreen : MediatedUi, IUIManaged
 
 		switch (district)
 		{
-			case AttackDistricts.Food: return ResourceTypes.Food;
-			case AttackDistricts.Ore: return ResourceTypes.Ore;
-			case AttackDistricts.Stone: return ResourceTypes.Stone;
-			case AttackDistricts.Timber: return ResourceTypes.Timber;
-			default: return ResourceTypes.Silver;
+			case AttackDistricts.Food: return ResourceTypes.FOOD;
+			case AttackDistricts.Ore: return ResourceTypes.ORE;
+			case AttackDistricts.Stone: return ResourceTypes.STONE;
+			case AttackDistricts.Timber: return ResourceTypes.TIMBER;
+			default: return ResourceTypes.SILVER;
 		}
 	}
 
@@ -119,7 +119,7 @@ public class AttackPlayerScreen : MediatedUi, IUIManaged
 		if (!_inLevelRange)
 		{
 			ControllerData controllerData = new ControllerData();
-			controllerData.TypeOfUI = Belvevik.StateManager.Client.UITypes.POPUP_BASIC_MEDIUM_NEGATIVE;
+			controllerData.TypeOfUI = Belvevik.StateManager.Client.UITypes.POPUP;
 			controllerData.Animated = true;
 			
 			var popupPrefab = _stateManager.InstantiateUI("PopupWindowSmall", controllerData, new object[] { "LevelBandingPopup" });

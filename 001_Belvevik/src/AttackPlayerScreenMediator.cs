@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Context.Events;
-using Belvevik.Kotr.Context.Events.GripeEvents;
 using Belvevik.Kotr.Model.KingdomInfo;
 using Belvevik.Kotr.Model.Scouting;
 using Belvevik.Kotr.Model.WorldMap;

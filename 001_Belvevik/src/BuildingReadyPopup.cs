@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Kotr.Utils;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Config;
 using Belvevik.Kotr.Services.ClientConfig;
 using Belvevik.Shared.UI;
-using KingsOfTheRealm.Api;
 using UnityEngine;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Kotr.Utils;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Services.ClientConfig;
@@ -294,7 +293,7 @@ public class BuildingScreen : MediatedUi, IPopupWidget
 		_districtName.text = L10NUtils.Localize("settlement_district_" + _districtID);
 		_buildingName.text = CreateLocalisableBuilding(_buildingID, _districtID);
 		_description.text = CreateLocalisableBuildingDescription(_buildingID, _districtID);		
-		_timeLeft.text = L10NUtils.LocalizeTimePretty((_mediator as BuildingScreenMediator).GetUpgrade(_districtID, _buildingID).BuildTime);
+		_timeLeft.text = L10NUtils.LocalizeTimeToTwoDegrees((_mediator as BuildingScreenMediator).GetUpgrade(_districtID, _buildingID).BuildTime);
 
 		IUpgradeQuery upgrade = (_mediator as BuildingScreenMediator).GetUpgrade(_districtID, _buildingID);
 		ResourceBundle cost = new ResourceBundle(upgrade.SilverCost, upgrade.FoodCost, upgrade.StoneCost, upgrade.TimberCost, upgrade.OreCost, 0);

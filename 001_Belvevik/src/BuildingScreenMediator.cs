@@ -1,7 +1,6 @@
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.View.Mediators;
-using Belvevik.Kotr.View.OverworldSequence.TownSequence;
 using System;
 using System.Collections.Generic;
 

@@ -127,7 +127,7 @@ public class BuyGoldScreen : MediatedUi, IUIManaged
 
 	public void TransactionCompleted(string emptyParm)
 	{
-		Logger.LogUi(LogLevel.TRACE, "Transaction Completed");
+		Logger.LogUi(LogLevel.DEBUG, "Transaction Completed");
 		if(_mediator != null)
 		{
 			(_mediator as BuyGoldScreenMediator).UpdateModel ();
@@ -158,7 +158,7 @@ public class BuyGoldScreen : MediatedUi, IUIManaged
 
 	public void TransactionStarted(string emptyParm)
 	{
-		Logger.LogUi(LogLevel.TRACE, "Transaction started");
+		Logger.LogUi(LogLevel.DEBUG, "Transaction started");
 	}
 
 	public void CloseGoldStore()
@@ -252,7 +252,7 @@ public class BuyGoldScreen : MediatedUi, IUIManaged
 
 	private void InitatePurchase(int purchaseId, UINetworkImageButton button)
 	{
-		Logger.LogUi(LogLevel.TRACE, "init_checkout this.UserId:" + UserId + "purchaseId:" + purchaseId);
+		Logger.LogUi(LogLevel.DEBUG, "init_checkout this.UserId:" + UserId + "purchaseId:" + purchaseId);
 
 		if(_mediator != null)
 		{
@@ -295,7 +295,7 @@ public class BuyGoldScreen : MediatedUi, IUIManaged
 			}
 			else if(_mediator != null)
 			{
-				Logger.LogUi(LogLevel.TRACE, "RequestStoreItems() called");
+				Logger.LogUi(LogLevel.DEBUG, "RequestStoreItems() called");
 				(_mediator as BuyGoldScreenMediator).RequestStoreItems();
 			}
 			else
@@ -305,7 +305,7 @@ public class BuyGoldScreen : MediatedUi, IUIManaged
 		}
 		else
 		{
-			Logger.LogUi(LogLevel.TRACE, "Setup() not ready yet. CurrencyCode:" + CurrencyCode + " StoreId:" + StoreId);
+			Logger.LogUi(LogLevel.DEBUG, "Setup() not ready yet. CurrencyCode:" + CurrencyCode + " StoreId:" + StoreId);
 		}
 	}
 
@@ -366,13 +366,13 @@ public class BuyGoldScreen : MediatedUi, IUIManaged
 	{
 		if(_mediator == null)
 		{
-			Logger.LogUi(LogLevel.TRACE, "BuyGoldScreen:AddMediatorIfNeeded Creating mediator");
+			Logger.LogUi(LogLevel.DEBUG, "BuyGoldScreen:AddMediatorIfNeeded Creating mediator");
 			_mediator = new BuyGoldScreenMediator( this );
 			UpdateInterval = 1.0f; // Update once a second
 		}
         else
         {
-            Logger.LogUi(LogLevel.TRACE, "BuyGoldScreen:AddMediatorIfNeeded Already have mediator");
+            Logger.LogUi(LogLevel.DEBUG, "BuyGoldScreen:AddMediatorIfNeeded Already have mediator");
         }
 	}
 
@@ -382,7 +382,7 @@ public class BuyGoldScreen : MediatedUi, IUIManaged
 	//--------------------------------------------------------------------------
     public void ShowUI(OnAnimationCompleted callback)
 	{
-		Logger.LogUi(LogLevel.TRACE, "BuyGoldScreen:ShowUI called");
+		Logger.LogUi(LogLevel.DEBUG, "BuyGoldScreen:ShowUI called");
 		ClientSingleton.Instance.MetricsManager.SendMetricsEvent("iap.screen.opened");
 		ShowProducts(false);
 		

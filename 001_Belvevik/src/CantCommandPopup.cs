@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Belvevik.Kotr.Config;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Services;
 using Belvevik.Shared.Utility;

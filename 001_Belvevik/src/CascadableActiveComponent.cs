@@ -1,4 +1,3 @@
-using Belvevik.Kotr.View.DigitWidgets.API;
 using UnityEngine;
 
 /// <summary>

@@ -4,13 +4,7 @@ using System.Collections;
 
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Services.Accounts;
 using Belvevik.Lumberjack;
-using Belvevik.Kotr.Services.Login;
-using Belvevik.Shared.DataTransfer.Handlers;
-using Belvevik.Shared.DataTransfer.RequestResponse.Requests;
-using Belvevik.Shared.DataTransfer.RequestResponse.Responses;
-using Belvevik.Shared.DataTransfer.Payloads;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
@@ -61,7 +55,7 @@ public class ChangeNameButton : MediatedUi
 				18,
 				true,
 				delegate(InputAlert.Action action, string input) {
-					if (action == InputAlert.Action.CONFIRM) {
+					if (action == InputAlert.Action.confirmed) {
 		
 						if(!ClientSingleton.Instance.SwearFilter.ContaintsProfanity(input)) {
 							((ChangeNameButtonMediator)_mediator).RequestNameChange(input);
@@ -102,7 +96,7 @@ public class ChangeNameButton : MediatedUi
 					CancelInvoke("CheckIfTutorialComplete");
 			}
 			catch(Exception e) {
-				Logger.LogUi(LogLevel.Exception, string.Format("Exception occurred from CancelInvoke CheckIfTutorialComplete (msg: {0})", e.Message));
+				Logger.LogUi(LogLevel.ERROR, string.Format("Exception occurred from CancelInvoke CheckIfTutorialComplete (msg: {0})", e.Message));
 			}
 		}
 	}

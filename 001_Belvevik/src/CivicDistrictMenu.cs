@@ -1,6 +1,4 @@
 using UnityEngine;
-using Belvevik.Kotr.Utilities;
-using Belvevik.Shared.Colossus;
 using Belvevik.Kotr.View.Settlement.UI.API;
 using Belvevik.Shared.Utility.Locale;
 

@@ -115,7 +115,7 @@ public class CloudAccountDetection : MonoBehaviour {
 				_accountInfo.SetGenericCredentialsForMobile(SystemInfo.deviceUniqueIdentifier, 0, 
 					string.Empty, GetChannelAquisitionPartnerName(), GetPublishChannelName(), GetChannelAquisitionPartnerID(),
 					CreateEncriptedPass(SystemInfo.deviceUniqueIdentifier), GetClientPlatformIDForDigitPlatformAPI(),
-					UserAccount.LoginSources.UDID);
+					UserAccount.LoginSources.android);
 			}
 		}
 		_AccountDetectionDone = true;
@@ -125,7 +125,7 @@ public class CloudAccountDetection : MonoBehaviour {
 	public void ProcessSocialAuthentication(bool success)
 	{
         _googleToken = null;
-		Logger.LogUi(success ? LogLevel.DEBUG : LogLevel.WARNING, "CloudAccountDetection::ProcessSocialAuthentication Result:" + success );	
+		Logger.LogUi(success ? LogLevel.DEBUG : LogLevel.WARN, "CloudAccountDetection::ProcessSocialAuthentication Result:" + success );	
 		if (success && Social.localUser.authenticated)
 		{
 			LogUserDetails();
@@ -211,11 +211,11 @@ public class CloudAccountDetection : MonoBehaviour {
 		switch (Application.platform) 
 		{
 		case RuntimePlatform.Android:
-			return UserAccount.ClientPlatform.Google;
+			return UserAccount.ClientPlatform.GooglePlay;
 		case RuntimePlatform.IPhonePlayer:
-			return UserAccount.ClientPlatform.Apple;
+			return UserAccount.ClientPlatform.iOS;
 		default:
-			return UserAccount.ClientPlatform.Undefined;
+			return UserAccount.ClientPlatform.Unkown;
 		}
 	}
 

@@ -1,4 +1,3 @@
-using Belvevik.Kotr.View.Battle;
 using Belvevik.Shared.Utility;
 using UnityEngine;
 

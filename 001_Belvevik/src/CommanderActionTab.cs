@@ -103,14 +103,14 @@ public class CommanderActionTab : MonoBehaviour {
 
 			// Only a defending commander gets a second button: the defence view if that screen is
 			// open, otherwise go to castle.
-			if( data.Commander.State == CommanderState.Defending ) {
+			if( data.Commander.State == CommanderState.DEFENDING ) {
 				// Divider
 				AddDivider (rowItems);
 
 				// Second button - Go to castle
 				buttonObject = Utilities.InstantiatePrefab ("CommanderActionButton");
 				actionButton = buttonObject.GetComponent<CommanderActionButton> ();
-				actionButton.Setup (this.DefenseScreenOpen ? CommanderActionButton.CommanderActions.ShowDefense : CommanderActionButton.CommanderActions.GoToCastle );
+				actionButton.Setup (this.DefenseScreenOpen ? CommanderActionButton.CommanderActions.RemoveFromDefenses : CommanderActionButton.CommanderActions.ShowDefencesScreen );
 				actionButton.Listener.onClick += this.ActionButonPressed;
 				rowItems.Add (buttonObject);
 				pixelWidth += 78;
@@ -118,7 +118,7 @@ public class CommanderActionTab : MonoBehaviour {
 
 			// Ambushing, Returning and Needs_Rally also match the recall check below, so they get
 			// both map and recall. States outside all lists show only the first button.
-			if( data.Commander.State == CommanderState.Returning || data.Commander.State == CommanderState.Ambushing || data.Commander.State == CommanderState.Needs_Rally || data.Commander.State == CommanderState.Marching || data.Commander.State == CommanderState.Idle ) {
+			if( data.Commander.State == CommanderState.RETURNING || data.Commander.State == CommanderState.ATTACKING || data.Commander.State == CommanderState.IDLE || data.Commander.State == CommanderState.TRAVELLING || data.Commander.State == CommanderState.IDLE ) {
 				// Divider
 				AddDivider (rowItems);
 
@@ -131,7 +131,7 @@ public class CommanderActionTab : MonoBehaviour {
 				pixelWidth += 78;
 			}
 
-			if( data.Commander.State == CommanderState.Ambushing || data.Commander.State == CommanderState.Returning || data.Commander.State == CommanderState.Needs_Rally ) {
+			if( data.Commander.State == CommanderState.ATTACKING || data.Commander.State == CommanderState.RETURNING || data.Commander.State == CommanderState.IDLE ) {
 				// Divider
 				AddDivider (rowItems);
 

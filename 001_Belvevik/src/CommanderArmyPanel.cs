@@ -7,7 +7,6 @@ using Belvevik.StateManager.API;
 using Belvevik.Kotr.Events;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Views.Components;
 using UnityEngine;
 using Belvevik.Kotr.View.Shared.Mediators;
 using Belvevik.Shared.Utility.Locale;
@@ -608,14 +607,14 @@ public class CommanderArmyPanel : MediatedUi, IMediatedWidget
     {
         CommanderState commanderState = commanderData.Commander.State;
         // An idle commander is never shown as injured, even when flagged injured.
-        if (commanderState != CommanderState.CMD_IDLE && commanderData.Commander.IsInjured)
+        if (commanderState != CommanderState.IDLE && commanderData.Commander.IsInjured)
         {
-            commanderState = CommanderState.CMD_INJURED;
+            commanderState = CommanderState.INJURED;
         }
         // Checked last so healing overrides both the raw state and the injured state.
         if (commanderData.Commander.IsHealing)
         {
-            commanderState = CommanderState.CMD_HEALING;
+            commanderState = CommanderState.HEALING;
         }
         return commanderState;
     }
@@ -627,7 +626,7 @@ public class CommanderArmyPanel : MediatedUi, IMediatedWidget
         int maxArmyPoints = (_mediator as CommanderArmyPanelMediator).GetMaxArmyPoints(commanderData.Commander.Id);
         // While injured or healing, the widget shows the baseline points and the injury percentage
         // instead of any pending edit delta.
-        if (commanderState == CommanderState.CMD_INJURED || commanderState == CommanderState.CMD_HEALING)
+        if (commanderState == CommanderState.INJURED || commanderState == CommanderState.HEALING)
         {
             _armyPointsWidget.SetData(ArmyPoints.ArmyPointsState.APS_INJURED,
                 _oldArmyPoints, maxArmyPoints, commanderData.Commander.InjuredPercentage);

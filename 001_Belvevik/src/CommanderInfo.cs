@@ -39,7 +39,7 @@ public class CommanderInfo : MonoBehaviour
         }
 
         ControllerData data = new ControllerData();
-        data.TypeOfUI = UITypes.PopupWindowUI;
+        data.TypeOfUI = UITypes.POPUP;
         data.Animated = true;
         data.HasBgCollider = true;
         data.CloseOnBgClick = true;

@@ -1,3 +1,4 @@
+using Belvevik.Shared.Utility.Locale;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Services;
 using Belvevik.Shared.Utility;

@@ -65,9 +65,9 @@ public class CommanderSelection : MonoBehaviour
             {
                 oldData = new ControllerData ("CommandersScreen");
             }
-            oldData.Anchor = SceneAnchor.MAIN_MENU_UI;
+            oldData.Anchor = SceneAnchor.CENTER;
             oldData.Animated = true;
-            oldData.TypeOfUI = UITypes.SCREEN;
+            oldData.TypeOfUI = UITypes.EXCLUSIVE_PANEL;
             CommanderScreenArgs args = new CommanderScreenArgs ();
             args.commanderIdToShow = _data [_commanderIndex].Id;
             args.mode = CommandersScreen.ScreenMode.ARMY_MANAGEMENT;
@@ -162,7 +162,7 @@ public class CommanderSelection : MonoBehaviour
         {
             if (commander.CanAttack)
             {
-                if (commander.Commander.State == CommanderState.OnMission)
+                if (commander.Commander.State == CommanderState.ATTACKING)
                 {
                     if (firstInMission == -1)
                         firstInMission = commander.Id;

@@ -231,8 +231,8 @@ public class CommanderStateView : MonoBehaviour
 
         switch (commander.Commander.State)
         {
-            case CommanderState.ASSIGNED:
-            case CommanderState.EMPTY:
+            case CommanderState.DEFENDING:
+            case CommanderState.IDLE:
                 _commanderBottom.state = CommanderBottom.State.Empty;
                 break;
             case CommanderState.GATHERING:
@@ -250,9 +250,9 @@ public class CommanderStateView : MonoBehaviour
                 _commanderBottom.state = CommanderBottom.State.Status;
                 _commanderBottom.SetStatusText(ShowTime(commander.Commander.HealingTimeLeft));
                 break;
-            case CommanderState.INBOUND:
-            case CommanderState.OUTBOUND:
-            case CommanderState.RAIDING:
+            case CommanderState.RETURNING:
+            case CommanderState.TRAVELLING:
+            case CommanderState.ATTACKING:
                 _commanderBottom.state = CommanderBottom.State.Status;
                 _commanderBottom.SetStatusText(ShowTime(commander.Commander.JourneyTimeLeft));
                 break;
@@ -354,9 +354,9 @@ public class CommanderStateView : MonoBehaviour
                 _statusButton.EnableOverlaySprite(commander.Commander.IsInjured);
 
                 // An injured commander who is otherwise idle is shown as out of action.
-                if (commander.Commander.IsInjured && state == CommanderState.EMPTY)
+                if (commander.Commander.IsInjured && state == CommanderState.IDLE)
                 {
-                    state = CommanderState.OUT_OF_ACTION;
+                    state = CommanderState.INJURED;
                 }
 
                 // Healing overrides every other state, including the out-of-action remap just
@@ -366,7 +366,7 @@ public class CommanderStateView : MonoBehaviour
                     state = CommanderState.HEALING;
                 }
 
-                if (state == CommanderState.ASSIGNED || state == CommanderState.EMPTY)
+                if (state == CommanderState.DEFENDING || state == CommanderState.IDLE)
                 {
                     _commanderBottom.ShowLevel(true);
                 }
@@ -375,7 +375,7 @@ public class CommanderStateView : MonoBehaviour
                     _commanderBottom.ShowLevel(false);
                 }
 
-                if (state == CommanderState.ASSIGNED)
+                if (state == CommanderState.DEFENDING)
                 {
                     _commanderBottom.SetDistrictDefending(commander.DefendingDistrict);
                 }
@@ -392,12 +392,12 @@ public class CommanderStateView : MonoBehaviour
 				
 				switch (state)
 				{
-					case CommanderState.INBOUND:
+					case CommanderState.RETURNING:
                         progress = commander.Commander.JourneyCompletion;
                         _statusButton.SetProgressColor(Utilities.KOTR_Blue_Color);
                         _statusButton.SetBottomTextColor(_defaultStateColor);
 						break;
-					case CommanderState.ASSIGNED:
+					case CommanderState.DEFENDING:
                         _statusButton.SetBottomTextColor(_defaultStateColor);
                         progress = commander.Commander.InjuredPercentage;
                         _statusButton.SetProgressColor(Utilities.KOTR_Red_Color);
@@ -426,20 +426,20 @@ public class CommanderStateView : MonoBehaviour
                         progress = commander.Commander.HealingCompletion;
                         _statusButton.SetProgressColor(Utilities.KOTR_Red_Color);
 						break;
-					case CommanderState.EMPTY:
+					case CommanderState.IDLE:
                         _statusButton.SetBottomTextColor(_defaultStateColor);
 						break;
-					case CommanderState.OUTBOUND:
+					case CommanderState.TRAVELLING:
                         progress = commander.Commander.JourneyCompletion;
                         _statusButton.SetProgressColor(Color.white);
                         _statusButton.SetBottomTextColor(_defaultStateColor);
 						break;
-					case CommanderState.RAIDING:
+					case CommanderState.ATTACKING:
                         progress = commander.Commander.JourneyCompletion;
                         _statusButton.SetProgressColor(Utilities.KOTR_Blue_Color);
                         _statusButton.SetBottomTextColor(_defaultStateColor);
 						break;
-					case CommanderState.OUT_OF_ACTION:
+					case CommanderState.INJURED:
                         progress = commander.Commander.InjuredPercentage;
                         _statusButton.SetProgressColor(Utilities.KOTR_Red_Color);
                         _statusButton.SetBottomTextColor(_defaultStateColor);

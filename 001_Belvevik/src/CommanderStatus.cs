@@ -1,16 +1,12 @@
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.Commander;
 using Belvevik.Kotr.Model.Info;
 using Belvevik.Kotr.Services;
 using Belvevik.Lumberjack;
-using Digit.Winterboots.BaseTypes.Model;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Kotr.Api;
-using Belvevik.Kotr.Api.Responses;
 using Belvevik.Kotr.View.Shared.Mil2;
 using Belvevik.Shared.Utility;
-using Belvevik.Shared.View;
 using System;
 using UnityEngine;
 
@@ -135,23 +131,23 @@ public class CommanderStatus : MonoBehaviour
         _silverSpeedHealButton.PremiumButtonType = PremiumButton.ButtonType.Speedup;
 
         // Until SetData runs, the panel shows the roster group and the default title.
-        _state = CommanderState.InRoster;
+        _state = CommanderState.IDLE;
         _titleLabel.text = GetTitleText();
         UpdateState();
         // The service is fetched after UpdateState, so nothing above may use CommanderService.
-        CommanderService = (ICommanderService)KotrContext.Instance.Services.GetService(KotrContext.ServiceType.Commander);
+        CommanderService = (ICommanderService)KotrContext.Instance.Services.GetService(KotrContext.ServiceType.COMMANDER_SERVICE);
     }
 
     private void UpdateState()
     {
 
-        _rosterGroup.SetActive(_state == CommanderState.InRoster);
-        _defendingGroup.SetActive(_state == CommanderState.InDefenseSlot);
-        _targetInfoHolder.gameObject.SetActive(_state == CommanderState.MovingAttack || _state == CommanderState.MovingResource
-                                               || _state == CommanderState.Returning || _state == CommanderState.Gathering
-                                               || _state == CommanderState.OnHold);
-        _injuredGroup.SetActive(_state == CommanderState.Injured);
-        _healingGroup.SetActive(_state == CommanderState.Healing);
+        _rosterGroup.SetActive(_state == CommanderState.IDLE);
+        _defendingGroup.SetActive(_state == CommanderState.DEFENDING);
+        _targetInfoHolder.gameObject.SetActive(_state == CommanderState.TRAVELLING || _state == CommanderState.TRAVELLING
+                                               || _state == CommanderState.RETURNING || _state == CommanderState.GATHERING
+                                               || _state == CommanderState.HOLDING);
+        _injuredGroup.SetActive(_state == CommanderState.INJURED);
+        _healingGroup.SetActive(_state == CommanderState.HEALING);
 
 
     }
@@ -203,31 +199,31 @@ public class CommanderStatus : MonoBehaviour
         _state = data.commanderData.Commander.State;
         // A leader who is returning, gathering or holding keeps that state even when injured, so
         // its target info stays visible; the injury is shown only once it is back.
-        if (_state != CommanderState.Returning && _state != CommanderState.Gathering && _state != CommanderState.OnHold
+        if (_state != CommanderState.RETURNING && _state != CommanderState.GATHERING && _state != CommanderState.HOLDING
             && data.commanderData.Commander.IsInjured)
         {
-            _state = CommanderState.Injured;
+            _state = CommanderState.INJURED;
         }
 
         // Healing wins over every other state, including injured, since it is checked last.
         if (data.commanderData.Commander.IsHealing)
         {
-            _state = CommanderState.Healing;
+            _state = CommanderState.HEALING;
         }
         //Show only what should be shown
         UpdateState();
         _titleLabel.text = GetTitleText();
-        if (_state == CommanderState.InDefenseSlot)
+        if (_state == CommanderState.DEFENDING)
         {
             _defenseInfo.SetData(data.commanderData.DefendingDistrict);
         }
-        else if (_state == CommanderState.MovingAttack || _state == CommanderState.MovingResource
-            || _state == CommanderState.Returning || _state == CommanderState.Gathering
-            || _state == CommanderState.OnHold)
+        else if (_state == CommanderState.TRAVELLING || _state == CommanderState.TRAVELLING
+            || _state == CommanderState.RETURNING || _state == CommanderState.GATHERING
+            || _state == CommanderState.HOLDING)
         {
             _targetInfoWidget.SetData(data, _state);
         }
-        else if (_state == CommanderState.Injured)
+        else if (_state == CommanderState.INJURED)
         {
             // Bundle order follows the ResourceBundle constructor; the two zeros are resources a
             // heal never costs.
@@ -246,13 +242,13 @@ public class CommanderStatus : MonoBehaviour
     {
         // Each branch must match the state kept from the last SetData; if the state is roster or
         // defense slot, nothing changes here.
-        if (_state == CommanderState.MovingAttack || _state == CommanderState.MovingResource
-            || _state == CommanderState.Returning || _state == CommanderState.Gathering
-            || _state == CommanderState.OnHold)
+        if (_state == CommanderState.TRAVELLING || _state == CommanderState.TRAVELLING
+            || _state == CommanderState.RETURNING || _state == CommanderState.GATHERING
+            || _state == CommanderState.HOLDING)
         {
             _targetInfoWidget.UpdateData(CalculateProgress(data), GetProgressBarText(data));
         }
-        else if (_state == CommanderState.Injured)
+        else if (_state == CommanderState.INJURED)
         {
 			bool afford = _resourcesWidget.UpdateCanAfford(data.kingdomResources);
             // Heal time arrives in seconds and the button takes milliseconds, so 90 becomes 90000.
@@ -262,7 +258,7 @@ public class CommanderStatus : MonoBehaviour
 			// button being enabled.
 			_buyResourcesButton.gameObject.SetActive(!afford);
         }
-        else if (_state == CommanderState.Healing)
+        else if (_state == CommanderState.HEALING)
         {
             _speedHealButton.PremiumValue = data.commanderData.HealSpeedUpCost;
             _silverSpeedHealButton.PremiumValue = data.commanderData.SilverSpeedUpCost;
@@ -301,11 +297,11 @@ public class CommanderStatus : MonoBehaviour
     {
         string strTitle = string.Empty;
 
-        if (_state == CommanderState.Healing)
+        if (_state == CommanderState.HEALING)
         {
             strTitle = L10NUtils.Localize(HEALING_LOC_KEY);
         }
-        else if (_state == CommanderState.Injured)
+        else if (_state == CommanderState.INJURED)
         {
             strTitle = L10NUtils.Localize(INJURED_LOC_KEY);
         }
@@ -325,19 +321,19 @@ public class CommanderStatus : MonoBehaviour
     private float CalculateProgress(CommanderStatusData data)
     {
         float progress = 0.0f;
-        if (_state == CommanderState.MovingAttack || _state == CommanderState.MovingResource)
+        if (_state == CommanderState.TRAVELLING || _state == CommanderState.TRAVELLING)
         {
             progress = data.commanderData.Commander.JourneyCompletion;
         }
-        else if (_state == CommanderState.Returning)
+        else if (_state == CommanderState.RETURNING)
         {
             progress = data.commanderData.Commander.JourneyCompletion;
         }
-        else if (_state == CommanderState.Gathering)
+        else if (_state == CommanderState.GATHERING)
         {
             progress = data.commanderData.CarryCapacityProgress;
         }
-        else if (_state == CommanderState.Healing)
+        else if (_state == CommanderState.HEALING)
         {
             // Completion 1 gives 0, which is what triggers the healed check in UpdateData.
             progress = 1 - data.commanderData.Commander.HealingCompletion;
@@ -350,7 +346,7 @@ public class CommanderStatus : MonoBehaviour
 
         string finalText = string.Empty;
 
-        if (_state == CommanderState.MovingAttack || _state == CommanderState.MovingResource)
+        if (_state == CommanderState.TRAVELLING || _state == CommanderState.TRAVELLING)
         {
             finalText = L10NUtils.LocalizeTime(data.commanderData.Commander.TravelTimeRemaining.TotalMilliseconds);
             //Time is up, but we might not have known. request an update.
@@ -359,7 +355,7 @@ public class CommanderStatus : MonoBehaviour
                 NotifyRefreshNeeded();
             }
         }
-        else if (_state == CommanderState.Returning)
+        else if (_state == CommanderState.RETURNING)
         {
             finalText = L10NUtils.LocalizeTime(data.commanderData.Commander.TravelTimeRemaining.TotalMilliseconds);
             if (data.commanderData.Commander.TravelTimeRemaining.TotalMilliseconds <= 0)
@@ -367,11 +363,11 @@ public class CommanderStatus : MonoBehaviour
                 NotifyRefreshNeeded();
             }
         }
-        else if (_state == CommanderState.Gathering)
+        else if (_state == CommanderState.GATHERING)
         {
             finalText = L10NUtils.LocalizeNumber(data.commanderData.ResourcesCollected);
         }
-        else if (_state == CommanderState.Healing)
+        else if (_state == CommanderState.HEALING)
         {
             // Negative time left is clamped so the label never shows a negative time.
             finalText = L10NUtils.LocalizeTime((long)Math.Max(0, data.commanderData.Commander.HealingTimeLeft));

@@ -1,13 +1,10 @@
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.Commander;
 using Belvevik.Kotr.Model.Info;
 using Belvevik.Kotr.Model.KingdomInfo;
 using Belvevik.Kotr.Model.ResourceTiles;
 using Belvevik.Kotr.Services;
 using Belvevik.Lumberjack;
-using Belvevik.Shared.View;
 using Belvevik.StateManager.API;
-using Digit.Winterboots.BaseTypes.Model;
 using Belvevik.Shared.Utility.Locale;
 using UnityEngine;
 using Belvevik.Shared.Utility;
@@ -134,8 +131,8 @@ public class CommanderTargetInfo : MonoBehaviour
     {
         // Static targets jump to a map point; moving leaders are tracked along their path under a
         // key of id and state name, so each leg gets its own key.
-        if(_data.commanderData.Commander.State == CommanderState.OnHold
-            || _data.commanderData.Commander.State == CommanderState.Gathering)
+        if(_data.commanderData.Commander.State == CommanderState.HOLDING
+            || _data.commanderData.Commander.State == CommanderState.GATHERING)
         {
             ClientSingleton.ShowMapPoint(_pos);
         }
@@ -168,21 +165,21 @@ public class CommanderTargetInfo : MonoBehaviour
 
             _stateLabel.text = L10NUtils.Localize(string.Format(COMMANDER_STATE_LOC_KEY, state.ToString()));
 
-            if (state == CommanderState.MovingAttack
-                || state == CommanderState.MovingResource)
+            if (state == CommanderState.TRAVELLING
+                || state == CommanderState.TRAVELLING)
             {
                 SetForTravelling(data, state);
             }
-            else if (state == CommanderState.Returning)
+            else if (state == CommanderState.RETURNING)
             {
                 SetForReturning(data, state);
             }
-            else if (state == CommanderState.Gathering)
+            else if (state == CommanderState.GATHERING)
             {
                 SetForGathering(data, state);
             }
 
-            else if(state == CommanderState.OnHold)
+            else if(state == CommanderState.HOLDING)
             {
                 SetForHolding(data,state);
             }
@@ -212,7 +209,7 @@ public class CommanderTargetInfo : MonoBehaviour
             Utilities.ChangeSprite(_icon, string.Format(PVE_ICON_PREFIX,data.pveTarget.ResourceType.ToString().ToLower()));
         }
         else if (data.commanderData.PendingBattle.BattleType.Equals("RESOURCE_TILE")
-            || data.commanderData.Commander.DeploymentData.DeploymentType == BType.Resource)
+            || data.commanderData.Commander.DeploymentData.DeploymentType == BType.RESOURCE_TILE)
         {
             if (data.commanderData.ResourceTile == null)
             {
@@ -308,14 +305,14 @@ public class CommanderTargetInfo : MonoBehaviour
         }
         else
         {
-            if (data.commanderData.Commander.DeploymentData.DeploymentType == BType.Resource
+            if (data.commanderData.Commander.DeploymentData.DeploymentType == BType.RESOURCE_TILE
                 && data.commanderData.ResourceTile != null)
             {
                 SetGatheringInfo(data.commanderData.ResourceTile.Type);
                 _sigil.gameObject.SetActive(false);
                 _icon.gameObject.SetActive(true);
             }
-            else if (data.commanderData.Commander.DeploymentData.DeploymentType == BType.Monster)
+            else if (data.commanderData.Commander.DeploymentData.DeploymentType == BType.PVE)
             {
                 _name.text = L10NUtils.Localize("pve_name");
                 _sigil.gameObject.SetActive(false);
@@ -326,7 +323,7 @@ public class CommanderTargetInfo : MonoBehaviour
                         Utilities.ChangeSprite(_icon, "pve_icon_timber");
 				}
             }
-            else if (data.commanderData.Commander.DeploymentData.DeploymentType == BType.Kingdom)
+            else if (data.commanderData.Commander.DeploymentData.DeploymentType == BType.RAID)
             {
                 _icon.gameObject.SetActive(false);
                 _viewOnMapButton.gameObject.SetActive(true);
@@ -415,11 +412,7 @@ public class CommanderTargetInfo : MonoBehaviour
         _gotInfoYet = true;
         _pos = info.Location;
         // All realm tower levels share one icon; any other site type uses the shrine icon.
-        bool realmTower = info.Type == ShrineTypes.RealmTower
-            || info.Type == ShrineTypes.RealmTowerLevel1
-            || info.Type == ShrineTypes.RealmTowerLevel2
-            || info.Type == ShrineTypes.RealmTowerLevel3
-            || info.Type == ShrineTypes.RealmTowerLevel4;
+        bool realmTower = info.Type == ShrineTypes.TOWER;
         Utilities.ChangeSprite(_icon, realmTower ? REALM_TOWER_ICON : SHRINE_ICON);
         _icon.gameObject.SetActive(true);
         _sigil.gameObject.SetActive(false);

@@ -1,7 +1,6 @@
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Utility;
-using Belvevik.Shared.Services.Asset;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.API;
@@ -76,7 +75,7 @@ public class CommanderVisuals : MonoBehaviour, IDigitScrollWidget
         }
     }
 
-    public void SetCommanderData(CommanderData commanderData, int numFreeSlots, Belvevik.Kotr.Model.Resources currentResources, UIAtlas commanderAtlas)
+    public void SetCommanderData(CommanderData commanderData, int numFreeSlots = 0, Belvevik.Kotr.Model.Resources currentResources = null, UIAtlas commanderAtlas = null)
     {
         if (commanderAtlas == null)
         {
@@ -167,19 +166,19 @@ public class CommanderVisuals : MonoBehaviour, IDigitScrollWidget
             {
                 switch (commanderData.Commander.State)
                 {
-                    case CommanderState.DEFENDING_INSIDE:
+                    case CommanderState.DEFENDING:
                         c = Utilities.KOTR_Green_Color;
                         break;
-                    case CommanderState.BEING_ATTACKED:
+                    case CommanderState.ATTACKING:
                         c = Utilities.KOTR_Red_Color;
                         break;
-                    case CommanderState.WAITING_ATTACK:
+                    case CommanderState.HOLDING:
                         c = Utilities.KOTR_Alliance_Own_Color;
                         break;
-                    case CommanderState.MOVING_BACK:
+                    case CommanderState.RETURNING:
                         c = Color.white;
                         break;
-                    case CommanderState.MOVING_TO:
+                    case CommanderState.TRAVELLING:
                         c = Utilities.KOTR_Blue_Color;
                         break;
                 }
@@ -215,7 +214,7 @@ public class CommanderVisuals : MonoBehaviour, IDigitScrollWidget
     {
         var data = new ControllerData();
 
-        data.TypeOfUI = UITypes.Popup;
+        data.TypeOfUI = UITypes.POPUP;
         data.Animated = true;
         var go2 = _stateManager.InstantiateUI("PopupWindow", data,
             new object[] {"CommanderInfoPopup", _commanderData});

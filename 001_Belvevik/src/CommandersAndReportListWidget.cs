@@ -3,7 +3,6 @@ using Belvevik.Kotr.Services;
 using Belvevik.Shared;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Shared.Utility.Swiss;
 using Belvevik.StateManager.API;
 using System.Collections.Generic;
 using UnityEngine;

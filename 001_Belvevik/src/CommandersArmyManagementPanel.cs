@@ -13,7 +13,6 @@ using Belvevik.Kotr.View.Shared.Mil2;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.View.Shared.Mediators;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Client.Controller;
 
 public class CommandersArmyManagementPanel : MediatedUi , IMediatedWidget {
 	// Data that the panel needs
@@ -120,7 +119,7 @@ public class CommandersArmyManagementPanel : MediatedUi , IMediatedWidget {
 		
 		ViewMode _mode = ViewMode.ShowingCommanderAndArmyStatus;
 		CommanderData _currentCommander;
-		ArmyDescriptor _modifiedArmy = new ArmyDescriptor();
+		ArmyDescriptor _modifiedArmy = new ArmyDescriptor(new List<IUnitSlot>());
 		/// <summary>
 		/// -1 means no troop slot is selected.
 		/// </summary>
@@ -507,7 +506,7 @@ public class CommandersArmyManagementPanel : MediatedUi , IMediatedWidget {
 								// Clearing a slot puts its troops back into the pool entry for the
 								// old unit, so the pool and slots always add up to the model
 								// totals.
-								_modifiedTroopPool[primIndex] = new UnitInfo (_modifiedTroopPool [primIndex].Id, _modifiedTroopPool [primIndex].Count + currentSlot.Count);
+								_modifiedTroopPool[primIndex] = new UnitInfo (_modifiedTroopPool [primIndex].Id, _modifiedTroopPool [primIndex].Count + currentSlot.Count, _modifiedTroopPool [primIndex].Unlocked);
 				
 						}
 						currentSlot.Count = 0;
@@ -524,7 +523,7 @@ public class CommandersArmyManagementPanel : MediatedUi , IMediatedWidget {
 								var mediator = _mediator as CommandersArmyManagementMediator;
 								if(_modifiedTroopPool[primIndex].Count <= 0){
 												ControllerData controllerData = new ControllerData();
-												controllerData.TypeOfUI = Belvevik.StateManager.Client.UITypes.ONTOP;
+												controllerData.TypeOfUI = Belvevik.StateManager.Client.UITypes.DIALOG;
 												controllerData.Animated = false;
 												GameObject popup = _stateManager.InstantiateUI ("PopupWindowSmall", controllerData, new object[]{
 													"NoTroopPopup",
@@ -541,7 +540,7 @@ public class CommandersArmyManagementPanel : MediatedUi , IMediatedWidget {
 																currentSlot.Equipment = mediator.GetBaseEquipmentForUnit(unitId);
 																currentSlot.Modified = true;
 																_equipmentSelector.CurrentEquipmentOnSlot = currentSlot.Equipment;
-																_modifiedTroopPool[primIndex] = new UnitInfo (_modifiedTroopPool [primIndex].Id, _modifiedTroopPool [primIndex].Count - 1);
+																_modifiedTroopPool[primIndex] = new UnitInfo (_modifiedTroopPool [primIndex].Id, _modifiedTroopPool [primIndex].Count - 1, _modifiedTroopPool [primIndex].Unlocked);
 										_hasArmyChanged = true;
 										ret = true;
 												if (_mode != ViewMode.ShowingTroopAndTroopSelect) {
@@ -550,7 +549,7 @@ public class CommandersArmyManagementPanel : MediatedUi , IMediatedWidget {
 										
 								}else{
 												ControllerData controllerData = new ControllerData();
-												controllerData.TypeOfUI = Belvevik.StateManager.Client.UITypes.ONTOP;
+												controllerData.TypeOfUI = Belvevik.StateManager.Client.UITypes.DIALOG;
 												controllerData.Animated = false;
 												GameObject popup = _stateManager.InstantiateUI ("PopupWindowSmall", controllerData, new object[]{
 													"NoArmyPointsPopup",
@@ -561,7 +560,7 @@ public class CommandersArmyManagementPanel : MediatedUi , IMediatedWidget {
 								}
 						} else {
 								ControllerData controllerData = new ControllerData();
-								controllerData.TypeOfUI = Belvevik.StateManager.Client.UITypes.ONTOP;
+								controllerData.TypeOfUI = Belvevik.StateManager.Client.UITypes.DIALOG;
 								controllerData.Animated = false;
 								GameObject popup = _stateManager.InstantiateUI ("PopupWindowSmall", controllerData, new object[]{
 										"CantCommandPopup",
@@ -606,7 +605,7 @@ public class CommandersArmyManagementPanel : MediatedUi , IMediatedWidget {
 		// takes 2 from the pool.
 		int difference = number - currentSlot.Count;
 		int primIndex = _modifiedTroopPool.FindIndex (obj => obj.Id == _modifiedArmy.Slots[_currentlySelectedSlot].UnitId);
-		_modifiedTroopPool [primIndex] = new UnitInfo (_modifiedTroopPool [primIndex].Id, _modifiedTroopPool [primIndex].Count - difference);
+		_modifiedTroopPool [primIndex] = new UnitInfo (_modifiedTroopPool [primIndex].Id, _modifiedTroopPool [primIndex].Count - difference, _modifiedTroopPool [primIndex].Unlocked);
 		// Modified must be computed before Count is overwritten, since afterwards both sides would
 		// always be equal.
 		currentSlot.Modified = !(currentSlot.Count == number);			
@@ -658,7 +657,7 @@ public class CommandersArmyManagementPanel : MediatedUi , IMediatedWidget {
 
 						// Slots can be edited only for commanders in the Main or Scout state whose
 						// army is neither injured nor healing. Any other selection is ignored.
-						bool unlocked = (_currentCommander.Commander.State == CommanderState.Main) || (_currentCommander.Commander.State == CommanderState.Scout);
+						bool unlocked = (_currentCommander.Commander.State == CommanderState.IDLE) || (_currentCommander.Commander.State == CommanderState.IDLE);
 						bool armyReady = !_currentCommander.Commander.IsHealing && !_currentCommander.Commander.IsInjured;
 						unlocked &= armyReady;
 						if (unlocked) {
@@ -691,7 +690,7 @@ public class CommandersArmyManagementPanel : MediatedUi , IMediatedWidget {
 						MutableUnitSlot slotToRefund = _modifiedArmy.Slots[index] as MutableUnitSlot;
 						int primIndex = _modifiedTroopPool.FindIndex (obj => obj.Id == troopID);
 						if(primIndex != -1){
-							_modifiedTroopPool[primIndex] = new UnitInfo(_modifiedTroopPool[primIndex].Id, _modifiedTroopPool[primIndex].Count + slotToRefund.Count);
+							_modifiedTroopPool[primIndex] = new UnitInfo (_modifiedTroopPool[primIndex].Id, _modifiedTroopPool[primIndex].Count + slotToRefund.Count, _modifiedTroopPool[primIndex].Unlocked);
 						}
 						
 						slotToRefund.Count = 0;
@@ -848,7 +847,7 @@ public class CommandersArmyManagementPanel : MediatedUi , IMediatedWidget {
 														}
 														break;
 												} else {
-														_modifiedTroopPool [primIndex] = new UnitInfo (_modifiedTroopPool [primIndex].Id, _modifiedTroopPool [primIndex].Count + diff);
+														_modifiedTroopPool [primIndex] = new UnitInfo (_modifiedTroopPool [primIndex].Id, _modifiedTroopPool [primIndex].Count + diff, _modifiedTroopPool [primIndex].Unlocked);
 														if (_currentlySelectedSlot >= 0 && _modifiedArmy.Slots[_currentlySelectedSlot].UnitId == newInfo.Id) {
 																UpdateUIOnTroopNumberChanged ();
 														}
@@ -900,8 +899,8 @@ public class CommandersArmyManagementPanel : MediatedUi , IMediatedWidget {
 				// Healing cost and time are refreshed every frame while an unlocked commander is
 				// injured and not yet healing. This keeps the countdown and affordability current.
 				if (_currentCommander.Commander.IsInjured && !_currentCommander.Commander.IsHealing) {
-					if ((_currentCommander.Commander.State == CommanderState.Main) ||
-						(_currentCommander.Commander.State == CommanderState.Scout)) {
+					if ((_currentCommander.Commander.State == CommanderState.IDLE) ||
+						(_currentCommander.Commander.State == CommanderState.IDLE)) {
 						CommanderHealingCost healingCost = CommanderService.GetHealingCost(_currentCommander.Id);
 						long healTimeLeft = CommanderService.GetCommanderHealTime(_currentCommander.Id);
 
@@ -950,8 +949,8 @@ public class CommandersArmyManagementPanel : MediatedUi , IMediatedWidget {
 
 						_armyStatus.SelectedCommanderId = commander.Id;
 						//Troop grid UI
-						_troopsGrid.SetGridInteractable(((commander.Commander.State == CommanderState.Main) ||
-								(commander.Commander.State == CommanderState.Scout))
+						_troopsGrid.SetGridInteractable(((commander.Commander.State == CommanderState.IDLE) ||
+								(commander.Commander.State == CommanderState.IDLE))
 								&& !commander.Commander.IsHealing
 								&& !commander.Commander.IsInjured);
 
@@ -1030,8 +1029,8 @@ public class CommandersArmyManagementPanel : MediatedUi , IMediatedWidget {
 								// The heal column appears only for an injured, not yet healing
 								// commander in the Main or Scout state, the same rule Update uses.
 								if (commander.Commander.IsInjured && !commander.Commander.IsHealing) {
-										if ((commander.Commander.State == CommanderState.Main) ||
-												(commander.Commander.State == CommanderState.Scout)) {
+										if ((commander.Commander.State == CommanderState.IDLE) ||
+												(commander.Commander.State == CommanderState.IDLE)) {
 											_armyInfoCol.SetWidgetsActive(_armyInfoColumnStatsPointsAndHeal, true);
 										} else {
 											_armyInfoCol.SetWidgetsActive(_armyInfoColumnStatsAndPoints, true);
@@ -1109,7 +1108,7 @@ public class CommandersArmyManagementPanel : MediatedUi , IMediatedWidget {
 						UpdateEquipmentData ();
 				} else if(!unlocked) {
 								ControllerData controllerData = new ControllerData();
-								controllerData.TypeOfUI = Belvevik.StateManager.Client.UITypes.ONTOP;
+								controllerData.TypeOfUI = Belvevik.StateManager.Client.UITypes.DIALOG;
 								controllerData.Animated = false;
 						if (!researching) {
 								GameObject popup = _stateManager.InstantiateUI ("PopupWindowSmall", controllerData, new object[]{

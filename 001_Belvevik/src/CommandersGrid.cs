@@ -4,9 +4,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Belvevik.Kotr.View.Shared.Mediators;
-using Belvevik.Kotr.Model.CommanderSpec;
+using static Belvevik.Kotr.Model.CommanderSpec;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.View.Shared.Mediators.Interface;
 using Belvevik.Kotr.Utility;
 using Belvevik.Lumberjack;
 using Belvevik.Shared.UI;
@@ -93,7 +92,7 @@ public class CommandersGrid : MediatedUi, IMediatedWidget
         {
             // Reports the first commander from the service, not the one bound to the first button,
             // so the two can differ if the service order differs from creation order.
-            _onCommanderSelect(CommanderService.GetAllCommanders(Platform.IPOD_COMMANDER_SERVER)[0]);
+            _onCommanderSelect(CommanderService.GetAllCommanders(Platform.IOS)[0]);
         }
     }
 

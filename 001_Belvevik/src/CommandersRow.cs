@@ -6,7 +6,6 @@ using UnityEngine;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.View.Shared.Mediators;
-using Belvevik.Kotr.View.Shared.Mediators.Interface;
 using Belvevik.Kotr.Services;
 using Belvevik.Lumberjack;
 using Belvevik.Shared.UI;
@@ -363,7 +362,7 @@ public class CommandersRow : MediatedUi, IMediatedWidget
             return;
         }
 
-        if (action == (CommanderActionButton.CommanderActions.ManageCommander))
+        if (action == (CommanderActionButton.CommanderActions.ShowInCommandersScreen))
         {
 
             CommanderScreenArgs args;
@@ -391,7 +390,7 @@ public class CommandersRow : MediatedUi, IMediatedWidget
             {
                 CommanderState state = commanderData.Commander.State;
                 
-                if(state == CommanderState.HarvestResource)
+                if(state == CommanderState.GATHERING)
                 {
                     if(commanderData.ResourceTile != null)
                     {
@@ -406,7 +405,7 @@ public class CommandersRow : MediatedUi, IMediatedWidget
                         ClientSingleton.ShowMapPoint(currentPoint);
                     }
                 }
-                else if (state == CommanderState.MarchingToRaid)
+                else if (state == CommanderState.TRAVELLING)
                 {
                     int count = commanderData.Commander.DeploymentData.Path.Points.Count;
                     MapPoint currentPoint = commanderData.Commander.DeploymentData.Path.Points[count - 1];
@@ -445,7 +444,7 @@ public class CommandersRow : MediatedUi, IMediatedWidget
 
     public void SetGridWidth(float width)
     {
-        _statusButtonGrid.SetGridWidth(width);
+        _statusButtonGrid.SetGridWidth(width, Vector2.zero, false, Vector2.zero);
     }
 
     #endregion
@@ -499,7 +498,7 @@ public class CommandersRow : MediatedUi, IMediatedWidget
                 {
                     commanderState.ShowNoButton();
                 }
-                else if (inRosterCommander != null && inRosterCommander.State != CommanderState.Defending && inRosterCommander.State != CommanderState.Idle)
+                else if (inRosterCommander != null && inRosterCommander.State != CommanderState.DEFENDING && inRosterCommander.State != CommanderState.IDLE)
                 {
                     commanderState.ShowNoButton();
                 }

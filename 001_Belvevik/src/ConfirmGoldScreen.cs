@@ -34,14 +34,14 @@ public class ConfirmGoldScreen : MonoBehaviour
 
     string GetGoldConfirmKey()
     {
-        AccountsService _accounts = (AccountsService)KotrContext.Instance.Services.GetService(KotrContext.ServiceType.ACCOUNTS);
+        AccountsService _accounts = (AccountsService)KotrContext.Instance.Services.GetService(KotrContext.ServiceType.ACCOUNTS_SERVICE);
         // The key format takes the account id, so each account keeps its own choice.
         return string.Format(SettingsPanel.GOLD_CONFIRM_PLAYER_PREF_KEY, _accounts.GetUserAccount().InstanceAccountId);
     }
 
     void OnConfirmClick(Alert.Action action)
     {
-        if (action == Alert.Action.ALERT_OK)
+        if (action == Alert.Action.confirmed)
         {
             // Saved only on OK; any other action leaves the stored value as it was.
             PlayerPrefs.SetInt(GetGoldConfirmKey(), (_goldCheckbox.isChecked ? 1 : 0));

@@ -54,12 +54,12 @@ public class DefenceSigilButton : MonoBehaviour, IDigitScrollWidget
         // stack on top of it.
         _stateManager.HideUI(_stateManager.GetFromStack(LoginDefenseReportScreen.RES_ID));
         var controllerData = _stateManager.GetDefaultControllerData(BattleReportUI.RES_ID);
-        // Falls back to NGUI1 anchoring when no default controller data is registered for the
+        // Falls back to centre anchoring when no default controller data is registered for the
         // battle report.
         if (controllerData == null)
         {
             controllerData = new ControllerData();
-            controllerData.Anchor = SceneAnchor.NGUI1;
+            controllerData.Anchor = SceneAnchor.CENTER;
         }
         controllerData.TypeOfUI = UITypes.POPUP;
         controllerData.Animated = true;

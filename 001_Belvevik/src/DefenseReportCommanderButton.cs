@@ -1,7 +1,6 @@
 using Belvevik.Kotr.Model;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Shared.Utility.Swiss;
 using Belvevik.StateManager.API;
 using UnityEngine;
 
@@ -154,7 +153,7 @@ public class DefenseReportCommanderButton : MonoBehaviour
             // state.
             _colourOverlay.gameObject.SetActive(commander.Commander.IsInjured
                                                 || commander.Commander.IsOutOfAction
-                                                || commander.Commander.State == CommanderState.PI_SECURING);
+                                                || commander.Commander.State == CommanderState.HOLDING);
 
             // Experience is shown only for commanders who took part in the battle; others keep the
             // label hidden.

@@ -83,19 +83,19 @@ public class DefensesPlayerScreen : MediatedUi, IUIManaged
         switch ((AttackDistricts)index) {
 
             case AttackDistricts.Food:
-                return Utilities.GetResourceColor(ResourceTypes.Food);
+                return Utilities.GetResourceColor(ResourceTypes.FOOD);
 
             case AttackDistricts.Ore:
-                return Utilities.GetResourceColor(ResourceTypes.Ore);
+                return Utilities.GetResourceColor(ResourceTypes.ORE);
 
             case AttackDistricts.Stone:
-                return Utilities.GetResourceColor(ResourceTypes.Stone);
+                return Utilities.GetResourceColor(ResourceTypes.STONE);
 
             case AttackDistricts.Timber:
-                return Utilities.GetResourceColor(ResourceTypes.Timber);
+                return Utilities.GetResourceColor(ResourceTypes.TIMBER);
 
             case AttackDistricts.Keep:
-                return Utilities.GetResourceColor(ResourceTypes.Gold);
+                return Utilities.GetResourceColor(ResourceTypes.SILVER);
 
             default:
                 return Color.white;
@@ -111,23 +111,23 @@ public class DefensesPlayerScreen : MediatedUi, IUIManaged
         switch ((AttackDistricts)index) {
 
             case AttackDistricts.Food:
-                return ResourceTypes.Food;
+                return ResourceTypes.FOOD;
 
             case AttackDistricts.Ore:
-                return ResourceTypes.Ore;
+                return ResourceTypes.ORE;
 
             case AttackDistricts.Stone:
-                return ResourceTypes.Stone;
+                return ResourceTypes.STONE;
 
             case AttackDistricts.Timber:
-                return ResourceTypes.Timber;
+                return ResourceTypes.TIMBER;
 
             case AttackDistricts.Keep:
-                return ResourceTypes.Gold;
+                return ResourceTypes.SILVER;
 
         }
 
-        return ResourceTypes.Gold;
+        return ResourceTypes.SILVER;
     }
 
     protected override void Awoken()

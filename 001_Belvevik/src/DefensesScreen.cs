@@ -169,7 +169,7 @@ public class DefensesScreen : MediatedUi, IUIManaged
                 // The assign button is only shown while a healthy idle commander is selected, so
                 // _idleCommanderSelected is expected to be set here.
                 OnAssignment(_idleCommanderSelected.Commander.Id, districtId);
-                Events.Commander.TriggerOnCommanderStateChangeRequest(_idleCommanderSelected.Commander.Id);
+                Belvevik.Kotr.Events.Commander.TriggerOnCommanderStateChangeRequest(_idleCommanderSelected.Commander.Id);
             }
         }
         else if (view.ActionState == CommanderStateView.ButtonState.Remove)
@@ -179,7 +179,7 @@ public class DefensesScreen : MediatedUi, IUIManaged
                 view.ShowNoButton();
                 string districtId = _districtIds[_statusButtons.IndexOf(view)];
                 OnRemoval(view.CommanderId, districtId);
-                Events.Commander.TriggerOnCommanderStateChangeRequest(view.CommanderId);
+                Belvevik.Kotr.Events.Commander.TriggerOnCommanderStateChangeRequest(view.CommanderId);
             }
         }
 
@@ -275,7 +275,7 @@ public class DefensesScreen : MediatedUi, IUIManaged
 
         // Only idle commanders can be assigned; injury is filtered later when the assign button is
         // chosen.
-        if (commanderData.Commander.State != CommanderState.Idle)
+        if (commanderData.Commander.State != CommanderState.IDLE)
         {
             _idleCommanderSelected = null;
         }
@@ -299,7 +299,7 @@ public class DefensesScreen : MediatedUi, IUIManaged
         }
 
         // Feedback distinguishes injured commanders from those busy elsewhere.
-        if (commanderData.Commander.State == CommanderState.Idle && !commanderData.Commander.IsHealing && !commanderData.Commander.IsInjured)
+        if (commanderData.Commander.State == CommanderState.IDLE && !commanderData.Commander.IsHealing && !commanderData.Commander.IsInjured)
         {
             _idleCommanderSelected = commanderData;
             _commanderFeedbackLabel.text = string.Empty;
@@ -307,7 +307,7 @@ public class DefensesScreen : MediatedUi, IUIManaged
         else
         {
             _idleCommanderSelected = null;
-            if ((commanderData.Commander.State == CommanderState.Defending || commanderData.Commander.State == CommanderState.Idle) && commanderData.Commander.IsInjured)
+            if ((commanderData.Commander.State == CommanderState.DEFENDING || commanderData.Commander.State == CommanderState.IDLE) && commanderData.Commander.IsInjured)
             {
                 _commanderFeedbackLabel.text = L10NUtils.Localize("cannot_attack_injured");
             }

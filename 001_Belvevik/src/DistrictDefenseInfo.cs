@@ -1,3 +1,4 @@
+using Belvevik.Shared.Utility.Locale;
 using UnityEngine;
 
 /// <summary>

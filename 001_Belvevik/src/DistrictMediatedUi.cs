@@ -8,9 +8,7 @@ using Belvevik.StateManager.API;
 using Belvevik.StateManager.Client;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Services.ClientConfig;
-using Belvevik.Kotr.View.Tutorial;
 using Belvevik.Kotr.View.Settlement.UI.API;
-using GripeClient.Packets.GameActions;
 
 // mediator/view class for a district that uses fullscreen radial mediators
 public abstract class DistrictMediatedUi : MediatedUi
@@ -60,7 +58,7 @@ public abstract class DistrictMediatedUi : MediatedUi
 	protected abstract string GetMenuId();
 	protected abstract void MenuLoaded(GameObject menuObject);
 	public bool DistrictActive { get; set; }
-	public DigitPackedTexture.DigitAtlasGroup NewSettlementAtlases { get; protected set; }
+	public BelvevikPackedTexture.BelvevikAtlasGroup NewSettlementAtlases { get; protected set; }
 	
 	// need these to recenter the districts on the pan/zoom group?
 	public void SetSettlementBounds(float width, float height)
@@ -246,7 +244,7 @@ public abstract class DistrictMediatedUi : MediatedUi
 		BuildingOverlayButton bom = obj.GetComponent<BuildingMeshContext>()._button;
 
 		ControllerData buildScreenController = new ControllerData();
-		buildScreenController.TypeOfUI = UITypes.BigPopup;
+		buildScreenController.TypeOfUI = UITypes.POPUP;
 		buildScreenController.Animated = true;
 
 		GameObject buildScreen = _stateManager.InstantiateUI("PopupWindow", buildScreenController, "BuildingScreen", bom._status.ID,  _DistrictId, new BuildingScreen.HandleBuildButtonClicked(OnUpgrade));
@@ -372,11 +370,11 @@ public abstract class DistrictMediatedUi : MediatedUi
 
 				Vector2[] uvs = dMesh.uv;
 
-				DigitPackedTexture.DigitPackedAtlas atlas;
+				BelvevikPackedTexture.BelvevikPackedAtlas atlas;
 				if (ac.Clips.Length == 0)
 				{
 					atlas = NewSettlementAtlases.GetAtlasWith(ac.AssetName);
-					DigitPackedTexture.DigitPackedAtlasImage img = atlas.ImageMap[ac.AssetName];
+					BelvevikPackedTexture.BelvevikPackedAtlasImage img = atlas.ImageMap[ac.AssetName];
 					// Remaps the mesh UVs into the packed atlas: scale by the image's size in the
 					// atlas, then add its offset. For example u 0.5, width 0.25 and offset 0.5
 					// give 0.625.

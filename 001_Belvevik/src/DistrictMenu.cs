@@ -5,6 +5,7 @@ using UnityEngine;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Lumberjack;
 using Belvevik.Kotr.View.Settlement.UI.API;
+using Belvevik.Shared.UI.Widget.API;
 
 /// <summary>
 /// Abstract base class for a district menu.
@@ -130,7 +131,7 @@ public abstract class DistrictMenu : MonoBehaviour, IDistrictMenu
 		}
 		catch (System.Collections.Generic.KeyNotFoundException)
 		{
-			Logger.LogUi(LogLevel.Error, string.Format("Could not find key in client config for flag {0}", districtConfig.FlagBuilding));
+			Logger.LogUi(LogLevel.ERROR, string.Format("Could not find key in client config for flag {0}", districtConfig.FlagBuilding));
 		}
 	}
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Belvevik.Shared.Utility.Locale;
 
 /// <summary>
 /// Panel for one scouted district: commander, army mix, wall level and the stock of the district's
@@ -229,19 +230,19 @@ public class DistrictScoutInfo : MonoBehaviour
 
         switch(_resourceType)
         {
-            case Belvevik.Kotr.Model.ResourceTypes.Food:
+            case Belvevik.Kotr.Model.ResourceTypes.FOOD:
                 val = resources.Food;
                 break;
-            case Belvevik.Kotr.Model.ResourceTypes.Ore:
+            case Belvevik.Kotr.Model.ResourceTypes.ORE:
                 val = resources.Ore;
                 break;
-            case Belvevik.Kotr.Model.ResourceTypes.Stone:
+            case Belvevik.Kotr.Model.ResourceTypes.STONE:
                 val = resources.Stone;
                 break;
-            case Belvevik.Kotr.Model.ResourceTypes.Timber:
+            case Belvevik.Kotr.Model.ResourceTypes.TIMBER:
                 val = resources.Timber;
                 break;
-            case Belvevik.Kotr.Model.ResourceTypes.Silver:
+            case Belvevik.Kotr.Model.ResourceTypes.SILVER:
                 val = resources.Silver;
                 break;
         }

@@ -12,6 +12,7 @@ using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.API;
 
 using UnityEngine;
+using Resources = Belvevik.Kotr.Model.Resources;
 
 public partial class EquipmentGrid : MediatedUi, IMediatedWidget
 {

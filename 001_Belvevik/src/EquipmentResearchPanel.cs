@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.UI.API;
 using Belvevik.Shared.Utility;
-using Belvevik.Shared.Utility.Exception;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Kotr.Commands;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.View.Shared.Mediators;
@@ -38,7 +36,7 @@ public class EquipmentResearchPanel : MediatedUi, IMediatedWidget
 
     private TroopInfoColumn _troopInfo;
     private EquipmentInfoColumn _equipInfo;
-    private BelvevikScrollTabsWidget _troopTabWidget;
+    private DigitScrollTabsWidget _troopTabWidget;
     private EquipmentSelectWidget _equipSelectWidget;
     private UnitSpec _selectedUnitSpec;
     private UIAtlas _equipmentAtlas;
@@ -82,7 +80,7 @@ public class EquipmentResearchPanel : MediatedUi, IMediatedWidget
         _equipInfo.RegisterResearchButtonClick(OnStartResearch);
 
         
-        _troopTabWidget = _troopTabHolder.InstantiatePrefab<BelvevikScrollTabsWidget>();
+        _troopTabWidget = _troopTabHolder.InstantiatePrefab<DigitScrollTabsWidget>();
         _troopTabWidget.StartEndPadding = 20f;
         _troopTabWidget.TabPadding = 5f;
         _troopTabWidget.TabHeight = 30f;
@@ -233,10 +231,10 @@ public class EquipmentResearchPanel : MediatedUi, IMediatedWidget
     {
         List<UnitInfo> unitsWithEquipment = (_mediator as EquipmentResearchPanelMediator).GetUnitsWithEquipment(units);
         // Tabs cover only units that have equipment, in the mediator's order.
-        BelvevikTabData[] tabs = new BelvevikTabData[unitsWithEquipment.Count];
+        DigitTabData[] tabs = new DigitTabData[unitsWithEquipment.Count];
         for (int i = 0; i < unitsWithEquipment.Count; i++)
         {
-            // The array is written element by element, which relies on BelvevikTabData elements
+            // The array is written element by element, which relies on DigitTabData elements
             // being usable without construction.
             tabs[i].id = unitsWithEquipment[i].Id.ToString();
             tabs[i].label = (L10NUtils.Localize(String.Format(UNIT_LOC_KEY, unitsWithEquipment[i].Id)));

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
-using Belvevik.Shared.Utility.Exception;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Kotr.Commands;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Services;
 using UnityEngine;
@@ -194,7 +192,7 @@ public class EquipmentSelectPanel : MonoBehaviour
     public void SetData(EquipmentSelectData data)
     {
         _title.text = string.Format(L10NUtils.Localize(EQUIP_TITLE_LOC_KEY), 
-            L10NUtils.Localize(string.Format(UNIT_LOC_KEY, data.unitSlot.UnitId)).ToUpperBelvevik());
+            L10NUtils.Localize(string.Format(UNIT_LOC_KEY, data.unitSlot.UnitId)).ToUpperDigit());
         
         _data = data;
         // Separate copies for the saved and working lists keep the slot's own list untouched until
@@ -220,7 +218,7 @@ public class EquipmentSelectPanel : MonoBehaviour
             _equipDetailsGroup.SetActive(true);
         }
 
-        _equipmentNameLabel.text = L10NUtils.Localize(String.Format(EQUIP_NAME_LOC_KEY, equipment.Id)).ToUpperBelvevik();
+        _equipmentNameLabel.text = L10NUtils.Localize(String.Format(EQUIP_NAME_LOC_KEY, equipment.Id)).ToUpperDigit();
         
         // Adjust the positions of the equipment weight labels as needed.
         if (_equipmentNameLabel.LineCount == 1)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.UI.API;
-using Belvevik.Shared.UI.V2;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.View.Shared.Mil2;
@@ -24,7 +23,7 @@ public partial class EquipmentSelectWidget : MediatedUi, IMediatedWidget
     private UIDraggablePanel _dragPanel;
 	[SerializeField]
 	private PrefabInstantiator _scrollListHolder;
-	private BelvevikScrollList _scrollListWidget;
+	private DigitScrollList _scrollListWidget;
 	
 	public enum Mode { RESEARCH, EQUIPPING }
 	
@@ -152,7 +151,7 @@ public partial class EquipmentSelectWidget : MediatedUi, IMediatedWidget
 		// list.
 		boxCollider.center = new Vector3(dragWidth * 0.5f, -dragHeight * 0.5f, -1f);
 
-		_scrollListWidget.ScrollDirection = BelvevikScrollList.Direction.Vertical;
+		_scrollListWidget.ScrollDirection = DigitScrollList.Direction.Vertical;
 		_scrollListWidget.WidgetName = EQUIPMENT_BUTTON_ROW_ID;
 		
 		// Init must come before GetWidgetGameObjects, which returns the row objects it creates.
@@ -179,7 +178,7 @@ public partial class EquipmentSelectWidget : MediatedUi, IMediatedWidget
 		
 		// The scroll list is created here in Awoken so it exists before Start calls
 		// SetupScrollList and before any UnitId change uses it.
-		_scrollListWidget = _scrollListHolder.InstantiatePrefab<BelvevikScrollList>();
+		_scrollListWidget = _scrollListHolder.InstantiatePrefab<DigitScrollList>();
 	}
 	
 	private void Start()

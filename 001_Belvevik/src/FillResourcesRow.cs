@@ -4,7 +4,6 @@ using Belvevik.Kotr.Model;
 using Belvevik.Kotr.View.Shared;
 using Belvevik.Kotr.View.Shared.Mil2;
 using Belvevik.Shared.Utility.Locale;
-using Digit.Assets;
 
 /// <summary>
 /// One purchasable offer in the fill-resources column; the row keeps its premium button and reports

@@ -93,7 +93,7 @@ public class HUDCommanderStatusButton : MonoBehaviour
 
 	void Awake()
 	{
-		CommanderService = (ICommanderService) KotrContext.Instance.Services.GetService(KotrContext.ServiceType.CommanderService);
+		CommanderService = (ICommanderService) KotrContext.Instance.Services.GetService(KotrContext.ServiceType.COMMANDER_SERVICE);
 	}
 
   /// <summary>
@@ -110,21 +110,21 @@ public class HUDCommanderStatusButton : MonoBehaviour
 
     // Empty or locked slots are treated as Idle and healthy so the visibility rules below need no
     // null checks.
-    var state = commander != null ? commander.Commander.State : CommanderState.Idle;
+    var state = commander != null ? commander.Commander.State : CommanderState.IDLE;
     var injured = commander != null ? commander.Commander.IsInjured : false;
     var isHealing = commander != null ? commander.Commander.IsHealing : false;
     var isOutOfActioned = commander != null ? commander.Commander.IsOutOfAction : false;
     // The split bar appears only while healing or when an injured or out-of-action commander is
     // away on an action; Idle and Returning never show it.
-    var barDividerVisible = (injured == true && (state != CommanderState.Idle && state != CommanderState.Returning)) || (isOutOfActioned == true && (state != CommanderState.Idle && state != CommanderState.Returning)) || isHealing == true;
-    var primaryProgressBarVisible = (state != CommanderState.Idle || barDividerVisible || (state == CommanderState.Idle && (injured == true || isOutOfActioned == true))) && isLocked == false;
-    var overlayBarVisible = (state != CommanderState.Idle || injured == true) && commander != null && isLocked == false;
+    var barDividerVisible = (injured == true && (state != CommanderState.IDLE && state != CommanderState.RETURNING)) || (isOutOfActioned == true && (state != CommanderState.IDLE && state != CommanderState.RETURNING)) || isHealing == true;
+    var primaryProgressBarVisible = (state != CommanderState.IDLE || barDividerVisible || (state == CommanderState.IDLE && (injured == true || isOutOfActioned == true))) && isLocked == false;
+    var overlayBarVisible = (state != CommanderState.IDLE || injured == true) && commander != null && isLocked == false;
     // Unlike the other flags this ignores isLocked, so a locked slot still shows the capacity
     // overlay.
-    var resourceBarVisible = commander == null || state != CommanderState.Idle || injured == true;
-    var nameButtonVisible = commander != null && state == CommanderState.Idle && injured == false && isLocked == false;
+    var resourceBarVisible = commander == null || state != CommanderState.IDLE || injured == true;
+    var nameButtonVisible = commander != null && state == CommanderState.IDLE && injured == false && isLocked == false;
     var commanderLevelVisible = commander != null && !isLocked;
-    var resourceIconVisible = (state == CommanderState.Defending || state == CommanderState.Gathering) && !isLocked;
+    var resourceIconVisible = (state == CommanderState.DEFENDING || state == CommanderState.GATHERING) && !isLocked;
 
     var colorOfBar = Color.white;
     var colorOfOverlayBar = Color.white;
@@ -152,10 +152,10 @@ public class HUDCommanderStatusButton : MonoBehaviour
 
       switch (state)
       {
-        case CommanderState.Idle:
+        case CommanderState.IDLE:
           labelContents = L10NUtils.Localize("commander_name_CMD_" + this.CommanderId).ToUpperDigit();
           break;
-        case CommanderState.Defending:
+        case CommanderState.DEFENDING:
           {
             colorOfFillerBar = Utilities.KOTR_Grey_Color;
             primaryFillAmmount = 1.0f;
@@ -177,19 +177,19 @@ public class HUDCommanderStatusButton : MonoBehaviour
             labelContents = L10NUtils.Localize("commander_states_label_DEFENDING");
             break;
           }
-        case CommanderState.Attacking:
+        case CommanderState.ATTACKING:
           colorOfBar = Utilities.KOTR_Blue_Color;
           colorOfFillerBar = Utilities.KOTR_Blue_Color;
           primaryFillAmmount = commander.Commander.JourneyCompletion;
           labelContents = ShowTime(commander.Commander.JourneyTimeLeft, "commander_states_label_ATTACKING");
           break;
-        case CommanderState.Holding:
+        case CommanderState.HOLDING:
           colorOfBar = Utilities.KOTR_Alliance_Own_Color;
           colorOfFillerBar = Utilities.KOTR_Alliance_Own_Color;
           primaryFillAmmount = 1.0f;
           labelContents = L10NUtils.Localize("commander_states_label_HOLDING");
           break;
-        case CommanderState.Gathering:
+        case CommanderState.GATHERING:
           colorOfBar = Utilities.KOTR_Green_Color;
           colorOfFillerBar = Utilities.KOTR_Green_Color;
           
@@ -210,26 +210,26 @@ public class HUDCommanderStatusButton : MonoBehaviour
           {
             switch (commander.ResourceTile.Type)
             {
-              case ResourceTypes.Food:
+              case ResourceTypes.FOOD:
                 _resourceIcon.ChangeSprite("icon-roster_resource-food");
                 break;
-              case ResourceTypes.Timber:
+              case ResourceTypes.TIMBER:
                 _resourceIcon.ChangeSprite("icon-roster_resource-timber");
                 break;
-              case ResourceTypes.Stone:
+              case ResourceTypes.STONE:
                 _resourceIcon.ChangeSprite("icon-roster_resource-stone");
                 break;
-              case ResourceTypes.Ore:
+              case ResourceTypes.ORE:
                 _resourceIcon.ChangeSprite("icon-roster_resource-ore");
                 break;
-              case ResourceTypes.Silver:
+              case ResourceTypes.SILVER:
                 _resourceIcon.ChangeSprite("icon-roster_resource-silver");
                 break;
             }
           }
 
           break;
-        case CommanderState.Returning:
+        case CommanderState.RETURNING:
           colorOfBar = Color.white;
           colorOfFillerBar = Color.white;
           primaryFillAmmount = commander.Commander.JourneyCompletion;
@@ -246,17 +246,17 @@ public class HUDCommanderStatusButton : MonoBehaviour
       {
         // An injured commander still out on a mission keeps its state colour unless it is also out
         // of action.
-        if(state == CommanderState.Idle || state == CommanderState.Returning || isOutOfActioned == true)
+        if(state == CommanderState.IDLE || state == CommanderState.RETURNING || isOutOfActioned == true)
         {
           colorOfBar = Utilities.KOTR_Red_Color;
         }
-        if(state == CommanderState.Idle || (state == CommanderState.Defending && isOutOfActioned == true))
+        if(state == CommanderState.IDLE || (state == CommanderState.DEFENDING && isOutOfActioned == true))
         {
           labelContents = L10NUtils.Localize("commander_states_label_INJURED");
         }
         // Idle injured commanders show injury on the main bar; busy ones keep the mission progress
         // and show injury on the overlay bar.
-        if(state == CommanderState.Idle)
+        if(state == CommanderState.IDLE)
         {
           primaryFillAmmount = commander.Commander.InjuredPercentage;
           colorOfFillerBar = Utilities.KOTR_Red_Color;

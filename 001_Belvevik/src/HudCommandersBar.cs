@@ -7,8 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Belvevik.Kotr.Events;
-using UI.HUD;
-using Jukebox;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.Client;
 using Belvevik.StateManager.API;
@@ -491,7 +489,7 @@ public class HudCommandersBar : MediatedUi, IUIManaged, Belvevik.Shared.UI.API.I
                     }
                     data.Anchor = SceneAnchor.TOP_LEFT;
                     data.Animated = true;
-                    data.TypeOfUI = UITypes.PERSISTENT;
+                    data.TypeOfUI = UITypes.PANEL;
                 }
                 CommanderScreenArgs args = new CommanderScreenArgs() { commanderIdToShow = 0, mode = CommandersScreen.ScreenMode.ROSTER };
 
@@ -562,7 +560,7 @@ public class HudCommandersBar : MediatedUi, IUIManaged, Belvevik.Shared.UI.API.I
                 }
 
                 var commanderData = CommanderService.GetCommander(commander.CommanderId);
-                if (commanderData.Commander.State == CommanderState.AT_KINGDOM &&
+                if (commanderData.Commander.State == CommanderState.IDLE &&
                     !commanderData.Commander.IsHealing &&
                     !commanderData.Commander.IsInjured)
                 {
@@ -596,7 +594,7 @@ public class HudCommandersBar : MediatedUi, IUIManaged, Belvevik.Shared.UI.API.I
                 var commanderData = CommanderService.GetCommander(commander.CommanderId);
                 if (commanderData.CanAttack)
                 {
-                    if (commanderData.Commander.State == CommanderState.EVADING)
+                    if (commanderData.Commander.State == CommanderState.RETURNING)
                     {
                         if (firstCommanderIndex == -1)
                         {
@@ -658,7 +656,7 @@ public class HudCommandersBar : MediatedUi, IUIManaged, Belvevik.Shared.UI.API.I
                 ((HudCommandersBarMediator)_mediator).PerformCommanderAction(action, rosterIndex, commanderId);
             }
         }
-        else if (action == CommanderActionButton.CommanderActions.Promote)
+        else if (action == CommanderActionButton.CommanderActions.ShowInCommandersScreen)
         {
             ControllerData data = null;
             if (OpenCommandersScreenAsPanel)
@@ -670,7 +668,7 @@ public class HudCommandersBar : MediatedUi, IUIManaged, Belvevik.Shared.UI.API.I
                 }
                 data.Anchor = SceneAnchor.TOP_LEFT;
                 data.Animated = true;
-                data.TypeOfUI = UITypes.PERSISTENT;
+                data.TypeOfUI = UITypes.PANEL;
             }
 
             // Opens on this commander in army management mode, unlike the empty slot click, which
@@ -706,7 +704,7 @@ public class HudCommandersBar : MediatedUi, IUIManaged, Belvevik.Shared.UI.API.I
 		    var targetCommander = (_mediator as HudCommandersBarMediator).GetCommander(commanderId);
 		    if(targetCommander != null) {
 		        var state = targetCommander.Commander.State;
-		        if(state == CommanderState.WORKING) {
+		        if(state == CommanderState.GATHERING) {
 		            // A working commander is shown at its resource tile if it has one. Otherwise
 		            // it is shown at the end of its deployment path.
 		            if(targetCommander.ResourceTile != null) {
@@ -717,7 +715,7 @@ public class HudCommandersBar : MediatedUi, IUIManaged, Belvevik.Shared.UI.API.I
 		                ClientSingleton.ShowMapPoint(currentPoint);
 		            }
 		        }
-		        else if(state == CommanderState.AT_WAR) {
+		        else if(state == CommanderState.ATTACKING) {
                     var currentPoint = targetCommander.Commander.DeploymentData.Path.Points.Last();
 		            ClientSingleton.ShowMapPoint(currentPoint);
 		        }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Belvevik.Kotr.Logic;
 using Belvevik.Shared.UI;
 
 /// <summary>

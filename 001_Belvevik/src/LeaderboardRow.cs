@@ -129,16 +129,16 @@ public class LeaderboardRow : MonoBehaviour, IDigitScrollWidget
 			// button never appears for it while _careThatIsPlayer is true.
 			if (_playersRow && _careThatIsPlayer)
 			{
-				_row.SetWidgetsActive(_unselectedCombo);
+				_row.SetWidgetsActive(_unselectedCombo, false);
 			}
 			else
 			{
-				_row.SetWidgetsActive(_selectedCombo);
+				_row.SetWidgetsActive(_selectedCombo, false);
 			}
 		}
 		else
 		{
-			_row.SetWidgetsActive(_unselectedCombo);
+			_row.SetWidgetsActive(_unselectedCombo, false);
 		}
 
 		// Showing or hiding widgets changes the column widths, so the row has to be laid out
@@ -217,11 +217,11 @@ public class LeaderboardRow : MonoBehaviour, IDigitScrollWidget
 			}
 		}
 		
-		_playerNameWidget.SetLabelText(data.playerName, UIWidget.Pivot.TopLeft, _playerNameWidget.MaxWidthFromBounds);
+		_playerNameWidget.SetLabelText(data.playerName, UIWidget.Pivot.TopLeft, _playerNameWidget.MaxWidthFromBounds, Color.white);
 
 		if (_scoreValueWidget != null)
 		{
-			_scoreValueWidget.SetLabelText(L10NUtils.LocalizeNumber(data.score), UIWidget.Pivot.TopRight, 96);
+			_scoreValueWidget.SetLabelText(L10NUtils.LocalizeNumber(data.score), UIWidget.Pivot.TopRight, 96, Color.white);
 		}
 	}
 	
@@ -344,7 +344,7 @@ public class LeaderboardRow : MonoBehaviour, IDigitScrollWidget
 	//row might need to be refreshed before being displayed
 	public void RefreshLayout()
 	{
-		_row.ForceReposition();
+		_row.ForceReposition(false);
 	}
 
 	public void Clear()

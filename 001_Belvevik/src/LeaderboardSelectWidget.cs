@@ -133,7 +133,7 @@ public class LeaderboardSelectWidget : MonoBehaviour
 	
 	private void UpdateCurrentTab()
 	{
-		_battleButton.GetComponent<RadioButton>().isChecked = _currentLeaderboard == LeaderboardType.BATTLE;
+		_battleButton.GetComponent<RadioButton>().isChecked = _currentLeaderboard == LeaderboardType.BATTLE_RATING;
 		_militaryButton.GetComponent<RadioButton>().isChecked = _currentLeaderboard == LeaderboardType.MILITARY;
 		_economyButton.GetComponent<RadioButton>().isChecked = _currentLeaderboard == LeaderboardType.ECONOMY;
 		_killsButton.GetComponent<RadioButton>().isChecked = _currentLeaderboard == LeaderboardType.KILLS;
@@ -154,7 +154,7 @@ public class LeaderboardSelectWidget : MonoBehaviour
 		}
 		else
 		{
-			_currentLeaderboard = LeaderboardType.BATTLE;
+			_currentLeaderboard = LeaderboardType.BATTLE_RATING;
 			UpdateDescriptionText();
 		}
 	}

@@ -14,6 +14,7 @@ public class LeaderboardsScreen : MonoBehaviour, IUIManaged
     /// </summary>
     public enum CurrentViewMode
     {
+        INVALID = 0,
         MY_LEVEL = 1,
         PLAYER = 1 << 1,
         ALLIANCES = 1 << 2,

@@ -10,12 +10,8 @@ using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Defs;
 using Belvevik.Kotr.Events;
-using Belvevik.Kotr.PlayerData.Entities;
-using Belvevik.Kotr.PrefabTemplates;
 
-using Facebook.MiniJSON;
 
 /// <summary>
 /// Schedules one local notification per queued build, recruit and research item, each filtered by a
@@ -90,9 +86,9 @@ public class LocalNotificationManager : MediatedUi
             {
                 foreach (QueueItem item in queueData.BuilderQueue)
                 {
-                    // The item UID is the notification id and TimeLeft, cast to long, is the delay
+                    // The item TaskId is the notification id and TimeRemaining (ms) is the delay
                     // until it fires.
-                    CrossComs.CreateLocalNotification(Localization.instance.GetKey("NOTIFICATION_BUILDER_QUEUE_OPEN"), Localization.instance.GetKey("NOTIFICATION_BUILDER_TIMER_END"), "", item.UID.ToString(), (long)item.TimeLeft);
+                    CrossComs.CreateLocalNotification(Localization.instance.GetKey("NOTIFICATION_BUILDER_QUEUE_OPEN"), Localization.instance.GetKey("NOTIFICATION_BUILDER_TIMER_END"), "", item.TaskId.ToString(), item.TimeRemaining);
                 }
             }
         }
@@ -102,7 +98,7 @@ public class LocalNotificationManager : MediatedUi
             {
                 foreach (QueueItem item in queueData.RecruiterQueue)
                 {
-                    CrossComs.CreateLocalNotification(Localization.instance.GetKey("NOTIFICATION_RECRUITER_QUEUE_OPEN"), Localization.instance.GetKey("NOTIFICATION_RECRUITER_TIMER_END"), "", item.UID.ToString(), (long)item.TimeLeft);
+                    CrossComs.CreateLocalNotification(Localization.instance.GetKey("NOTIFICATION_RECRUITER_QUEUE_OPEN"), Localization.instance.GetKey("NOTIFICATION_RECRUITER_TIMER_END"), "", item.TaskId.ToString(), item.TimeRemaining);
                 }
             }
         }
@@ -112,7 +108,7 @@ public class LocalNotificationManager : MediatedUi
             {
                 foreach (QueueItem item in queueData.ResearcherQueue)
                 {
-                    CrossComs.CreateLocalNotification(Localization.instance.GetKey("NOTIFICATION_RESEARCH_QUEUE_OPEN"), Localization.instance.GetKey("NOTIFICATION_RESEARCH_TIMER_END"), "", item.UID.ToString(), (long)item.TimeLeft);
+                    CrossComs.CreateLocalNotification(Localization.instance.GetKey("NOTIFICATION_RESEARCH_QUEUE_OPEN"), Localization.instance.GetKey("NOTIFICATION_RESEARCH_TIMER_END"), "", item.TaskId.ToString(), item.TimeRemaining);
                 }
             }
         }

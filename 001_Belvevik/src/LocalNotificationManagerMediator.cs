@@ -1,5 +1,4 @@
 using Belvevik.Kotr.Context;
-using Belvevik.Kotr.PlayerData.Services;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.RoboPuppy;
 using Belvevik.Kotr.Model;

@@ -109,7 +109,7 @@ public class LoginDefenseReportWidget : MonoBehaviour
 
     private void OnRevengeDecision(Alert.Action action)
     {
-        if (action == Alert.Action.YES)
+        if (action == Alert.Action.confirmed)
         {
             ClientSingleton.ShowMapPoint(_info.Position);
         }

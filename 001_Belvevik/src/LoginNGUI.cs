@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
 using Belvevik.Lumberjack;
-using Belvevik.Shared.Utility.Shader;
 using Belvevik.Shared.Utility.Locale;
-using Digit.NguiExtensions.Source;
 using Belvevik.Kotr.Services;
 
 public class LoginNGUI : MonoBehaviour 
@@ -208,7 +206,7 @@ public class LoginNGUI : MonoBehaviour
 
 	public void ActivateAccount()
 	{
-		(ClientSingleton.Instance.TransitionManager as KotrTransitionManager).LoadScene("terms", true);
+		(ClientSingleton.Instance.TransitionManager as TransitionManager).LoadScene("terms", true);
 	}
 
 	/// <summary>

@@ -49,7 +49,7 @@ public class MapBackgroundPanel : MonoBehaviour, Belvevik.StateManager.API.IUIMa
     private UISprite _panelArrow;
 
     private ExtraInfoAlignment _infoAlignment;
-    private BelvevikWidgetContainer _container;
+    private DigitWidgetContainer _container;
     private TweenPosition _containerPosTween;
 
     private const string BG_TYPE_NORMAL = "panel_bg_standard";
@@ -90,7 +90,7 @@ public class MapBackgroundPanel : MonoBehaviour, Belvevik.StateManager.API.IUIMa
     #endregion
     private void Awake()
     {
-        _container = _belvevikContainerHolder.InstantiatePrefab<BelvevikWidgetContainer>();
+        _container = _belvevikContainerHolder.InstantiatePrefab<DigitWidgetContainer>();
         _container.AnimateReposition = false;
 
         _containerPosTween = _belvevikContainerHolder.gameObject.AddComponent<TweenPosition>();

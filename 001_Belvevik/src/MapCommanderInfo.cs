@@ -46,16 +46,16 @@ public class MapCommanderInfo : MonoBehaviour
         _commanderAtlas = (_assetManager.LoadAsset("ngui_atlases/commander_troop_image_atlas", typeof(UIAtlas)) as GameObject).GetComponent<UIAtlas>();
 
         _infantry = _infantryHolder.InstantiatePrefab<ArmyBreakdownWidget>();
-        _infantry.Init(UnitSpec.UnitType.Infantry);
+        _infantry.Init(UnitSpec.UnitType.INFANTRY);
 
         _ranged = _rangedHolder.InstantiatePrefab<ArmyBreakdownWidget>();
-        _ranged.Init(UnitSpec.UnitType.Ranged);
+        _ranged.Init(UnitSpec.UnitType.RANGED);
 
         _calvary = _calvaryHolder.InstantiatePrefab<ArmyBreakdownWidget>();
-        _calvary.Init(UnitSpec.UnitType.Calvary);
+        _calvary.Init(UnitSpec.UnitType.CAVALRY);
 
         _monster = _monsterHolder.InstantiatePrefab<ArmyBreakdownWidget>();
-        _monster.Init(UnitSpec.UnitType.Monster);
+        _monster.Init(UnitSpec.UnitType.MONSTER);
     }
 
     /// <summary>
@@ -69,7 +69,7 @@ public class MapCommanderInfo : MonoBehaviour
     /// <summary>
     /// Sets data by passing in a CommanderInfo object
     /// </summary>
-    public void SetData(CommanderInfo commanderInfo)
+    public void SetData(Belvevik.Kotr.Model.CommanderInfo commanderInfo)
     {
         // The texture and its separate alpha texture both come from the atlas material, so the
         // image draws with the atlas's alpha.

@@ -42,11 +42,11 @@ public class MapNonPlayerTargetInfo : MonoBehaviour
         {
             SetForShrine(data);
         }
-        else if (data.Commander.BattleType == BType.NEUTRAL_LEVELLED)
+        else if (data.Commander.BattleType == BType.PVE)
         {
             SetForPve(data);
         }
-        else if (data.Commander.BattleType == BType.GATHER && tile != null)
+        else if (data.Commander.BattleType == BType.RESOURCE_TILE && tile != null)
         {
             SetForCrt(data, tile);
         }
@@ -73,7 +73,7 @@ public class MapNonPlayerTargetInfo : MonoBehaviour
         {
             _description.color = Utilities.KOTR_FOOD_Color;
         }
-        else if (type.Equals(ResourceTypes.WOOD.ToString()))
+        else if (type.Equals(ResourceTypes.TIMBER.ToString()))
         {
             _description.color = Utilities.KOTR_TIMBER_Color;
         }
@@ -103,11 +103,11 @@ public class MapNonPlayerTargetInfo : MonoBehaviour
         // icon.
         switch (data.Shrine.Type)
         {
-            case ShrineTypes.FORTRESS:
-            case ShrineTypes.CITADEL:
-            case ShrineTypes.WATCHTOWER:
-            case ShrineTypes.RELICTOWER:
-            case ShrineTypes.CONTESTEDKEEP:
+            case ShrineTypes.TOWER:
+            case ShrineTypes.NW_WALL:
+            case ShrineTypes.NE_WALL:
+            case ShrineTypes.SW_WALL:
+            case ShrineTypes.SE_WALL:
             {
                 isTower = true;
                 break;

@@ -47,7 +47,7 @@ public class MapPlayerInfo : MonoBehaviour
     {
         // allianceInfo may be null, giving a grey "no alliance" text; kingdomInfo must not be
         // null.
-        _sigil.SetupSigilOwner(userId);
+        _sigil.SetupSigilOwner(userId, kingdomInfo.Name);
         _playerName.text = kingdomInfo.Name;
         _playerName.color = Color.white;
         _allianceName.text = allianceInfo == null ? L10NUtils.Localize(NO_ALL_LOC_KEY) : allianceInfo.Name;

@@ -24,6 +24,6 @@ public class MarketButton : MonoBehaviour
     {
         // Red top text marks the disabled state.
         _topLabel.color = enabled ? Color.white : Color.red;
-        _button.SetState(enabled ? UINetworkImageButton.State.Normal : UINetworkImageButton.State.Disabled);
+        _button.SetState(enabled ? UINetworkImageButton.State.kNormal : UINetworkImageButton.State.kDisabled);
     }
 }

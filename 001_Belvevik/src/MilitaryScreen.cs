@@ -1,6 +1,5 @@
 using UnityEngine;
 using Belvevik.StateManager.API;
-using Belvevik.Kotr.Events.Model;
 using Belvevik.Kotr.Events;
 using Belvevik.Kotr.Model;
 using Belvevik.Shared.Utility.Locale;

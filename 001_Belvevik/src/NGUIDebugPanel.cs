@@ -34,7 +34,7 @@ public class NGUIDebugPanel : PopoutPanel {
 			_logContexts.items.Add(((LogContextType)j).ToString());
 		}
 		
-		_logLevels.selection = LogLevel.Critical.ToString();
+		_logLevels.selection = LogLevel.FATAL.ToString();
 		_logContexts.selection = _logContexts.items[0];
 		
 		// Selection events raised while the lists are being filled are ignored until this flag is

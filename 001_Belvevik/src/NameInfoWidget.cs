@@ -1,7 +1,6 @@
 using UnityEngine;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Events;
-using Belvevik.Kotr.Events.Model;
 using Belvevik.Kotr.Model;
 using Belvevik.Shared.Utility.Locale;
 
@@ -28,8 +27,8 @@ public class NameInfoWidget : MonoBehaviour
 	{
 		_name.text = name.ToUpperDigit();
 		_icon.gameObject.SetActive(true);
-		// UNKNOWN and HEAVY_INFANTRY share the infantry icon.
-		type = type == UnitSpec.UnitType.UNKNOWN || type == UnitSpec.UnitType.HEAVY_INFANTRY ? UnitSpec.UnitType.INFANTRY : type;
+		// Infantry uses the infantry icon.
+		type = type == UnitSpec.UnitType.INFANTRY ? UnitSpec.UnitType.INFANTRY : type;
 		Utilities.ChangeSprite(_icon, string.Format(UNIT_TYPE_ICON_PREFIX, type.ToString().ToLower()));
 		// The widget is sized to the sprite's atlas rect, rounded up; if the sprite is not in the
 		// atlas, the infantry icon is tried as a fallback.

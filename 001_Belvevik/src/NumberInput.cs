@@ -1,7 +1,5 @@
 using UnityEngine;
-using Belvevik.Model;
 using Belvevik.Kotr.Controller;
-using Belvevik.Kotr.GlobalEvent;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Service;
 using Belvevik.Shared.Utility.Locale;

@@ -1,15 +1,7 @@
 using UnityEngine;
-using Belvevik.Kotr.Constants;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Services.Tutorial;
-using Belvevik.Kotr.Services.Campaign;
-using Belvevik.Kotr.GUI;
-using Belvevik.Kotr.MainGame.FMOD;
-using Belvevik.Kotr.MainGame.Factions;
 using Belvevik.Kotr.Events;
-using Gripe.Client;
-using Gripe.Common.Types;
-using Belvevik.Kotr.GUI.Popups;
 using Belvevik.StateManager.API;
 using Belvevik.Shared.Utility;
 

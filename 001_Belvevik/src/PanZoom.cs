@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using Digit;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Service;
 using Belvevik.Kotr.Services;
 using Belvevik.Shared;
-using Belvevik.Shared.Network;
 using Belvevik.Shared.Utility;
 using UnityEngine;
 using Belvevik.Kotr;

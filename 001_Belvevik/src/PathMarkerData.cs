@@ -163,8 +163,8 @@ public class PathMarkerData
         {
             case PathMarkerType.Travelling:
                 var type = CommanderData.Commander.DeploymentData.DeploymentType;
-                if (type == BType.Exploration ||
-                    type == BType.CollectResource)
+                if (type == BType.SCOUT ||
+                    type == BType.RESOURCE_TILE)
                 {
                     isAttacker = false;
                 }
@@ -411,7 +411,7 @@ public class PathMarkerData
         {
             case PathMarkerType.Travelling:
                 var type = CommanderData.Commander.DeploymentData.DeploymentType;
-                if (type == BType.CollectResource)
+                if (type == BType.RESOURCE_TILE)
                 {
                     attackType = "RESOURCE_TILE";
                 }
@@ -454,6 +454,6 @@ public class PathMarkerData
             return CommanderData.ResourceTile.Type;
         }
 
-        return ResourceTypes.Food;
+        return ResourceTypes.FOOD;
     }
 }

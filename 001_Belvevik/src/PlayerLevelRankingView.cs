@@ -102,7 +102,7 @@ public class PlayerLevelRankingView : RankingView
         if (_mediator == null)
         {
             _mediator = new PlayerLevelRankingViewMediator(this);
-            _selectWidget.Init(LeaderboardType.BATTLE, RealmGlobalWidget.Mode.REALM);
+            _selectWidget.Init(LeaderboardType.BATTLE_RATING, RealmGlobalWidget.Mode.REALM);
             _relamGlobalWidget.Init(RealmGlobalWidget.Mode.REALM, ((PlayerLevelRankingViewMediator)_mediator).GetOurRealmId());
         }
     }
@@ -138,7 +138,7 @@ public class PlayerLevelRankingView : RankingView
     /// </summary>
     public LeaderboardType GetSelectedLeaderboardType()
     {
-        LeaderboardType leaderboardType = LeaderboardType.BATTLE;
+        LeaderboardType leaderboardType = LeaderboardType.BATTLE_RATING;
 
         if (_selectWidget.IsEconomyTabSelected)
         {
@@ -192,7 +192,7 @@ public class PlayerLevelRankingView : RankingView
             return;
         }
 
-        _selectWidget.Init(LeaderboardType.BATTLE, _relamGlobalWidget.ScopeMode);
+        _selectWidget.Init(LeaderboardType.BATTLE_RATING, _relamGlobalWidget.ScopeMode);
         Refresh();
     }
 
@@ -300,7 +300,7 @@ public class PlayerLevelRankingView : RankingView
         // Every view change resets the scope to the player's realm and the category to battle. The
         // left column is made transparent until new rankings fade it back in.
         _relamGlobalWidget.Init(RealmGlobalWidget.Mode.REALM, ((PlayerLevelRankingViewMediator)_mediator).GetOurRealmId());
-        _selectWidget.Init(LeaderboardType.BATTLE, RealmGlobalWidget.Mode.REALM);
+        _selectWidget.Init(LeaderboardType.BATTLE_RATING, RealmGlobalWidget.Mode.REALM);
         UIPanel panel = _leftColumn.gameObject.GetComponent<UIPanel>();
 
         if (panel != null)
@@ -321,7 +321,7 @@ public class PlayerLevelRankingView : RankingView
 
         if (_selectWidget.IsBattleTabSelected)
         {
-            board = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.BATTLE.ToString().ToLower()];
+            board = leaderboards.Leaderboard.LeaderboardEntries[LeaderboardType.BATTLE_RATING.ToString().ToLower()];
         }
         else if (_selectWidget.IsEconomyTabSelected)
         {

@@ -22,10 +22,10 @@ public class PlayerLevelRankingViewMediator : RankingViewMediator
 	/// </summary>
 	private bool _topThreeRequestInProgress = false;
 	
-	private List<LeaderboardType> _battleList = new List<LeaderboardType> {LeaderboardType.BattleRating};
-	private List<LeaderboardType> _economyList = new List<LeaderboardType> {LeaderboardType.Economy};
-	private List<LeaderboardType> _killsList = new List<LeaderboardType> {LeaderboardType.Kills};
-	private List<LeaderboardType> _militaryList = new List<LeaderboardType> {LeaderboardType.Military};
+	private List<LeaderboardType> _battleList = new List<LeaderboardType> {LeaderboardType.BATTLE_RATING};
+	private List<LeaderboardType> _economyList = new List<LeaderboardType> {LeaderboardType.ECONOMY};
+	private List<LeaderboardType> _killsList = new List<LeaderboardType> {LeaderboardType.KILLS};
+	private List<LeaderboardType> _militaryList = new List<LeaderboardType> {LeaderboardType.MILITARY};
 	
 	public PlayerLevelRankingViewMediator(PlayerLevelRankingView ui)
 	{
@@ -58,7 +58,7 @@ public class PlayerLevelRankingViewMediator : RankingViewMediator
 		}
 		
 		// This widget only expects to receive level requests
-		if (userRanking.RequestType != LeaderboardRequestType.Level)
+		if (userRanking.RequestType != LeaderboardRequestType.PLAYER)
 		{
 			return;
 		}
@@ -73,20 +73,20 @@ public class PlayerLevelRankingViewMediator : RankingViewMediator
 		// Take the user's position from the user ranking of the selected leaderboard type.
 		LeaderboardType selectedType = _ui.GetSelectedLeaderboardType();
 		_playerPosition = 0;
-		if (selectedType == LeaderboardType.BattleRating)
+		if (selectedType == LeaderboardType.BATTLE_RATING)
 		{
 			// Reads element 0 of each list, which assumes every list holds at least one entry.
 			_playerPosition = userRanking.BattleRating[0].Position;
 		}
-		else if (selectedType == LeaderboardType.Economy)
+		else if (selectedType == LeaderboardType.ECONOMY)
 		{
 			_playerPosition = userRanking.Economy[0].Position;
 		}
-		else if (selectedType ==  LeaderboardType.Military)
+		else if (selectedType ==  LeaderboardType.MILITARY)
 		{
 			_playerPosition = userRanking.Military[0].Position;
 		}
-		else if (selectedType == LeaderboardType.Kills)
+		else if (selectedType == LeaderboardType.KILLS)
 		{
 			_playerPosition = userRanking.Kills[0].Position;
 		}
@@ -114,7 +114,7 @@ public class PlayerLevelRankingViewMediator : RankingViewMediator
 
 	public void RequestUserRankings()
 	{		
-		LeaderboardsService.GetUserRankings(_ui.ViewMode == LeaderboardsScreen.CurrentViewMode.MY_LEVEL, _ui.GetSelectWidget().IsRealmSelected ? LeaderboardFilterType.Realm : LeaderboardFilterType.Global);
+		LeaderboardsService.GetUserRankings(_ui.ViewMode == LeaderboardsScreen.CurrentViewMode.MY_LEVEL, _ui.GetSelectWidget().IsRealmSelected ? LeaderboardFilterType.REALM : LeaderboardFilterType.INSTANCE);
 	}
 	
 	/// <summary>
@@ -142,24 +142,24 @@ public class PlayerLevelRankingViewMediator : RankingViewMediator
 	
 	public override void RequestLeaderboard(List<LeaderboardType> typeList, int position = 0, int count = 50)
 	{
-		LeaderboardFilterType filter = _ui.GetSelectWidget().IsRealmSelected ? LeaderboardFilterType.Realm : LeaderboardFilterType.Global;
+		LeaderboardFilterType filter = _ui.GetSelectWidget().IsRealmSelected ? LeaderboardFilterType.REALM : LeaderboardFilterType.INSTANCE;
 		// currentDisplayType is worked out but not passed to GetLeaderboard, which sends typeList.
-		LeaderboardType currentDisplayType = LeaderboardType.BattleRating;
+		LeaderboardType currentDisplayType = LeaderboardType.BATTLE_RATING;
 		
 		if (_ui.GetSelectWidget().IsEconomyTabSelected)
 		{
-			currentDisplayType = LeaderboardType.Economy;
+			currentDisplayType = LeaderboardType.ECONOMY;
 		}
 		else if (_ui.GetSelectWidget().IsMilitaryTabSelected)
 		{
-			currentDisplayType = LeaderboardType.Military;
+			currentDisplayType = LeaderboardType.MILITARY;
 		}
 		else if (_ui.GetSelectWidget().IsKillsTabSelected)
 		{
-			currentDisplayType = LeaderboardType.Kills;
+			currentDisplayType = LeaderboardType.KILLS;
 		}
 
-		LeaderboardsService.GetLeaderboard(typeList, LeaderboardRequestType.Level, RealmIdToServerId(_ui.GetRealmInputId()), filter, _ui.ViewMode == LeaderboardsScreen.CurrentViewMode.MY_LEVEL, position, count);
+		LeaderboardsService.GetLeaderboard(typeList, LeaderboardRequestType.PLAYER, RealmIdToServerId(_ui.GetRealmInputId()), filter, _ui.ViewMode == LeaderboardsScreen.CurrentViewMode.MY_LEVEL, position, count);
 	}
 	
 	protected override void OnLeaderboardsUpdate(LeaderboardData leaderboard, bool error)
@@ -170,7 +170,7 @@ public class PlayerLevelRankingViewMediator : RankingViewMediator
 			return;
 		}
 		
-		if (leaderboard.requestType != LeaderboardRequestType.Level)
+		if (leaderboard.requestType != LeaderboardRequestType.PLAYER)
 		{
 			return;
 		}
@@ -180,19 +180,19 @@ public class PlayerLevelRankingViewMediator : RankingViewMediator
 		if (_ui.GetSelectWidget().IsBattleTabSelected)
 		{
 			// Entries are keyed by the lower-case enum name, e.g. "battlerating".
-			rankings = leaderboard.Leaderboard.LeaderboardEntries[LeaderboardType.BattleRating.ToString().ToLower()];
+			rankings = leaderboard.Leaderboard.LeaderboardEntries[LeaderboardType.BATTLE_RATING.ToString().ToLower()];
 		}
 		else if (_ui.GetSelectWidget().IsEconomyTabSelected)
 		{
-			rankings = leaderboard.Leaderboard.LeaderboardEntries[LeaderboardType.Economy.ToString().ToLower()];
+			rankings = leaderboard.Leaderboard.LeaderboardEntries[LeaderboardType.ECONOMY.ToString().ToLower()];
 		}
 		else if (_ui.GetSelectWidget().IsMilitaryTabSelected)
 		{
-			rankings = leaderboard.Leaderboard.LeaderboardEntries[LeaderboardType.Military.ToString().ToLower()];
+			rankings = leaderboard.Leaderboard.LeaderboardEntries[LeaderboardType.MILITARY.ToString().ToLower()];
 		}
 		else if (_ui.GetSelectWidget().IsKillsTabSelected)
 		{
-			rankings = leaderboard.Leaderboard.LeaderboardEntries[LeaderboardType.Kills.ToString().ToLower()];
+			rankings = leaderboard.Leaderboard.LeaderboardEntries[LeaderboardType.KILLS.ToString().ToLower()];
 		}
 		
 		// If no tab is selected, rankings stays null and this line throws.

@@ -1,12 +1,8 @@
 using UnityEngine;
-using Belvevik.Kotr.TimerSystem;
-using Belvevik.StrategicGame.Controller;
 using Belvevik.Kotr.Context;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Kotr.Service;
-using Belvevik.StrategicGame.Service;
 using Belvevik.StateManager.API;
-using Belvevik.StateManager.Impl;
 using Belvevik.Kotr.Services;
 
 /// <summary>
@@ -377,7 +373,7 @@ public class PremiumButton : MonoBehaviour
 
     protected string GetGoldConfirmKey()
     {
-        AccountsService service = (AccountsService)KotrContext.Instance.Services.GetService(KotrContext.ServiceType.ACCOUNT);
+        AccountsService service = (AccountsService)KotrContext.Instance.Services.GetService(KotrContext.ServiceType.ACCOUNTS_SERVICE);
         // The key is per account, so each account keeps its own confirmation setting.
         return string.Format(SettingsPanel.GOLD_CONFIRM_PLAYER_PREF_KEY, service.GetUserAccount().InstanceAccountId);
     }
@@ -397,7 +393,7 @@ public class PremiumButton : MonoBehaviour
 
     protected void OnConfirmClick(Alert.Action action)
     {
-        if (action == Alert.Action.YES)
+        if (action == Alert.Action.confirmed)
         {
             DoClick();
         }

@@ -6,7 +6,6 @@ using Belvevik.Kotr.Services;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.API;
-using Belvevik.StateManager.Client.Mediators;
 using System.Collections.Generic;
 using System;
 

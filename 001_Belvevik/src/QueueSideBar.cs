@@ -1,6 +1,5 @@
 using UnityEngine;
 using Belvevik.Kotr.Model;
-using Belvevik.Shared.Utility.Extension;
 using Belvevik.Shared.Utility.Locale;
 
 /// <summary>

@@ -5,13 +5,9 @@ using Belvevik.Kotr.View.Mediators;
 using Belvevik.Kotr.View.Shared.UI.Queues;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Shared.Utility;
-using Belvevik.Shared.Utility.Extension;
 using System;
-using Belvevik.Kotr.Services.GameService.Common;
 using Belvevik.RoboPuppy;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.View.Shared.UI.QueueWindow;
-using Belvevik.Shared.Utility.Keys;
 using Belvevik.StateManager.API;
 using Belvevik.Kotr.Services;
 
@@ -25,7 +21,7 @@ public class QueueWindow : MediatedUi, IUIManaged
 	private UIEventListener _eventListener;
 	
 	[SerializeField]
-	private BelvevikWidgetContainer _holder; 
+	private DigitWidgetContainer _holder; 
 		
 	[SerializeField]
 	private UIEventListener _selectBuilder, _selectRecruiter, _selectResearcher;
@@ -187,76 +183,76 @@ public class QueueWindow : MediatedUi, IUIManaged
     /// </summary>
     public void SlotAdded()
     {
-        List<BelvevikWidgetContainer.GameObjectBoolCombo> widgetsToUpdate = new List<BelvevikWidgetContainer.GameObjectBoolCombo>();
+        List<DigitWidgetContainer.GameObjectBoolCombo> widgetsToUpdate = new List<DigitWidgetContainer.GameObjectBoolCombo>();
         int currentRow = 0;
 
         int buildersCurrent = (_mediator as QueueWindowMediator).GetSlotsOfType(BuildType.BUILD);
         for (int i = 0; i < buildersCurrent; i++)
         {
-            widgetsToUpdate.Add(new BelvevikWidgetContainer.GameObjectBoolCombo(_rows[currentRow].gameObject, true));
+            widgetsToUpdate.Add(new DigitWidgetContainer.GameObjectBoolCombo(_rows[currentRow].gameObject, true));
             currentRow++;
         }
         for (int i = buildersCurrent; i < maxSlotCount; i++)
         {
-            widgetsToUpdate.Add(new BelvevikWidgetContainer.GameObjectBoolCombo(_rows[currentRow].gameObject, false));
+            widgetsToUpdate.Add(new DigitWidgetContainer.GameObjectBoolCombo(_rows[currentRow].gameObject, false));
             currentRow++;
         }
 
         if (buildersCurrent < maxSlotCount)
         {
-            widgetsToUpdate.Add(new BelvevikWidgetContainer.GameObjectBoolCombo(_addButtons[0].gameObject, true));
+            widgetsToUpdate.Add(new DigitWidgetContainer.GameObjectBoolCombo(_addButtons[0].gameObject, true));
             _addButtons[0].ResetButton();
             _addButtons[0].PremiumValue = (_mediator as QueueWindowMediator).GetSlotCost(BuildType.BUILD);
         }
         else
         {
-            widgetsToUpdate.Add(new BelvevikWidgetContainer.GameObjectBoolCombo(_addButtons[0].gameObject, false));
+            widgetsToUpdate.Add(new DigitWidgetContainer.GameObjectBoolCombo(_addButtons[0].gameObject, false));
         }
 
         int recruitersCurrent = (_mediator as QueueWindowMediator).GetSlotsOfType(BuildType.RECRUIT);
         for (int i = 0; i < recruitersCurrent; i++)
         {
-            widgetsToUpdate.Add(new BelvevikWidgetContainer.GameObjectBoolCombo(_rows[currentRow].gameObject, true));
+            widgetsToUpdate.Add(new DigitWidgetContainer.GameObjectBoolCombo(_rows[currentRow].gameObject, true));
             currentRow++;
         }
         for (int i = recruitersCurrent; i < maxSlotCount; i++)
         {
-            widgetsToUpdate.Add(new BelvevikWidgetContainer.GameObjectBoolCombo(_rows[currentRow].gameObject, false));
+            widgetsToUpdate.Add(new DigitWidgetContainer.GameObjectBoolCombo(_rows[currentRow].gameObject, false));
             currentRow++;
         }
 
         if (recruitersCurrent < maxSlotCount)
         {
-            widgetsToUpdate.Add(new BelvevikWidgetContainer.GameObjectBoolCombo(_addButtons[1].gameObject, true));
+            widgetsToUpdate.Add(new DigitWidgetContainer.GameObjectBoolCombo(_addButtons[1].gameObject, true));
             _addButtons[1].ResetButton();
             _addButtons[1].PremiumValue = (_mediator as QueueWindowMediator).GetSlotCost(BuildType.RECRUIT);
         }
         else
         {
-            widgetsToUpdate.Add(new BelvevikWidgetContainer.GameObjectBoolCombo(_addButtons[1].gameObject, false));
+            widgetsToUpdate.Add(new DigitWidgetContainer.GameObjectBoolCombo(_addButtons[1].gameObject, false));
         }
 
         int researchersCurrent = (_mediator as QueueWindowMediator).GetSlotsOfType(BuildType.RESEARCH);
         for (int i = 0; i < researchersCurrent; i++)
         {
-            widgetsToUpdate.Add(new BelvevikWidgetContainer.GameObjectBoolCombo(_rows[currentRow].gameObject, true));
+            widgetsToUpdate.Add(new DigitWidgetContainer.GameObjectBoolCombo(_rows[currentRow].gameObject, true));
             currentRow++;
         }
         for (int i = researchersCurrent; i < maxSlotCount; i++)
         {
-            widgetsToUpdate.Add(new BelvevikWidgetContainer.GameObjectBoolCombo(_rows[currentRow].gameObject, false));
+            widgetsToUpdate.Add(new DigitWidgetContainer.GameObjectBoolCombo(_rows[currentRow].gameObject, false));
             currentRow++;
         }
 
         if (researchersCurrent < maxSlotCount)
         {
-            widgetsToUpdate.Add(new BelvevikWidgetContainer.GameObjectBoolCombo(_addButtons[2].gameObject, true));
+            widgetsToUpdate.Add(new DigitWidgetContainer.GameObjectBoolCombo(_addButtons[2].gameObject, true));
             _addButtons[2].ResetButton();
             _addButtons[2].PremiumValue = (_mediator as QueueWindowMediator).GetSlotCost(BuildType.RESEARCH);
         }
         else
         {
-            widgetsToUpdate.Add(new BelvevikWidgetContainer.GameObjectBoolCombo(_addButtons[2].gameObject, false));
+            widgetsToUpdate.Add(new DigitWidgetContainer.GameObjectBoolCombo(_addButtons[2].gameObject, false));
         }
 
         _holder.SetWidgetsActive(widgetsToUpdate, false);
@@ -317,7 +313,7 @@ public class QueueWindow : MediatedUi, IUIManaged
         string pluralText = L10NUtils.Localize(string.Format("queue_{0}_plural", lowerType));
         string itemText = L10NUtils.Localize(string.Format("queue_{0}_item", lowerType));
 
-		_queueFullLabel.text = string.Format(L10NUtils.Localize("queues_text"), pluralText.ToUpperBelvevik(), itemText, singularText);
+		_queueFullLabel.text = string.Format(L10NUtils.Localize("queues_text"), pluralText.ToUpperDigit(), itemText, singularText);
 	}
 	
 	/// <summary>

@@ -5,7 +5,6 @@ using Belvevik.Kotr.View.Mediators;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.View.Shared.UI.Queues;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Kotr.Services.GameService.Common;
 using Belvevik.RoboPuppy;
 using Belvevik.Shared.Utility;
 
@@ -220,13 +219,13 @@ public class QueueWindowMediator : BaseMediator
         switch (type)
         {
             case QueueWindow.BuildType.BUILD:
-                this.SettlementService.UnlockQueueSlot(QueueData.QueueType.BUILD);
+                this.SettlementService.UnlockQueueSlot(QueueData.QueueType.BUILDER);
                 break;
             case QueueWindow.BuildType.RECRUIT:
-                this.SettlementService.UnlockQueueSlot(QueueData.QueueType.RECRUIT);
+                this.SettlementService.UnlockQueueSlot(QueueData.QueueType.RECRUITER);
                 break;
             case QueueWindow.BuildType.RESEARCH:
-                this.SettlementService.UnlockQueueSlot(QueueData.QueueType.RESEARCH);
+                this.SettlementService.UnlockQueueSlot(QueueData.QueueType.RESEARCHER);
                 break;
         }
     }
@@ -249,11 +248,11 @@ public class QueueWindowMediator : BaseMediator
         switch (type)
         {
             case QueueWindow.BuildType.BUILD:
-                return QueueData.QueueType.BUILD;
+                return QueueData.QueueType.BUILDER;
             case QueueWindow.BuildType.RECRUIT:
-                return QueueData.QueueType.RECRUIT;
+                return QueueData.QueueType.RECRUITER;
             case QueueWindow.BuildType.RESEARCH:
-                return QueueData.QueueType.RESEARCH;
+                return QueueData.QueueType.RESEARCHER;
             default:
                 // Unlike the other switches, an unknown type throws here instead of returning a
                 // default.

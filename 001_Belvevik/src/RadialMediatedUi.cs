@@ -1,7 +1,6 @@
 using UnityEngine;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
-using Belvevik.Kotr.GlobalEvent;
 
 /// <summary>
 /// Base that loads a radial menu prefab as a child and relays its appear, dismiss and press events.

@@ -35,7 +35,7 @@ public class RankMedalWidget : MonoBehaviour
   /// <summary>
   /// Sets the rank that is displayed on the bottom tables and detail screens
   /// </summary>
-  public void SetRank(int rankNumber, int rewardBracket, bool showMedal, bool showRank)
+  public void SetRank(int rankNumber, int rewardBracket, bool showMedal = true, bool showRank = true)
   {
     // The number label is hidden rather than cleared when the rank is not shown, so its old text
     // remains.

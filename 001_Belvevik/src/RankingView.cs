@@ -1,20 +1,16 @@
 using System;
 using System.Collections.Generic;
-using Digit.DeviceStorage;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Events;
-using Belvevik.Kotr.Model.Kingdom;
 using Belvevik.Kotr.Model.KingdomInfo;
 using Belvevik.Lumberjack;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.UI.API;
-using Belvevik.Shared.UI.Layout;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.Client;
 using UnityEngine;
 using KOTREventsLeaderboards = Belvevik.Kotr.Events.Leaderboards;
-using UniqueActions = UIStateManager.UniqueActions;
 using Utilities = Belvevik.Shared.Utility.Utilities;
 
 /// <summary>

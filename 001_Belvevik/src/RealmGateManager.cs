@@ -3,7 +3,6 @@ using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Context.Events;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.WorldMap;
-using Belvevik.Kotr.State.StateCommands;
 using Belvevik.Shared.UI;
 using Belvevik.Lumberjack;
 using Belvevik.StateManager.API;
@@ -169,7 +168,7 @@ public class RealmGateManager : MediatedUi
         }
         else
         {
-            Logger.LogUi(LogLevel.Warn, "Gate not found? Go West? Life is peacefull there");
+            Logger.LogUi(LogLevel.WARN, "Gate not found? Go West? Life is peacefull there");
         }
         
         // _showingDialog stops a second click from opening another confirmation until
@@ -210,7 +209,7 @@ public class RealmGateManager : MediatedUi
         // Cleared on any answer, so cancelling lets the player pick a gate again.
         _showingDialog = false;
         
-        if (action == Alert.Action.ok)
+        if (action == Alert.Action.confirmed)
         {
             WorldMapManager wmm = (WorldMapManager)_stateManager.SceneComponents["WorldMapManager"];
             // A 10 second notice covers the region change while the portal request is pending.

@@ -59,7 +59,7 @@ public class RealmGatesMediator : BaseMediator
 		// no request.
 		if (GetOpenRegions().Contains(realmPoint))
 		{
-			Logger.LogUi(LogLevel.info, string.Format("Getting static grid for region {0}", realmPoint.ToString()));
+			Logger.LogUi(LogLevel.INFO, string.Format("Getting static grid for region {0}", realmPoint.ToString()));
 			// The view is told a change has started before the request, and the grid response
 			// later triggers RefreshAll.
 			_ui.StartingChangingRealm();
@@ -97,7 +97,7 @@ public class RealmGatesMediator : BaseMediator
 		{
 			return new Belvevik.Kotr.Model.WorldMap.MapPoint(currentRealm.X - _regionSize, currentRealm.Y);
 		}
-		Logger.LogUi(LogLevel.error, "REalmGatesMediator:GetRegionLedToFrom gateproblem");
+		Logger.LogUi(LogLevel.ERROR, "REalmGatesMediator:GetRegionLedToFrom gateproblem");
 		// Callers get null for None or any unlisted gate value and must handle it.
 		return null;
 	}

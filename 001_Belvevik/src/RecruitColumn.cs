@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Events;
-using Belvevik.Kotr.Events.Model;
 using Belvevik.StateManager.Client;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Kotr.Services;
@@ -76,8 +75,8 @@ public class RecruitColumn : MonoBehaviour, IDigitScrollWidget
 	[SerializeField] private GameObject _uprStatsView;				// troop stats
 
 	// forward the child object's event listeners to the info button
-	[SerializeField] Belvevik.Shared.Utility.UIForwardEvents _normalInfoClick;
-	[SerializeField] Belvevik.Shared.Utility.UIForwardEvents _statsInfoClick;
+	[SerializeField] UIForwardEvents _normalInfoClick;
+	[SerializeField] UIForwardEvents _statsInfoClick;
 
 	[SerializeField] private Shader _normalShader;
 	[SerializeField] private Shader _lockedShader;
@@ -190,7 +189,7 @@ public class RecruitColumn : MonoBehaviour, IDigitScrollWidget
 			if(_troopData != null)
 			{
 				ControllerData uiData = new ControllerData();
-				uiData.TypeOfUI = UITypes.WINDOW;
+				uiData.TypeOfUI = UITypes.PANEL;
 				uiData.Animated = true;
 				GameObject uiGo = ClientSingleton.Instance.UIStateManager.InstantiateUI("PopupWindow", uiData, new object[]{"TroopInfoPopup", _unitSpec, _troopData.UnitInfo.Unlocked});
 				ClientSingleton.Instance.UIStateManager.ShowUI(uiGo);
@@ -240,8 +239,8 @@ public class RecruitColumn : MonoBehaviour, IDigitScrollWidget
 
 		_nameInfoWidget.Init(("unit_TRINITY_UNIT_short_" + _unitSpec.Id).Localize(), _troopData.UnitSpec.EnumType);
 
-		_troopStateButton.TroopMode = _troopData.UnitInfo.Unlocked ? Belvevik.Kotr.View.Shared.Mil2.TroopStateButton.Mode.NORMAL
-			: Belvevik.Kotr.View.Shared.Mil2.TroopStateButton.Mode.REQUIRES_RESEARCH;
+		_troopStateButton.TroopMode = _troopData.UnitInfo.Unlocked ? Belvevik.Kotr.View.Shared.Mil2.TroopStateButton.Mode.RECRUIT
+			: Belvevik.Kotr.View.Shared.Mil2.TroopStateButton.Mode.REQUIRES_BUILDING;
 
 		_requireCommander.SetRequiredCommanderLevel(_troopData.RequiredCommanderLevel);
 		_assignRequireCommander.SetRequiredCommanderLevel(_troopData.RequiredCommanderLevel);
@@ -270,7 +269,7 @@ public class RecruitColumn : MonoBehaviour, IDigitScrollWidget
 
 		if(_troopStateButton.TroopMode != Belvevik.Kotr.View.Shared.Mil2.TroopStateButton.Mode.REQUIRES_BUILDING )
 		{
-			if(_troopStateButton.TroopMode == Belvevik.Kotr.View.Shared.Mil2.TroopStateButton.Mode.NORMAL)
+			if(_troopStateButton.TroopMode == Belvevik.Kotr.View.Shared.Mil2.TroopStateButton.Mode.RECRUIT)
 			{
 				// if button is normal and no free queues, switch to queue full
 				if(_troopData.freeSlotsCount == 0)
@@ -281,7 +280,7 @@ public class RecruitColumn : MonoBehaviour, IDigitScrollWidget
 			}
 
 			// if the button mode is still normal after the possible previous queue full, do the following checks
-			if(_troopStateButton.TroopMode == Belvevik.Kotr.View.Shared.Mil2.TroopStateButton.Mode.NORMAL)
+			if(_troopStateButton.TroopMode == Belvevik.Kotr.View.Shared.Mil2.TroopStateButton.Mode.RECRUIT)
 			{
 				int maxRecruitableNum = GetMaxRecruitable(_unitSpec, _resources);
 

@@ -4,8 +4,6 @@ using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Model;
 using Belvevik.RoboPuppy;
 using Belvevik.Kotr.Context.Events;
-using Belvevik.Kotr.Api.Army;
-using Belvevik.Kotr.Model.Armies;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
@@ -105,6 +103,21 @@ public class RecruitPanelMediator : BaseMediator
         UpdateContents();
     }
 
+    public UnitSpec GetUnitSpec(int unitId)
+    {
+        return base.MilitaryService.GetUnitSpec(unitId);
+    }
+
+    public int GetRequiredCommanderLevel(int unitId)
+    {
+        return base.CommanderService.GetRequiredLevelToCommandTroop(unitId).Id;
+    }
+
+    public void RecruitTroops(int unitId, int amount)
+    {
+        base.MilitaryService.RecruitUnits(unitId, amount);
+    }
+
     public bool RecruitmentPossible()
     {
         // True only while fewer items are queued than there are recruiters.
@@ -128,7 +141,7 @@ public class RecruitPanelMediator : BaseMediator
     {
         // Only commanders that have units count; slots of the same unit id are summed across all
         // armies.
-        List<CommanderData> allCommanders = base.CommanderService.GetAllCommanders(CommanderSpec.Platform.Stats);
+        List<CommanderData> allCommanders = base.CommanderService.GetAllCommanders(CommanderSpec.Platform.ALL);
         int num = 0;
         foreach (CommanderData item in allCommanders)
         {

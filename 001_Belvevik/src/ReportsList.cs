@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Belvevik.Kotr.Bitter;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Utility;
@@ -14,7 +13,6 @@ using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.API;
 using Belvevik.StateManager.Client.Events;
-using KSoft.Extensions;
 using Belvevik.Kotr.View;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Api;

@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using Belvevik.Kotr.Model;
+using Resources = Belvevik.Kotr.Model.Resources;
 using Belvevik.Kotr.View.Settlement.Mediators;
 
 /// <summary>

@@ -2,6 +2,7 @@ using UnityEngine;
 
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Model;
+using Resources = Belvevik.Kotr.Model.Resources;
 using Belvevik.Kotr.View.Settlement.Mediators;
 using Belvevik.Shared.Utility.Locale;
 

@@ -50,12 +50,12 @@ public class RewardWidget : MonoBehaviour
     this._medalWidget.SetRank(reward.StartPosition, rewardBand, true, false);
     
     // count
-    if (reward.RewardType == RewardType.Troop)
+    if (reward.RewardType == RewardType.TROOPS)
     {
       // Troop rewards read "troop name x amount", with the name key built from the troop id.
       this._countLabel.text = string.Format("{0} x{1}", string.Format(TROOP_FMT, reward.MetaData.troopId).Localize(), reward.Amount.LocalizeNumber());
     }
-		else if (reward.RewardType == RewardType.Gold)
+		else if (reward.RewardType == RewardType.GOLD)
 		{
 			this._countLabel.text = string.Format("{0} {1}", reward.Amount.LocalizeNumber(), GOLD_LOC_KEY.Localize());
 		}

@@ -3,13 +3,10 @@ using Belvevik.Kotr.Utility;
 using Belvevik.RoboPuppy;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
-using KSoft.Extensions;
-using ProtoBuf;
 using UnityEngine;
 using Belvevik.Kotr.Context;
 using Belvevik.Lumberjack;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Model.BattleReport;
 using Belvevik.Kotr.Model.Scouting;
 
 public class ScoutReportListItem : ReportListItem

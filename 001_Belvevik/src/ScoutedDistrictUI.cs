@@ -42,7 +42,7 @@ public class ScoutedDistrictUI : MonoBehaviour
         string localized = L10NUtils.Localize("none_resources");
         // Resource types other than these four leave the label unchanged; the keep uses its own
         // subclass.
-        if (_resourceType == ResourceTypes.Food)
+        if (_resourceType == ResourceTypes.FOOD)
         {
             if (resources != null)
             {
@@ -52,7 +52,7 @@ public class ScoutedDistrictUI : MonoBehaviour
 
             _districtNameAndQTY.text = L10NUtils.Localize("defenses_distict_food") + ": " + localized;
         }
-        else if (_resourceType == ResourceTypes.Ore)
+        else if (_resourceType == ResourceTypes.ORE)
         {
             if (resources != null)
             {
@@ -61,7 +61,7 @@ public class ScoutedDistrictUI : MonoBehaviour
             }
             _districtNameAndQTY.text = L10NUtils.Localize("defenses_distict_ore") + ": " + localized;
         }
-        else if (_resourceType == ResourceTypes.Stone)
+        else if (_resourceType == ResourceTypes.STONE)
         {
             if (resources != null)
             {
@@ -70,7 +70,7 @@ public class ScoutedDistrictUI : MonoBehaviour
             }
             _districtNameAndQTY.text = L10NUtils.Localize("defenses_distict_stone") + ": " + localized;
         }
-        else if (_resourceType == ResourceTypes.Timber)
+        else if (_resourceType == ResourceTypes.TIMBER)
         {
             if (resources != null)
             {

@@ -266,7 +266,7 @@ public class ScoutingScreen: Belvevik.Shared.UI.MediatedUi, Belvevik.StateManage
     {
         if(args.Length < 2)
         {
-            Belvevik.Lumberjack.Logger.LogUi( Belvevik.Lumberjack.LogLevel.kWarn,
+            Belvevik.Lumberjack.Logger.LogUi( Belvevik.Lumberjack.LogLevel.WARN,
 				string.Format("InitUI for ScoutingScreen requires all the args describing the target Kingdom to open")
 			);
 			return;

@@ -5,8 +5,6 @@ using Belvevik.Kotr;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Services.Analytics;
-using Belvevik.Kotr.Services.Events;
 using Belvevik.Kotr.View.WorldMap.Mediators;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
@@ -126,7 +124,7 @@ public class SendAttackScreen : MediatedUi, IUIManaged
 		if (!_inLevelRange)
 		{
 			Belvevik.StateManager.Client.ControllerData ctrlData = new Belvevik.StateManager.Client.ControllerData();
-			ctrlData.TypeOfUI = Belvevik.StateManager.Client.UITypes.PopupWindowSmall;
+			ctrlData.TypeOfUI = Belvevik.StateManager.Client.UITypes.POPUP;
 			ctrlData.Animated = true;
 			var popup = _stateManager.InstantiateUI("PopupWindowSmall", ctrlData, "LevelBandingPopup");
 			_stateManager.ShowUI(popup);
@@ -357,7 +355,7 @@ public class SendAttackScreen : MediatedUi, IUIManaged
 		//Worldmap manager, target id, target name, target level, in level range, travel path
 		if (args.Length < 6)
 		{
-			Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.Error, string.Format("InitUI for SendAttacksScreen requires all the args describing the target Kingdom to open"));
+			Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.ERROR, string.Format("InitUI for SendAttacksScreen requires all the args describing the target Kingdom to open"));
 			return;
 		}
 		_worldMapManager = (WorldMapManager)args[0];

@@ -5,7 +5,6 @@ using Belvevik.Kotr;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Services.Analytics;
 using Belvevik.Kotr.View.WorldMap.Mediators;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
@@ -172,7 +171,7 @@ public class SendPVEAttackScreen : MediatedUi, IUIManaged
 			_attackTravelTimeLabel.gameObject.SetActive(false);
 			// Idle or detached commanders that still cannot attack are labelled injured when
 			// IsInjured is set. Every other state is shown as unavailable.
-			if (commanderData.Commander.State == CommanderState.DETACHED ||
+			if (commanderData.Commander.State == CommanderState.HOLDING ||
 				commanderData.Commander.State == CommanderState.IDLE)
 			{
 				if(commanderData.Commander.IsInjured)
@@ -251,7 +250,7 @@ public class SendPVEAttackScreen : MediatedUi, IUIManaged
 		//Worldmap manager, target point, node name, node level, resource, travel path
 		if (args.Length < 6)
 		{
-			Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.Error, string.Format("InitUI for SendPVEAttackScreen requires all the args describing the target to open"));
+			Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.ERROR, string.Format("InitUI for SendPVEAttackScreen requires all the args describing the target to open"));
 			return;
 		}
 		if (_mediator == null)

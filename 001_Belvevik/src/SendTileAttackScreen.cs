@@ -324,7 +324,7 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 		bool flag = _resourceTile != null && _idleCommanderSelected != null && _idleCommanderSelected.CanAttack;
 		if (_resourceTile != null)
 		{
-			if (_resourceTile.State == ResourceTileState.Occupied)
+			if (_resourceTile.State == ResourceTileState.OCCUPIEDBYME)
 			{
 				flag = false;
 				_title.text = L10NUtils.Localize("conquerable_tiles_title_owned");
@@ -351,12 +351,12 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 			}
 			else
 			{
-                if (_resourceTile.State == ResourceTileState.Unoccupied)
+                if (_resourceTile.State == ResourceTileState.UNOCCUPIED)
 				{
 					_returnButtonGroup.SetActive(false);
 					_title.text = L10NUtils.Localize("conquerable_tiles_title_send_army");
 				}
-                else if (_resourceTile.State == ResourceTileState.Attackerspotted)
+                else if (_resourceTile.State == ResourceTileState.OCCUPIEDOTHER)
 				{
 					_returnButtonGroup.SetActive(false);
 					_title.text = L10NUtils.Localize("conquerable_tiles_title_send_attack");
@@ -367,7 +367,7 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 		_attackButtonGroup.SetActive(flag);
 		// The commander chooser is shown when no tile is known yet, or when attacking isn't
 		// possible on a tile that is not occupied, prompting the player to pick a commander.
-		bool flag2 = _resourceTile == null || (!flag && _resourceTile.State != ResourceTileState.Occupied);
+		bool flag2 = _resourceTile == null || (!flag && _resourceTile.State != ResourceTileState.OCCUPIEDBYME);
 		_chooseCommanderGroup.SetActive(flag2);
 	}
 
@@ -381,11 +381,11 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 		_resourceTile = details;
 		_tileLevelLabel.text = string.Format(L10NUtils.Localize("level_difficulty_qty"), L10NUtils.LocalizeNumber(details.Level));
 		_resQTYLabel.text = L10NUtils.LocalizeNumber(remainingTileResourceCount);
-		if (_resourceTile.State != ResourceTileState.Unoccupied)
+		if (_resourceTile.State != ResourceTileState.UNOCCUPIED)
 		{
 			_occupied.SetActive(true);
 			_unoccupied.SetActive(false);
-            if (_resourceTile.State == ResourceTileState.Occupied)
+            if (_resourceTile.State == ResourceTileState.OCCUPIEDBYME)
 			{
 				// Selects the occupying commander only once per tile holder, so the periodic
 				// refresh does not keep overriding a selection the player made afterwards.
@@ -452,7 +452,7 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 				_resFillRateLabel.text = string.Format(L10NUtils.Localize("rate_per_hour"), L10NUtils.LocalizeNumber(_resourceTile.FillRatePerHour));
 			}
 		}
-		if (_resourceTile.Type == ResourceTypes.Food)
+		if (_resourceTile.Type == ResourceTypes.FOOD)
 		{
 			Utilities.ChangeSprite(_resourceIcon, "icon_28px_food");
 			_tileTitleLabel.text = L10NUtils.Localize("conquerable_tile_food");
@@ -462,7 +462,7 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 			_silverImage.SetActive(false);
 			_stoneImage.SetActive(false);
 		}
-		else if (_resourceTile.Type == ResourceTypes.Timber)
+		else if (_resourceTile.Type == ResourceTypes.TIMBER)
 		{
 			Utilities.ChangeSprite(_resourceIcon, "icon_28px_timber");
 			_tileTitleLabel.text = L10NUtils.Localize("conquerable_tile_timber");
@@ -472,7 +472,7 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 			_silverImage.SetActive(false);
 			_stoneImage.SetActive(false);
 		}
-		else if (_resourceTile.Type == ResourceTypes.Ore)
+		else if (_resourceTile.Type == ResourceTypes.ORE)
 		{
 			Utilities.ChangeSprite(_resourceIcon, "icon_28px_ore");
 			_tileTitleLabel.text = L10NUtils.Localize("conquerable_tile_ore");
@@ -482,7 +482,7 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 			_silverImage.SetActive(false);
 			_stoneImage.SetActive(false);
 		}
-		else if (_resourceTile.Type == ResourceTypes.Silver)
+		else if (_resourceTile.Type == ResourceTypes.SILVER)
 		{
 			Utilities.ChangeSprite(_resourceIcon, "icon_28px_silver");
 			_tileTitleLabel.text = L10NUtils.Localize("conquerable_tile_silver");
@@ -492,7 +492,7 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 			_silverImage.SetActive(true);
 			_stoneImage.SetActive(false);
 		}
-		else if (_resourceTile.Type == ResourceTypes.Stone)
+		else if (_resourceTile.Type == ResourceTypes.STONE)
 		{
 			Utilities.ChangeSprite(_resourceIcon, "icon_28px_stone");
 			_tileTitleLabel.text = L10NUtils.Localize("conquerable_tile_stone");
@@ -511,7 +511,7 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 		// With fewer than 6 the screen is left unconfigured.
 		if (args.Length < 6)
 		{
-			Logger.LogUi(LogLevel.Error, string.Format("InitUI for SendTileAttackScreen requires all the args describing the target to open"));
+			Logger.LogUi(LogLevel.ERROR, string.Format("InitUI for SendTileAttackScreen requires all the args describing the target to open"));
 			return;
 		}
 		_commanderArmyPointsProgress.Progress = 0f;

@@ -1,5 +1,4 @@
 using Belvevik.Kotr.Services.ClientConfig;
-using Belvevik.Kotr.View.DynamicLoading.UI;
 using Belvevik.Kotr.View.LoginSequence.Mediators;
 using Belvevik.Shared.UI;
 using System;

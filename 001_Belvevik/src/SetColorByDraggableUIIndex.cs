@@ -25,7 +25,7 @@ public class SetColorByDraggableUIIndex : MonoBehaviour
 			_sprite = transform.GetChild(index).GetComponent<UISprite>();
 			if(_sprite == null)
 			{
-				Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.Warning, "SetMatColorBy - UPSprite component not found on: " + transform.GetChild(index).name);
+				Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.WARN, "SetMatColorBy - UPSprite component not found on: " + transform.GetChild(index).name);
 				return;
 			}		
 		

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Belvevik.Kotr.Services;
 using Belvevik.Shared.Utility;
-using Digit.External.Analytics;
 using Belvevik.Shared.Utility.Locale;
 
 /// <summary>

@@ -188,7 +188,7 @@ public class SettingsPanel : MediatedUi, IUIManaged
 			 {
 				// Cancel does nothing; a name that fails the profanity filter never reaches the
 				// server.
-				if(action == InputAlert.Action.CONFIRM)
+				if(action == InputAlert.Action.confirmed)
 				{
 					if(!ClientSingleton.Instance.SwearFilter.ContaintsProfanity(input))
 					{
@@ -423,7 +423,7 @@ public class SettingsPanel : MediatedUi, IUIManaged
 		}
 
 		bool IsWelvodexDebugMode = CrossComs.IsWelvodexDebugMode();
-		ClientConfig.GameConfig config = ClientSingleton.Instance.GameConfig;
+		Belvevik.Kotr.Services.ClientConfig.GameConfig config = ClientSingleton.Instance.GameConfig;
 		bool IsUserMode = !config.ShowDevTools && !IsWelvodexDebugMode;
 		
 		UserAccount user = (_mediator as SettingsPanelMediator).GetUserAccount();
@@ -472,12 +472,12 @@ public class SettingsPanel : MediatedUi, IUIManaged
 			if(IsWelvodexDebugMode)
 			{
 				// Developer specific debug logging
-				Logger.LogUi(LogLevel.DevOnly, "ContactSupport data:" + support_parms_verbose);
+				Logger.LogUi(LogLevel.DEBUG, "ContactSupport data:" + support_parms_verbose);
 			}
 			else
 			{
 				// User specific debug logging
-				Logger.LogUi(LogLevel.DevOnly, "SettingsPanel:ContactSupport Contacting support");
+				Logger.LogUi(LogLevel.DEBUG, "SettingsPanel:ContactSupport Contacting support");
 			}
 			// The whole parameter string is UTF-8 encoded, then Base64 encoded, and sent as a
 			// single data parameter.
@@ -489,7 +489,7 @@ public class SettingsPanel : MediatedUi, IUIManaged
 		else
 		{
 			// Developer specific debug logging
-			Logger.LogUi(LogLevel.Error, "SettingsPanel:ContactSupport get parms Failed");
+			Logger.LogUi(LogLevel.ERROR, "SettingsPanel:ContactSupport get parms Failed");
 		}
 	}
 
@@ -532,7 +532,7 @@ public class SettingsPanel : MediatedUi, IUIManaged
         // initialised.
         _panZoom = (PanZoom)_stateManager.SceneComponents["CameraController"];
 		
-		ISettlementService settlementService = (ISettlementService)KotrContext.Instance.Services.GetService(KotrContext.ServiceType.SETTLEMENT);
+		ISettlementService settlementService = (ISettlementService)KotrContext.Instance.Services.GetService(KotrContext.ServiceType.SETTLEMENT_SERVICE);
 		
 		_accountName.text = string.Format(L10NUtils.Localize("settings_account"), settlementService.GetKingdomName());
 

@@ -6,7 +6,6 @@ using Belvevik.Kotr.Model.Platform;
 using Belvevik.Kotr.View.Common;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.RoboPuppy;
-using Digit.Common.Beards;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using UnityEngine;

@@ -1,16 +1,10 @@
 using System;
 using Belvevik.Kotr;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.Context;
-using Belvevik.Kotr.Model.Messages.Requests;
-using Belvevik.Kotr.Net;
-using Belvevik.Kotr.Net.Strategy;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.View;
 using Belvevik.Kotr.View.Chat;
-using Belvevik.Kotr.View.GameScene.Messages;
 using Belvevik.Kotr.View.Shared.Mediators;
-using Belvevik.Kotr.View.Utility;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;

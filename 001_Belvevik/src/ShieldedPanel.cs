@@ -8,7 +8,6 @@ using Belvevik.Kotr.View.WorldMap.Mediators;
 using Belvevik.Shared.UI;
 using Belvevik.StateManager;
 using Belvevik.StateManager.API;
-using Alert;
 using Belvevik.Kotr.Services;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Context.Events;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
-using Belvevik.Shared.Utility.Cache;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Info;
@@ -316,17 +315,17 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
         {
             _shrineSpriteHeld = new Dictionary<ShrineTypes, string>();
             _shrineSpriteHeld.Add(ShrineTypes.FAITH, "shrine_abolition_occupied");
-            _shrineSpriteHeld.Add(ShrineTypes.WAR, "shrine_damned_occupied");
-            _shrineSpriteHeld.Add(ShrineTypes.LIFE, "shrine_life_occupied");
+            _shrineSpriteHeld.Add(ShrineTypes.DAMNED, "shrine_damned_occupied");
+            _shrineSpriteHeld.Add(ShrineTypes.OPPRESSION, "shrine_life_occupied");
             _shrineSpriteHeld.Add(ShrineTypes.FIRE, "shrine_fire_occupied");
-            _shrineSpriteHeld.Add(ShrineTypes.WIND, "shrine_wind_occupied");
+            _shrineSpriteHeld.Add(ShrineTypes.HASTE, "shrine_wind_occupied");
             _shrineSpriteHeld.Add(ShrineTypes.PROTECTION, "shrine_protection_occupied");
             _shrineSpriteHeld.Add(ShrineTypes.STRENGTH, "shrine_strength_occupied");
-            _shrineSpriteHeld.Add(ShrineTypes.MAIN_TOWER, "realm_tower_center");
-            _shrineSpriteHeld.Add(ShrineTypes.CONQUEROR_GATE_A, "realm_tower_small");
-            _shrineSpriteHeld.Add(ShrineTypes.CONQUEROR_GATE_B, "realm_tower_small");
-            _shrineSpriteHeld.Add(ShrineTypes.CONQUEROR_GATE_D, "realm_tower_small");
-            _shrineSpriteHeld.Add(ShrineTypes.CONQUEROR_GATE_C, "realm_tower_small");
+            _shrineSpriteHeld.Add(ShrineTypes.TOWER, "realm_tower_center");
+            _shrineSpriteHeld.Add(ShrineTypes.NW_WALL, "realm_tower_small");
+            _shrineSpriteHeld.Add(ShrineTypes.NE_WALL, "realm_tower_small");
+            _shrineSpriteHeld.Add(ShrineTypes.SE_WALL, "realm_tower_small");
+            _shrineSpriteHeld.Add(ShrineTypes.SW_WALL, "realm_tower_small");
         }
 
         _stateManager = ClientSingleton.Instance.UIStateManager;
@@ -369,7 +368,7 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
         string id = "buff_shrine_name_" + b.Category.ToString().ToLower();
 
         label += L10NUtils.Localize(id);
-        if (b.Category == BuffCategories.SHRINE_BUFF5)
+        if (b.Category == BuffCategories.ARMY_SPEED)
         {
             label += " [87d700]" + L10NUtils.Localize(id + "_value") + "[-]\n\n";
         }
@@ -589,7 +588,7 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
             ConquerableTile ct = tile as ConquerableTile;
             if (ct != null)
             {
-                if (ct.Type == ConquerableTypes.WARCAMP &&
+                if (ct.Type == ConquerableTypes.RealmTowerDefence &&
 							ct.UserInfo != null &&
 							!string.IsNullOrEmpty(ct.UserInfo.UserId))
                 {
@@ -626,7 +625,7 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
         bool isTower = false;
         // The extra tower rule applies only in tower mode and only to the main tower. Gate towers
         // in tower mode fall through to the normal shrine logic.
-        if (_towerMode && _conqTile != null && _conqTile.Type == ConquerableTypes.MAIN_TOWER)
+        if (_towerMode && _conqTile != null && _conqTile.Type == ConquerableTypes.RealmTower)
         {
             isTower = true;
             canAttackTower = _worldMapManager.GetTowerClick().CanAttackTower();
@@ -640,7 +639,7 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
             // Our own occupied tile shows the swap layout when a commander is selected and the
             // plain "mine" layout otherwise. The selected commander can swap in even when the
             // shrine blocks attacking.
-            if (_conqTile.State == ConquerableTileState.OCCUPIED)
+            if (_conqTile.State == ConquerableTileState.OCCUPIEDBYME)
             {
                 if (canAttack)
                 {
@@ -750,7 +749,7 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
             _commanderView.ShowNoButton();
             _commanderView.SetCommanderColor(Color.white);
 
-            if (_conqTile.State == ConquerableTileState.OCCUPIED)
+            if (_conqTile.State == ConquerableTileState.OCCUPIEDBYME)
             {
                 // The commander is picked automatically only on the first update after a reset, so
                 // later updates, which arrive once per second, do not override the player's
@@ -853,8 +852,8 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
             // In tower mode _conqTile must not be null, or this throws. The tile's position in the
             // tower's tile list sets the gate sprite rotation: index 0 gives 0 degrees, 1 gives
             // -90, 2 gives 90, and anything else gives 180.
-            _mainTowerSprite.enabled = _conqTile.Type == ConquerableTypes.MAIN_TOWER;
-            _gateHouseSprite.enabled = !(_conqTile.Type == ConquerableTypes.MAIN_TOWER);
+            _mainTowerSprite.enabled = _conqTile.Type == ConquerableTypes.RealmTower;
+            _gateHouseSprite.enabled = !(_conqTile.Type == ConquerableTypes.RealmTower);
 
             int index = _worldMapManager.GetTowerClick().Tiles.IndexOf(_conqTile);
             float rotate = 0;

@@ -65,17 +65,17 @@ public class ShrineWidget : MonoBehaviour, IDigitScrollWidget {
         if(_shrineSpriteHeld == null) {
             _shrineSpriteHeld = new Dictionary<ShrineTypes, string>();
             _shrineSpriteHeld.Add(ShrineTypes.DAMNED,"shrine_abolition_occupied");
-            _shrineSpriteHeld.Add(ShrineTypes.DEATH,"shrine_damned_occupied");
-            _shrineSpriteHeld.Add(ShrineTypes.LIFE,"shrine_life_occupied");
+            _shrineSpriteHeld.Add(ShrineTypes.OPPRESSION,"shrine_damned_occupied");
+            _shrineSpriteHeld.Add(ShrineTypes.FAITH,"shrine_life_occupied");
             _shrineSpriteHeld.Add(ShrineTypes.FIRE,"shrine_fire_occupied");
-            _shrineSpriteHeld.Add(ShrineTypes.WIND,"shrine_wind_occupied");
+            _shrineSpriteHeld.Add(ShrineTypes.HASTE,"shrine_wind_occupied");
             _shrineSpriteHeld.Add(ShrineTypes.PROTECTION,"shrine_protection_occupied");
             _shrineSpriteHeld.Add(ShrineTypes.STRENGTH,"shrine_strength_occupied");
-            _shrineSpriteHeld.Add(ShrineTypes.CENTER,"realm_tower_center");
-            _shrineSpriteHeld.Add(ShrineTypes.U,"realm_tower_small");
-            _shrineSpriteHeld.Add(ShrineTypes.D,"realm_tower_small");
-            _shrineSpriteHeld.Add(ShrineTypes.R,"realm_tower_small");
-            _shrineSpriteHeld.Add(ShrineTypes.L,"realm_tower_small");
+            _shrineSpriteHeld.Add(ShrineTypes.TOWER,"realm_tower_center");
+            _shrineSpriteHeld.Add(ShrineTypes.NW_WALL,"realm_tower_small");
+            _shrineSpriteHeld.Add(ShrineTypes.NE_WALL,"realm_tower_small");
+            _shrineSpriteHeld.Add(ShrineTypes.SW_WALL,"realm_tower_small");
+            _shrineSpriteHeld.Add(ShrineTypes.SE_WALL,"realm_tower_small");
         }
     }
     
@@ -94,8 +94,8 @@ public class ShrineWidget : MonoBehaviour, IDigitScrollWidget {
             _shrineImage.spriteName = _shrineSpriteHeld[shrineInfo.Type];
             _shrineImage.width = (int)_shrineImage.atlas.GetSprite(_shrineSpriteHeld[shrineInfo.Type]).inner.width;
             _shrineImage.height = (int)_shrineImage.atlas.GetSprite(_shrineSpriteHeld[shrineInfo.Type]).inner.height;
-            _shrineImage.transform.parent.localPosition = shrineInfo.Type == ShrineTypes.CENTER ? new Vector3(100, -78, 0) :  new Vector3(100, 0, 0);
-            _shrineImage.transform.parent.localScale = shrineInfo.Type == ShrineTypes.CENTER ? Vector3.one * 0.5f :  Vector3.one * 0.6f;
+            _shrineImage.transform.parent.localPosition = shrineInfo.Type == ShrineTypes.TOWER ? new Vector3(100, -78, 0) :  new Vector3(100, 0, 0);
+            _shrineImage.transform.parent.localScale = shrineInfo.Type == ShrineTypes.TOWER ? Vector3.one * 0.5f :  Vector3.one * 0.6f;
 
             List<Buff> buffArray = shrineBuffCall(shrineInfo);
             string effectsLabel = string.Empty;
@@ -143,7 +143,7 @@ public class ShrineWidget : MonoBehaviour, IDigitScrollWidget {
     private void SetBuffText(BuffCategories category, double totalValue, ref string label) {
         string buffKey = "buff_shrine_name_" + category.ToString().ToLower();
         label += buffKey.Localize();
-        if(category == BuffCategories.COMMAND_OLD_SPEED) {
+        if(category == BuffCategories.ARMY_SPEED) {
             label += " [87d700]" + string.Format("{0}_value", buffKey).Localize() + "[-]\n\n";		
         } else {
             label += ": [87d700]" + (totalValue > 0 ? "+" : string.Empty) + Math.Round(totalValue * 100, 2) + "%[-]\n\n";

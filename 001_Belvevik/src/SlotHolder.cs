@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Belvevik.Shared.Utility;
-using Belvevik.Kotr.View.Settlement.UI.API;
 using UnityEngine;
 
 /// <summary>

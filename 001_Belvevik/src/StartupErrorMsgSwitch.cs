@@ -73,7 +73,7 @@ public class StartupErrorMsgSwitch : MonoBehaviour
 
 	public void Reload()
 	{
-        Logger.LogUi(LogLevel.LL_DEBUG, "Reload");
+        Logger.LogUi(LogLevel.DEBUG, "Reload");
 
 		ClientSingleton.Instance.TransitionManager.ReloadCurrentScene();
 	}

@@ -1,12 +1,12 @@
 using UnityEngine;
 
+using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 
 using Belvevik.Kotr.Services;
 
 using Belvevik.Kotr.Model;
 
-using LuaInterface;
 
 /// <summary>
 /// Shows attack, armour, speed, carry and size either as base plus bonus (troops) or as totals

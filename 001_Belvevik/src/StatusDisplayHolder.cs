@@ -11,7 +11,6 @@ using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.KingdomInfo;
 using Belvevik.Kotr.Model.ShrineTiles;
-using Belvevik.Kotr.View.Screens;
 using Belvevik.Kotr.Model.Platform;
 using Belvevik.Kotr.View.Shared.Mediators;
 using Belvevik.Lumberjack;
@@ -23,7 +22,7 @@ public class StatusDisplayHolder : MediatedUi, IUIManaged {
 	private const double LEADERBOARDS_REFRESH_INTERVAL = 60.0;
 
 	[SerializeField]
-	private BelvevikWidgetContainer _containerRow;
+	private DigitWidgetContainer _containerRow;
 
 	[SerializeField]
 	private GameObject _shieldedButton;
@@ -122,7 +121,7 @@ public class StatusDisplayHolder : MediatedUi, IUIManaged {
 	/// </summary>
 	private bool _tournamentRequestInProgress;
 
-	private List<BelvevikWidgetContainer.GameObjectBoolCombo> _activeList = new List<BelvevikWidgetContainer.GameObjectBoolCombo>();
+	private List<DigitWidgetContainer.GameObjectBoolCombo> _activeList = new List<DigitWidgetContainer.GameObjectBoolCombo>();
 
 	protected override void Awoken() {
 		_stateManager = ClientSingleton.Instance.UIStateManager;
@@ -198,7 +197,7 @@ public class StatusDisplayHolder : MediatedUi, IUIManaged {
 		// for Update to see a change.
 		_containerRow.AddWidgetsInOrder(buttons, true);
 		// check if the king button needs to be on
-		_activeList.Add(new BelvevikWidgetContainer.GameObjectBoolCombo(_realmKingButton, _showKing));
+		_activeList.Add(new DigitWidgetContainer.GameObjectBoolCombo(_realmKingButton, _showKing));
 		_containerRow.SetWidgetsActive(_activeList, false);
 
 		_realmKingListener.onClick -= OnRealmKingClick;
@@ -396,13 +395,13 @@ public class StatusDisplayHolder : MediatedUi, IUIManaged {
 			// The shield takes precedence over incoming attacks in the same slot group.
 			bool showIncoming = _showingIncoming && !_showingShielded;
 			_activeList.Clear();
-			_activeList.Add(new BelvevikWidgetContainer.GameObjectBoolCombo(_shieldedButton, _showingShielded));
-			_activeList.Add(new BelvevikWidgetContainer.GameObjectBoolCombo(_incomingButton, showIncoming));
+			_activeList.Add(new DigitWidgetContainer.GameObjectBoolCombo(_shieldedButton, _showingShielded));
+			_activeList.Add(new DigitWidgetContainer.GameObjectBoolCombo(_incomingButton, showIncoming));
 			// Padding is shown whenever either button of its group is visible.
-			_activeList.Add(new BelvevikWidgetContainer.GameObjectBoolCombo(_shieldIncomingPadding, _showingShielded || showIncoming));
-			_activeList.Add(new BelvevikWidgetContainer.GameObjectBoolCombo(_tournamentsButton, _showingTournament));
-			_activeList.Add(new BelvevikWidgetContainer.GameObjectBoolCombo(_tournamentsPadding, _showingTournament));
-			_activeList.Add(new BelvevikWidgetContainer.GameObjectBoolCombo(_realmKingButton, _showKing));
+			_activeList.Add(new DigitWidgetContainer.GameObjectBoolCombo(_shieldIncomingPadding, _showingShielded || showIncoming));
+			_activeList.Add(new DigitWidgetContainer.GameObjectBoolCombo(_tournamentsButton, _showingTournament));
+			_activeList.Add(new DigitWidgetContainer.GameObjectBoolCombo(_tournamentsPadding, _showingTournament));
+			_activeList.Add(new DigitWidgetContainer.GameObjectBoolCombo(_realmKingButton, _showKing));
 
 			_containerRow.SetWidgetsActive(_activeList, false);
 

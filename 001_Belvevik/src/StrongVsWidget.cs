@@ -62,9 +62,9 @@ public class StrongVsWidget : MediatedUi
 		{
 			for (int i = 0; i < STAT_COUNT; i++)
 			{
-				int totalBars = Utilities.LinearMap(stats.stats[i] + stats.deltas[i], 0, MAX_STAT, 0, BAR_MAX_SIZE / STEP_PIXELS);
-				int statBars = Utilities.LinearMap(stats.stats[i], 0, MAX_STAT, 0, BAR_MAX_SIZE / STEP_PIXELS);
-				int deltaBars = Utilities.LinearMap( Mathf.Abs(stats.deltas[i]), 0, MAX_STAT, 0, BAR_MAX_SIZE / STEP_PIXELS);
+				int totalBars = (int)Utilities.LinearMap(stats.stats[i] + stats.deltas[i], 0, MAX_STAT, 0, BAR_MAX_SIZE / STEP_PIXELS);
+				int statBars = (int)Utilities.LinearMap(stats.stats[i], 0, MAX_STAT, 0, BAR_MAX_SIZE / STEP_PIXELS);
+				int deltaBars = (int)Utilities.LinearMap( Mathf.Abs(stats.deltas[i]), 0, MAX_STAT, 0, BAR_MAX_SIZE / STEP_PIXELS);
 
 				// Rounding can make delta steps disagree with total minus stat, so the delta is
 				// recomputed from the mapped totals.

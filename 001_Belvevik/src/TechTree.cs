@@ -368,7 +368,7 @@ public class TechTree : MediatedUi, IUIManaged
 	public void OnClickBuildingButton(GameObject obj)
 	{
 		ControllerData data = new ControllerData();
-		data.TypeOfUI = UITypes.Window;
+		data.TypeOfUI = UITypes.PANEL;
 		data.Animated = true;
 		GameObject ui = _stateManager.InstantiateUI("PopupWindow", data,
 		                                           "BuildingScreen",  obj.transform.parent.name, _districtID, null);

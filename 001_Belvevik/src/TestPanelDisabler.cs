@@ -3,7 +3,6 @@ using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Services.ClientConfig;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Api.Event;
 
 /// <summary>
 /// Shows this object only when the game config enables dev tools.

@@ -18,7 +18,7 @@ public class ToggleShowable: MonoBehaviour
 			
 			if(!target)
 			{
-				Belvevik.Lumberjack.Logger.LogUi(LogLevel.Error, "ToggleShowable: cannot load prefab resource " + PrefabResourceName);
+				Belvevik.Lumberjack.Logger.LogUi(LogLevel.ERROR, "ToggleShowable: cannot load prefab resource " + PrefabResourceName);
 				return;
 			}
 			

@@ -1,12 +1,9 @@
 using UnityEngine;
 using Belvevik.Kotr.Model.Platform;
-using Belvevik.Kotr.Utils;
 using Belvevik.Kotr.Api;
-using ui_state_manager;
 using Belvevik.Lumberjack;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Shared.GripeClient;
 
 /// <summary>
 /// Shows one tournament bracket's header: running-mode label, time left, level band, badge and the
@@ -77,7 +74,7 @@ public class TournamentInfoWidget : MonoBehaviour {
         // "leaderboards_screen_tournament_mode_running".
         _leftLabel.text = L10NUtils.Localize(string.Format(TIME_FMT_KEY, _mode.ToString().ToLower()));
         // A tournament that is not running hides its countdown but the label above still shows.
-        _timeRemaining.gameObject.SetActive(_mode != TournamentRunningMode.NOT_RUNNING);
+        _timeRemaining.gameObject.SetActive(_mode != TournamentRunningMode.FINISHED);
         UpdateTimeRemaining();
 
         SetLevelBandingLabel(tournament.Segments.Segments[segmentIndex]);
@@ -93,7 +90,7 @@ public class TournamentInfoWidget : MonoBehaviour {
     /// value.
     /// </summary>
     private void SetLevelBandingLabel(TournamentSegment segment) { 
-        if (segment.Type == TournamentSegmentType.LEVEL) {
+        if (segment.Type == TournamentSegmentType.BANDING) {
             if (segment.StartValue.HasValue &&
                 segment.EndValue.HasValue == false) {
                 _levelBandingInfo.text = string.Format(L10NUtils.Localize(BANDING_UPPER_LOC_KEY), L10NUtils.LocalizeNumber(segment.StartValue.Value));
@@ -105,7 +102,7 @@ public class TournamentInfoWidget : MonoBehaviour {
                     L10NUtils.LocalizeNumber(segment.StartValue.Value), L10NUtils.LocalizeNumber(segment.EndValue.Value));
             }
         }
-        else if (segment.Type == TournamentSegmentType.NONE) {
+        else if (segment.Type == TournamentSegmentType.GLOBAL) {
             _levelBandingInfo.text = L10NUtils.Localize(NO_BANDING_LOC_KEY);
         }
         else {
@@ -136,7 +133,7 @@ public class TournamentInfoWidget : MonoBehaviour {
                 // Fires on every frame while time is at or below zero and the tournament still
                 // counts as running, so the handler is called repeatedly until the model's mode
                 // changes.
-                if (mode != TournamentRunningMode.NOT_RUNNING
+                if (mode != TournamentRunningMode.FINISHED
                     && _tournament.TimeInfo.TimeRemaining <= 0) {
                     onNoTimeRemaining(gameObject);
                 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Belvevik.Kotr.Api;
-using ui_state_manager;
 using Belvevik.Kotr.Model.Platform;
 
 /// <summary>

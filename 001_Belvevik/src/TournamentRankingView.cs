@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Belvevik.Kotr.Api;
-using ui_state_manager;
 using Belvevik.Kotr.Model.Platform;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
@@ -334,7 +333,7 @@ public class TournamentRankingView : RankingView {
                     CancelInvoke("OnNetworkTimeout");
                 }
             } catch (Exception e) {
-                Logger.LogUi(LogLevel.WARNING, string.Format("Exception occurred from CancelInvoke (msg: {0})", e.Message));
+                Logger.LogUi(LogLevel.WARN, string.Format("Exception occurred from CancelInvoke (msg: {0})", e.Message));
             }
         }
     }
@@ -353,12 +352,12 @@ public class TournamentRankingView : RankingView {
         UIFont labelFont = _dynamicTabWidget.TabFont;
         Vector2 dimensions = Vector2.zero;
         do {
-            if (segment.Type == TournamentSegmentType.NONE) {
+            if (segment.Type == TournamentSegmentType.GLOBAL) {
                 tabTitle = string.Format("{0} ({1})", copy, L10NUtils.Localize(GLOBAL_LOC_KEY));
             } else if (segment.Type == TournamentSegmentType.SINGLE) {
                 tabTitle = string.Format("{0} {1}", copy,
                         string.Format(L10NUtils.Localize(SINGLE_LOC_KEY), segment.StartValue.Value));
-            } else if (segment.Type == TournamentSegmentType.LEVEL) {
+            } else if (segment.Type == TournamentSegmentType.BANDING) {
                 if (segment.EndValue.HasValue == false) {
                     tabTitle = string.Format("{0} ({1}+)", copy, L10NUtils.LocalizeNumber(segment.StartValue.Value));
                 }

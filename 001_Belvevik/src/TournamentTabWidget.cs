@@ -1,5 +1,4 @@
 using UnityEngine;
-using ui_state_manager;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Api;
 
@@ -54,7 +53,7 @@ public class TournamentTabWidget : MonoBehaviour {
 
     public void UpdateState(TournamentTabData data) {
         switch (data.runningMode) {
-            case TournamentRunningMode.RUNNING_TO_BE_RESET:
+            case TournamentRunningMode.ANNOUNCING:
                 _greySprite.gameObject.SetActive(true);
                 _darkSprite.gameObject.SetActive(false);
                 _offSprite.gameObject.SetActive(false);
@@ -63,7 +62,7 @@ public class TournamentTabWidget : MonoBehaviour {
                 _tabWidget.RadioButton.offSprite = _greySprite;
                 _tabWidget.RadioButton.label.color = Utilities.KOTR_Yellow_Color;
                 break;
-            case TournamentRunningMode.NOT_RUNNING:
+            case TournamentRunningMode.FINISHED:
                 _greySprite.gameObject.SetActive(true);
                 _darkSprite.gameObject.SetActive(false);
                 _offSprite.gameObject.SetActive(false);

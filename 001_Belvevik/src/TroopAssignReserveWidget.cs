@@ -3,8 +3,6 @@ using UnityEngine;
 using Belvevik.Kotr.Services;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.ServerAPI.Client;
-using Belvevik.Shared.RESTClient;
 using Belvevik.Shared.UI;
 using Belvevik.StateManager.API;
 

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using Belvevik.Kotr.ServerAPI.Client;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Model;
 
-using Belvevik.Shared.RESTClient;
 
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;

@@ -1,12 +1,8 @@
 using System.Collections.Generic;
 using Belvevik.Kotr.Api;
-using Belvevik.Kotr.Api.Army;
-using Belvevik.Kotr.Api.CommandersService;
-using Belvevik.Kotr.Api.MilitaryService;
 using Belvevik.Kotr.Context.Events;
 using Belvevik.Kotr.Model;
 using Belvevik.RoboPuppy;
-using Belvevik.Kotr.Model.Armies;
 using Belvevik.Kotr.View.Mediators;
 
 public class TroopAssignmentPanelMediator : BaseMediator
@@ -79,7 +75,7 @@ public class TroopAssignmentPanelMediator : BaseMediator
 		//Calculate unit numbers:
 		Dictionary<int, int> unitNumberMapping = new Dictionary<int, int>();
 
-		List<CommanderData> allCommanders = CommanderService.GetAllCommanders(CommanderSpec.Platform.Stats);
+		List<CommanderData> allCommanders = CommanderService.GetAllCommanders(CommanderSpec.Platform.ALL);
 		foreach (CommanderData commander in allCommanders)
 		{
 			// Locked commanders are skipped, so their troops are left out of the totals.

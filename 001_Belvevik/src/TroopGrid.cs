@@ -133,17 +133,17 @@ public class TroopGrid : MonoBehaviour
     {
         switch (state)
         {
-            case CommanderState.MovingCastleUnderSputnik:
-            case CommanderState.OutsideCastleWalls:
-            case CommanderState.PerformingGroupAction:
-            case CommanderState.PerformingIndividualAction:
-            case CommanderState.Returning:
+            case CommanderState.TRAVELLING:
+            case CommanderState.GATHERING:
+            case CommanderState.HOLDING:
+            case CommanderState.ATTACKING:
+            case CommanderState.RETURNING:
                 this._descriptionLabel.text = L10NUtils.Localize(OUTSIDE_LOC_KEY);
                 this._descriptionLabel.color = Color.red;
                 this.SetGridInteractable(false);
 	            break;
-            case CommanderState.Healing:
-            case CommanderState.Retreating:
+            case CommanderState.HEALING:
+            case CommanderState.INJURED:
                 this._descriptionLabel.text = L10NUtils.Localize(INJURED_LOC_KEY);
                 this._descriptionLabel.color = Color.red;
                 this.SetGridInteractable(false);

@@ -125,7 +125,7 @@ public class TroopGridButton : MediatedUi
 
                 UnitSpec.UnitType troopType = MilitaryService.GetUnitSpec(slot.UnitId).EnumType;
                 // Cavalry and scouts share the spear icon.
-                troopType = (troopType == UnitSpec.UnitType.Cavalry || troopType == UnitSpec.UnitType.Scout) ? UnitSpec.UnitType.Spear : troopType;
+                troopType = (troopType == UnitSpec.UnitType.CAVALRY) ? UnitSpec.UnitType.INFANTRY : troopType;
                 _typeIcon.gameObject.SetActive(true);
                 _typeIcon.ChangeSprite(string.Format(UNIT_TYPE_ICON_PREFIX, troopType.ToString().ToLower()));
 
@@ -138,7 +138,7 @@ public class TroopGridButton : MediatedUi
                 }
                 else
                 {
-                    _typeIcon.spriteName = string.Format(UNIT_TYPE_ICON_PREFIX, UnitSpec.UnitType.Spear.ToString().ToLower());
+                    _typeIcon.spriteName = string.Format(UNIT_TYPE_ICON_PREFIX, UnitSpec.UnitType.INFANTRY.ToString().ToLower());
                     if (_typeIcon.atlas.GetSprite(_typeIcon.spriteName) != null)
                     {
                         _typeIcon.width = Mathf.CeilToInt(_typeIcon.atlas.GetSprite(_typeIcon.spriteName).outer.width);
@@ -152,13 +152,13 @@ public class TroopGridButton : MediatedUi
                 if (slot.Equipment.Count > 0)
                 {
                     // Set the top right sprite (equipment) icon levels
-                    bool hasEquipment = MilitaryService.GetEquipmentForTroop(slot.UnitId, EquipmentType.Weapon).Count > 0;
+                    bool hasEquipment = MilitaryService.GetEquipmentForTroop(slot.UnitId, EquipmentType.WEAPON).Count > 0;
                     _weaponLevel.gameObject.SetActive(hasEquipment);
-                    hasEquipment = MilitaryService.GetEquipmentForTroop(slot.UnitId, EquipmentType.Armor).Count > 0;
+                    hasEquipment = MilitaryService.GetEquipmentForTroop(slot.UnitId, EquipmentType.ARMOUR).Count > 0;
                     _armourLevel.gameObject.SetActive(hasEquipment);
-                    hasEquipment = MilitaryService.GetEquipmentForTroop(slot.UnitId, EquipmentType.Shield).Count > 0;
+                    hasEquipment = MilitaryService.GetEquipmentForTroop(slot.UnitId, EquipmentType.SHIELD).Count > 0;
                     _shieldLevel.gameObject.SetActive(hasEquipment);
-                    hasEquipment = MilitaryService.GetEquipmentForTroop(slot.UnitId, EquipmentType.Bag).Count > 0;
+                    hasEquipment = MilitaryService.GetEquipmentForTroop(slot.UnitId, EquipmentType.BAG).Count > 0;
                     _bagLevel.gameObject.SetActive(hasEquipment);
 
                     for (int i = 0; i < slot.Equipment.Count; i++)
@@ -166,18 +166,18 @@ public class TroopGridButton : MediatedUi
                         Equipment equipment = MilitaryService.GetEquipmentFromId(slot.Equipment[i]);
                         switch (equipment.Type)
                         {
-                            case EquipmentType.Weapon:
+                            case EquipmentType.WEAPON:
                                 // Levels are padded to two digits, so level 3 selects
                                 // "icon_12px_number-03".
                                 _weaponLevel.ChangeSprite(string.Format("icon_12px_number-{0}", MilitaryService.GetEquipmentLevelFromId(equipment.Id).ToString("00")));
                                 break;
-                            case EquipmentType.Armor:
+                            case EquipmentType.ARMOUR:
                                 _armourLevel.ChangeSprite(string.Format("icon_12px_number-{0}", MilitaryService.GetEquipmentLevelFromId(equipment.Id).ToString("00")));
                                 break;
-                            case EquipmentType.Shield:
+                            case EquipmentType.SHIELD:
                                 _shieldLevel.ChangeSprite(string.Format("icon_12px_number-{0}", MilitaryService.GetEquipmentLevelFromId(equipment.Id).ToString("00")));
                                 break;
-                            case EquipmentType.Bag:
+                            case EquipmentType.BAG:
                                 _bagLevel.ChangeSprite(string.Format("icon_12px_number-{0}", MilitaryService.GetEquipmentLevelFromId(equipment.Id).ToString("00")));
                                 break;
                         }

@@ -63,7 +63,7 @@ public class TroopInfoColumn : MonoBehaviour
     private void OnInfoClick(GameObject go)
     {
         ControllerData controllerData = new ControllerData();
-        controllerData.TypeOfUI = UITypes.Popup;
+        controllerData.TypeOfUI = UITypes.POPUP;
         controllerData.Animated = true;
         GameObject popup = this._stateManager.InstantiateUI("PopupWindow", controllerData, "TroopInfoPopup", this._spec, true);
         this._stateManager.ShowUI(popup);

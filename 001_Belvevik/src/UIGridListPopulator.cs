@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Belvevik.Kotr.Services;
 using Belvevik.Lumberjack;
-using Belvevik.Shared.Model.ActorComponent.LoadoutComponent.InventoryComponent.Item;
-using Belvevik.Shared.Model.KotR;
 using UnityEngine;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Vectrosity;
-using Belvevik.Kotr.Client;
 using Belvevik.Kotr.Model;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Model.WorldMap;
@@ -524,7 +523,7 @@ public class UIPath
 		
 		if (seg_v.magnitude <= 0)
 		{
-			Belvevik.Lumberjack.Logger.LogUi(LogLevel.Debug, "ClosestPointOnSegment Invalid segment length");
+			Belvevik.Lumberjack.Logger.LogUi(LogLevel.DEBUG, "ClosestPointOnSegment Invalid segment length");
 		}
 
 		Vector2 seg_v_unit = seg_v / seg_v.magnitude;
@@ -560,7 +559,7 @@ public class UIPath
 		}
 		if (dist_v.magnitude <= 0)
 		{
-			Belvevik.Lumberjack.Logger.LogUi(LogLevel.Warn, "Circle's center is exactly on segment");
+			Belvevik.Lumberjack.Logger.LogUi(LogLevel.WARN, "Circle's center is exactly on segment");
 		}
 		
 		return true;

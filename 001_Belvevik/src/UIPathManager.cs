@@ -4,11 +4,8 @@ using System.Collections.Generic;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Api;
-using Belvevik.Kotr.Services.Models;
-using Belvevik.Shared.Tech;
 using Belvevik.Shared.Utility;
 using UnityEngine;
-using Belvevik.Shared.Model;
 
 #endregion
 
@@ -600,7 +597,7 @@ public class UIPathManager
                             , showExtraInfo ? ArmyMarkerMainPanel.ExtraInfoType.UNIT_WIDGET : ArmyMarkerMainPanel.ExtraInfoType.NONE);
 
         args.mainWidget = widget.GetComponent<ArmyMarkerMainPanel>();
-        args.bg = showExtraInfo ? MapBackgroundPanel.BackgroundType.PANEL_WIDE : MapBackgroundPanel.BackgroundType.PANEL_NARROW;
+        args.bg = showExtraInfo ? MapBackgroundPanel.BackgroundType.NORMAL_WITH_ARROW : MapBackgroundPanel.BackgroundType.NORMAL;
 
         // The path id is set before the panel is created. If creation fails, _markerPanel stays
         // null, so IsShowingInfo still reports false.

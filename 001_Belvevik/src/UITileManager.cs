@@ -13,7 +13,6 @@ using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.View.WorldMap;
 using Belvevik.Lumberjack;
 using Belvevik.Shared.Utility;
-using Belvevik.Shared.WorldMap;
 
 public class UITileManager
 {
@@ -348,14 +347,14 @@ public class UITileManager
 	{
 		// A tile that is not COMPLETE is treated as live: it is drawn with owner data and its
 		// kingdom info is requested.
-		bool isSchrodingersTile = resourceTile.State != ResourceTileState.COMPLETE;
+		bool isSchrodingersTile = resourceTile.State != ResourceTileState.UNOCCUPIED;
 		
 		if (chunk.GetTile(resourceTile.Point) == null)
 		{
 			DigitCRTTile crt = new DigitCRTTile(resourceTile.Type, resourceTile.Level, resourceTile.UserInfo, isSchrodingersTile, resourceTile.Point, _DynamicTileRenderer.FontMat, _DynamicTileRenderer.MapAtlas, _DynamicTileRenderer.SigilAtlas);
 			
 			// request info only if this is a live kingdom and not our own
-			if (resourceTile.State != ResourceTileState.COMPLETE) {
+			if (resourceTile.State != ResourceTileState.UNOCCUPIED) {
 				// use local data for our own kingdoms, send a request for info for other kingdoms
 				if (_userId == crt.UserID) {
 					crt.KingdomInfoRecievedCallback(crt.UserID, _playerKingdomInfo);
@@ -373,7 +372,7 @@ public class UITileManager
 
 	void CreateShrineTile(ConquerableTile conquerableTile, UITileChunk chunk)
 	{
-		bool isSchrodingersTile = conquerableTile.State != ConquerableTileState.COMPLETE;
+		bool isSchrodingersTile = conquerableTile.State != ConquerableTileState.UNOCCUPIED;
 		
 		if (chunk.GetTile(conquerableTile.Point) == null) {
 
@@ -384,7 +383,7 @@ public class UITileManager
 
 				DigitShrineTile sTile = new DigitShrineTile(info.Type, conquerableTile.UserInfo, isSchrodingersTile, conquerableTile.Point, _DynamicTileRenderer.FontMat, _DynamicTileRenderer.MapAtlas, _DynamicTileRenderer.SigilAtlas);
 
-				if (conquerableTile.State != ConquerableTileState.COMPLETE) {
+				if (conquerableTile.State != ConquerableTileState.UNOCCUPIED) {
 					// use local data for our own kingdoms, send a request for info for other kingdoms
 					if (_userId == sTile.UserID) {
 						sTile.KingdomInfoRecievedCallback(sTile.UserID, _playerKingdomInfo);
@@ -470,7 +469,7 @@ public class UITileManager
 					addResourceTiles.Add(noChangeTile);
 				} else {
 					DigitCRTTile crtTile = tmpTile as DigitCRTTile;
-					bool updated = crtTile.UpdateContents(noChangeTile.UserInfo, noChangeTile.State != ResourceTileState.COMPLETE);
+					bool updated = crtTile.UpdateContents(noChangeTile.UserInfo, noChangeTile.State != ResourceTileState.UNOCCUPIED);
 					if ( updated && _userId == crtTile.UserID ){
 						crtTile.KingdomInfoRecievedCallback( crtTile.UserID, _playerKingdomInfo);
 					}
@@ -527,7 +526,7 @@ public class UITileManager
 				}
 				else
 				{
-					bool updated = sTile.UpdateContents(noChangeTile.UserInfo, noChangeTile.State != ConquerableTileState.COMPLETE);
+					bool updated = sTile.UpdateContents(noChangeTile.UserInfo, noChangeTile.State != ConquerableTileState.UNOCCUPIED);
 					if (updated && _userId == sTile.UserID)
 					{
 						sTile.KingdomInfoRecievedCallback(sTile.UserID, _playerKingdomInfo);
@@ -562,7 +561,7 @@ public class UITileManager
 					conquerableTiles.Remove(addTile);
 					continue;
 				}
-				if (addTile.Type == ConquerableTypes.SHRINE)
+				if (addTile.Type == ConquerableTypes.Shrine)
 				{
 					CreateShrineTile(addTile, chunk);
 				}
@@ -815,7 +814,7 @@ public class UITileManager
 						if ( tile != null && tile is Belvevik.Kotr.Model.ShrineTiles.ConquerableTile  ){
 							Belvevik.Kotr.Model.ShrineTiles.ConquerableTile cTile = tile as Belvevik.Kotr.Model.ShrineTiles.ConquerableTile;
 							
-							if (cTile.Type == ConquerableTypes.WALL)
+							if (cTile.Type == ConquerableTypes.RealmTowerDefence)
 							{
 								_worldMapManager.GetTowerClick().AddWallTile(tile); 
 								if ( !String.IsNullOrEmpty(cTile.UserInfo.UserId) ){
@@ -827,7 +826,7 @@ public class UITileManager
 									_worldMapManager.GetTowerClick().AddKingdomInfo(cTile, null);
 								}
 							}
-							else if (cTile.Type == ConquerableTypes.TOWER)
+							else if (cTile.Type == ConquerableTypes.RealmTower)
 							{
 								DigitBaseTile gTile = chunk.GetTile(tile.Point);
 								if ( gTile == null ) continue;
@@ -1157,9 +1156,9 @@ public class UITileManager
 						
 						if ( tile is ConquerableTile ){ // shrine, wall or tower
 							ConquerableTile cTile = tile as ConquerableTile;
-							if ( cTile.Type == ConquerableTypes.SHRINE && !string.IsNullOrEmpty(cTile.CID)) {
+							if ( cTile.Type == ConquerableTypes.Shrine && !string.IsNullOrEmpty(cTile.CID)) {
 								CreateShrineTile(tile as ConquerableTile, chunk);
-							} else if ( cTile.Type == ConquerableTypes.WALL ){
+							} else if ( cTile.Type == ConquerableTypes.RealmTowerDefence ){
 								_worldMapManager.GetTowerClick().AddWallTile( tile ); // for data, not updating visiually
 								if ( !String.IsNullOrEmpty(cTile.UserInfo.UserId) ){
 									_worldMapManager.RequestKingdomInfo(cTile.UserInfo.UserId, (userId, info) => {
@@ -1169,7 +1168,7 @@ public class UITileManager
 									_worldMapManager.GetTowerClick().AddKingdomInfo(cTile, null); // clears towerclick cache
 								}
 							}
-							else if ( cTile.Type == ConquerableTypes.TOWER ){
+							else if ( cTile.Type == ConquerableTypes.RealmTower ){
 								_worldMapManager.SetTowerClickColliders(tile.Point); // don't add kingdom info, towers pass their cTileInfo as a param
 								_worldMapManager.GetTowerClick().SetTowerTile(cTile); // same: not needed for the visual render
 

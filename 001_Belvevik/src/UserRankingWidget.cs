@@ -1,6 +1,4 @@
 using UnityEngine;
-using Belvevik.Kotr.Utils;
-using Belvevik.Shared.GripeClient;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Lumberjack;

@@ -3,8 +3,6 @@ using System;
 using Vectrosity;
 using Belvevik.Shared.UI;
 using Belvevik.StateManager.API;
-using Belvevik.Kotr.Messaging;
-using Belvevik.Kotr.Settings;
 using Belvevik.Kotr.View.WorldMap.Mediators;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;

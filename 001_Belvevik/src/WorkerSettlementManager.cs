@@ -1,7 +1,6 @@
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.View.Settlement.Events;
 using Belvevik.Kotr.View.Settlement.Mediators;
-using Belvevik.Shared.Events;
 using Belvevik.Shared.UI;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;

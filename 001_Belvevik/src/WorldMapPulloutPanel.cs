@@ -1,12 +1,8 @@
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Model.Messages.Requests;
 using Belvevik.Kotr.Services;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.StateManager.API;
-using Belvevik.Kotr.Net;
-using Belvevik.Kotr.Net.Strategy;
-using Belvevik.Kotr.Model.Context;
 using UnityEngine;
 using System;
 using Belvevik.Kotr.Model.WorldMap;

@@ -42,34 +42,34 @@ public class WorldMapVars : MonoBehaviour
 	/// change.
 	/// </summary>
 	void Start() {
-		ShrineSigilOffset = BelvevikTowerTile.SigilOffset;
-		ShrineSigilOffsetR = BelvevikTowerTile.SigilOffsetR;
-		ShrineSigilOffsetB = BelvevikTowerTile.SigilOffsetB;
-		SigilGlow = BelvevikKingdomTile.SigilGlow;
-		ShrineShadowOffset = BelvevikShrineTile.ShrineShadowOffset;
-		MainTowerShadowOffset = BelvevikTowerTile.MainTowerShadowOffset;
-		TowerPositions = BelvevikTowerTile.TowerPositions;
-		SmallTowerShadowOffset = BelvevikTowerTile.SmallTowerShadowOffset;
-		MainTowerPosition = BelvevikTowerTile.MainTowerPosition;
-		FireParticleOffset = BelvevikTowerTile.FireParticleOffset;
-		FlareOffset = BelvevikTowerTile.FlareOffset;
-		MainTowerOffset = BelvevikTowerTile.MainTowerOffset;
-		MainFireAOffset = BelvevikTowerTile.MainFireAOffset;
-		MainFireBOffset = BelvevikTowerTile.MainFireBOffset;
-		MainFireCOffset = BelvevikTowerTile.MainFireCOffset;
-		MainFireSettings = BelvevikTowerTile.MainFireSettings;
-		AllianceColor = BelvevikTowerTile.AllianceColor;;
-		OwnColor = BelvevikTowerTile.OwnColor;
-		OtherAllianceColor = BelvevikTowerTile.OtherAllianceColor;
-		Door2Offset = BelvevikTowerTile.Door2Offset;
-		Door3Offset = BelvevikTowerTile.Door3Offset;
-		Chain0Offset = BelvevikTowerTile.Chain0Offset;
-		Chain1Offset = BelvevikTowerTile.Chain1Offset;
-		Chain2Offset = BelvevikTowerTile.Chain2Offset;
-		Chain3Offset = BelvevikTowerTile.Chain3Offset;
-		ChainHoles0Offset = BelvevikTowerTile.ChainHoles0Offset;
-		ChainHoles1Offset = BelvevikTowerTile.ChainHoles1Offset;
-		GateOffset = BelvevikTowerTile.GateOffset;
+		ShrineSigilOffset = DigitTowerTile.SigilOffset;
+		ShrineSigilOffsetR = DigitTowerTile.SigilOffsetR;
+		ShrineSigilOffsetB = DigitTowerTile.SigilOffsetB;
+		SigilGlow = DigitKingdomTile.SigilGlow;
+		ShrineShadowOffset = DigitShrineTile.ShrineShadowOffset;
+		MainTowerShadowOffset = DigitTowerTile.MainTowerShadowOffset;
+		TowerPositions = DigitTowerTile.TowerPositions;
+		SmallTowerShadowOffset = DigitTowerTile.SmallTowerShadowOffset;
+		MainTowerPosition = DigitTowerTile.MainTowerPosition;
+		FireParticleOffset = DigitTowerTile.FireParticleOffset;
+		FlareOffset = DigitTowerTile.FlareOffset;
+		MainTowerOffset = DigitTowerTile.MainTowerOffset;
+		MainFireAOffset = DigitTowerTile.MainFireAOffset;
+		MainFireBOffset = DigitTowerTile.MainFireBOffset;
+		MainFireCOffset = DigitTowerTile.MainFireCOffset;
+		MainFireSettings = DigitTowerTile.MainFireSettings;
+		AllianceColor = DigitTowerTile.AllianceColor;;
+		OwnColor = DigitTowerTile.OwnColor;
+		OtherAllianceColor = DigitTowerTile.OtherAllianceColor;
+		Door2Offset = DigitTowerTile.Door2Offset;
+		Door3Offset = DigitTowerTile.Door3Offset;
+		Chain0Offset = DigitTowerTile.Chain0Offset;
+		Chain1Offset = DigitTowerTile.Chain1Offset;
+		Chain2Offset = DigitTowerTile.Chain2Offset;
+		Chain3Offset = DigitTowerTile.Chain3Offset;
+		ChainHoles0Offset = DigitTowerTile.ChainHoles0Offset;
+		ChainHoles1Offset = DigitTowerTile.ChainHoles1Offset;
+		GateOffset = DigitTowerTile.GateOffset;
 	}
 
 	/// <summary>
@@ -77,34 +77,34 @@ public class WorldMapVars : MonoBehaviour
 	/// this is active.
 	/// </summary>
 	void Update() {
-		BelvevikTowerTile.SigilOffset = ShrineSigilOffset;
-		BelvevikTowerTile.SigilOffsetR = ShrineSigilOffsetR;
-		BelvevikTowerTile.SigilOffsetB = ShrineSigilOffsetB;
-		BelvevikKingdomTile.SigilGlow = SigilGlow;
-		BelvevikShrineTile.ShrineShadowOffset = ShrineShadowOffset;
-		BelvevikTowerTile.MainTowerShadowOffset = MainTowerShadowOffset;
-		BelvevikTowerTile.TowerPositions = TowerPositions;
-		BelvevikTowerTile.SmallTowerShadowOffset = SmallTowerShadowOffset;
-		BelvevikTowerTile.MainTowerPosition = MainTowerPosition;
-		BelvevikTowerTile.FireParticleOffset = FireParticleOffset;
-		BelvevikTowerTile.FlareOffset = FlareOffset;
-		BelvevikTowerTile.MainTowerOffset = MainTowerOffset;
-		BelvevikTowerTile.MainFireAOffset = MainFireAOffset;
-		BelvevikTowerTile.MainFireBOffset = MainFireBOffset;
-		BelvevikTowerTile.MainFireCOffset = MainFireCOffset;
-		BelvevikTowerTile.MainFireSettings = MainFireSettings;
-		BelvevikTowerTile.AllianceColor = AllianceColor;
-		BelvevikTowerTile.OwnColor = OwnColor;
-		BelvevikTowerTile.OtherAllianceColor = OtherAllianceColor;
-		BelvevikTowerTile.Door2Offset = Door2Offset;
-		BelvevikTowerTile.Door3Offset = Door3Offset;
-		BelvevikTowerTile.Chain2Offset = Chain2Offset;
-		BelvevikTowerTile.Chain3Offset = Chain3Offset;
-		BelvevikTowerTile.Chain0Offset = Chain0Offset;
-		BelvevikTowerTile.Chain1Offset = Chain1Offset;
-		BelvevikTowerTile.ChainHoles1Offset = ChainHoles1Offset;
-		BelvevikTowerTile.ChainHoles0Offset = ChainHoles0Offset;
-		BelvevikTowerTile.GateOffset = GateOffset;
+		DigitTowerTile.SigilOffset = ShrineSigilOffset;
+		DigitTowerTile.SigilOffsetR = ShrineSigilOffsetR;
+		DigitTowerTile.SigilOffsetB = ShrineSigilOffsetB;
+		DigitKingdomTile.SigilGlow = SigilGlow;
+		DigitShrineTile.ShrineShadowOffset = ShrineShadowOffset;
+		DigitTowerTile.MainTowerShadowOffset = MainTowerShadowOffset;
+		DigitTowerTile.TowerPositions = TowerPositions;
+		DigitTowerTile.SmallTowerShadowOffset = SmallTowerShadowOffset;
+		DigitTowerTile.MainTowerPosition = MainTowerPosition;
+		DigitTowerTile.FireParticleOffset = FireParticleOffset;
+		DigitTowerTile.FlareOffset = FlareOffset;
+		DigitTowerTile.MainTowerOffset = MainTowerOffset;
+		DigitTowerTile.MainFireAOffset = MainFireAOffset;
+		DigitTowerTile.MainFireBOffset = MainFireBOffset;
+		DigitTowerTile.MainFireCOffset = MainFireCOffset;
+		DigitTowerTile.MainFireSettings = MainFireSettings;
+		DigitTowerTile.AllianceColor = AllianceColor;
+		DigitTowerTile.OwnColor = OwnColor;
+		DigitTowerTile.OtherAllianceColor = OtherAllianceColor;
+		DigitTowerTile.Door2Offset = Door2Offset;
+		DigitTowerTile.Door3Offset = Door3Offset;
+		DigitTowerTile.Chain2Offset = Chain2Offset;
+		DigitTowerTile.Chain3Offset = Chain3Offset;
+		DigitTowerTile.Chain0Offset = Chain0Offset;
+		DigitTowerTile.Chain1Offset = Chain1Offset;
+		DigitTowerTile.ChainHoles1Offset = ChainHoles1Offset;
+		DigitTowerTile.ChainHoles0Offset = ChainHoles0Offset;
+		DigitTowerTile.GateOffset = GateOffset;
 	}
 
 }

@@ -67,8 +67,10 @@ public class DigitThread
 		
 		// start the processing callback
 		_monoBehaviour.StartCoroutine(ProcessThreadCallback());
-		// OnDoWork must be subscribed first; a null delegate throws here.
-		_result = _threadDoWork.BeginInvoke(arg, ref Data, OnCompleteCallback, null);
+		// OnDoWork must be subscribed first; a null delegate throws here. The work runs on a pool
+		// thread (delegate BeginInvoke is not available on this runtime).
+		object data = Data;
+		_result = System.Threading.Tasks.Task.Run(() => _threadDoWork(arg, ref data)).ContinueWith(task => OnCompleteCallback(task, data));
 	}
 
 	public static void SetCoroutineStarter(ICoroutineStarter monoBehavior)
@@ -106,32 +108,25 @@ public class DigitThread
 
 
 	//// because we bypass the thread callBack, this will be called on the created thread
-	private void OnCompleteCallback(IAsyncResult iar)
+	private void OnCompleteCallback(System.Threading.Tasks.Task task, object data)
 	{
-		// EndInvoke returns the work's final data through this ref, not through the Data field; if
-		// it throws, the callback receives this blank object.
+		// The work's final data comes back through its ref argument, not through the Data field;
+		// if the work threw, the callback receives a blank object.
 		object obj = new object();
-		if ( iar.IsCompleted == true )
+		if (task.IsFaulted)
 		{
-			try
-			{
-				_threadDoWork.EndInvoke(ref obj, iar);
-			}
-			catch (Exception e)
-			{
-			    Logger.LogUi(LogLevel.WARN, "----- EXECPTION IN THREAD " + e.Message + "  TRACE: " + e.StackTrace);
-			}
-
-			// Subscribe OnCompleteByCallerContext before DoWorkAsync; without a handler nothing is
-			// posted and the waiting coroutine keeps yielding every frame.
-			if (_sendOrPostCallback != null)
-			{
-				_callerContext.Post(_sendOrPostCallback, obj);
-			}
+		    Logger.LogUi(LogLevel.WARN, "----- EXECPTION IN THREAD " + task.Exception.InnerException.Message + "  TRACE: " + task.Exception.InnerException.StackTrace);
 		}
 		else
 		{
-			iar.AsyncWaitHandle.Close();
+			obj = data;
+		}
+
+		// Subscribe OnCompleteByCallerContext before DoWorkAsync; without a handler nothing is
+		// posted and the waiting coroutine keeps yielding every frame.
+		if (_sendOrPostCallback != null)
+		{
+			_callerContext.Post(_sendOrPostCallback, obj);
 		}
 	}
 }

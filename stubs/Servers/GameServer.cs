@@ -1,7 +1,8 @@
 // Stand-in for the game server: each path a BaseNetCommand of 004 posts to (BaseUrl + GetPath()) answers in
 // the shape its GetResponseEvent reads, built from the request and the caller's player state. Battle outcomes,
-// production and costs are not rebuilt; a request naming a district, commander, task, unit or user the player
-// does not have answers an "errors" array.
+// production and costs are not rebuilt; a settlement reply also carries the parts of the player's state it
+// changed. A request naming a district, commander, task, unit or user the player does not have answers an
+// "errors" array.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,15 +28,14 @@ namespace Servers
 				R("update_sigil", (r, p) => Set(p["kingdom"], "sigil", r.Json["sigil"])),
 				R("skip_tutorial", (r, p) => Set(p["kingdom"], "tutorial_stage", -1)),
 				// settlement
-				R("harvest_district", Harvest),
-				R("modify_workers", ModifyWorkers),
-				R("repair_district", (r, p) => District(p, r.Json["district_id"]) == null ? State.NotFound("district")
-					: new JsonObject { ["district_id"] = (string)r.Json["district_id"], ["upgrade_id"] = r.Json["upgrade_id"]?.ToString() }),
+				R("harvest_district", (r, p) => Changed(Harvest(r, p), p, "districts", "resources")),
+				R("modify_workers", (r, p) => Changed(ModifyWorkers(r, p), p, "districts", "resources")),
+				R("repair_district", (r, p) => Changed(RepairDistrict(r, p), p, "districts")),
 				R("repair_wall", (r, p) => District(p, r.Json["district_id"]) == null ? State.NotFound("district") : State.Ok()),
-				R("start_task", (r, p) => StartTask(s, r, p)),
-				R("speedup_task", CompleteTask),
-				R("awk_task", CompleteTask),
-				R("unlock_queue_slot", UnlockQueueSlot),
+				R("start_task", (r, p) => Changed(StartTask(s, r, p), p, "pending_tasks")),
+				R("speedup_task", (r, p) => Changed(CompleteTask(r, p), p, "pending_tasks")),
+				R("awk_task", (r, p) => Changed(CompleteTask(r, p), p, "pending_tasks")),
+				R("unlock_queue_slot", (r, p) => Changed(UnlockQueueSlot(r, p), p, "kingdom")),
 				// military and commanders
 				R("update_squad", UpdateSquad),
 				R("update_defenses", (r, p) => State.Ok()),
@@ -80,7 +80,7 @@ namespace Servers
 				R("buy_silver", (r, p) => Resource(p, (string)r.Json["resource"]) == null ? State.NotFound("resource") : State.Ok()),
 				R("sell_silver", (r, p) => Resource(p, (string)r.Json["resource"]) == null ? State.NotFound("resource") : State.Ok()),
 				R("buy_res", (r, p) => r.Json["resources"].AsObject().All(kv => Resource(p, kv.Key) != null) ? State.Ok() : State.NotFound("resource")),
-				R("claim_reward", ClaimReward),
+				R("claim_reward", (r, p) => Changed(ClaimReward(r, p), p, "kingdom")),
 				R("acknowledge_notifications", Acknowledge),
 			};
 		}
@@ -93,6 +93,15 @@ namespace Servers
 			var o = new JsonObject { ["server_time"] = State.Now };
 			foreach (string part in ModelParts) o[part] = p[part].DeepClone();
 			return o;
+		}
+
+		/// <summary>A settlement reply carries the parts of the player's state it changed, as the client's
+		/// ParseModel reads them (an error reply carries none).</summary>
+		static object Changed(object reply, JsonObject p, params string[] parts)
+		{
+			if (reply is JsonObject o && !o.ContainsKey("errors"))
+				foreach (string part in parts) o[part] = p[part].DeepClone();
+			return reply;
 		}
 
 		static JsonObject Set(JsonNode target, string field, JsonNode value)
@@ -123,6 +132,15 @@ namespace Servers
 				d["item_count"] = 0;
 			}
 			return State.Ok(result);
+		}
+
+		/// <summary>The upgrade is no longer damaged.</summary>
+		static object RepairDistrict(Req r, JsonObject p)
+		{
+			JsonObject d = District(p, r.Json["district_id"]);
+			if (d == null) return State.NotFound("district");
+			Remove(d["damaged_upgrades"], r.Json["upgrade_id"]?.ToString());
+			return new JsonObject { ["district_id"] = (string)r.Json["district_id"], ["upgrade_id"] = r.Json["upgrade_id"]?.ToString() };
 		}
 
 		static object ModifyWorkers(Req r, JsonObject p)
@@ -472,6 +490,9 @@ namespace Servers
 			string id = r.Json["reward_id"].ToString();
 			if (!rewards.ContainsKey(id)) return State.NotFound("reward");
 			rewards.Remove(id);
+			// The objective that gave the reward is done.
+			if (p["kingdom"]["current_objectives"]?["objectives"] is JsonObject objectives)
+				foreach (var o in objectives.Where(o => (string)o.Value["reward_id"] == id).ToList()) objectives.Remove(o.Key);
 			return State.Ok(new JsonObject { ["reward_id"] = id, ["reward_choice"] = r.Json["reward_choice"].ToString() });
 		}
 

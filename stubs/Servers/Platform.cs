@@ -111,6 +111,9 @@ namespace Servers
 		{
 			return new List<Route>
 			{
+				// The product the client polls for maintenance: status 1 is open.
+				new Route("v1/products/*", r => new JsonObject { ["product"] = new JsonObject { ["code"] = "kotr", ["default_instance_id"] = 1,
+					["name"] = "kotr", ["product_id"] = int.Parse(r.Segs[2]), ["status"] = 1, ["message"] = "" } }),
 				new Route("v1/leaderboards/kotr/leaderboards/*", r =>
 				{
 					string type = r.Query.GetValueOrDefault("type") ?? "player";

@@ -86,7 +86,10 @@ namespace Servers
 				{ s.AccountsPort, Platform.AccountsRoutes(s.State) },
 				{ s.ServicesPort, Platform.ServicesRoutes(s.State) },
 				{ s.PaymentsPort, Platform.PaymentsRoutes(s.State) },
-				{ s.EndpointsPort, new List<Route> { new Route("*", r => s.Endpoints()) } },
+				{ s.EndpointsPort, new List<Route> { new Route("*", r => s.Endpoints()),
+					// The CDN: no asset bundles, and the build version file names the version asked about.
+					new Route("assets/assetManifest.json", r => new JsonObject()),
+					new Route("assets/*", r => new Text(r.Query.GetValueOrDefault("version", ""))) } },
 			};
 			s._listener = new HttpListener();
 			foreach (int port in new[] { s.GamePort, s.AccountsPort, s.ServicesPort, s.PaymentsPort, s.EndpointsPort, s.ChatPort })

@@ -92,6 +92,11 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 	}
 
+	public class MeshCollider : Collider
+	{
+		public Mesh sharedMesh { get; set; }
+	}
+
 	public class BoxCollider : Collider
 	{
 		public Vector3 center { get; set; }

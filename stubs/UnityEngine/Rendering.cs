@@ -81,6 +81,17 @@ namespace UnityEngine
 		public Color[] colors { get; set; } = new Color[0];
 		public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; colors = new Color[0]; }
 		public void RecalculateBounds() { }
+		/// <summary>The box around the vertices.</summary>
+		public Bounds bounds
+		{
+			get
+			{
+				if (vertices.Length == 0) return new Bounds();
+				Bounds b = new Bounds(vertices[0], Vector3.zero);
+				foreach (Vector3 v in vertices) b.Encapsulate(v);
+				return b;
+			}
+		}
 		public void Optimize() { }
 
 		/// <summary>Joins the meshes' vertex data one after another (matrices are not applied).</summary>
@@ -282,6 +293,7 @@ namespace UnityEngine
 		public static bool Button(Rect position, string text) { return false; }
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return clientRect; }
 		public static void DragWindow() { }
+		public static void DragWindow(Rect position) { }
 	}
 
 	public static class GUILayout
@@ -320,11 +332,16 @@ namespace UnityEngine
 		public Object asset { get; internal set; }
 	}
 
-	/// <summary>No bundle holds anything: loads answer null.</summary>
+	/// <summary>A bundle holds no art of its own: a load asks EngineLoop.ResourceLoader (when the program set
+	/// one) for the asset's name, as Resources.Load does.</summary>
 	public class AssetBundle : Object
 	{
-		public Object Load(string name) { return null; }
-		public Object Load(string name, Type type) { return null; }
+		public Object Load(string name) { return Load(name, typeof(Object)); }
+		public Object Load(string name, Type type)
+		{
+			Object found = EngineLoop.ResourceLoader?.Invoke(name, type);
+			return found != null && type.IsInstanceOfType(found) ? found : null;
+		}
 		public AssetBundleRequest LoadAsync(string name, Type type) { return new AssetBundleRequest(); }
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}

@@ -90,5 +90,8 @@ namespace UnityEngine
 		public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
+		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url); }
+		/// <summary>Bundles hold art only: a downloaded bundle is a blank placeholder.</summary>
+		public AssetBundle assetBundle { get { return _done && _error == null ? new AssetBundle() : null; } }
 	}
 }

@@ -53,10 +53,10 @@ namespace Belvevik.Tests
 		[Fact]
 		public void StaticSyncAndPlayerSyncFillTheModel()
 		{
-			Assert.Equal(new[] { "CIVIC", "FARM", "KEEP" }, Ctx.Model.StaticModel.DistrictSpecs.Keys.OrderBy(k => k));
+			Assert.Equal(new[] { "CIVIC", "FOOD_PRODUCTION", "KEEP", "ORE_PRODUCTION", "STONE_PRODUCTION", "TIMBER_PRODUCTION" }, Ctx.Model.StaticModel.DistrictSpecs.Keys.OrderBy(k => k));
 			Assert.Equal(_net.UserId, Ctx.Model.Kingdom.UserId);
 			Assert.Equal(500, Ctx.Model.Resources.Food);
-			Assert.IsType<ContinuousProducer>(Ctx.Model.Districts.getDistrict("FARM"));
+			Assert.IsType<ContinuousProducer>(Ctx.Model.Districts.getDistrict("FOOD_PRODUCTION"));
 
 			_net.Servers.State.PlayerById(_net.UserId)["resources"]["food"] = 321;
 			_net.Sync();
@@ -66,18 +66,18 @@ namespace Belvevik.Tests
 		[Fact]
 		public void SettlementJobs()
 		{
-			var harvest = _net.Await<HarvestResponseEvent>("HARVEST_RESPONSE", new HarvestEvent(new Dictionary<string, int> { { "FARM", 1 } }));
-			Assert.Equal(120, harvest.HarvestResult["FARM"].Amount);
+			var harvest = _net.Await<HarvestResponseEvent>("HARVEST_RESPONSE", new HarvestEvent(new Dictionary<string, int> { { "FOOD_PRODUCTION", 1 } }));
+			Assert.Equal(120, harvest.HarvestResult["FOOD_PRODUCTION"].Amount);
 
 			var workers = _net.Await<ModifyWorkersResponseEvent>("MODIFY_WORKERS_RESPONSE",
-				new ModifyWorkersEvent(new List<KeyValuePair<string, int>> { new KeyValuePair<string, int>("FARM", 5) }));
+				new ModifyWorkersEvent(new List<KeyValuePair<string, int>> { new KeyValuePair<string, int>("FOOD_PRODUCTION", 5) }));
 			Assert.Equal((2, 5), (workers.ModifiedWorkers.Single().from, workers.ModifiedWorkers.Single().to));
 
 			Assert.False(_net.Await<ResponseEvent>("REPAIR_DISTRICT_RESPONSE", new RepairDistrictEvent("KEEP", "wall_1")).Error);
 			Assert.False(_net.Await<ResponseEvent>("REPAIR_WALL_RESPONSE", new RepairWallEvent("KEEP")).Error);
 
-			var started = _net.Await<UpgradeStartedResponse>("s_upg", new AsyncTaskEvent(QueueData.QueueType.BUILDER, 7, "FARM", 1));
-			Assert.Equal((7, "FARM"), (started.Id, started.DistrictId));
+			var started = _net.Await<UpgradeStartedResponse>("s_upg", new AsyncTaskEvent(QueueData.QueueType.BUILDER, 7, "FOOD_PRODUCTION", 1));
+			Assert.Equal((7, "FOOD_PRODUCTION"), (started.Id, started.DistrictId));
 			int taskId = (int)_net.Servers.State.PlayerById(_net.UserId)["pending_tasks"].AsObject().Single().Value["task_id"];
 			var done = _net.Await<UpgradeCollectedResponse>("c_upg", new SpeedupTaskEvent(QueueData.QueueType.BUILDER, taskId));
 			Assert.Equal(7, done.Id);
@@ -179,7 +179,7 @@ namespace Belvevik.Tests
 			var scouting = (ScoutingService)Ctx.Services.GetService(KotrContext.ServiceType.SCOUTING_SERVICE);
 			var sent = _net.Await<SendScoutResponseEvent>("SEND_SCOUT_RESPONSE", () => scouting.SendScout(NetworkFixture.Rival));
 			Assert.Equal(NetworkFixture.Rival, sent.Report.TargetId);
-			Assert.Equal(500, sent.Report.Districts["FARM"].Resources.Food);
+			Assert.Equal(500, sent.Report.Districts["FOOD_PRODUCTION"].Resources.Food);
 
 			var reports = _net.Await<GetScoutReportsResponse>("g_rpts", scouting.LoadScoutReports);
 			Assert.Equal(NetworkFixture.Rival, reports.Reports.Single().TargetId);
@@ -273,7 +273,7 @@ namespace Belvevik.Tests
 			Belvevik.RoboPuppy.RoboEventHandler onNetwork = evt => network = (NotificationEvent)evt;
 			Ctx.MapHandler("NETWORK_ERROR", onNetwork);
 			var closed = new HarvestCommand(new BaseNetCommand.BaseNetContext(Ctx.RequestMaker, "http://127.0.0.1:9/", "test"));
-			var harvest = _net.Await<HarvestResponseEvent>("HARVEST_RESPONSE", () => closed.Execute(new HarvestEvent(new Dictionary<string, int> { { "FARM", 1 } })));
+			var harvest = _net.Await<HarvestResponseEvent>("HARVEST_RESPONSE", () => closed.Execute(new HarvestEvent(new Dictionary<string, int> { { "FOOD_PRODUCTION", 1 } })));
 			Ctx.UnmapHandler("NETWORK_ERROR", onNetwork);
 			Assert.True(harvest.Error);
 			Assert.NotNull(network);

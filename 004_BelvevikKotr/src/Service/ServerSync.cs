@@ -63,7 +63,9 @@ namespace Belvevik.Kotr.Service
 
             SyncResponseReceived(serverTime);
 
-            return null;
+            // SYNC_RESPONSE tells the listeners (the loading screen, the queues) that the
+            // player's state has arrived; the reply's parts are already in the model.
+            return new Belvevik.Kotr.Context.Events.SyncResponseEvent(hasErrors ? null : KotrContext.Instance.Model.Kingdom, serverTime, hasErrors);
         }
 
         /// <summary>

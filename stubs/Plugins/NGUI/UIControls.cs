@@ -92,6 +92,7 @@ public class UIInput : MonoBehaviour
 	public OnSubmit onSubmit;
 	public OnSelected onSelect;
 	public OnSelected onDeselect;
+	public Color activeColor = Color.white;
 
 	[SerializeField] string mText = "";
 	[SerializeField] string mDefaultText = "";

@@ -40,7 +40,7 @@ namespace Belvevik.Kotr.Services
             // Each key under "bundles" becomes a logical bundle name; "default" is required and
             // "high" is optional, so a bundle with no "high" entry keeps a null high-quality name.
             // A repeated key would make Add throw.
-            foreach (var name in json["bundles"].keys)
+            foreach (string name in json["bundles"].keys)
             {
                 var b = new Bundle();
                 b.defaultQuality.name = json["bundles"].GetField(name).GetField("default").str;
@@ -339,7 +339,7 @@ namespace Belvevik.Kotr.Services
             if (_exitDynamicLoadCoroutines)
             {
                 RemoveBundleFromInProgress(name);
-                Logger.LogUi(LogLevel.info, "AssetBundleManager::DynamicLoadCoroutine() exitDynamicLoadCoroutines");
+                Logger.LogUi(LogLevel.INFO, "AssetBundleManager::DynamicLoadCoroutine() exitDynamicLoadCoroutines");
                 yield break;
             }
 
@@ -348,7 +348,7 @@ namespace Belvevik.Kotr.Services
 
             using (var www = WWW.LoadFromCacheOrDownload (url, version, crc))
             {
-                Logger.LogUi(LogLevel.debug, "AssetBundleManager::DynamicLoadCoroutine: starting download:" + name + " --- " + url);
+                Logger.LogUi(LogLevel.DEBUG, "AssetBundleManager::DynamicLoadCoroutine: starting download:" + name + " --- " + url);
                 var lastValue = 0f;
                 // Progress is added as the change since the last frame, so each bundle adds at
                 // most 1 to _progressTotal in total.
@@ -356,7 +356,7 @@ namespace Belvevik.Kotr.Services
                 {
                     if (CheckErrors(www.error))
                     {
-                        Logger.LogUi(LogLevel.error, string.Format("AssetBundleManager::DynamicLoadCoroutine() url: {0} -> {1}", www.url, www.error));
+                        Logger.LogUi(LogLevel.ERROR, string.Format("AssetBundleManager::DynamicLoadCoroutine() url: {0} -> {1}", www.url, www.error));
                         RemoveBundleFromInProgress(name);
                         yield break;
                     }
@@ -379,7 +379,7 @@ namespace Belvevik.Kotr.Services
 
                 if (CheckErrors(www.error))
                 {
-                    Logger.LogUi(LogLevel.error, string.Format("AssetBundleManager::DynamicLoadCoroutine() url: {0} -> {1}", www.url, www.error));
+                    Logger.LogUi(LogLevel.ERROR, string.Format("AssetBundleManager::DynamicLoadCoroutine() url: {0} -> {1}", www.url, www.error));
                     RemoveBundleFromInProgress(name);
                     yield break;
                 }
@@ -496,7 +496,7 @@ namespace Belvevik.Kotr.Services
             var nameParts = name.Split('/');
             if (nameParts.Length < 2)
             {
-                Logger.LogUi(LogLevel.warn, string.Format("Asset identifier {0} not in correct format. Supply a FOLDER/ASSETNAME style identifier", name));
+                Logger.LogUi(LogLevel.WARN, string.Format("Asset identifier {0} not in correct format. Supply a FOLDER/ASSETNAME style identifier", name));
                 return null;
             }
 
@@ -511,15 +511,15 @@ namespace Belvevik.Kotr.Services
                     var loadedAsset = _dynamicAssets[dynamicBundle].Load(dynamicAsset);
                     if (loadedAsset == null)
                     {
-                        Logger.LogUi(LogLevel.warn, string.Format("Dynamic Asset Load fail for {0}", name));
+                        Logger.LogUi(LogLevel.WARN, string.Format("Dynamic Asset Load fail for {0}", name));
                     }
                     return loadedAsset;
                 }
-                Logger.LogUi(LogLevel.warn, string.Format("Dynamic Asset Load fail for {0}", name));
+                Logger.LogUi(LogLevel.WARN, string.Format("Dynamic Asset Load fail for {0}", name));
                 return null;
 
             }
-            Logger.LogUi(LogLevel.warn, string.Format("Dynamic Asset Load fail for {0}", name));
+            Logger.LogUi(LogLevel.WARN, string.Format("Dynamic Asset Load fail for {0}", name));
             return Resources.LoadAssetAtPath(_editorAssetPrefix + "/" + name, typeof(UnityEngine.Object));
         }
 
@@ -529,7 +529,7 @@ namespace Belvevik.Kotr.Services
             var nameParts = name.Split('/');
             if (nameParts.Length < 2)
             {
-                Logger.LogUi(LogLevel.warn, string.Format("Asset identifier {0} not in correct format. Supply a FOLDER/ASSETNAME style identifier", name));
+                Logger.LogUi(LogLevel.WARN, string.Format("Asset identifier {0} not in correct format. Supply a FOLDER/ASSETNAME style identifier", name));
                 return rval;
             }
 
@@ -537,7 +537,7 @@ namespace Belvevik.Kotr.Services
             {
                 var dynamicBundle = nameParts[0];
                 var dynamicAsset = nameParts[1];     
-                Logger.LogUi(LogLevel.trace, string.Format("Loading asset {1} from bundle {0}", dynamicBundle, dynamicAsset));
+                Logger.LogUi(LogLevel.DEBUG, string.Format("Loading asset {1} from bundle {0}", dynamicBundle, dynamicAsset));
                 // A UIAtlas lives on a prefab, so it is loaded as a GameObject.
                 if (systemTypeInstance == typeof(UIAtlas)) systemTypeInstance = typeof(GameObject);
 
@@ -588,7 +588,7 @@ namespace Belvevik.Kotr.Services
 
             if (rval == null)
             {
-                Logger.LogUi(LogLevel.warn, string.Format("Asset identifier {0} not in correct format. Supply a FOLDER/ASSETNAME style identifier", name));
+                Logger.LogUi(LogLevel.WARN, string.Format("Asset identifier {0} not in correct format. Supply a FOLDER/ASSETNAME style identifier", name));
             }
 
             return rval;
@@ -612,7 +612,7 @@ namespace Belvevik.Kotr.Services
             var nameParts = name.Split('/');
             if (nameParts.Length < 2)
             {
-                Logger.LogUi(LogLevel.warn, string.Format("Asset identifier {0} not in correct format. Supply a FOLDER/ASSETNAME style identifier", name));
+                Logger.LogUi(LogLevel.WARN, string.Format("Asset identifier {0} not in correct format. Supply a FOLDER/ASSETNAME style identifier", name));
                 return rval;
             }
 
@@ -620,7 +620,7 @@ namespace Belvevik.Kotr.Services
             {
                 var dynamicBundle = nameParts[0];
                 var dynamicAsset = nameParts[1];     
-                Logger.LogUi(LogLevel.trace, string.Format("Loading asset {1} from bundle {0}", dynamicBundle, dynamicAsset));
+                Logger.LogUi(LogLevel.DEBUG, string.Format("Loading asset {1} from bundle {0}", dynamicBundle, dynamicAsset));
                 if (_dynamicAssets.ContainsKey(dynamicBundle))
                 {
                     rval = _dynamicAssets[dynamicBundle].LoadAsync(dynamicAsset, systemTypeInstance);
@@ -629,7 +629,7 @@ namespace Belvevik.Kotr.Services
 
             if (rval == null)
             {
-                Logger.LogUi(LogLevel.trace, "LoadAssetAsync: Asset not found: " + name);
+                Logger.LogUi(LogLevel.DEBUG, "LoadAssetAsync: Asset not found: " + name);
             }
             return rval;
         }

@@ -58,7 +58,7 @@ namespace Belvevik.Kotr.Services
                 return PlaySound(clip, MusicSourceManager.Volume, 1, false, true);
             }
 
-            Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.warn, string.Format("Music clip '{0}' was not loaded!", clipName));
+            Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.WARN, string.Format("Music clip '{0}' was not loaded!", clipName));
             return MusicSourceManager.Source;
         }
 
@@ -137,7 +137,7 @@ namespace Belvevik.Kotr.Services
             {
                 if (CurrentMusic == null || !CurrentMusic.Equals(_sceneMusic[Application.loadedLevelName]))
                 {
-                    Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.debug, "Starting music");
+                    Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.DEBUG, "Starting music");
                     PlayMusic(_sceneMusic[Application.loadedLevelName], true);
                 }
             }

@@ -11,15 +11,14 @@ using UnityEngine;
 using Belvevik.Kotr.Services.ClientConfig;
 using Belvevik.Kotr.Utility.CrossPlatform;
 using Belvevik.Kotr.View.Chat.Mediators;
-using Belvevik.Kotr.View.Home.Mediators;
 using Belvevik.Lumberjack;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.CrossPlatform;
 using Belvevik.Shared.Utility.Locale;
+using Belvevik.StateManager.Client;
 using Belvevik.StateManager.Client.Events;
 using Chartboost;
 using Belvevik.Kotr.Services.Tutorial;
-using ForestOfChaosLib.UtilLib.Unity;
 using Belvevik.StateManager;
 using Belvevik.StateManager.Manager;
 using Belvevik.StateManager.API;
@@ -316,6 +315,8 @@ namespace Belvevik.Kotr.Services {
 				if (Application.isPlaying && instance == null) {
 					instance = new GameObject("ClientSingleton").AddComponent<ClientSingleton>();
 					KotrContext.Instance.CoroutineStarter = instance.gameObject.AddComponent<CrossPlatformCoroutineStarter> ();
+					KotrContext.Instance.DateTimeFactory = new CrossPlatformDateTimeFactory();
+					KotrContext.Instance.SetupChat(new Belvevik.Gripeclient.Service.WebSocketChatService());
 					instance.gameObject.AddComponent<SceneSwitchSpinner>();
 					instance.AdvertManager.SetChartBoostManager(instance.gameObject.AddComponent<Chartboost.CBManager>());
 					instance.AudioManager.CreateRequiredComponents(instance.gameObject);
@@ -327,6 +328,54 @@ namespace Belvevik.Kotr.Services {
 				}
 				return instance;
 			}
+		}
+
+		/// <summary>
+		/// Runs inside Instance's AddComponent, before Instance has returned: the instance is set
+		/// first so that the managers created here can already reach it.
+		/// </summary>
+		void Awake()
+		{
+			instance = this;
+			_isAwoken = true;
+
+			UnityLogInfo = new Stack<ConsoleData>();
+			UnityLogErrors = new Stack<ConsoleData>();
+			ChatLog = new FixedSizeQueue<ChatAction>(MaxChatMessagesKept);
+			PrivateMessageLog = new FixedSizeQueue<ChatAction>(MaxChatMessagesKept);
+			AllianceChatLog = new FixedSizeQueue<ChatAction>(MaxChatMessagesKept);
+			GlobalChatLog = new FixedSizeQueue<ChatAction>(MaxChatMessagesKept);
+			ChatMuteList = new List<string>();
+			Application.RegisterLogCallback(HangleUnityLog);
+			for (LogContextType context = LogContextType.UI; context < LogContextType.END; context++)
+			{
+				LogContext.Instance.LoggerFactory.GetLogger(context).Register(UnityConsoleLogHandler);
+			}
+
+			_transitionManager = new TransitionManager();
+			_popupPanelsManager = new PopupPanelsManager();
+			_assetBundleManager = new AssetBundleManager(this);
+			_appVersionManager = new AppVersionManager();
+			_audioManager = new AudioManager();
+			_uiModel = new UiModel();
+			LanguageManager = new LanguageManager();
+			MaintenanceManager = new MaintenanceManager();
+			_memoryUsage = new MemoryUsageTool();
+
+			_stateManagerPlugin = new UIStateManagerPlugin();
+			_stateManagerPlugin.AssetManager = _assetBundleManager;
+			_stateManagerPlugin.InitStateManagerAppHooks();
+			_uiStateManager = UIStateManagerContext.Instance.UIStateManager() as UIStateManager;
+			_tutorialManager = new TutorialManager(GameConfig);
+			_tutorialManager.SetUIStateManager(_uiStateManager);
+
+			_sigilManager = new SigilManager();
+			_settlementBuildingManager = new SettlementBuildingsManager();
+			_screenManager = new ScreenManager();
+			_advertManager = new AdvertManager();
+			_swearFilter = new SwearFilter();
+
+			ClientSingletonEvents.ReloadEventTriggered += HandleReloadTriggered;
 		}
 
 		void OnApplicationQuit()
@@ -437,7 +486,7 @@ namespace Belvevik.Kotr.Services {
 		
 		void OnCloseAppDialogResult(Alert.Action action)
 		{
-			if (action == Alert.Action.confirm)
+			if (action == Alert.Action.confirmed)
 			{
 				Application.Quit();
 			}
@@ -450,7 +499,7 @@ namespace Belvevik.Kotr.Services {
 		/// </summary>
 		void HandleReloadTriggered()
 		{
-			IAccountsService accountsService = (IAccountsService)KotrContext.Instance.Services.GetService(KotrContext.ServiceType.Accounts);
+			IAccountsService accountsService = (IAccountsService)KotrContext.Instance.Services.GetService(KotrContext.ServiceType.ACCOUNTS_SERVICE);
 			if (accountsService != null)
 			{
 				accountsService.ResetAccountDetails();
@@ -462,6 +511,9 @@ namespace Belvevik.Kotr.Services {
 		void Update()
 		{
 			_screenManager.Update();
+
+			// The context sends the server sync's due and periodic syncs and pumps the chat.
+			KotrContext.Instance.Update();
 
 			// back button
 			if (Application.platform == RuntimePlatform.Android)
@@ -479,24 +531,24 @@ namespace Belvevik.Kotr.Services {
 	
 		public void PushNotifcationReceived(string jsonUserInfoString)
 		{
-			Logger.LogUi(LogLevel.info, "ClientSingleton::PushNotifcationReceived " + jsonUserInfoString);
+			Logger.LogUi(LogLevel.INFO, "ClientSingleton::PushNotifcationReceived " + jsonUserInfoString);
 		}
 
 		public void UnityConsoleLogHandler(string logMessage, LogLevel logLevel, LogContextType logContext)
 		{
 			switch (logLevel)
 			{
-				case LogLevel.warning:
-					if (logContext == LogContextType.ui)
+				case LogLevel.WARN:
+					if (logContext == LogContextType.UI)
 					{
 						Debug.LogWarning(logMessage);
 					}
 					break;
-				case LogLevel.fatal:
-				case LogLevel.error:
+				case LogLevel.FATAL:
+				case LogLevel.ERROR:
 					Debug.LogError(logMessage);
 					break;
-				case LogLevel.debug:
+				case LogLevel.DEBUG:
 					// Debug-level messages reach the Unity console only in debug builds. Warnings
 					// reach it only when the context is UI.
 					if (GameConfig.IsDebug)
@@ -530,7 +582,7 @@ namespace Belvevik.Kotr.Services {
 			}
 			else
 			{
-				Logger.LogUi(LogLevel.fatal, "ClientSingleton::LoadAssets() client-config NULL");
+				Logger.LogUi(LogLevel.FATAL, "ClientSingleton::LoadAssets() client-config NULL");
 			}
 
 			TextAsset volumesJsonFile = Instance.AssetBundleManager.LoadAsset("text/volumes", typeof(TextAsset)) as TextAsset;
@@ -540,7 +592,7 @@ namespace Belvevik.Kotr.Services {
 			}
 			else
 			{
-				Logger.LogUi(LogLevel.fatal, "ClientSingleton::LoadAssets() volumesJsonFile NULL");
+				Logger.LogUi(LogLevel.FATAL, "ClientSingleton::LoadAssets() volumesJsonFile NULL");
 			}
 		}
 
@@ -743,7 +795,7 @@ namespace Belvevik.Kotr.Services {
 					{
 						_metricsManager.SendFunnelEvent("fte_p02", "settlement_loaded");
 					}
-					Logger.LogUi(LogLevel.info, "First Load of Settlement this session");
+					Logger.LogUi(LogLevel.INFO, "First Load of Settlement this session");
 				}
 			}
 		}

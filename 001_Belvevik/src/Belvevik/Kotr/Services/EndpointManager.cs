@@ -49,7 +49,7 @@ namespace Belvevik.Kotr.Services
             // The request path is base URL + "/" + build version, e.g. "base" and "1.2" give
             // "base/1.2".
             string fullUrl = string.Format("{0}/{1}", _url, _buildVersion);
-            Logger.LogUi(LogLevel.info, "LoadEndpoints FullUrl: " + fullUrl);
+            Logger.LogUi(LogLevel.INFO, "LoadEndpoints FullUrl: " + fullUrl);
 			WWW www = new WWW(fullUrl);
 			yield return www;
 
@@ -66,12 +66,12 @@ namespace Belvevik.Kotr.Services
 				}
 				catch (Exception e)
 				{
-					Logger.LogUi(LogLevel.error, string.Format("Error parsing endpoint url: {0}, hash: {1},  data: {2}, error:{3}", _url, _buildVersion, data, e.Message));
+					Logger.LogUi(LogLevel.ERROR, string.Format("Error parsing endpoint url: {0}, hash: {1},  data: {2}, error:{3}", _url, _buildVersion, data, e.Message));
 				}
 			}
 			else
 			{
-				Logger.LogUi(LogLevel.error, string.Format("Error downloading endpoints url: {0}, hash: {1},  error:{2}", _url, _buildVersion, www.error));
+				Logger.LogUi(LogLevel.ERROR, string.Format("Error downloading endpoints url: {0}, hash: {1},  error:{2}", _url, _buildVersion, www.error));
 			}
 
 			// The callback always runs exactly once. It receives null if the download or the

@@ -22,7 +22,7 @@ namespace Belvevik.Kotr.Services
 			// Only the first Start takes effect. Later calls are ignored while a URL is set.
 			if (!string.IsNullOrEmpty(cndUrl))
 			{
-				Logger.LogUi(LogLevel.info, "Language Mananger already running, ignoring.");
+				Logger.LogUi(LogLevel.INFO, "Language Mananger already running, ignoring.");
 				return;
 			}
 			cndUrl = cdnUrl;

@@ -1,18 +1,14 @@
 using UnityEngine;
 using System.Collections;
 
-using Digit.Web;
 
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Context.Events;
-using Belvevik.Kotr.Context.Model;
 using Belvevik.Kotr.Model;
-using Digit.Flow.Context.Commands;
 using Belvevik.Kotr.Utility;
 using Belvevik.Lumberjack;
 using System.Collections.Generic;
-using Belvevik.Kotr.Defs;
 using Belvevik.Shared.UI;
 using Belvevik.RoboPuppy;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Context;
-using Belvevik.Kotr.Context.Model;
 using Belvevik.Kotr.Model;
 using System.Collections.Generic;
 using System.Text;
@@ -12,7 +11,6 @@ using Belvevik.RoboPuppy;
 using Belvevik.Lumberjack;
 using Belvevik.Kotr.Context.Events;
 using Belvevik.Kotr.View.Mediators;
-using Belvevik.Kotr.PlayerData.Services;
 
 namespace Belvevik.Kotr.Services
 {

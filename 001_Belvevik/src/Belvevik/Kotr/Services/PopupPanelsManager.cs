@@ -3,7 +3,6 @@ using System.Collections;
 
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Context;
-using Belvevik.Kotr.Defs;
 using Belvevik.Kotr.Model;
 using Belvevik.Lumberjack;
 

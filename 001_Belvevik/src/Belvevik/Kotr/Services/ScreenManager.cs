@@ -1,8 +1,6 @@
 using System;
-using Belvevik.Kotr.Defs;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Context.Events;
-using Belvevik.Kotr.Libraries.DeviceTier;
 using UnityEngine;
 
 namespace Belvevik.Kotr.Services

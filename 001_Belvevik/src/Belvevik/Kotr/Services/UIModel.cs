@@ -1,10 +1,8 @@
 using System;
-using Belvevik.Kotr.Services.ClientState;
 using System.Collections.Generic;
 using Belvevik.Lumberjack;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Services.ClientConfig;
-using Belvevik.Kotr.Services.Visual;
 
 namespace Belvevik.Kotr.Services
 {

@@ -68,7 +68,7 @@ namespace Belvevik.Kotr.Services
 
         /// <summary>
         /// The mapping is not one to one by name: library DEBUG becomes VERBOSE, INFO becomes WARN
-        /// and WARN becomes INFO. NONE and unknown values fall back to DEBUG.
+        /// and WARN becomes INFO. FATAL and unknown values fall back to DEBUG.
         /// </summary>
         private LogLevel ToAppLogLevel(SMLogLevel libLogLevel)
         {
@@ -76,7 +76,7 @@ namespace Belvevik.Kotr.Services
             switch (libLogLevel)
             {
                 case SMLogLevel.DEBUG:
-                    result = LogLevel.VERBOSE;
+                    result = LogLevel.DEBUG;
                     break;
                 case SMLogLevel.ERROR:
                     result = LogLevel.ERROR;
@@ -87,7 +87,6 @@ namespace Belvevik.Kotr.Services
                 case SMLogLevel.WARN:
                     result = LogLevel.INFO;
                     break;
-                case SMLogLevel.NONE:
                 default:
                     result = LogLevel.DEBUG;
                     break;
@@ -169,12 +168,12 @@ namespace Belvevik.Kotr.Services
                 sceneComponents["ShieldedPanel"] : null;
 
             // populate all the specific Kotr actions
-            if ((states & UIStates.DISPLAY_OBJECTIVES) != 0)
+            if ((states & UIStates.SHOW_OBJECTIVES) != 0)
             {
                 actions.Add(new ObjectivesScreenUIAction(objectivesScreen, true /*visible*/));
             }
 
-            if ((states & UIStates.DONT_DISPLAY_OBJECTIVES) != 0)
+            if ((states & UIStates.HIDE_OBJECTIVES) != 0)
             {
                 actions.Add(new ObjectivesScreenUIAction(objectivesScreen, false /*not visible*/));
             }
@@ -191,79 +190,79 @@ namespace Belvevik.Kotr.Services
                 actions.Add(new UnlockCameraUIAction(cameraController, true));
             }
 
-            if ((states & UIStates.HIDE_DISTRICTS) != 0 && districtsController != null)
+            if ((states & UIStates.HIDE_DISTRICT_UI) != 0 && districtsController != null)
             {
                 actions.Add(new HideDistrictUIAction(districtsController, true /*hide*/));
             }
 
-            if ((states & UIStates.SHOW_DISTRICTS) != 0 && districtsController != null)
+            if ((states & UIStates.SHOW_DISTRICT_UI) != 0 && districtsController != null)
             {
                 actions.Add(new HideDistrictUIAction(districtsController, false /*don't hide*/));
             }
 
-            if ((states & UIStates.BUILD_QUEUES) != 0 && queueController != null)
+            if ((states & UIStates.SHOW_BUILD_PENDING_QUEUE) != 0 && queueController != null)
             {
                 actions.Add(new PendingQueueUIAction(queueController, BuildColumnType.BUILD));
             }
 
-            if ((states & UIStates.RECRUIT_QUEUES) != 0 && queueController != null)
+            if ((states & UIStates.SHOW_RECRUIT_PENDING_QUEUE) != 0 && queueController != null)
             {
                 actions.Add(new PendingQueueUIAction(queueController, BuildColumnType.RECRUIT));
             }
 
-            if ((states & UIStates.RESEARCH_QUEUES) != 0 && queueController != null)
+            if ((states & UIStates.SHOW_EQUIPMENT_PENDING_QUEUE) != 0 && queueController != null)
             {
                 actions.Add(new PendingQueueUIAction(queueController, BuildColumnType.RESEARCH));
             }
 
-            if ((states & UIStates.USE_ALL_QUEUES) != 0 && queueController != null)
+            if ((states & UIStates.HIDE_PENDING_QUEUE) != 0 && queueController != null)
             {
                 // USE_ALL_QUEUES uses the constructor without a column type, alongside any
                 // per-column queue actions above.
                 actions.Add(new PendingQueueUIAction(queueController));
             }
 
-            if ((states & UIStates.BG_FADED) != 0 && bgController != null)
+            if ((states & UIStates.DARK_BG) != 0 && bgController != null)
             {
                 actions.Add(new BackgroundUIAction(bgController, UIBackgroundImageController.BackgroundState.FADED));
             }
 
-            if ((states & UIStates.BG_PAPER) != 0 && bgController != null)
+            if ((states & UIStates.PAPER_BG) != 0 && bgController != null)
             {
                 actions.Add(new BackgroundUIAction(bgController, UIBackgroundImageController.BackgroundState.PAPER));
             }
 
-            if ((states & UIStates.BG_OFF) != 0 && bgController != null)
+            if ((states & UIStates.DISABLE_BG) != 0 && bgController != null)
             {
                 actions.Add(new BackgroundUIAction(bgController, UIBackgroundImageController.BackgroundState.OFF));
             }
 
-            if ((states & UIStates.COMMANDER_BAR_SHOW) != 0 && commanderBarController != null)
+            if ((states & UIStates.COMMANDER_BAR_ON) != 0 && commanderBarController != null)
             {
                 actions.Add(new CommanderBarUIAction(commanderBarController, true));
             }
 
-            if ((states & UIStates.COMMANDER_BAR_HIDE) != 0 && commanderBarController != null)
+            if ((states & UIStates.COMMANDER_BAR_OFF) != 0 && commanderBarController != null)
             {
                 actions.Add(new CommanderBarUIAction(commanderBarController, false));
             }
 
-            if ((states & UIStates.GOTO_TILE_SHOW) != 0 && gotoTileController != null)
+            if ((states & UIStates.GOTO_MAP_PANEL_ON) != 0 && gotoTileController != null)
             {
                 actions.Add(new GotoTileUIAction(gotoTileController, true));
             }
 
-            if ((states & UIStates.GOTO_TILE_HIDE) != 0 && gotoTileController != null)
+            if ((states & UIStates.GOTO_MAP_PANEL_OFF) != 0 && gotoTileController != null)
             {
                 actions.Add(new GotoTileUIAction(gotoTileController, false));
             }
 
-            if ((states & UIStates.SHIELD_SHOW) != 0 && shieldController != null)
+            if ((states & UIStates.SHIELD_ON) != 0 && shieldController != null)
             {
                 actions.Add(new ShieldUIAction(shieldController, true));
             }
 
-            if ((states & UIStates.SHIELD_HIDE) != 0 && shieldController != null)
+            if ((states & UIStates.SHIELD_OFF) != 0 && shieldController != null)
             {
                 actions.Add(new ShieldUIAction(shieldController, false));
             }

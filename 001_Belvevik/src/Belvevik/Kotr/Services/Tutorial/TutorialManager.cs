@@ -7,7 +7,6 @@ using Belvevik.Kotr.Model.Pve;
 using Belvevik.Lumberjack;
 using Belvevik.StateManager.API;
 using UnityEngine;
-using UI.Common;
 using Belvevik.Kotr.Model;
 
 namespace Belvevik.Kotr.Services.Tutorial

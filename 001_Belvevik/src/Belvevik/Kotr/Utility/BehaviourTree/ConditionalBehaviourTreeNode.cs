@@ -19,7 +19,7 @@ namespace Belvevik.Kotr.Utility.BehaviourTree
 		// used for different behaviours
 		protected IBehaviourTreeManager _manager;
 		
-		public ConditionalBehaviourTreeNode (IBehaviourTreeManager manager, string fieldName, ConditionalTreeNodeComparisonType comparisonType, T comparisonValue, AdditonalInfoType additionalInfo)
+		public ConditionalBehaviourTreeNode (IBehaviourTreeManager manager, string fieldName, ConditionalTreeNodeComparisonType comparisonType, T comparisonValue, AdditonalInfoType additionalInfo = default(AdditonalInfoType))
 		{
 			_fieldName = fieldName;
 			_comparisonType = comparisonType;

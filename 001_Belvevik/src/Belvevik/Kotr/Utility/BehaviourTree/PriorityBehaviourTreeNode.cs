@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Belvevik.Kotr.Utility.Extensions;
 
 namespace Belvevik.Kotr.Utility.BehaviourTree {
 	/// <summary>

@@ -1,7 +1,6 @@
 using Belvevik.StateManager.Client.Actions;
 using Belvevik.Kotr.View.Shared.UI.Queues;
 using Belvevik.StateManager.Client;
-using Belvevik.Kotr.View.Shared.UI.BoardScreen;
 
 namespace Belvevik.View.Shared.UI
 {

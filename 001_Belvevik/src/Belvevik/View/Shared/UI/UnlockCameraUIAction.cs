@@ -1,5 +1,4 @@
 using Belvevik.StateManager.Client.Actions;
-using Belvevik.Kotr.View.Shared.UI.HUD;
 using Belvevik.StateManager.Client;
 
 namespace Belvevik.View.Shared.UI

@@ -4,18 +4,15 @@ using System.Collections.Generic;
 using Belvevik.RoboPuppy;
 using Belvevik.Kotr.View;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Apis;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Services;
 using Belvevik.Lumberjack;
-using Belvevik.Kotr.Data;
 using Belvevik.Gripeclient.Model;
 using Belvevik.Shared.Utility.Locale;
 using System;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Utility;
 using System.Linq;
-using Belvevik.Kotr.Services.Chat;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.Kotr.Model.Info;
 using Belvevik.Kotr.Model.WorldMap;
@@ -220,7 +217,7 @@ namespace Belvevik.Kotr.View.Chat.Mediators
                 if (ChatService != null && !ChatService.IsReconnecting)
                 {
                     _chatUi.ServiceIsActive(false,false);
-                    Logger.LogUi(LogLevel.WARNING, "ChatScreenMediator::PeriodicUpdate -- Chat is disconnected - attempting to reconnect!");
+                    Logger.LogUi(LogLevel.WARN, "ChatScreenMediator::PeriodicUpdate -- Chat is disconnected - attempting to reconnect!");
                     TriggerReconnectionAttempt();
                     _isWaitingForReconnect = true;
                 }
@@ -244,7 +241,7 @@ namespace Belvevik.Kotr.View.Chat.Mediators
                     }
                     catch (Exception e)
                     {
-                        Logger.LogUi(LogLevel.WARNING, string.Format("Unable to create ChatAction for reason {0}", e.ToString()));
+                        Logger.LogUi(LogLevel.WARN, string.Format("Unable to create ChatAction for reason {0}", e.ToString()));
                     }
                 }
 
@@ -287,7 +284,7 @@ namespace Belvevik.Kotr.View.Chat.Mediators
                     }
                     catch (Exception e)
                     {
-                        Logger.LogUi(LogLevel.WARNING, string.Format("Unable to create ChatAction for reason {0}", e.ToString()));
+                        Logger.LogUi(LogLevel.WARN, string.Format("Unable to create ChatAction for reason {0}", e.ToString()));
                     }
                 }
 
@@ -320,7 +317,7 @@ namespace Belvevik.Kotr.View.Chat.Mediators
                     }
                     catch (Exception e)
                     {
-                        Logger.LogUi(LogLevel.WARNING, string.Format("Unable to create ChatAction for reason {0}", e.ToString()));
+                        Logger.LogUi(LogLevel.WARN, string.Format("Unable to create ChatAction for reason {0}", e.ToString()));
                     }
                 }
 
@@ -358,7 +355,7 @@ namespace Belvevik.Kotr.View.Chat.Mediators
                         }
                         catch (Exception e)
                         {
-                            Logger.LogUi(LogLevel.WARNING, string.Format("Unable to create ChatAction for reason {0}", e.ToString()));
+                            Logger.LogUi(LogLevel.WARN, string.Format("Unable to create ChatAction for reason {0}", e.ToString()));
                         }
                     }
 

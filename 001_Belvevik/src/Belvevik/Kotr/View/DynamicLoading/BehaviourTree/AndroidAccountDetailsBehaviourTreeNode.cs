@@ -1,15 +1,9 @@
-using Belvevik.Kotr.Model.Platform.UserAccount;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.Utility.BehaviourTree;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
-using Belvevik.Kotr.View.Utility;
 using Belvevik.Lumberjack;
 using GooglePlayGames;
-using GooglePlayGames.BasicApi;
-using GooglePlayGames.BasicApi.Nearby;
-using GooglePlayGames.OurUtils;
-using Talrifen.KotR.AccountManagement;
 using System;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -148,7 +142,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
                             GetPublishChannelName(),
                             GetChannelAquisitionPartnerID(),
                             CreateEncriptedPass(SystemInfo.deviceUniqueIdentifier),
-                            GetClientPlatformIDForDigitPlatformAPI(), Belvevik.Kotr.Model.Platform.UserAccount.LoginSources.OPEN);
+                            GetClientPlatformIDForDigitPlatformAPI(), Belvevik.Kotr.Model.Platform.UserAccount.LoginSources.android);
                 _AccountDetectionDone = true;
             }
         }
@@ -207,7 +201,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
                     //if social aut failed we might have to do one final retry                    
                     if (_userInteractionRequired == true && CrossComs.CheckIfAuthCodeIntentReturned() == true)
                     {
-                        Logger.LogUi(LogLevel.Debug, string.Format("Retrying google auth now we should have key back"));
+                        Logger.LogUi(LogLevel.DEBUG, string.Format("Retrying google auth now we should have key back"));
                         RetrieveAppLoginCredentials();
                     }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Utility.BehaviourTree;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
-using Belvevik.Kotr.View.Utility;
 
 namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 {
@@ -115,7 +114,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
         {
             // A none issue is ignored; any real issue reports the error and stops listening,
             // leaving the node running.
-            if (issue != DownloadIssueType.none)
+            if (issue != DownloadIssueType.no_error)
             {
                 _manager.NotifyError(DynamicLoadingNGUIMediator.LoadLoginErrorArea.LLEA_BUNDLES, issue);
 

@@ -1,8 +1,6 @@
-using Belvevik.Kotr.Model.Platform.UserAccount;
 using Belvevik.Kotr.Utility;
 using Belvevik.Kotr.Utility.BehaviourTree;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
-using Belvevik.Kotr.View.Utility;
 using UnityEngine;
 
 namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
@@ -26,7 +24,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
                                     GetPublishChannelName(),
                                     GetChannelAquisitionPartnerID(),
                                     CreateEncriptedPass(SystemInfo.deviceUniqueIdentifier),
-                                    GetClientPlatformIDForDigitPlatformAPI(), Model.Platform.UserAccount.LoginSources.OPEN);
+                                    GetClientPlatformIDForDigitPlatformAPI(), Model.Platform.UserAccount.LoginSources.android);
             _AccountDetectionDone = true;
 
         }

@@ -1,6 +1,6 @@
 using Belvevik.Kotr.Utility.BehaviourTree;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
-using Belvevik.Kotr.Events.Startup;
+using static Belvevik.Kotr.Events.Startup;
 
 namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree {
     public class ErrorDisplayBehaviourTreeNode : IBehaviourTreeNode {

@@ -1,18 +1,12 @@
 using Belvevik.Kotr.Context.Events;
-using Belvevik.Kotr.Context.Events.Platform;
 using Belvevik.Kotr.Context.Events.WorldMap;
 using DownloadIssueType = Belvevik.Kotr.Events.Startup.DownloadIssueType;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Utility.BehaviourTree;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
 using Belvevik.Kotr.View.Mediators;
-using Belvevik.Kotr.View.Utility;
-using Belvevik.Kotr.WorldMap.Model;
 using Belvevik.Lumberjack;
 using Belvevik.RoboPuppy;
-using Belvevik.Kotr.DataModel;
-using Belvevik.Kotr.Model.Platform.UserAccount;
-using Belvevik.Kotr.View.DynamicLoading.Utility;
 
 
 namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
@@ -55,7 +49,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
             if (evt2.Error == false)
             {
                 _state = InnerState.completed_ok;
-                Logger.LogUi(LogLevel.Debug, "Grid data loaded." );
+                Logger.LogUi(LogLevel.DEBUG, "Grid data loaded." );
 
                 if(ClientSingleton.Instance.MetricsManager.IsFTE())
                 {
@@ -77,7 +71,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 
         private void HandleErrorResponse(Event evt)
         {
-            UnRegisterEvents();
+            UnRegisterEvents(null);
             GenericErrorResponseEvent evt2 = (GenericErrorResponseEvent)evt;
 
             // A null or empty error list still reports a sync failure, with code zero and no
@@ -102,7 +96,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 
         private void HandleNetworkError(Event evt)
         {
-            UnRegisterEvents();
+            UnRegisterEvents(null);
             NotificationEvent evt2 = (NotificationEvent) evt;
             
             _manager.SetBlackboardValue("load_error_area", null, DynamicLoadingNGUIMediator.LoadLoginErrorArea.LLEA_LOGIN);

@@ -6,8 +6,6 @@ using Belvevik.Kotr.Model;
 using Belvevik.Lumberjack;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
 using UnityEngine;
-using Belvevik.Kotr.Model.Platform.UserAccount;
-using Belvevik.Kotr.Model.Platform.Services;
 
 
 namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
@@ -60,7 +58,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 					if (!UnityEngine.Social.localUser.userName.ToLower().Equals("lerpz"))
 					{
 						Logger.LogUi(LogLevel.INFO, "XXXXXXXXXXXXXXXXXX Creating new account info using Social id XXXXXXXXXXXXXXXXXX");
-						_manager.AccountInfo.SetGameCenterCredentials(Social.localUser.id, (UInt32)0, Social.localUser.userName, GetChannelAquisitionPartnerName(), GetPublishChannelName(), GetChannelAquisitionPartnerID(), CreateEncriptedPass(Social.localUser.id), GetClientPlatformIDForDigitPlatformAPI());
+						_manager.AccountInfo.SetGameCenterCredentials(Social.localUser.id, 0, Social.localUser.userName, GetChannelAquisitionPartnerName(), GetPublishChannelName(), GetChannelAquisitionPartnerID(), CreateEncriptedPass(Social.localUser.id), GetClientPlatformIDForDigitPlatformAPI());
 
 					}
 					else
@@ -78,7 +76,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 				if (createDefaultGenericAccount)
 				{
 					Logger.LogUi(LogLevel.INFO, "XXXXXXXXXXXXXXXXXX Creating new account info unique unity ID XXXXXXXXXXXXXXXXXX");
-					_manager.AccountInfo.SetGenericCredentialsForMobile(SystemInfo.deviceUniqueIdentifier, (UInt32)0, string.Empty,  GetChannelAquisitionPartnerName(), GetPublishChannelName(), GetChannelAquisitionPartnerID(), CreateEncriptedPass(SystemInfo.deviceUniqueIdentifier), GetClientPlatformIDForDigitPlatformAPI());
+					_manager.AccountInfo.SetGenericCredentialsForMobile(SystemInfo.deviceUniqueIdentifier, 0, string.Empty,  GetChannelAquisitionPartnerName(), GetPublishChannelName(), GetChannelAquisitionPartnerID(), CreateEncriptedPass(SystemInfo.deviceUniqueIdentifier), GetClientPlatformIDForDigitPlatformAPI(), Model.Platform.UserAccount.LoginSources.apple);
 				}
 			}
 

@@ -15,7 +15,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 		
 		public BehaviourState Update() 
 		{
-			Logger.LogUi(LogLevel.eVERBOSE, "Doing Cloud Account Detection");
+			Logger.LogUi(LogLevel.DEBUG, "Doing Cloud Account Detection");
 			
 			_manager.SetBlackboardValue("load_is_existing_account", null, false);
 			_manager.SetBlackboardValue("load_cloud_has_account_data", null, false);

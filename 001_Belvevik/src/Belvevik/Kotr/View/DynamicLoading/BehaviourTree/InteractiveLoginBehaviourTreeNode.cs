@@ -4,9 +4,6 @@ using Belvevik.Shared.Utility.Locale;
 using Belvevik.Kotr.Utility.BehaviourTree;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Services;
-using Belvevik.Shared.View;
-using Belvevik.Kotr.Presentation;
-using Belvevik.Kotr.Services.BI;
 using Belvevik.Kotr.View;
 using Belvevik.Kotr.View.DynamicLoading;
 

@@ -4,9 +4,6 @@ using Belvevik.Shared.Utility.Locale;
 using Belvevik.Kotr.Utility.BehaviourTree;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Services;
-using Belvevik.Shared.View;
-using Belvevik.Kotr.Presentation;
-using Belvevik.Kotr.Services.BI;
 using Belvevik.Kotr.View;
 using Belvevik.Kotr.View.DynamicLoading;
 
@@ -25,7 +22,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 			var hasMasterSession = !string.IsNullOrEmpty(_manager.AccountInfo.MasterSessionId);
 			_manager.SetBlackboardValue("load_has_master_session", null, hasMasterSession);
 		
-			ClientSingleton.Instance.MetricsManager.SetFTEStatus(hasMasterSession ? MetricsManager.FTEState.eFTE_IDENTIFIED : MetricsManager.FTEState.eFTE_IDENTIFIEDFAILED);
+			ClientSingleton.Instance.MetricsManager.SetFTEStatus(hasMasterSession ? MetricsManager.FTEState.ReturningUser : MetricsManager.FTEState.NewAccount);
 
 			return BehaviourState.BTN_SUCCESS;
 		}

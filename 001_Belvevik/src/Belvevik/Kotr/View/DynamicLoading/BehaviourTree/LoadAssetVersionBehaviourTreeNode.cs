@@ -43,7 +43,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 
 		private void HandleDownloadErrorInfo (Belvevik.Kotr.Events.Startup.DownloadIssueType issue)
 		{
-			if(issue != Belvevik.Kotr.Events.Startup.DownloadIssueType.none)
+			if(issue != Belvevik.Kotr.Events.Startup.DownloadIssueType.no_error)
 			{
 				_manager.NotifyError(DynamicLoadingNGUIMediator.LoadLoginErrorArea.LLEA_VERSION, issue);
 			}

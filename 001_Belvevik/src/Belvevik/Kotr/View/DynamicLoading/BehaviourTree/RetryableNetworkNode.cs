@@ -1,12 +1,9 @@
 using Belvevik.Lumberjack;
-using Belvevik.Kotr.Survival.Model.Sync.Messages;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Utility.BehaviourTree;
-using Belvevik.Kotr.Mission.Model.Sync.Messages;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
 using Belvevik.Kotr.Events;
-using Belvevik.Kotr.Model.Platform.Messages;
 
 namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 {

@@ -31,26 +31,26 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
             // stays false so a later tick can try again.
             if (metricsMan == null)
             {
-                Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.NORMAL, "SendHWStatsTreeNode: MetricsMan is null error");
+                Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.INFO, "SendHWStatsTreeNode: MetricsMan is null error");
                 return BehaviourState.BTN_SUCCESS;
             }
 
             if (_mediatingManager == null)
             {
-                Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.NORMAL, "SendHWStatsTreeNode: parent mediator is null error");
+                Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.INFO, "SendHWStatsTreeNode: parent mediator is null error");
                 return BehaviourState.BTN_SUCCESS;
             }
 
             if (_mediatingManager.AccountInfo == null)
             {
-                Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.NORMAL, "SendHWStatsTreeNode: account info is null error");
+                Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.INFO, "SendHWStatsTreeNode: account info is null error");
                 return BehaviourState.BTN_SUCCESS;
             }
 
             // Compared against string.Empty only; a null session id passes this check.
             if (_mediatingManager.AccountInfo.MasterSessionId == string.Empty)
             {
-                Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.NORMAL, "SendHWStatsTreeNode: empty master session");
+                Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.INFO, "SendHWStatsTreeNode: empty master session");
                 return BehaviourState.BTN_SUCCESS;
             }
 

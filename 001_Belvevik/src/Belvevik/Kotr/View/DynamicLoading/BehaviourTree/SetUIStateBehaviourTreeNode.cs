@@ -1,6 +1,6 @@
 using Belvevik.Kotr.Utility.BehaviourTree;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
-using DynamicLoadingNGUI;
+using static DynamicLoadingNGUI;
 
 namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 {

@@ -31,7 +31,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
                 // this node will not try again.
                 if (KotrContext.Instance.Model.Kingdom.RaceSpec == null)
                 {
-                    Logger.LogUi(LogLevel.NORMAL, "RaceSpec should be set by now");
+                    Logger.LogUi(LogLevel.INFO, "RaceSpec should be set by now");
                 }
                 else
                 {

@@ -66,7 +66,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
         private void HandleErrorResponse(Event evt)
         {
             // Unregistering first stops any later response from overwriting the failure state.
-            UnRegisterEvents();
+            UnRegisterEvents(null);
 
             GenericErrorResponseEvent response = (GenericErrorResponseEvent)evt;
             // With no error details, code 0 and an empty message are recorded; otherwise only the
@@ -90,7 +90,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 
         private void HandleNetworkError(Event evt)
         {
-            UnRegisterEvents();
+            UnRegisterEvents(null);
 
             NotificationEvent response = (NotificationEvent)evt;
             _manager.SetBlackboardValue("load_error_area", null, DynamicLoadingNGUIMediator.LoadLoginErrorArea.LLEA_LOGIN);

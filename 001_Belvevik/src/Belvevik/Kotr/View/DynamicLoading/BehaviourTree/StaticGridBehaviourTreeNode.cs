@@ -44,7 +44,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
             if (!response.Error) 
             {
                 _state = InnerState.completed_ok;
-                Logger.LogUi(LogLevel.MEDIUM, "Map data loaded.");
+                Logger.LogUi(LogLevel.INFO, "Map data loaded.");
                 if (ClientSingleton.Instance.MetricsManager.IsFTE())
                 {
                     ClientSingleton.Instance.MetricsManager.SendFunnelEvent("fte_p02", "static_grid_done");
@@ -63,7 +63,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 
         private void HandleErrorResponse(Event evt)
         {
-            UnRegisterEvents();
+            UnRegisterEvents(null);
 
             GenericErrorResponseEvent response = (GenericErrorResponseEvent)evt;
             if (response.Errors == null || response.Errors.Count == 0)
@@ -91,7 +91,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
         {
             // Removes the handlers so a late grid response cannot turn the don't-retry failure
             // into success.
-            UnRegisterEvents();
+            UnRegisterEvents(null);
 
             NotificationEvent response = (NotificationEvent)evt;
             _manager.SetBlackboardValue("load_error_area", null, DynamicLoadingNGUIMediator.LoadLoginErrorArea.LLEA_LOGIN);

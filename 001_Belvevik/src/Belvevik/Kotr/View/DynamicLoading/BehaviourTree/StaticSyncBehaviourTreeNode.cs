@@ -42,13 +42,13 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
         /// </summary>
         private void HandleStaticSyncResponse(Event evt)
         {
-            UnRegisterEvents();
+            UnRegisterEvents(null);
 
             StaticSyncResponseEvent response = (StaticSyncResponseEvent)evt;
             if (!response.Error)
             {
                 _state = InnerState.completed_ok;
-                Logger.LogUi(LogLevel.MEDIUM, "Static data loaded.");
+                Logger.LogUi(LogLevel.INFO, "Static data loaded.");
                 if (ClientSingleton.Instance.MetricsManager.IsFTE())
                 {
                     ClientSingleton.Instance.MetricsManager.SendFunnelEvent("fte_p02", "static_data_load_done");
@@ -62,13 +62,13 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
                 _manager.SetBlackboardValue("load_error_subtype", null, 0);
                 _manager.SetBlackboardValue("load_error_message", null, string.Empty);
                 _state = InnerState.completed_failed;
-                Logger.LogUi(LogLevel.NORMAL, "An error occurred loading static data.");
+                Logger.LogUi(LogLevel.INFO, "An error occurred loading static data.");
             }
         }
 
         private void HandleErrorResponse(Event evt)
         {
-            UnRegisterEvents();
+            UnRegisterEvents(null);
 
             GenericErrorResponseEvent response = (GenericErrorResponseEvent)evt;
             // With no error details, subtype 0 and an empty message are recorded.
@@ -91,7 +91,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 
         private void HandleNetworkError(Event evt)
         {
-            UnRegisterEvents();
+            UnRegisterEvents(null);
 
             NotificationEvent response = (NotificationEvent)evt;
             _manager.SetBlackboardValue("load_error_area", null, DynamicLoadingNGUIMediator.LoadLoginErrorArea.LLEA_LOGIN);
@@ -111,7 +111,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
                     // Shows 20% before the connection is set up, so the bar moves while the
                     // request is pending.
                     _manager.SetPercentageComplete(0.2f);
-                    ClientConfig.GameConfig gameConfig = ClientSingleton.Instance.GameConfig;
+                    Belvevik.Kotr.Services.ClientConfig.GameConfig gameConfig = ClientSingleton.Instance.GameConfig;
                     // The URL is treated as a template only while it still contains {0}.
                     // Formatting overwrites the config, so on a retry no {0} remains and the URLs
                     // are not formatted again.
@@ -129,7 +129,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
                     SetupServices();
                     // Clears handlers left from earlier runs before adding these, so a retry does
                     // not handle a response twice.
-                    UnRegisterEvents(); // remove handlers for other states
+                    UnRegisterEvents(null); // remove handlers for other states
                     AddContextHandler("STATIC_SYNC_RESPONSE", HandleStaticSyncResponse);
                     AddContextHandler("ERROR_RESPONSE", HandleErrorResponse);
                     AddContextHandler("NETWORK_ERROR", HandleNetworkError);

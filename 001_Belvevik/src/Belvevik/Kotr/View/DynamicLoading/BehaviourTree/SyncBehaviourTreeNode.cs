@@ -1,4 +1,4 @@
-using Belvevik.Kotr.Events.Startup;
+using static Belvevik.Kotr.Events.Startup;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Utility.BehaviourTree;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
@@ -48,7 +48,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 
         private void HandleErrorResponse(Event evt)
         {
-            UnRegisterEvents();
+            UnRegisterEvents(null);
 
             GenericErrorResponseEvent errorevt = (GenericErrorResponseEvent)evt;
             if (errorevt.Errors == null || errorevt.Errors.Count == 0)
@@ -70,7 +70,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 
         private void HandleNetworkError(Event evt)
         {
-            UnRegisterEvents();
+            UnRegisterEvents(null);
 
             NotificationEvent errorevt = (NotificationEvent)evt;
             _manager.SetBlackboardValue("load_error_area", null, DynamicLoadingNGUIMediator.LoadLoginErrorArea.LLEA_LOGIN);

@@ -1,5 +1,4 @@
 using Belvevik.Kotr.Utility.BehaviourTree;
-using Belvevik.Kotr.Model.Platform.UserAccount;
 using Belvevik.Kotr.View.DynamicLoading.Mediators;
 using System;
 using System.Text;
@@ -36,18 +35,18 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
             return 10;
         }
 
-        protected ClientPlatform GetClientPlatformIDForDigitPlatformAPI()
+        protected Model.Platform.UserAccount.ClientPlatform GetClientPlatformIDForDigitPlatformAPI()
         {
             switch (UnityEngine.Application.platform)
             {
                 case UnityEngine.RuntimePlatform.IPhonePlayer:
-                    return ClientPlatform.ios;
+                    return Model.Platform.UserAccount.ClientPlatform.iOS;
 
                 case UnityEngine.RuntimePlatform.Android:
-                    return ClientPlatform.android;
+                    return Model.Platform.UserAccount.ClientPlatform.GooglePlay;
 
                 default:
-                    return ClientPlatform.kabamapi;
+                    return Model.Platform.UserAccount.ClientPlatform.DesktopBrowser;
             }
         }
 

@@ -1,9 +1,8 @@
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Service;
-using Belvevik.Kotr.Events.Startup;
+using static Belvevik.Kotr.Events.Startup;
 using Belvevik.Kotr.View.DynamicLoading.BehaviourTree;
 using Belvevik.Kotr.Utility.BehaviourTree;
-using Belvevik.Kotr.View.Popup.Panels.DynamicLoading;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.Lumberjack;
 using Belvevik.RoboPuppy;
@@ -113,7 +112,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.Mediators
 
             _assetManager = ClientSingleton.Instance.AssetBundleManager;
             _metricsManager = ClientSingleton.Instance.MetricsManager;
-            ClientConfig.GameConfig gameConfig = ClientSingleton.Instance.GameConfig;
+            Belvevik.Kotr.Services.ClientConfig.GameConfig gameConfig = ClientSingleton.Instance.GameConfig;
             _endpointsManager = new EndpointManager(gameConfig.EndpointUrl, gameConfig.Version);
 
             _rootNode = CreateTree();
@@ -169,7 +168,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.Mediators
 
         public AccountsService GetAccountsService()
         {
-            return AccountsService;
+            return (AccountsService)AccountsService;
         }
 
         public override void OnDestroy()
@@ -228,18 +227,18 @@ namespace Belvevik.Kotr.View.DynamicLoading.Mediators
         public void HandleAssetInitRequest()
         {
             string debugMsg = "Loading version endpoints from remote URL.";
-            Logger.LogUi(LogLevel.KEY, debugMsg);
+            Logger.LogUi(LogLevel.INFO, debugMsg);
 			// Everything below depends on the endpoint URLs, so it all runs inside the load
 			// callback.
 			_endpointsManager.LoadConfig(delegate(EndpointContainer endpoints)
             {
-                ClientConfig.GameConfig gameConfig = ClientSingleton.Instance.GameConfig;
+                Belvevik.Kotr.Services.ClientConfig.GameConfig gameConfig = ClientSingleton.Instance.GameConfig;
                 // If no endpoints are returned, the game config keeps the URLs it already had, and
                 // the rest of the setup proceeds with them.
                 if (endpoints != null)
                 {
 					debugMsg = "Endpoints loaded, updating game config.";
-					Logger.LogUi(LogLevel.KEY, debugMsg);
+					Logger.LogUi(LogLevel.INFO, debugMsg);
                     gameConfig.GameServerUrl = endpoints.GameServer;
                     gameConfig.AuthServerUrl = endpoints.AccountsUrl;
                     gameConfig.PlatformServicesServerUrl = endpoints.PlatformServicesUrl;
@@ -248,15 +247,20 @@ namespace Belvevik.Kotr.View.DynamicLoading.Mediators
                     gameConfig.PaymentsServerUrl = endpoints.PaymentsUrl;
                 }
 
+                // Every request carries the build version and the platform key, so they are set
+                // before any service is set up or the version check starts.
+                Belvevik.Kotr.Context.KotrContext.Instance.ClientVersion = gameConfig.Version;
+                Belvevik.Kotr.Context.KotrContext.Instance.PlatformApiKey = gameConfig.PlatformApiKey;
+
                 // The network is initialised only once. On later runs the platform URLs are
                 // overridden instead.
-                if (Belvevik.Kotr.Services.Context.ContextHandler.Instance.NetworkInitialised == false)
+                if (Belvevik.Kotr.Context.KotrContext.Instance.Services.GetService(Belvevik.Kotr.Context.KotrContext.ServiceType.ACCOUNTS_SERVICE) == null)
                 {
-                    Belvevik.Kotr.Services.Context.ContextHandler.Instance.InitialiseNetwork(gameConfig.AuthServerUrl, gameConfig.PaymentsServerUrl, gameConfig.PlatformServicesServerUrl);
+                    Belvevik.Kotr.Context.KotrContext.Instance.SetupPlatform(gameConfig.AuthServerUrl, gameConfig.PaymentsServerUrl, gameConfig.PlatformServicesServerUrl);
                 }
                 else
                 {
-                    Belvevik.Kotr.Services.Context.ContextHandler.Instance.OverridePlatformUrls(gameConfig.AuthServerUrl, gameConfig.PaymentsServerUrl, gameConfig.PlatformServicesServerUrl);
+                    Belvevik.Kotr.Context.KotrContext.Instance.OverridePlatformUrls(gameConfig.AuthServerUrl, gameConfig.PaymentsServerUrl, gameConfig.PlatformServicesServerUrl);
                 }
 
                 // Asset
@@ -304,7 +308,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.Mediators
                     if (account != null)
                     {
                         Logger.LogUi(LogLevel.INFO, "RegisterThirdPartyIds:SetAquisitionPartnerDetails called");
-                        account.SetAquisitionPartnerDetails(UserAccount.PartnerID.PRIVETOR, naid);
+                        account.SetAquisitionPartnerDetails(UserAccount.PartnerID.kabam, naid);
                     }
                 }
             }
@@ -364,7 +368,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.Mediators
             
         }
 
-        public IComparable GetValueFromBlackboard(string fieldName, IComparable additionalInfo)
+        public IComparable GetValueFromBlackboard(string fieldName, IComparable additionalInfo = null)
         {
             LoginBlackboardInfo retNode = GetBlackboardInfoFromValues(fieldName, additionalInfo);
             return retNode == null ? null : retNode.Value;

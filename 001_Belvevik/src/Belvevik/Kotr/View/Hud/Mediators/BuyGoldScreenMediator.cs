@@ -282,7 +282,7 @@ namespace Belvevik.Kotr.View.Hud.Mediators
 				ClientSingleton.Instance.MetricsManager.SendMetricsEvent("iap.purchase.failed."+(item != null ? item.LocalId : string.Empty));
 				Logger.LogUi(LogLevel.ERROR, "BuyGoldScreenMediator:InitiatePurchase failed to start purchase");
 				_ui.CleanUpBeforeClose();
-				Utilities.ShowAlert(Belvevik.Shared.Utility.Alert.AlertType.confirmOnly, L10NUtils.Localize("transaction_failed"), L10NUtils.Localize("transaction_canceled_reason"),_ui.CloseAfterErrorAlertCallback);
+				Utilities.ShowAlert(Alert.AlertType.confirmOnly, L10NUtils.Localize("transaction_failed"), L10NUtils.Localize("transaction_canceled_reason"),_ui.CloseAfterErrorAlertCallback);
 			}
 		}
 		
@@ -305,16 +305,16 @@ namespace Belvevik.Kotr.View.Hud.Mediators
 				{
 					Logger.LogUi(LogLevel.ERROR, "BuyGoldScreenMediator:onBillerReady IAP disabled STOREKIT_BILLING_UNAVAILABLE");
 					_ui.CleanUpBeforeClose ();
-					Utilities.ShowAlert(Belvevik.Shared.Utility.Alert.AlertType.confirmOnly, L10NUtils.Localize( "payment_service_error" ), L10NUtils.Localize( "payment_service_disabled" ),_ui.CloseAfterErrorAlertCallback);
+					Utilities.ShowAlert(Alert.AlertType.confirmOnly, L10NUtils.Localize( "payment_service_error" ), L10NUtils.Localize( "payment_service_disabled" ),_ui.CloseAfterErrorAlertCallback);
 				}else if( errors != null &&  errors.Contains( UnibillError.STOREKIT_FAILED_RETRIVE_PRODUCTS ) )
 				{
 					_ui.CleanUpBeforeClose ();
-					Utilities.ShowAlert(Belvevik.Shared.Utility.Alert.AlertType.confirmOnly, L10NUtils.Localize( "payment_service_error" ), L10NUtils.Localize( "payment_service_noproducts" ),_ui.CloseAfterErrorAlertCallback);
+					Utilities.ShowAlert(Alert.AlertType.confirmOnly, L10NUtils.Localize( "payment_service_error" ), L10NUtils.Localize( "payment_service_noproducts" ),_ui.CloseAfterErrorAlertCallback);
 				}else
 				{
 					_ui.CleanUpBeforeClose ();
 
-					Utilities.ShowAlert(Belvevik.Shared.Utility.Alert.AlertType.confirmOnly, L10NUtils.Localize( "payment_service_error" ), string.Format( L10NUtils.Localize ("payment_service_failure") , string.Format ("Context:CriticalError {0}",errorConcat) ),_ui.CloseAfterErrorAlertCallback);
+					Utilities.ShowAlert(Alert.AlertType.confirmOnly, L10NUtils.Localize( "payment_service_error" ), string.Format( L10NUtils.Localize ("payment_service_failure") , string.Format ("Context:CriticalError {0}",errorConcat) ),_ui.CloseAfterErrorAlertCallback);
 				}
 				// Clearing both flags forces a full Initialise on the next screen and stops the
 				// rows from being built from a failed biller.
@@ -342,7 +342,7 @@ namespace Belvevik.Kotr.View.Hud.Mediators
 					// This alert has no close callback, so the screen stays open.
 					if(Unibiller.Errors.Contains(UnibillError.STOREKIT_MISSING_RECEIPT))
 					{
-						Utilities.ShowAlert(Belvevik.Shared.Utility.Alert.AlertType.confirmOnly, L10NUtils.Localize( "payment_service_error" ), L10NUtils.Localize("payment_missing_data"));
+						Utilities.ShowAlert(Alert.AlertType.confirmOnly, L10NUtils.Localize( "payment_service_error" ), L10NUtils.Localize("payment_missing_data"));
 					}
 				}
 				Logger.LogUi(LogLevel.DEBUG, "BuyGoldScreenMediator:onBillerReady _thirdPartyItemsReady");
@@ -379,7 +379,7 @@ namespace Belvevik.Kotr.View.Hud.Mediators
 				{
 					_thirdPartyItemsReady=false;
 					_ui.CleanUpBeforeClose ();
-					Utilities.ShowAlert(Belvevik.Shared.Utility.Alert.AlertType.confirmOnly, L10NUtils.Localize( "payment_service_error" ), L10NUtils.Localize( "payment_service_noproducts" ),_ui.CloseAfterErrorAlertCallback);
+					Utilities.ShowAlert(Alert.AlertType.confirmOnly, L10NUtils.Localize( "payment_service_error" ), L10NUtils.Localize( "payment_service_noproducts" ),_ui.CloseAfterErrorAlertCallback);
 				}//if
 
 				
@@ -418,7 +418,7 @@ namespace Belvevik.Kotr.View.Hud.Mediators
 			// The "apple" value set just above is always overwritten here, so every receipt is
 			// sent to the server as a google_play receipt.
 			mobileStore="google_play";
-			_ui.WaitForBelvevikToApplyGoldResponse();
+			_ui.WaitForDigitToApplyGoldResponse();
 			
 			// An empty receipt cannot be validated, so the purchase is reported as failed instead
 			// of being sent.
@@ -478,7 +478,7 @@ namespace Belvevik.Kotr.View.Hud.Mediators
 				ClientSingleton.Instance.MetricsManager.SendMetricsEvent("iap.purchase.no_receipt."+item.LocalId);
 				Logger.LogUi(LogLevel.DEBUG, "No receipt for item: " + item.LocalId);
 				_ui.CleanUpBeforeClose ();
-				Utilities.ShowAlert(Belvevik.Shared.Utility.Alert.AlertType.confirmOnly, L10NUtils.Localize("transaction_failed"), string.Format(L10NUtils.Localize("transaction_no_receipt"), item.LocalId), _ui.CloseAfterErrorAlertCallback);
+				Utilities.ShowAlert(Alert.AlertType.confirmOnly, L10NUtils.Localize("transaction_failed"), string.Format(L10NUtils.Localize("transaction_no_receipt"), item.LocalId), _ui.CloseAfterErrorAlertCallback);
 				
 				
 			}//if else 
@@ -492,7 +492,7 @@ namespace Belvevik.Kotr.View.Hud.Mediators
 			Logger.LogUi(LogLevel.DEBUG, "Purchase cancelled: " + item.LocalId);
 			
 			_ui.CleanUpBeforeClose ();
-			Utilities.ShowAlert(Belvevik.Shared.Utility.Alert.AlertType.confirmOnly, L10NUtils.Localize("transaction_canceled"), L10NUtils.Localize("transaction_canceled_reason"), _ui.CloseAfterErrorAlertCallback);
+			Utilities.ShowAlert(Alert.AlertType.confirmOnly, L10NUtils.Localize("transaction_canceled"), L10NUtils.Localize("transaction_canceled_reason"), _ui.CloseAfterErrorAlertCallback);
 			
 		}
 		
@@ -502,7 +502,7 @@ namespace Belvevik.Kotr.View.Hud.Mediators
 			Logger.LogUi(LogLevel.ERROR, "Purchase failed: " + item.LocalId);
 			
 			_ui.CleanUpBeforeClose ();
-			Utilities.ShowAlert(Belvevik.Shared.Utility.Alert.AlertType.confirmOnly, L10NUtils.Localize("transaction_error"), string.Format(L10NUtils.Localize ("transaction_failure"),item.LocalId),_ui.CloseAfterErrorAlertCallback);
+			Utilities.ShowAlert(Alert.AlertType.confirmOnly, L10NUtils.Localize("transaction_error"), string.Format(L10NUtils.Localize ("transaction_failure"),item.LocalId),_ui.CloseAfterErrorAlertCallback);
 		}
 	}
 }

@@ -104,7 +104,7 @@ namespace Belvevik.Kotr.View.Hud.Mediators
 		{
 			Events.Accounts.OnMasterSessionExRequestCompleted -= HandleOnMasterSessionExRequestCompleted;
 			Events.Accounts.OnAddAuthenticationToMasterIdCompleted -= HandleOnAddAuthenticationToMasterIdCompleted;
-			(AccountsService as AccountsService).SetUpdateBehaviour (AccountsService.AccountsServiceUpdateBehaviour.MANUAL);
+			(AccountsService as AccountsService).SetUpdateBehaviour (Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.LocalAccount);
 		}
 		
 		private void HandleOnMasterSessionExRequestCompleted(bool success , int code , string msg)
@@ -180,7 +180,7 @@ namespace Belvevik.Kotr.View.Hud.Mediators
 		private void HandleSocialAuthenticationSuccess()
 		{
 			username	= Social.localUser.id;
-			source 		= UserAccount.LoginSources.GOOGLE.ToString ();
+			source 		= UserAccount.LoginSources.google_plus.ToString ();
 
 			// After a user-interaction round trip the retried token is used; otherwise a new token
 			// is requested.
@@ -205,7 +205,7 @@ namespace Belvevik.Kotr.View.Hud.Mediators
 
 				// The dummy account must update immediately so CreateMasterSessionEx sends the
 				// credentials set just below.
-				accountsService.SetUpdateBehaviour (AccountsService.AccountsServiceUpdateBehaviour.UPDATE_DUMMY_IMMEDIATELY);
+				accountsService.SetUpdateBehaviour (Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.DummyAccount);
 				accountsService.GetDummyAccount().SetGooglePlusCredentials (
 													Social.localUser.id,
 													0,
@@ -245,7 +245,7 @@ namespace Belvevik.Kotr.View.Hud.Mediators
 		public void ResetAccount()
 		{
 			(AccountsService as AccountsService).GetUserAccount().ResetAccountData();
-			(AccountsService as AccountsService).SetUpdateBehaviour (AccountsService.AccountsServiceUpdateBehaviour.MANUAL);
+			(AccountsService as AccountsService).SetUpdateBehaviour (Belvevik.Kotr.Service.AccountsService.AccountsServiceUpdateBehaviour.LocalAccount);
 		}
 		
 		public void ResetDummyAccount()
@@ -271,13 +271,13 @@ namespace Belvevik.Kotr.View.Hud.Mediators
 			switch (Application.platform)
 			{
 			case RuntimePlatform.IPhonePlayer:
-				return UserAccount.ClientPlatform.IOS;
+				return UserAccount.ClientPlatform.iOS;
 				
 			case RuntimePlatform.Android:
-				return UserAccount.ClientPlatform.ANDROID;
+				return UserAccount.ClientPlatform.GooglePlay;
 				
 			default:
-				return UserAccount.ClientPlatform.PC;
+				return UserAccount.ClientPlatform.DesktopBrowser;
 			}
 		}
 

@@ -63,9 +63,9 @@ namespace Belvevik.Kotr.View.Hud.Mediators
 			// Every resource type gets the same ToSilver value here, because the silver value
 			// depends only on the trade quantity and not on the type.
 			var buyResult = new List<MarketResource> {
-				new MarketResource(ResourceTypes.CROP, 0, valueOfUnit1Coin),
-				new MarketResource(ResourceTypes.HERD, 0, valueOfUnit1Coin),
-				new MarketResource(ResourceTypes.MATERIAL, 0, valueOfUnit1Coin),
+				new MarketResource(ResourceTypes.FOOD, 0, valueOfUnit1Coin),
+				new MarketResource(ResourceTypes.STONE, 0, valueOfUnit1Coin),
+				new MarketResource(ResourceTypes.TIMBER, 0, valueOfUnit1Coin),
 				new MarketResource(ResourceTypes.ORE, 0, valueOfUnit1Coin)
 			};
 

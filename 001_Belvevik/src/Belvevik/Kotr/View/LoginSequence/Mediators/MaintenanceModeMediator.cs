@@ -1,6 +1,5 @@
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Events;
-using Belvevik.Kotr.View.Region.Utility;
 using Belvevik.Kotr.View.Shared.Mediators;
 using Belvevik.RoboPuppy;
 
@@ -27,7 +26,7 @@ namespace Belvevik.Kotr.View.LoginSequence.Mediators
 				ClientSingletonEvents.TriggerReloadEvent ( );
 			} );
 			AddContextHandler ( "OUTDATED_CLIENT_ERROR", ( evt ) => {
-				(ClientSingleton.Instance.TransitionManager as KotrTransitionManager)
+				(ClientSingleton.Instance.TransitionManager as TransitionManager)
 					.LoadScene ( "pleaseupdate", false );
 			} );			
 		}

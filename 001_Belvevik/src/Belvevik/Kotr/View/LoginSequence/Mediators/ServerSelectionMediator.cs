@@ -1,7 +1,5 @@
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.View.DynamicLoading.UI;
 using Belvevik.Kotr.View.Mediators;
-using Belvevik.Kotr.Services.Context;
 using Belvevik.RoboPuppy;
 
 namespace Belvevik.Kotr.View.LoginSequence.Mediators
@@ -27,8 +25,8 @@ namespace Belvevik.Kotr.View.LoginSequence.Mediators
 			(ClientSingleton.Instance.GameConfig).EndpointUrl = endpointsUrl;
 			(ClientSingleton.Instance.GameConfig).Version = buildVersion;
 
-			ContextHandler.Instance.InitialiseNetwork(accountsServerUrl, paymentsServerUrl, platformServicesUrl);
-            (ClientSingleton.Instance.TransitionManager as Kotr.Services.KotrTransitionManager).LoadScene("dynamicloading", true);
+			Belvevik.Kotr.Context.KotrContext.Instance.SetupPlatform(accountsServerUrl, paymentsServerUrl, platformServicesUrl);
+            (ClientSingleton.Instance.TransitionManager as Kotr.Services.TransitionManager).LoadScene("dynamicloading", true);
         }
 	}
 }

@@ -1,6 +1,5 @@
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Context.Events;
-using Belvevik.Kotr.Controller.Bootstrap;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Battles;
@@ -8,16 +7,8 @@ using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Services.Tutorial;
 using Belvevik.Kotr.Utility;
-using Belvevik.Kotr.View.Settlement.Districts;
-using Belvevik.Kotr.View.Settlement.Military;
-using Belvevik.Kotr.View.Settlement.Scene;
 using Belvevik.Kotr.View.Shared;
 using Belvevik.Kotr.View.Shared.UI;
-using Belvevik.Kotr.View.Shared.UI.Commander;
-using Belvevik.Kotr.View.Shared.UI.Forge;
-using Belvevik.Kotr.View.Shared.UI.Library;
-using Belvevik.Kotr.View.Shared.UI.Upgrade;
-using Belvevik.Kotr.View.WorldMap.Scene;
 using Belvevik.Lumberjack;
 using Belvevik.RoboPuppy;
 using Belvevik.Shared.Utility;
@@ -57,9 +48,9 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 
       BattleService.SuscribeNewBattleReport(OnBattleServiceNewReport);
 
-      List<BattleReport> battleReports = BattleService.GetBattleReports();
+      List<Belvevik.Kotr.Model.BattleReport> battleReports = BattleService.GetBattleReports();
 
-      foreach (BattleReport report in battleReports)
+      foreach (Belvevik.Kotr.Model.BattleReport report in battleReports)
       {
         OnBattleServiceNewReport(report);
       }
@@ -128,7 +119,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
       }
     }
 
-    private void OnBattleServiceNewReport(BattleReport report)
+    private void OnBattleServiceNewReport(Belvevik.Kotr.Model.BattleReport report)
     {
       string otherUserId = report.IsAttacker ? report.DefenderId : report.AttackerId;
       string sigil = report.IsAttacker ? report.DefenderSigil : report.AttackerSigil;
@@ -147,14 +138,14 @@ namespace Belvevik.Kotr.View.Shared.Mediators
     }
 
     
-		private ControllerData GetPanelDefaultData(string resourceId, string notificationUID, UITypes type = UITypes.DEFAULT, SceneAnchor anchor = SceneAnchor.Center)
+		private ControllerData GetPanelDefaultData(string resourceId, string notificationUID, UITypes type = UITypes.PANEL, SceneAnchor anchor = SceneAnchor.CENTER)
 		{
       List<string> list = new List<string>(1);
       list.Add(notificationUID);
       return GetPanelDefaultData(resourceId, list, type, anchor);
 		}
 
-    private ControllerData GetPanelDefaultData(string resourceId, List<string> notificationList, UITypes type = UITypes.DEFAULT, SceneAnchor anchor = SceneAnchor.Center)
+    private ControllerData GetPanelDefaultData(string resourceId, List<string> notificationList, UITypes type = UITypes.PANEL, SceneAnchor anchor = SceneAnchor.CENTER)
 		{
 			ControllerData controllerData = _stateManager.GetDefaultControllerData(resourceId);
 			if (controllerData == null)
@@ -197,7 +188,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 
       string battleId = notEvent.Notification.Attributes[Notification.ATT_KEY_BATTLE_ID];
 
-      ControllerData controllerData = GetPanelDefaultData("GriefShieldPopup", notEvent.Notification.Uuid, UITypes.DEFAULT, SceneAnchor.Center);
+      ControllerData controllerData = GetPanelDefaultData("GriefShieldPopup", notEvent.Notification.Uuid, UITypes.PANEL, SceneAnchor.CENTER);
       GameObject go = _stateManager.InstantiateUI("GriefShieldPopup", controllerData, new object[] { battleId });
       _stateManager.ShowUI(go);
     }
@@ -239,7 +230,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
         MapPoint spottedAt = new MapPoint(int.Parse(notEvent.Notification.Attributes[Notification.ATT_KEY_X]), 
           int.Parse(notEvent.Notification.Attributes[Notification.ATT_KEY_Y]));
 
-        ControllerData controllerData = GetPanelDefaultData("PopupWindowSmall", notEvent.Notification.Uuid, UITypes.DEFAULT, SceneAnchor.Center);
+        ControllerData controllerData = GetPanelDefaultData("PopupWindowSmall", notEvent.Notification.Uuid, UITypes.PANEL, SceneAnchor.CENTER);
         GameObject go = _stateManager.InstantiateUI("PopupWindowSmall", controllerData, new object[] { "ScoutDetectedPopup", scoutName, spottedAt });
         _stateManager.ShowUI(go);
 
@@ -274,7 +265,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 
 			CommanderData cmd = CommanderService.GetCommander(commanderId);
 
-			ControllerData controllerData = GetPanelDefaultData("PopupWindow", notEvent.Notification.Uuid, UITypes.DEFAULT, SceneAnchor.Center);
+			ControllerData controllerData = GetPanelDefaultData("PopupWindow", notEvent.Notification.Uuid, UITypes.PANEL, SceneAnchor.CENTER);
 			GameObject go = _stateManager.InstantiateUI("PopupWindow", controllerData, new object[] { "CommanderInfoPopup", cmd, 1 });
 			_stateManager.ShowUI(go);
 
@@ -299,7 +290,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
       int level = MilitaryService.GetEquipmentLevelFromId(equipmentId);
       Equipment equipment = MilitaryService.GetEquipmentFromId(equipmentId);
 
-      ControllerData controllerData = GetPanelDefaultData("PopupWindow", notEvent.Notification.Uuid, UITypes.DEFAULT, SceneAnchor.Center);
+      ControllerData controllerData = GetPanelDefaultData("PopupWindow", notEvent.Notification.Uuid, UITypes.PANEL, SceneAnchor.CENTER);
       GameObject go = _stateManager.InstantiateUI("PopupWindow", controllerData, new object[] { "EquipmentReadyPopup", equipment, level });
       _stateManager.ShowUI(go);
 
@@ -336,7 +327,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 
       Logger.LogUi(LogLevel.INFO, string.Format("LEVELUP NOTIFICATION Level={0} (ID: {1}, UUID: {2})", level, notEvent.Notification.Id, notEvent.Notification.Uuid));
       // Don't allow auto ackknowledgement, because the rewardId is required later when they go to collect the reward.
-      ControllerData controllerData = GetPanelDefaultData("LevelUpMessage", notEvent.Notification.Uuid, UITypes.DEFAULT, SceneAnchor.Center);
+      ControllerData controllerData = GetPanelDefaultData("LevelUpMessage", notEvent.Notification.Uuid, UITypes.PANEL, SceneAnchor.CENTER);
       controllerData.CloseOnBgClick = false;
       controllerData.AutoAckNotifications = false;
 
@@ -364,7 +355,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 
 			CommanderData cmd = CommanderService.GetCommander(commanderId);
 
-			ControllerData controllerData = GetPanelDefaultData("PopupWindow", notEvent.Notification.Uuid, UITypes.DEFAULT, SceneAnchor.Center);
+			ControllerData controllerData = GetPanelDefaultData("PopupWindow", notEvent.Notification.Uuid, UITypes.PANEL, SceneAnchor.CENTER);
 			GameObject go = _stateManager.InstantiateUI("PopupWindow", controllerData, new object[] { "CommanderLevelPopup", cmd });
 			_stateManager.ShowUI(go);
 
@@ -385,7 +376,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
       Logger.LogUi(LogLevel.INFO,string.Format("Adding ACKs for MilitaryPopup unitid={0} ({1})", unitId, string.Join(", ", notEvent.Notification.UuidList.ToArray())));
 
 
-      ControllerData controllerData = GetPanelDefaultData("PopupWindow", notEvent.Notification.UuidList, UITypes.DEFAULT, SceneAnchor.Center);
+      ControllerData controllerData = GetPanelDefaultData("PopupWindow", notEvent.Notification.UuidList, UITypes.PANEL, SceneAnchor.CENTER);
       if (_stateManager.IsQueuedNotification(notEvent.Notification.Uuid))
       {
         _stateManager.UpdateQueuedNotification(controllerData.NotificationUIDList, controllerData, new object[] { "TroopReadyPopup", MilitaryService.GetUnitSpec(unitId), count });
@@ -407,7 +398,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
       if (CheckNotificationAttributes(notEvent.Notification, Notification.ATT_KEY_BATTLE_ID))
       {
         string battleId = notEvent.Notification.Attributes[Notification.ATT_KEY_BATTLE_ID];
-        BattleReport report = BattleService.GetBattleReport(battleId);
+        Belvevik.Kotr.Model.BattleReport report = BattleService.GetBattleReport(battleId);
 		
 		if (SettlementService.GetLevel() <= IGNORE_BATTLE_REPORTS_AND_ARMY_RETURNED_ABOVE_THIS_LEVEL)
 		{
@@ -418,7 +409,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 		
 			if (report != null)
 			{
-			    ControllerData controllerData = GetPanelDefaultData("BattleReport", notEvent.Notification.Uuid, UITypes.DEFAULT, SceneAnchor.Center);
+			    ControllerData controllerData = GetPanelDefaultData("BattleReport", notEvent.Notification.Uuid, UITypes.PANEL, SceneAnchor.CENTER);
 			    GameObject go = _stateManager.InstantiateUI("BattleReport", controllerData, new object[] { report.Id });
 
 			    _stateManager.ShowUI(go);
@@ -498,7 +489,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
       string districtId = ((NotificationEvent)evt).Notification.Attributes[Notification.ATT_KEY_DISTRICT_ID];
 
 
-      ControllerData controllerData = GetPanelDefaultData("PopupWindow", notEvent.Notification.Uuid, UITypes.DEFAULT, SceneAnchor.Center);
+      ControllerData controllerData = GetPanelDefaultData("PopupWindow", notEvent.Notification.Uuid, UITypes.PANEL, SceneAnchor.CENTER);
       GameObject go = _stateManager.InstantiateUI("PopupWindow", controllerData, new object[] { "BuildingReadyPopup", upgradeId, districtId });
       _stateManager.ShowUI(go);
 

@@ -1,6 +1,5 @@
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Context.Events;
-using Belvevik.Kotr.Context.Events.Military;
 using Belvevik.Kotr.Context.Events.WorldMap;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.Info;
@@ -250,7 +249,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
             // The displayed state can differ from the stored one. Injury overrides every state
             // except recalling and returning, and healing then overrides injury.
             var commanderState = commanderStatusData.commanderData.Commander.State;
-            if (commanderState != CommanderState.RECALLING
+            if (commanderState != CommanderState.RETURNING
                 && commanderState != CommanderState.RETURNING
                 && commanderStatusData.commanderData.Commander.IsInjured)
             {
@@ -268,7 +267,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 
             // Only attacking, staging and recalling commanders have a target to resolve; every
             // other state keeps the defaults set above.
-            if (commanderState == CommanderState.ATTACKING || commanderState == CommanderState.STAGING)
+            if (commanderState == CommanderState.ATTACKING || commanderState == CommanderState.TRAVELLING)
             {
                 // A RAID target is a kingdom, so its info is fetched by defender user id further
                 // down.
@@ -291,7 +290,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
                     }
                 }
             }
-            else if (commanderState == CommanderState.RECALLING)
+            else if (commanderState == CommanderState.RETURNING)
             {
                 // The report may be absent; the target name from the deployment data then stands
                 // in for the user id.
@@ -305,7 +304,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
                 {
                     commanderStatusData.userId = commanderStatusData.commanderData.Commander.DeploymentData.TargetName;
                 }
-                if (commanderStatusData.commanderData.Commander.DeploymentData.DeploymentType == BType.TILE &&
+                if (commanderStatusData.commanderData.Commander.DeploymentData.DeploymentType == BType.RESOURCE_TILE &&
                     !string.IsNullOrEmpty(commanderStatusData.commanderData.Commander.DeploymentData.ConquerableTileId) &&
                     !ResourceTilesService.IsResourceTile(commanderStatusData.commanderData.Commander.DeploymentData.ConquerableTileId))
                 {

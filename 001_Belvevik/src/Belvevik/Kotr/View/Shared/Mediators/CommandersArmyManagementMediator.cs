@@ -1,6 +1,5 @@
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Context.Events;
-using Belvevik.Kotr.Context.Events.Military;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.RoboPuppy;

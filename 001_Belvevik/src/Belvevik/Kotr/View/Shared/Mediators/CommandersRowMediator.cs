@@ -70,7 +70,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
                 if (roster[i].CommanderId > 0)
                 {
                     CommanderData commanderData = CommanderService.GetCommander(roster[i].CommanderId);
-					if (commanderData.Commander.State != CommanderState.DISBANDING && commanderData.Commander.State != CommanderState.READY)
+					if (commanderData.Commander.State != CommanderState.HEALING && commanderData.Commander.State != CommanderState.IDLE)
 						return true;
                 }
             }
@@ -106,7 +106,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 					// Deployed and returning commanders are recalled through ResourceTilesService,
 					// attacking ones through CommanderService; recall does nothing in any other
 					// state.
-					if (commanderData.Commander.State == CommanderState.DEPLOYED || commanderData.Commander.State == CommanderState.RETURNING)
+					if (commanderData.Commander.State == CommanderState.HOLDING || commanderData.Commander.State == CommanderState.RETURNING)
 					{
                         ResourceTilesService.RecallCommander(commanderId);
 					}
@@ -140,9 +140,9 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 					switch (commander.Commander.State)
 					{
 						case CommanderState.ATTACKING:
-						case CommanderState.STAGING:
-						case CommanderState.DEPLOYED:
-						case CommanderState.RECALLING:
+						case CommanderState.TRAVELLING:
+						case CommanderState.HOLDING:
+						case CommanderState.RETURNING:
                         case CommanderState.HEALING:
 							needsUpdate = true;
 							break;
@@ -162,7 +162,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 		/// </summary>
 		private void GetGridForCommanderIfNeeded(CommanderData data)
 		{
-			if (data.Commander.State == CommanderState.DEPLOYED)
+			if (data.Commander.State == CommanderState.HOLDING)
 			{
 				if (data.ResourceTile == null && data.Commander.DeploymentData.Path != null)
 				{

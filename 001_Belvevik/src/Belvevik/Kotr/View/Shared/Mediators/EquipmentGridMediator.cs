@@ -3,11 +3,8 @@ using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Context.Events;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.View.Mediators;
-using Belvevik.Kotr.View.Popups;
 using Belvevik.RoboPuppy;
 using Belvevik.Shared.Utility;
-using Belvevik.Kotr.Animation;
-using Belvevik.Kotr.Context.Events.Setting;
 
 namespace Belvevik.Kotr.View.Shared.Mediators
 {

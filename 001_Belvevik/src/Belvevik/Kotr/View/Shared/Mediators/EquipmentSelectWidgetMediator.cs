@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using Belvevik.Kotr.Context.Events;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.View.Mediators;
-using Belvevik.Kotr.View.Popups;
-using Belvevik.Kotr.Animation;
 using Belvevik.RoboPuppy;
 
 namespace Belvevik.Kotr.View.Shared.Mediators

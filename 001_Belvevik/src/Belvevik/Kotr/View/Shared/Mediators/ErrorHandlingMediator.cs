@@ -5,7 +5,6 @@ using Belvevik.Kotr.Context.Events;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.View.Mediators;
-using Belvevik.Kotr.View.Popups;
 using Belvevik.Lumberjack;
 using Belvevik.RoboPuppy;
 using Belvevik.Shared.Utility.Locale;

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
-using Belvevik.Kotr.Animation;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Context.Events;
 using Belvevik.Kotr.Context.Events.WorldMap;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.View.Mediators;
-using Belvevik.Kotr.View.Popups;
-using Belvevik.Kotr.View.Map;
 using Belvevik.RoboPuppy;
 
 namespace Belvevik.Kotr.View.Shared.Mediators
@@ -69,7 +66,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 				{
 					CommanderData commander = CommanderService.GetCommander( roster[ i ].CommanderId );
 					// GetCommander is not null-checked here, unlike in PerformCommanderAction.
-					if( commander.Commander.State != CommanderState.IN_DEFENSE && commander.Commander.State != CommanderState.IN_KINGDOM )
+					if( commander.Commander.State != CommanderState.DEFENDING && commander.Commander.State != CommanderState.IDLE )
 					{
 						return true;
 					}
@@ -111,7 +108,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 				CommanderData data = CommanderService.GetCommander( commanderId );
 				if( data != null )
 				{
-					if( data.Commander.State == CommanderState.DEPLOYING || data.Commander.State == CommanderState.ON_TILE )
+					if( data.Commander.State == CommanderState.TRAVELLING || data.Commander.State == CommanderState.GATHERING )
 					{
 						ResourceTilesService.RecallCommander( commanderId );
 					}
@@ -149,9 +146,8 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 					{
 						case CommanderState.IDLE:
 						case CommanderState.RETURNING:
-						case CommanderState.DEPLOYING:
+						case CommanderState.TRAVELLING:
 						case CommanderState.ATTACKING:
-						case CommanderState.IN_BATTLE:
 						{
 							forceUpdate = true;
 							break;
@@ -173,7 +169,7 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 		{
 			// A deploying commander whose path ends on a resource tile has no tile data yet, so
 			// the grid for that region is requested.
-			if( data.Commander.State == CommanderState.DEPLOYING && data.ResourceTile == null && data.Commander.DeploymentData.Path != null )
+			if( data.Commander.State == CommanderState.TRAVELLING && data.ResourceTile == null && data.Commander.DeploymentData.Path != null )
 			{
 				// The last path point is the destination; an empty point list would throw here.
 				MapPoint end = data.Commander.DeploymentData.Path.Points[data.Commander.DeploymentData.Path.Points.Count-1];

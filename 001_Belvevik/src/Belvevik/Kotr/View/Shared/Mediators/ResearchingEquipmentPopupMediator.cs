@@ -1,5 +1,3 @@
-using Belvevik.Kotr.Api.ProductionService;
-using Belvevik.Kotr.Context.Commands;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.RoboPuppy;

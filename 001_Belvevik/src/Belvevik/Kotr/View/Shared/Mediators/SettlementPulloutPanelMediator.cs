@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Belvevik.Kotr.Api.ProductionService;
+using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Model;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.RoboPuppy;

@@ -153,7 +153,7 @@ namespace Belvevik.Kotr.View.Shared.Mil2
 		public void SetTravellingData(string targetName, string sigil, float progress, long timeRemainingMillis, string userId, string battleType, ResourceTypes tileType)
 		{
 			// SetState runs first so the widgets are visible before their contents are filled in.
-			SetState(CommanderState.Attacking);
+			SetState(CommanderState.ATTACKING);
 
 		    // This is cleared here and only set again for player targets. PVE and resource-tile
 		    // icons carry no user.
@@ -165,14 +165,14 @@ namespace Belvevik.Kotr.View.Shared.Mil2
             {
                 // The sigil owner is cleared before a plain sprite is shown, so a previous
                 // player's sigil does not take over the icon.
-                _icon.GetComponent<SigilSpriteController>().SetupSigilOwner(null);
+                _icon.GetComponent<SigilSpriteController>().SetupSigilOwner(null, null);
                 SwitchCrestsAtlas();
                 Utilities.ChangeSprite(_icon, "orc_flag");
             }
 		    else if (battleType.Equals("RESOURCE_TILE"))
             {
 
-                _icon.GetComponent<SigilSpriteController>().SetupSigilOwner(null);
+                _icon.GetComponent<SigilSpriteController>().SetupSigilOwner(null, null);
             
                 // The lower-cased enum name picks the sprite, for example Food gives
                 // "icon_28px_food".
@@ -204,7 +204,7 @@ namespace Belvevik.Kotr.View.Shared.Mil2
 
 		public void SetDefendingData(string districtId)
 		{
-			SetState(CommanderState.Defending);
+			SetState(CommanderState.DEFENDING);
 
 			SwitchCommandersAtlas();
 			Utilities.ChangeSprite(_icon, string.Format(ICON_PREFIX, GetIconPostfix(districtId)));
@@ -213,7 +213,7 @@ namespace Belvevik.Kotr.View.Shared.Mil2
 
 		public void SetGatheringData(int resourcesCollectedCount, int carryCapacity, ResourceTypes tileType, float carryProgress)
 		{
-			SetState(CommanderState.GatheringResources);
+			SetState(CommanderState.GATHERING);
 			
 			string resourceTileName = tileType.ToString().ToLower();
 			_assignmentLabel.text = L10NUtils.Localize(string.Format("conquerable_tile_{0}", resourceTileName));
@@ -249,16 +249,16 @@ namespace Belvevik.Kotr.View.Shared.Mil2
 
             // Unlike the other setters, SetState runs last here. It shows the speed-up button only
             // for Healing.
-            SetState(CommanderState.Healing);
+            SetState(CommanderState.HEALING);
 		}
 
 		public void SetReturningData(string targetName, string targetUserID, float progress, long timeRemainingMillis, int speedupCost, string battleType, ResourceTypes tileType)
 		{
-			SetState(CommanderState.GoingHome);
+			SetState(CommanderState.RETURNING);
 
             if (battleType.Equals("PVE"))
             {
-                _icon.GetComponent<SigilSpriteController>().SetupSigilOwner(null);
+                _icon.GetComponent<SigilSpriteController>().SetupSigilOwner(null, null);
                 SwitchCrestsAtlas();
                 Utilities.ChangeSprite(_icon, "orc_flag");
             }
@@ -266,7 +266,7 @@ namespace Belvevik.Kotr.View.Shared.Mil2
             {
                 string resourceTileName = tileType.ToString().ToLower();
                 
-                _icon.GetComponent<SigilSpriteController>().SetupSigilOwner(null);
+                _icon.GetComponent<SigilSpriteController>().SetupSigilOwner(null, null);
                 SwitchCommandersAtlas();
                 Utilities.ChangeSprite(_icon, string.Format(ICON_PREFIX, resourceTileName));
                     
@@ -301,7 +301,7 @@ namespace Belvevik.Kotr.View.Shared.Mil2
 			// the value last shown on the button.
 			if (SettlementService.GetCurrentResources().PremiumCurrency >= CommanderService.GetCommander(_commanderId).HealSpeedUpCost)
 			{
-				CommanderService.SpeedupHealCommander(_commanderId, _speedUpButton.PremiumValue, Context.Events.SPEEDUP_CURRENCY.PREMIUM_CURRENCY);
+				CommanderService.SpeedupHealCommander(_commanderId, _speedUpButton.PremiumValue, Context.Events.SPEEDUP_CURRENCY.GOLD);
 			}
 			else
 			{
@@ -345,16 +345,16 @@ namespace Belvevik.Kotr.View.Shared.Mil2
 			_commanderStateLabel.gameObject.SetActive(true);
 			SetTitleLabel(state);
 
-			_icon.gameObject.SetActive(state != CommanderState.Idle && state != CommanderState.Healing && state != CommanderState.InHospital);
-			_assignmentLabel.gameObject.SetActive(state != CommanderState.Idle && state != CommanderState.Healing && state != CommanderState.InHospital && state != CommanderState.Plundering);
-			_divider.gameObject.SetActive(state != CommanderState.Idle && state != CommanderState.InHospital && state != CommanderState.Defending);
-			_armyProgressBar.gameObject.SetActive(state == CommanderState.Attacking || state == CommanderState.GoingHome || state == CommanderState.Healing);
-			_resourcesProgressBar.gameObject.SetActive(state == CommanderState.GatheringResources);
-			_progressLabel.gameObject.SetActive(state == CommanderState.Attacking || state == CommanderState.GoingHome || state == CommanderState.Healing || state == CommanderState.GatheringResources);
-			_infoLabel.gameObject.SetActive(state == CommanderState.Attacking || state == CommanderState.GoingHome || state == CommanderState.GatheringResources || state == CommanderState.Healing);
-			_viewButton.gameObject.SetActive(state == CommanderState.Attacking || state == CommanderState.GatheringResources || state == CommanderState.Plundering);
+			_icon.gameObject.SetActive(state != CommanderState.IDLE && state != CommanderState.HEALING && state != CommanderState.INJURED);
+			_assignmentLabel.gameObject.SetActive(state != CommanderState.IDLE && state != CommanderState.HEALING && state != CommanderState.INJURED && state != CommanderState.ATTACKING);
+			_divider.gameObject.SetActive(state != CommanderState.IDLE && state != CommanderState.INJURED && state != CommanderState.DEFENDING);
+			_armyProgressBar.gameObject.SetActive(state == CommanderState.ATTACKING || state == CommanderState.RETURNING || state == CommanderState.HEALING);
+			_resourcesProgressBar.gameObject.SetActive(state == CommanderState.GATHERING);
+			_progressLabel.gameObject.SetActive(state == CommanderState.ATTACKING || state == CommanderState.RETURNING || state == CommanderState.HEALING || state == CommanderState.GATHERING);
+			_infoLabel.gameObject.SetActive(state == CommanderState.ATTACKING || state == CommanderState.RETURNING || state == CommanderState.GATHERING || state == CommanderState.HEALING);
+			_viewButton.gameObject.SetActive(state == CommanderState.ATTACKING || state == CommanderState.GATHERING || state == CommanderState.ATTACKING);
 
-			_speedUpButton.gameObject.SetActive(state == CommanderState.Healing);
+			_speedUpButton.gameObject.SetActive(state == CommanderState.HEALING);
 		}
 
 		private string GetIconPostfix(string districtId)

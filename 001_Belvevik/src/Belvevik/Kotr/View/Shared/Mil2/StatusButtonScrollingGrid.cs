@@ -3,7 +3,6 @@ using System;
 using Belvevik.Shared.Utility;
 using Belvevik.Kotr.Services;
 using Belvevik.Kotr.Model;
-using LuaInterface;
 
 namespace Belvevik.Kotr.View.Shared.Mil2
 {

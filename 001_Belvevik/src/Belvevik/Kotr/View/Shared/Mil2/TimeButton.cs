@@ -2,7 +2,6 @@ using UnityEngine;
 using Belvevik.Shared.Utility.Locale;
 using Belvevik.Kotr.Services;
 using Belvevik.Shared.UI;
-using LuaInterface;
 
 namespace Belvevik.Kotr.View.Shared.Mil2
 {

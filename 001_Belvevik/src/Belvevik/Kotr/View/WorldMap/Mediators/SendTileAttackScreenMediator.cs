@@ -64,10 +64,10 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
 					int resourcesLeft = _resTile.Count - _resTile.ResourcesCollected;
 					// Stays 0 unless the tile is assigned and its commander is gathering.
 					float foragingTired = 0f;
-					if (_resTile.State == ResourceTileState.Assigned)
+					if (_resTile.State == ResourceTileState.OCCUPIEDBYME)
 					{
 						CommanderData commander = CommanderService.GetCommander(_resTile.UserInfo.CommanderId);
-						if (commander != null && commander.Commander != null && commander.Commander.State == CommanderState.Gather)
+						if (commander != null && commander.Commander != null && commander.Commander.State == CommanderState.GATHERING)
 						{
 							foragingTired = commander.CarryCapacityProgress;
 						}

@@ -3,7 +3,6 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
 	using Belvevik.Kotr.Api;
 	using Belvevik.Kotr.Context.Events;
 	using Belvevik.Kotr.Model;
-	using Belvevik.Kotr.Model.QueueData;
 	using Belvevik.Kotr.Model.WorldMap;
 	using Belvevik.Kotr.View.Mediators;
 	using Belvevik.Kotr.View.WorldMap.UI.API;

@@ -79,10 +79,10 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
 			if (_conqTile != null)
 			{
 				float fill = 0f;
-				if (_conqTile.State == ConquerableTileState.Occupied)
+				if (_conqTile.State == ConquerableTileState.OCCUPIEDBYME)
 				{
 					CommanderData commander = CommanderService.GetCommander(_conqTile.UserInfo.CommanderId);
-					if (commander != null && commander.Commander != null && commander.Commander.State == CommanderState.Idle)
+					if (commander != null && commander.Commander != null && commander.Commander.State == CommanderState.IDLE)
 					{
 						fill = commander.CarryCapacityProgress;
 					}
@@ -96,7 +96,7 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
 			// Asks for buffs filtered only by the shrine's type id.
 			List<int> typeIds;
 			(typeIds = new List<int>()).Add((int)info.Type);
-			return BuffService.GetBuffs(null, BuffTypes.None, null, typeIds);
+			return BuffService.GetBuffs(null, null, null, typeIds);
 		}
 
 		/// <summary>

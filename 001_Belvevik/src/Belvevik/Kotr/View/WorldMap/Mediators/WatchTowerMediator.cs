@@ -3,7 +3,6 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
 	using Belvevik.Kotr.Api;
 	using Belvevik.Kotr.Context.Events;
 	using Belvevik.Kotr.Model;
-	using Belvevik.Kotr.Model.QueueData;
 	using Belvevik.Kotr.Model.WorldMap;
 	using Belvevik.Kotr.View.Mediators;
 	using Belvevik.Kotr.View.WorldMap.UI.API;
@@ -159,7 +158,7 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
 					// alert is shown instead.
 					if (SettlementService.GetCurrentResources().PremiumCurrency >= item.GoldCompletionCost)
 					{
-						SettlementService.SpeedupQueueItem(QueueType.Build, GetBuildTaskId(item.ItemId));
+						SettlementService.SpeedupQueueItem(QueueData.QueueType.BUILDER, GetBuildTaskId(item.ItemId));
 						_speedUpStarted = true;
 					}
 					else

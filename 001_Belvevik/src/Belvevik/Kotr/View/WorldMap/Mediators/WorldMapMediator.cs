@@ -5,7 +5,6 @@ using UnityEngine;
 using Belvevik.Kotr.Context;
 using Belvevik.Kotr.Context.Events;
 using Belvevik.Kotr.Context.Events.Battle;
-using Belvevik.Kotr.Context.Events.ResourceTiles;
 using Belvevik.Kotr.Pve.Events;
 using Belvevik.Kotr.Model.WorldMap;
 using Belvevik.Kotr.View.Shared.Mediators;
@@ -16,14 +15,12 @@ using Belvevik.Kotr.Model.ResourceTiles;
 using Belvevik.Kotr.Model.ShrineTiles;
 using Belvevik.Kotr.Model.Info;
 using Belvevik.Kotr.Model.KingdomInfo;
-using Easings;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Context.Events.WorldMap;
 using Belvevik.Kotr.ResourceTiles.Events;
 using Belvevik.Kotr.ShrineTiles.Events;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
-using Belvevik.Shared.Utility.World.TileSizeCalculator;
 using Event = Belvevik.RoboPuppy.Event;
 using Logger = Belvevik.Lumberjack.Logger;
 using Grid = Belvevik.Kotr.Model.WorldMap.Grid;
@@ -98,7 +95,7 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
         }
         else
         {
-          Logger.LogUi(LogLevel.WARNING,
+          Logger.LogUi(LogLevel.WARN,
             "WorldMapMediator:InitialGridSetup, Target not in an open realm");
         }
       }
@@ -299,7 +296,7 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
       {
         ConquerableTile conquerableTile = ConquerableTilesService.GetShrineTileByPos(location.X, location.Y);
         _ui.ShowShrineTileAttackMenu(location, WorldMapService.IsTileInRange(location.X, location.Y), true, conquerableTile,
-          conquerableTile.Type != ConquerableTypes.Realm);
+          conquerableTile.Type != ConquerableTypes.RealmTower);
       }
       else
       {
@@ -360,13 +357,13 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
       AddContextHandler("RELOCATE_KINGDOM_TILE_RESPONSE", HandleSetTileResponse);
       AddContextHandler("GET_STATIC_GRID_RESPONSE", HandleGetStaticGridResponse);
       AddContextHandler("SYNC_RESPONSE", HandleKingdomUpdate);
-      AddContextHandler(Belvevik.Kotr.ResourceTiles.Events.EventTypes.RecallStationedSquadResponse.ToString(), HandleRecallStationedSquadResponse);
+      AddContextHandler(Belvevik.Kotr.ResourceTiles.Events.EventTypes.RECALL_STATIONED_SQUAD_RESPONSE.ToString(), HandleRecallStationedSquadResponse);
       AddContextHandler("GET_GRID_RESPONSE", GridHasUpdated);
       AddContextHandler("CREATE_BATTLE_RESPONSE", HandleCreateBattleResponse);
       AddContextHandler("CREATE_BATTLE_ERROR_RESPONSE", HandleCreateBattleErrorResponse);
       AddContextHandler("incoming_attack", HandleIncomingAttackNotification);
       
-      PveService.EventBus.MapHandler(Belvevik.Kotr.Pve.Events.EventTypes.PveCreateBattleResponse.ToString(),
+      PveService.EventBus.MapHandler(Belvevik.Kotr.Pve.Events.EventTypes.INITIATE_ATTACK_RESPONSE.ToString(),
         HandleCreatePveBattleResponse);
 
       AddContextHandler("occupy_tile", ConquerableTileStateChanged);
@@ -628,13 +625,13 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
             int.Parse(commanderId));
         if(commanderData != null && commanderData.Commander != null &&
           commanderData.PendingBattle != null &&
-          commanderData.Commander.State == CommanderState.travelling)
+          commanderData.Commander.State == CommanderState.TRAVELLING)
         {
           // Path ids take the form "<commanderId>_<state>", so one commander can have separate
           // paths per state, for example "12_travelling". UpdateMarkers and
           // RemoveFinishedArmyPaths depend on this same format.
           string commanderIdWithState = commanderId + "_" +
-            CommanderState.travelling.ToString();
+            CommanderState.TRAVELLING.ToString();
 
           // GetPath is checked before requesting, but the path is only added once the info
           // callback runs. Another update before the reply can therefore send a duplicate request.
@@ -665,10 +662,10 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
           CommanderService.GetCommander(
             int.Parse(commanderId));
         if(commanderData != null && commanderData.Commander != null &&
-          commanderData.Commander.State == CommanderState.gathering)
+          commanderData.Commander.State == CommanderState.GATHERING)
         {
           string commanderIdWithState = commanderId + "_" +
-            CommanderState.gathering.ToString();
+            CommanderState.GATHERING.ToString();
 
           if (_ui.PathManager.GetPath(commanderIdWithState) == null)
           {
@@ -684,16 +681,16 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
     {
       foreach(Belvevik.Kotr.Model.CommanderData commanderData in
         CommanderService.GetRosteredCommandersByState(CommanderState
-          .returning_from_battle))
+          .RETURNING))
       {
         string commanderIdWithState = commanderData.Id + "_" +
-          CommanderState.returning_from_battle.ToString();
+          CommanderState.RETURNING.ToString();
         if (_ui.PathManager.GetPath(commanderIdWithState) == null)
         {
           PathMarkerData pathMarkerData = new PathMarkerData(commanderIdWithState,
             SettlementService.GetKingdomName(), SettlementService.GetUserId());
 
-          BattleReport battleReport =
+          Belvevik.Kotr.Model.BattleReport battleReport =
             BattleService.GetBattleReport(commanderData.Commander
               .DeploymentData.BattleReportId);
 
@@ -811,7 +808,7 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
               pathMarkerData.SetForPublic(currentPath, originInfo);
 
               UIPath.PathType pType;
-              if(currentPath.PathType == PublicPathType.returning)
+              if(currentPath.PathType == PublicPathType.RETURNING)
               {
                 pType = UIPath.PathType.PublicReturning;
               }
@@ -830,28 +827,28 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
     {
       foreach(Belvevik.Kotr.Model.CommanderData commanderData in
         CommanderService.GetRosteredCommandersByState(CommanderState
-          .travelling))
+          .TRAVELLING))
       {
         string commanderIdWithState = commanderData.Id + "_" +
-          CommanderState.travelling.ToString();
+          CommanderState.TRAVELLING.ToString();
         _ui.PathManager.UpdatePathMarker(commanderIdWithState, false,
           commanderData.Commander.JourneyCompletion, commanderData.Commander.JourneyTimeLeft, false);
       }
       foreach(Belvevik.Kotr.Model.CommanderData commanderData in
         CommanderService.GetRosteredCommandersByState(CommanderState
-          .attacking))
+          .ATTACKING))
       {
         string commanderIdWithState = commanderData.Id + "_" +
-          CommanderState.attacking.ToString();
+          CommanderState.ATTACKING.ToString();
         _ui.PathManager.UpdatePathMarker(commanderIdWithState, false,
           commanderData.Commander.JourneyCompletion, commanderData.Commander.JourneyTimeLeft, false);
       }
       foreach(Belvevik.Kotr.Model.CommanderData commanderData in
         CommanderService.GetRosteredCommandersByState(CommanderState
-          .returning_from_battle))
+          .RETURNING))
       {
         string commanderIdWithState = commanderData.Id + "_" +
-          CommanderState.returning_from_battle.ToString();
+          CommanderState.RETURNING.ToString();
         // Only returning paths pass true as the second argument; travelling and attacking pass
         // false.
         _ui.PathManager.UpdatePathMarker(commanderIdWithState, true,

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Belvevik.Kotr.Instances.OneShot;
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Utility.Extension;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using UnityEngine;

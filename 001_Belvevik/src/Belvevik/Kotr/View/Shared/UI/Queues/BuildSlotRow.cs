@@ -1,7 +1,5 @@
 using Belvevik.Kotr.Services;
-using Belvevik.Kotr.Utility.Extension;
 using Belvevik.Kotr.Utility.Tutorial;
-using Belvevik.Kotr.View.Shared.UI.Extensions;
 using Belvevik.Shared.Utility;
 using Belvevik.Shared.Utility.Locale;
 using UnityEngine;

@@ -1,8 +1,6 @@
 using System;
 using Belvevik.Kotr.Context.Events;
 using Belvevik.Kotr.Model;
-using Belvevik.Kotr.Services.Interfaces;
-using Belvevik.Kotr.Utility.Extension;
 using Belvevik.Kotr.View.Mediators;
 using Belvevik.Kotr.View.Shared.UI;
 using Belvevik.Shared.UI;

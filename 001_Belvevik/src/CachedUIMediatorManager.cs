@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using Belvevik.Shared.UI.API;
+using UnityEngine;
+
+/// <summary>
+/// Keeps the mediated widgets found under a screen and creates or destroys their mediators
+/// together, so the widgets hold mediators only while the screen uses them.
+/// </summary>
+public class CachedUIMediatorManager : MonoBehaviour
+{
+	private List<IMediatedWidget> _widgets = new List<IMediatedWidget>();
+
+	public void InitWidgetList()
+	{
+		_widgets.Clear();
+		_widgets.AddRange(GetComponentsInChildren<IMediatedWidget>(true));
+	}
+
+	public void CreateMediators()
+	{
+		foreach (IMediatedWidget widget in _widgets)
+		{
+			widget.InitWidgetMediator();
+		}
+	}
+
+	public void ResetMediators()
+	{
+		foreach (IMediatedWidget widget in _widgets)
+		{
+			widget.DestroyWidgetMediator();
+		}
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The information strip a radial menu may show under its ring.
+/// </summary>
+public interface IRadialFooter
+{
+}
