@@ -9,9 +9,12 @@ namespace Belvevik.Start
 {
 	/// <summary>
 	/// Plays the engine's part for the game client: starts the server stand-ins (or uses the ones already
-	/// running on the ports the client's settings name), loads the first scene by creating the loading
-	/// scene's component, then runs the engine stand-in's player loop at its frame rate. A scene load
-	/// creates that scene's root component. Stops on Application.Quit or after the frames given.
+	/// running on the ports the client's settings name), loads the first scene, then runs the engine
+	/// stand-in's player loop at its frame rate. A scene load creates what each scene holds for the
+	/// client: the state manager's background object and the scene's root component. The platform is
+	/// Android unless BELVEVIK_PLATFORM names another. On a device the loading screen waits for the player
+	/// to tap its start-new-game button; the start taps it once, as a new player would. Stops on
+	/// Application.Quit or after the frames given.
 	/// </summary>
 	public static class Program
 	{
@@ -37,16 +40,25 @@ namespace Belvevik.Start
 				Console.WriteLine("[start] server stand-ins started on 127.0.0.1, ports " + string.Join(", ", p));
 			}
 
+			if (Environment.GetEnvironmentVariable("BELVEVIK_PLATFORM") == null)
+			{
+				EngineLoop.Platform = RuntimePlatform.Android;
+			}
 			EngineLoop.Levels = new List<string>(SceneRoots.Keys).ToArray();
 			EngineLoop.LevelLoader = LoadScene;
-			LoadScene("dynamicloading");
+			Application.LoadLevel(0);
 
 			var clock = Stopwatch.StartNew();
 			int frame = 0;
+			bool tapped = false;
 			while (frame < frames && !EngineLoop.QuitRequested)
 			{
 				EngineLoop.RunFrame();
 				frame++;
+				if (!tapped)
+				{
+					tapped = TapStartNewGame();
+				}
 				int ahead = (int)(frame * EngineLoop.FrameDelta * 1000 - clock.ElapsedMilliseconds);
 				if (ahead > 0)
 				{
@@ -64,6 +76,7 @@ namespace Belvevik.Start
 		static void LoadScene(string name)
 		{
 			Console.WriteLine("[start] scene: " + name);
+			new GameObject("UIStateManagerBG");
 			Type root;
 			if (!SceneRoots.TryGetValue(name, out root))
 			{
@@ -71,6 +84,20 @@ namespace Belvevik.Start
 				return;
 			}
 			new GameObject(name).AddComponent(root);
+		}
+
+		static bool TapStartNewGame()
+		{
+			DynamicLoadingNGUI loading = UnityEngine.Object.FindObjectOfType<DynamicLoadingNGUI>();
+			Transform button = loading == null ? null : loading.transform.Find("_startNewGameButton");
+			Transform progress = loading == null ? null : loading.transform.Find("_progressBarHolder");
+			if (button == null || !button.gameObject.activeInHierarchy || (progress != null && progress.gameObject.activeInHierarchy))
+			{
+				return false;
+			}
+			Console.WriteLine("[start] the loading screen offers a new game: tapping its button");
+			UICamera.Notify(button.gameObject, "OnClick", null);
+			return true;
 		}
 
 		static bool Listening(int port)

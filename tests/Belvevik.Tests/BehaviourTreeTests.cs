@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Belvevik.Kotr.Utility.BehaviourTree;
+using Belvevik.Kotr.View.DynamicLoading.BehaviourTree;
 using Xunit;
 
 namespace Belvevik.Tests
@@ -105,6 +106,25 @@ namespace Belvevik.Tests
 
 			Assert.Equal(S, new IgnoreFailIfConditionalNodeSatisfiedDecoratorBehaviourTreeNode(new Scripted(F), new Scripted(S)).Update());
 			Assert.Equal(F, new IgnoreFailIfConditionalNodeSatisfiedDecoratorBehaviourTreeNode(new Scripted(F), new Scripted(F)).Update());
+		}
+
+		[Fact]
+		public void RetryNTimesRunsAFailingChildUpToNMoreTimesAfterItsDelayAndNotAgainOnDontRetry()
+		{
+			var child = new Scripted(F, F, S);
+			var retry = new RetryNTimesBehaviourTreeNode(null, 2, 0f, child);
+			Assert.Equal(R, retry.Update());
+			Assert.Equal(R, retry.Update());
+			Assert.Equal(R, retry.Update());
+			Assert.Equal(R, retry.Update());
+			Assert.Equal(S, retry.Update());
+			Assert.Equal(2, child.Resets);
+
+			var gaveUp = new RetryNTimesBehaviourTreeNode(null, 1, 0f, new Scripted(F));
+			gaveUp.Update();
+			gaveUp.Update();
+			Assert.Equal(F, gaveUp.Update());
+			Assert.Equal(F, new RetryNTimesBehaviourTreeNode(null, 5, 0f, new Scripted(BehaviourState.BTN_FAILURE_DONT_RETRY)).Update());
 		}
 	}
 }

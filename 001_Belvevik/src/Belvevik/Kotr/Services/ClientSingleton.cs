@@ -315,8 +315,6 @@ namespace Belvevik.Kotr.Services {
 				if (Application.isPlaying && instance == null) {
 					instance = new GameObject("ClientSingleton").AddComponent<ClientSingleton>();
 					KotrContext.Instance.CoroutineStarter = instance.gameObject.AddComponent<CrossPlatformCoroutineStarter> ();
-					KotrContext.Instance.DateTimeFactory = new CrossPlatformDateTimeFactory();
-					KotrContext.Instance.SetupChat(new Belvevik.Gripeclient.Service.WebSocketChatService());
 					instance.gameObject.AddComponent<SceneSwitchSpinner>();
 					instance.AdvertManager.SetChartBoostManager(instance.gameObject.AddComponent<Chartboost.CBManager>());
 					instance.AudioManager.CreateRequiredComponents(instance.gameObject);
@@ -512,8 +510,12 @@ namespace Belvevik.Kotr.Services {
 		{
 			_screenManager.Update();
 
-			// The context sends the server sync's due and periodic syncs and pumps the chat.
-			KotrContext.Instance.Update();
+			// Once the game is set up, the context sends the server sync's due and periodic syncs
+			// and pumps the chat.
+			if (KotrContext.Instance.ServerSync != null)
+			{
+				KotrContext.Instance.Update();
+			}
 
 			// back button
 			if (Application.platform == RuntimePlatform.Android)

@@ -247,10 +247,12 @@ namespace Belvevik.Kotr.View.DynamicLoading.Mediators
                     gameConfig.PaymentsServerUrl = endpoints.PaymentsUrl;
                 }
 
-                // Every request carries the build version and the platform key, so they are set
-                // before any service is set up or the version check starts.
+                // Every request carries the build version and the platform key, and times are read
+                // from the device clock, so these are set before any service is set up or the
+                // version check starts.
                 Belvevik.Kotr.Context.KotrContext.Instance.ClientVersion = gameConfig.Version;
                 Belvevik.Kotr.Context.KotrContext.Instance.PlatformApiKey = gameConfig.PlatformApiKey;
+                Belvevik.Kotr.Context.KotrContext.Instance.DateTimeFactory = new Belvevik.Shared.Utility.CrossPlatform.CrossPlatformDateTimeFactory();
 
                 // The network is initialised only once. On later runs the platform URLs are
                 // overridden instead.
@@ -261,6 +263,12 @@ namespace Belvevik.Kotr.View.DynamicLoading.Mediators
                 else
                 {
                     Belvevik.Kotr.Context.KotrContext.Instance.OverridePlatformUrls(gameConfig.AuthServerUrl, gameConfig.PaymentsServerUrl, gameConfig.PlatformServicesServerUrl);
+                }
+
+                // The chat service is set up once too; it connects when the game has logged in.
+                if (Belvevik.Kotr.Context.KotrContext.Instance.Services.GetService(Belvevik.Kotr.Context.KotrContext.ServiceType.CHAT_SERVICE) == null)
+                {
+                    Belvevik.Kotr.Context.KotrContext.Instance.SetupChat(new Belvevik.Gripeclient.Service.WebSocketChatService());
                 }
 
                 // Asset
