@@ -3,8 +3,8 @@ using Belvevik.Shared.UI.API;
 using UnityEngine;
 
 /// <summary>
-/// Keeps the mediated widgets found under a screen and creates or destroys their mediators
-/// together, so the widgets hold mediators only while the screen uses them.
+/// Keeps the mediated widgets found under a screen and creates or renews their mediators
+/// together.
 /// </summary>
 public class CachedUIMediatorManager : MonoBehaviour
 {
@@ -24,11 +24,15 @@ public class CachedUIMediatorManager : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Replaces each widget's mediator with a new one, dropping whatever the old ones held.
+	/// </summary>
 	public void ResetMediators()
 	{
 		foreach (IMediatedWidget widget in _widgets)
 		{
 			widget.DestroyWidgetMediator();
 		}
+		CreateMediators();
 	}
 }

@@ -183,12 +183,12 @@ public class CommanderArmyPanel : MediatedUi, IMediatedWidget
     }
 
     /// <summary>
-    /// Any action other than COMPLETE discards the edit by copying the stored slot back over the
+    /// A cancelled edit is discarded by copying the stored slot back over the
     /// editable one.
     /// </summary>
     private void HandleModifySlotWidgetDismissedCallBack(ModifySlotWidget.Action action, int slotIdx, int unitId, int unitCount, List<int> equipment)
     {
-        if (action == ModifySlotWidget.Action.COMPLETE)
+        if (action != ModifySlotWidget.Action.CANCELLED)
         {
             SubmitChanges();
         }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using Belvevik.Kotr.Events;
 using Belvevik.Kotr.Services;
+using Belvevik.Shared.UI.API;
 using Belvevik.StateManager.API;
 using Belvevik.StateManager.Client;
 using Belvevik.StateManager.Client.Events;
@@ -71,8 +72,11 @@ public class CommandersScreen : MonoBehaviour, IUIManaged
 	/// </summary>
 	public void InitUI(params object[] args)
 	{
-		_armyPanel.InitWidgetMediator();
-		_rosterPanel.InitWidgetMediator();
+		// Every mediated widget below (the two panels, the equipment lists inside them) gets its mediator.
+		foreach (IMediatedWidget widget in GetComponentsInChildren<IMediatedWidget>(true))
+		{
+			widget.InitWidgetMediator();
+		}
 
 		if (args != null && args.Length > 0 && args[0] is CommanderScreenArgs)
 		{
@@ -95,8 +99,10 @@ public class CommandersScreen : MonoBehaviour, IUIManaged
 	{
 		_showHideTween.onFinished = (TweenGroup.AllTweensCompleted)System.Delegate.CreateDelegate(typeof(TweenGroup.AllTweensCompleted), callback.Target, callback.Method);
 		_showHideTween.Play(false);
-		_armyPanel.DestroyWidgetMediator();
-		_rosterPanel.DestroyWidgetMediator();
+		foreach (IMediatedWidget widget in GetComponentsInChildren<IMediatedWidget>(true))
+		{
+			widget.DestroyWidgetMediator();
+		}
 	}
 
 	private void SetScreenMode(ScreenMode mode, bool recordHistory, params object[] args)

@@ -51,6 +51,8 @@ public class RecruitPanel : MediatedUi, IMediatedWidget
 		if (_mediator == null)
 		{
 			_mediator = new RecruitPanelMediator(this);
+			// The mediator's own first fill ran before it was stored here, so the panel fills now.
+			((RecruitPanelMediator)_mediator).UpdateContents();
 			UpdateInterval = 1f;
 		}
 	}

@@ -53,6 +53,9 @@ public class WorldMapManager : MediatedUi
 	/// </summary>
 	public event MapLocationAllowed MapLocationAllowedCallback;
 
+	// The scene's UI root, which the pan and zoom control scales by.
+	[SerializeField]
+	private UIRoot _uiRoot;
 	[SerializeField]
 	private MapTouchCapture _mapControl;
 	[SerializeField]

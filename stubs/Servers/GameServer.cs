@@ -37,17 +37,17 @@ namespace Servers
 				R("awk_task", (r, p) => Changed(CompleteTask(r, p), p, "pending_tasks")),
 				R("unlock_queue_slot", (r, p) => Changed(UnlockQueueSlot(r, p), p, "kingdom")),
 				// military and commanders
-				R("update_squad", UpdateSquad),
+				R("update_squad", (r, p) => Changed(UpdateSquad(r, p), p, "military")),
 				R("update_defenses", (r, p) => State.Ok()),
 				R("disband_troops", Disband),
-				R("heal_army", Heal),
-				R("speedup_healing", Heal),
-				R("unlock_commander", UnlockCommander),
-				R("activate_commander", Activate),
-				R("deactivate_commander", Deactivate),
+				R("heal_army", (r, p) => Changed(WithCommander(p, r, StartHealing), p, "military")),
+				R("speedup_healing", (r, p) => Changed(Heal(r, p), p, "military")),
+				R("unlock_commander", (r, p) => Changed(UnlockCommander(r, p), p, "military")),
+				R("activate_commander", (r, p) => Changed(Activate(r, p), p, "military")),
+				R("deactivate_commander", (r, p) => Changed(Deactivate(r, p), p, "military")),
 				R("set_army_name", (r, p) => WithCommander(p, r, c => c["army"]["name"] = (string)r.Json["name"])),
-				R("buy_commander_exp", (r, p) => WithCommander(p, r, c => c["exp"] = (int)c["level_up_cost"]["next_level_xp"])),
-				R("recall_commander", (r, p) => WithCommander(p, r, c => { c["state"] = 0; c["deployment_data"] = null; })),
+				R("buy_commander_exp", (r, p) => Changed(WithCommander(p, r, c => c["exp"] = (int)c["level_up_cost"]["next_level_xp"]), p, "military")),
+				R("recall_commander", (r, p) => Changed(WithCommander(p, r, c => { c["state"] = 0; c["deployment_data"] = null; }), p, "military")),
 				R("commander_breakdown", (r, p) => CommanderInfo(s, r)),
 				// world map and info
 				R("get_static_grid", (r, p) => StaticGrid(r)),
@@ -66,10 +66,10 @@ namespace Servers
 				R("alliance/leave", (r, p) => { Alliance(s, (string)p["kingdom"]["alliance"], a => Leave(s, a, State.Id(p))); return new JsonObject { ["alliance_id"] = null }; }),
 				// battles, scouting, tiles
 				R("create_battle", (r, p) => CreateBattle(s, r, p)),
-				R("get_battles", (r, p) => new JsonObject { ["pending_battles"] = new JsonArray(s.Battles.Where(b => Involves(b, p)).Select(b => b.DeepClone()).ToArray()) }),
+				R("get_battles", (r, p) => new JsonObject { ["pending_battles"] = PendingBattles(s, p) }),
 				R("get_battle_results", (r, p) => Results(p, (int)r.Json["start_index"], (int)r.Json["end_index"])),
 				R("mark_battle_results", MarkResults),
-				R("initiate_pve_attack", (r, p) => Deploy(p, r, 2)),
+				R("initiate_pve_attack", (r, p) => Deploy(p, r, 1)),
 				R("initiate_scout", (r, p) => Scout(s, r, p)),
 				R("get_scout_reports", (r, p) => new JsonObject { ["reports"] = p["scout_reports"].DeepClone() }),
 				R("conquer_resource_tile", (r, p) => Hold(s, r, p, false)),
@@ -216,6 +216,14 @@ namespace Servers
 			return State.Ok();
 		}
 
+		/// <summary>Healing takes a fixed minute; the commander stays injured until it is done or sped up.</summary>
+		static void StartHealing(JsonObject c)
+		{
+			c["is_healing"] = true;
+			c["heal_start_time"] = State.Now;
+			c["heal_finish_time"] = State.Time(DateTime.UtcNow.AddMinutes(1));
+		}
+
 		static object Heal(Req r, JsonObject p)
 		{
 			return WithCommander(p, r, c => { c["is_injured"] = false; c["is_healing"] = false; });
@@ -239,7 +247,10 @@ namespace Servers
 			int id = (int)r.Json["commander_id"];
 			if (State.Commander(p, id) == null) return Merge(State.NotFound("commander"), id);
 			JsonArray roster = (bool)r.Json["defensive"] ? p["military"]["defences"]["commander_roster"].AsArray() : p["military"]["commander_roster"].AsArray();
-			if (!State.Ints(roster).Contains(id)) roster.Insert(Math.Min((int)r.Json["slot_idx"], roster.Count), id);
+			// The roster is a row of slots: 0 empty, -1 locked; the commander takes the asked slot if empty, else the first empty one.
+			List<int> slots = State.Ints(roster);
+			int slot = (int)r.Json["slot_idx"] < slots.Count && slots[(int)r.Json["slot_idx"]] == 0 ? (int)r.Json["slot_idx"] : slots.IndexOf(0);
+			if (!slots.Contains(id)) { if (slot >= 0) roster[slot] = id; else roster.Add(id); }
 			if ((bool)r.Json["defensive"]) State.Commander(p, id)["state"] = 5;
 			return State.Ok(new JsonObject { ["commander_id"] = id });
 		}
@@ -257,7 +268,7 @@ namespace Servers
 			foreach (int id in State.Ints(r.Json["commander_ids"]))
 			{
 				if (State.Commander(p, id) == null) return State.NotFound("commander");
-				foreach (JsonNode n in roster.Where(n => (int)n == id).ToList()) roster.Remove(n);
+				for (int i = 0; i < roster.Count; i++) if ((int)roster[i] == id) roster[i] = 0;
 				if ((bool)r.Json["defensive"]) State.Commander(p, id)["state"] = 0;
 			}
 			return State.Ok();
@@ -407,13 +418,14 @@ namespace Servers
 			return (string)b["attacker_id"] == State.Id(p) || (string)b["defender_id"] == State.Id(p);
 		}
 
-		/// <summary>Records a pending battle against the target; it stays pending, as no outcome is computed.</summary>
+		/// <summary>Records a pending battle against the target; it stays pending, as no outcome is computed. The reply
+		/// carries the player's pending battles.</summary>
 		static object CreateBattle(State s, Req r, JsonObject p)
 		{
 			if (s.PlayerById((string)r.Json["target_user_id"]) == null) return State.NotFound("target");
 			JsonObject c = State.Commander(p, (int)r.Json["commander_id"]);
 			if (c == null) return State.NotFound("commander");
-			c["state"] = 2;
+			Travel(c, r, 0, (string)r.Json["target_user_id"]);
 			s.Battles.Add(new JsonObject
 			{
 				["_id"] = s.NewId("battle"), ["attacker_id"] = State.Id(p), ["defender_id"] = (string)r.Json["target_user_id"],
@@ -421,7 +433,14 @@ namespace Servers
 				["defender_warning_delta"] = 0, ["attacking_commanders"] = new JsonArray((int)r.Json["commander_id"]),
 				["attacker_path"] = r.Json["path"].DeepClone()
 			});
-			return State.Ok();
+			JsonObject reply = State.Ok();
+			reply["pending_battles"] = PendingBattles(s, p);
+			return reply;
+		}
+
+		static JsonArray PendingBattles(State s, JsonObject p)
+		{
+			return new JsonArray(s.Battles.Where(b => Involves(b, p)).Select(b => b.DeepClone()).ToArray());
 		}
 
 		static object Results(JsonObject p, int start, int end)
@@ -439,9 +458,21 @@ namespace Servers
 			return new JsonObject { ["battle_results"] = p["battle_results"].DeepClone() };
 		}
 
-		static object Deploy(JsonObject p, Req r, int state)
+		static object Deploy(JsonObject p, Req r, int type)
 		{
-			return WithCommander(p, r, c => c["state"] = state, "squad_id");
+			return WithCommander(p, r, c => Travel(c, r, type, r.Json["x"] + ":" + r.Json["y"]), "squad_id");
+		}
+
+		/// <summary>The commander sets off along the request's path: travelling (a second a tile), with the deployment
+		/// data the client's Commander reads.</summary>
+		static void Travel(JsonObject c, Req r, int type, string target)
+		{
+			c["state"] = 1;
+			c["deployment_data"] = new JsonObject
+			{
+				["deployment_type"] = type, ["travel_time"] = r.Json["path"]["points"].AsArray().Count, ["travel_start"] = State.Now,
+				["travel_path"] = r.Json["path"].DeepClone(), ["battle_report"] = "", ["recalled"] = false, ["target_data"] = new JsonObject { ["target_id"] = target }
+			};
 		}
 
 		/// <summary>A report of what the target holds now: its districts, resources and wall levels.</summary>
@@ -451,8 +482,9 @@ namespace Servers
 			if (target == null) return State.NotFound("target");
 			JsonNode res = target["resources"];
 			var districts = new JsonObject();
-			foreach (var d in target["districts"].AsObject())
-				districts[d.Key] = new JsonObject
+			// A report names the keep and the four producers by what they make, as ScoutReportData reads them.
+			foreach (var d in target["districts"].AsObject().Where(d => d.Key != "CIVIC"))
+				districts[d.Key == "KEEP" ? "keep" : d.Key.Replace("_PRODUCTION", "").ToLowerInvariant()] = new JsonObject
 				{
 					["resources"] = new JsonObject { ["food"] = (int)res["food"], ["stone"] = (int)res["stone"], ["timber"] = (int)res["wood"], ["ore"] = (int)res["ore"], ["silver"] = (int)res["silver"] },
 					["commander"] = null, ["wall_level"] = target["military"]["walls"][d.Key] is JsonNode w ? (int)w["level"] : 0
@@ -472,6 +504,7 @@ namespace Servers
 			if (State.Commander(p, (int)r.Json["squad_id"]) == null) return State.NotFound("commander");
 			string tile = State.PathEnd(r.Json["path"]);
 			if (tile == null) return State.NotFound("path");
+			Travel(State.Commander(p, (int)r.Json["squad_id"]), r, 2, tile);
 			s.HeldTiles[tile] = new JsonObject { ["user_id"] = State.Id(p), ["squad_id"] = (int)r.Json["squad_id"], ["shrine"] = shrine };
 			return State.Ok();
 		}

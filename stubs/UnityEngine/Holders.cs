@@ -40,11 +40,11 @@ namespace UnityEngine
 		Menu = 319, Mouse0 = 323, Mouse1, Mouse2
 	}
 
-	/// <summary>No device: nothing is pressed or touched, apart from key releases a test or the start program asks for (EngineLoop.PressKey).</summary>
+	/// <summary>No device: nothing is pressed or touched, apart from key releases and wheel turns a test or the start program asks for (EngineLoop.PressKey, EngineLoop.Scroll).</summary>
 	public static class Input
 	{
 		public static bool GetKeyUp(KeyCode key) { return EngineLoop.s_keysUp.Contains(key); }
-		public static float GetAxis(string axisName) { return 0f; }
+		public static float GetAxis(string axisName) { return axisName == "Mouse ScrollWheel" ? EngineLoop.s_scroll : 0f; }
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
 		public static int touchCount { get { return 0; } }
 		public static Touch GetTouch(int index) { return new Touch(); }

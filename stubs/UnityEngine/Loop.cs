@@ -37,6 +37,11 @@ namespace UnityEngine
 		public static void PressKey(KeyCode key) { s_keysUp.Add(key); }
 
 		internal static readonly HashSet<KeyCode> s_keysUp = new HashSet<KeyCode>();
+
+		/// <summary>A mouse wheel turn read during the next frame (Input.GetAxis("Mouse ScrollWheel")).</summary>
+		public static void Scroll(float amount) { s_scroll = amount; }
+
+		internal static float s_scroll;
 		static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
 		static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
 		static readonly List<Invocation> s_invokes = new List<Invocation>();
@@ -85,6 +90,7 @@ namespace UnityEngine
 			StepCoroutines(true);
 			ProcessDestroys();
 			s_keysUp.Clear();
+			s_scroll = 0f;
 			if (s_pendingLevel != null) LoadPendingLevel();
 		}
 

@@ -26,30 +26,40 @@ namespace Belvevik.Tests
 		{
 			_net = net;
 			EngineLoop.ResourceLoader = Prefabs.Load;
-			Prefabs.Scene("ngui_atlases", "sfx");
+			Prefabs.Scene("ngui_atlases", "sfx", "commanderImages");
 			JsonObject race = global::Servers.State.StaticModel["race_specs"]["TRINITY"].AsObject();
 			{
 				race["military"]["unit_specs"] = SJ.Parse("[{\"id\":1,\"type\":0,\"range_weighting\":1,\"cavalry_weighting\":1,\"infantry_weighting\":1," +
 					"\"monster_weighting\":1,\"monster_hunter_weighting\":1,\"attack\":5,\"hit_points\":10,\"wood_cost\":1,\"silver_cost\":1,\"ore_cost\":0," +
 					"\"food_cost\":1,\"build_points\":10,\"speed\":1,\"carrying_capacity\":5,\"army_points\":1,\"equipment_points\":1," +
 					"\"str_inf\":1,\"str_ran\":1,\"str_cav\":1,\"str_mon\":1}]");
+				race["military"]["unit_specs"].AsArray().Add(SJ.Parse(race["military"]["unit_specs"][0].ToJsonString().Replace("\"id\":1,", "\"id\":2,")));
 				race["military"]["equipment"] = SJ.Parse("[{\"id\":11,\"type\":1,\"attack_mod\":2,\"hit_points_mod\":0,\"speed_mod\":0,\"carry_mod\":0," +
-					"\"equipment_points\":1,\"silver_cost\":10,\"research_time\":60,\"unit_id\":1,\"prereq_id\":0}]");
+					"\"equipment_points\":1,\"silver_cost\":10,\"research_time\":60,\"unit_id\":1,\"prereq_id\":0},{\"id\":12,\"type\":1,\"attack_mod\":4,\"hit_points_mod\":0," +
+					"\"speed_mod\":0,\"carry_mod\":0,\"equipment_points\":1,\"silver_cost\":20,\"research_time\":60,\"unit_id\":1,\"prereq_id\":11}]");
 				race["commanders"] = SJ.Parse("[{\"id\":1,\"cost\":0,\"level\":1,\"troop_bonuses\":[]},{\"id\":2,\"cost\":100,\"level\":1,\"troop_bonuses\":[]}]");
 				JsonObject keep = global::Servers.State.StaticModel["district_specs"]["KEEP"].AsObject();
-				keep["upgrade_dag"] = SJ.Parse("{\"KEEP_1\":null,\"KEEP_2\":\"KEEP_1\"}");
+				keep["upgrade_dag"] = SJ.Parse("{\"KEEP_1\":null,\"KEEP_2\":\"KEEP_1\",\"KEEP_3\":\"KEEP_2\"}");
 				keep["upgrades"] = SJ.Parse("{\"KEEP_1\":{\"id\":1,\"duration\":60,\"wood_cost\":10,\"ore_cost\":0,\"stone_cost\":0,\"silver_cost\":0,\"description\":\"\",\"mods\":[],\"abilities\":[]}," +
-					"\"KEEP_2\":{\"id\":2,\"duration\":60,\"wood_cost\":10,\"ore_cost\":0,\"stone_cost\":0,\"silver_cost\":0,\"description\":\"\",\"mods\":[],\"abilities\":[\"UNIT_1\"]}}");
-				race["commander_levels"] = SJ.Parse("[{\"id\":1,\"slots\":3,\"army_points\":40,\"required_xp\":0,\"troop_restrictions\":[1]}," +
-					"{\"id\":2,\"slots\":4,\"army_points\":80,\"required_xp\":100,\"troop_restrictions\":[]}]");
+					"\"KEEP_2\":{\"id\":2,\"duration\":60,\"wood_cost\":10,\"ore_cost\":0,\"stone_cost\":0,\"silver_cost\":0,\"description\":\"\",\"mods\":[],\"abilities\":[\"UNIT_1\"]}," +
+					"\"KEEP_3\":{\"id\":3,\"duration\":60,\"wood_cost\":10,\"ore_cost\":0,\"stone_cost\":0,\"silver_cost\":0,\"description\":\"\",\"mods\":[],\"abilities\":[]}}");
+				// Eight levels, each unlocking one more troop slot (the troop grid shows eight); each lists the troops it
+				// commands: unit 1 from level 1, unit 2 from level 2.
+				race["commander_levels"] = new JsonArray(Enumerable.Range(1, 8).Select(l => SJ.Parse("{\"id\":" + l + ",\"slots\":" + l + ",\"army_points\":" + 40 * l +
+					",\"required_xp\":" + 100 * (l - 1) + ",\"troop_restrictions\":[" + (l == 1 ? "1" : "1,2") + "]}")).ToArray());
 			}
+			_net.Servers.State.Players.Remove(_net.UserId); // each test starts from a new kingdom
 			_net.Await<ResponseEvent>("STATIC_SYNC_RESPONSE", new StaticSyncEvent());
 			_net.Sync();
 		}
 
-		/// <summary>Drops the objects the test made (the singleton and the prefabs stay).</summary>
+		/// <summary>Hides the screens the test showed and drops the objects it made (the singleton and the prefabs stay).</summary>
 		public void Dispose()
 		{
+			var states = ClientSingleton.Instance.UIStateManager;
+			foreach (string id in states.GetStackPanelIds().ToList())
+				if (states.GetFromStack(id) is GameObject shown && !_before.Contains(shown)) states.HideUI(shown);
+			EngineLoop.RunSeconds(1);
 			foreach (GameObject go in UnityEngine.Resources.FindObjectsOfTypeAll(typeof(GameObject)))
 				if (!_before.Contains(go) && go.transform.parent == null && go.GetComponent<ClientSingleton>() == null && go.name != "prefabs" && !go.name.EndsWith("Anchor"))
 					UnityEngine.Object.DestroyImmediate(go);
@@ -122,7 +132,6 @@ namespace Belvevik.Tests
 		{
 			RecruitPanel panel = Prefabs.Make<RecruitPanel>();
 			panel.InitWidgetMediator();
-			EngineLoop.RunSeconds(1.5f);
 			RecruitColumn column = panel.GetComponentsInChildren<RecruitColumn>().Single(c => c.UnitId == 1);
 			var state = Prefabs.Get<Belvevik.Kotr.View.Shared.Mil2.TroopStateButton>(column, "_troopStateButton");
 			Assert.Equal(Belvevik.Kotr.View.Shared.Mil2.TroopStateButton.Mode.RECRUIT, state.TroopMode);
@@ -140,11 +149,11 @@ namespace Belvevik.Tests
 	/// <summary>
 	/// The prefabs a scene's screens load by name (Resources.Load, asset bundles): a GameObject carrying the
 	/// component of that name, kept under an inactive root so it does not wake. A PrefabInstantiator inside
-	/// it gets the prefab of the widget its owner instantiates through it (by field name).
+	/// it gets the prefab of the widget its owner instantiates through it (by "Owner._field" or field name).
 	/// </summary>
 	static class Prefabs
 	{
-		static readonly Dictionary<string, Type> Widgets = new Dictionary<string, Type>
+		public static readonly Dictionary<string, Type> Widgets = new Dictionary<string, Type>
 		{
 			{ "_troopStats", typeof(StatsInfo) }, { "_strongVsWidget", typeof(StrongVsWidget) }, { "_titleWidget", typeof(NameInfoWidget) },
 			{ "_troopButton", typeof(Belvevik.Kotr.View.Shared.Mil2.TroopStateButton) }, { "_numberInputWidget", typeof(NumberInput) },
@@ -153,6 +162,18 @@ namespace Belvevik.Tests
 			{ "_recruitHolder", typeof(Belvevik.Kotr.View.Shared.Mil2.TimeButton) }, { "_cantAffordHolder", typeof(BuyResourcesButton) },
 			{ "_requiresBuildingHolder", typeof(RecruitLockedRequirement) }, { "_viewQueuesHolder", typeof(ViewQueuesButton) },
 		};
+
+		/// <summary>Prefabs whose name is not their component's: the components they carry.</summary>
+		public static readonly Dictionary<string, Type[]> Named = new Dictionary<string, Type[]>
+		{
+			{ "DividerWidget", new[] { typeof(Divider) } }, { "PremiumbuttonWidget", new[] { typeof(PremiumButton) } },
+			{ "PremiumButtonWidget", new[] { typeof(PremiumButton) } }, { "CommanderStats", new[] { typeof(CommanderStatsWidget) } },
+			{ "CommanderStatusButton", new[] { typeof(StatusButton), typeof(CommanderStateView) } }, { "SmallTroopStatusButton", new[] { typeof(StatusButton) } },
+			{ "BuyCommanderWidget", new[] { typeof(BuyCommanderWidget), typeof(UIPanel) } },
+		};
+
+		/// <summary>What a prefab of this component holds beyond its references (list entries, fonts).</summary>
+		public static readonly Dictionary<Type, Action<Component>> Dress = new Dictionary<Type, Action<Component>>();
 
 		static GameObject _root;
 		static readonly Dictionary<string, GameObject> Made = new Dictionary<string, GameObject>();
@@ -173,15 +194,17 @@ namespace Belvevik.Tests
 		public static UnityEngine.Object Load(string path, Type type)
 		{
 			string name = path.Substring(path.LastIndexOf('/') + 1);
-			if (Made.TryGetValue(path, out GameObject made)) return made;
-			Type component = name.Contains("atlas") ? typeof(UIAtlas) : typeof(SettlementManager).Assembly.GetTypes().FirstOrDefault(t => t.Name == name);
+			if (Made.TryGetValue(path, out GameObject made) && made != null) return made; // (EngineLoop.Reset destroys them)
+			if (type == typeof(Texture2D)) return new Texture2D(256, 256);
+			Type[] named = Named.TryGetValue(name, out Type[] n) ? n : new Type[0];
+			Type component = named.Length > 0 ? named[0] : name.Contains("atlas") ? typeof(UIAtlas) : name.StartsWith("radialSegment_") ? typeof(RadialSegment) : typeof(SettlementManager).Assembly.GetTypes().FirstOrDefault(t => t.Name == name);
 			if (component == null || !typeof(Component).IsAssignableFrom(component)) return null;
-			GameObject prefab = Prefab(component, name);
+			GameObject prefab = Prefab(component, name, named.Skip(1).ToArray());
 			Made[path] = prefab;
 			return prefab;
 		}
 
-		static GameObject Prefab(Type component, string name)
+		static GameObject Prefab(Type component, string name, params Type[] more)
 		{
 			if (_root == null)
 			{
@@ -192,6 +215,8 @@ namespace Belvevik.Tests
 			GameObject prefab = new GameObject(name);
 			prefab.transform.parent = _root.transform;
 			Component c = prefab.AddComponent(component);
+			foreach (Type t in more) prefab.AddComponent(t);
+			if (Dress.TryGetValue(component, out Action<Component> dress)) dress(c);
 			if (c is Belvevik.StateManager.API.IUIManaged) prefab.AddComponent<Belvevik.StateManager.Client.UIController>();
 			if (c is IDigitScrollWidget) prefab.AddComponent<DigitWidgetContainerBounds>().Extents = new Rect(0, 0, 500, 500);
 			if (c is UIAtlas atlas)
@@ -204,7 +229,12 @@ namespace Belvevik.Tests
 		static void Wire(GameObject go)
 		{
 			foreach (Component button in go.GetComponentsInChildren<UIImageButton>(true).Concat<Component>(go.GetComponentsInChildren<UINetworkImageButton>(true)))
+			{
 				if (button.GetComponent<UIEventListener>() == null) button.gameObject.AddComponent<UIEventListener>();
+				if (button.GetComponent<Collider>() == null) button.gameObject.AddComponent<BoxCollider>();
+			}
+			foreach (UITexture texture in go.GetComponentsInChildren<UITexture>(true))
+				if (texture.material == null) texture.material = new Material(Shader.Find("texture"));
 			foreach (DigitScrollList list in go.GetComponentsInChildren<DigitScrollList>(true))
 			{
 				GameObject container = Get<DigitWidgetContainer>(list, "_digitContainer").gameObject;
@@ -214,9 +244,13 @@ namespace Belvevik.Tests
 				foreach (UISprite sprite in new[] { bar.foreground, bar.background })
 					if (sprite.GetComponent<Collider>() == null) sprite.gameObject.AddComponent<BoxCollider>();
 			foreach (Component owner in go.GetComponentsInChildren<Component>(true))
+			{
+				foreach (FieldInfo f in Fields(owner.GetType()).Where(f => f.FieldType == typeof(Shader) && f.GetValue(owner) == null))
+					f.SetValue(owner, Shader.Find(f.Name));
 				foreach (FieldInfo f in Fields(owner.GetType()).Where(f => f.FieldType == typeof(PrefabInstantiator)))
-					if (f.GetValue(owner) is PrefabInstantiator holder && Widgets.TryGetValue(f.Name, out Type widget))
+					if (f.GetValue(owner) is PrefabInstantiator holder && (Widgets.TryGetValue(owner.GetType().Name + "." + f.Name, out Type widget) || Widgets.TryGetValue(f.Name, out widget)))
 						Set(holder, "_prefabToInstantiate", Load(widget.Name, typeof(GameObject)));
+			}
 		}
 
 		/// <summary>A screen made the way a scene holds it: woken after its instantiators are wired.</summary>

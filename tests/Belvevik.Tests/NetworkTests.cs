@@ -53,7 +53,7 @@ namespace Belvevik.Tests
 		[Fact]
 		public void StaticSyncAndPlayerSyncFillTheModel()
 		{
-			Assert.Equal(new[] { "CIVIC", "FOOD_PRODUCTION", "KEEP", "ORE_PRODUCTION", "STONE_PRODUCTION", "TIMBER_PRODUCTION" }, Ctx.Model.StaticModel.DistrictSpecs.Keys.OrderBy(k => k));
+			Assert.Equal(new[] { "CIVIC", "FOOD_PRODUCTION", "KEEP", "ORE_PRODUCTION", "STONE_PRODUCTION", "TIMBER_PRODUCTION", "WATCHTOWER" }, Ctx.Model.StaticModel.DistrictSpecs.Keys.OrderBy(k => k));
 			Assert.Equal(_net.UserId, Ctx.Model.Kingdom.UserId);
 			Assert.Equal(500, Ctx.Model.Resources.Food);
 			Assert.IsType<ContinuousProducer>(Ctx.Model.Districts.getDistrict("FOOD_PRODUCTION"));
@@ -179,7 +179,7 @@ namespace Belvevik.Tests
 			var scouting = (ScoutingService)Ctx.Services.GetService(KotrContext.ServiceType.SCOUTING_SERVICE);
 			var sent = _net.Await<SendScoutResponseEvent>("SEND_SCOUT_RESPONSE", () => scouting.SendScout(NetworkFixture.Rival));
 			Assert.Equal(NetworkFixture.Rival, sent.Report.TargetId);
-			Assert.Equal(500, sent.Report.Districts["FOOD_PRODUCTION"].Resources.Food);
+			Assert.Equal(500, sent.Report.Districts["food"].Resources.Food);
 
 			var reports = _net.Await<GetScoutReportsResponse>("g_rpts", scouting.LoadScoutReports);
 			Assert.Equal(NetworkFixture.Rival, reports.Reports.Single().TargetId);

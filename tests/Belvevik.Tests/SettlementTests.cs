@@ -37,8 +37,14 @@ namespace Belvevik.Tests
 			}
 			EngineLoop.ResourceLoader = Prefab;
 			_net.Sync();
+			Configure("FOOD_PRODUCTION");
+		}
+
+		/// <summary>The client config of the given districts, each flagged by the farm's building.</summary>
+		static void Configure(params string[] districts)
+		{
 			ClientSingleton.Instance.UiModel.UpdateConfig(ClientConfig.FromJson(new global::JsonNode(
-				"{\"districts\":[{\"name\":\"FOOD_PRODUCTION\",\"flag_x\":0,\"flag_y\":0,\"flag_building\":\"FARM_1\"}]," +
+				"{\"districts\":[" + string.Join(",", districts.Select(d => "{\"name\":\"" + d + "\",\"flag_x\":0,\"flag_y\":0,\"flag_building\":\"FARM_1\"}")) + "]," +
 				"\"upgrades\":[{\"name\":\"FARM_1\",\"icon_x\":10,\"icon_y\":10,\"scaffolding\":[],\"plot\":[],\"show\":[{\"type\":\"mesh\",\"layer_name\":\"barn\"," +
 				"\"asset_name\":\"barn\",\"mesh_name\":\"barn\",\"top_left_x\":0,\"top_left_y\":0,\"width\":10,\"height\":10,\"z_pos\":0}]}]}")));
 		}
@@ -62,7 +68,7 @@ namespace Belvevik.Tests
 		/// <summary>Prefabs whose component has another name.</summary>
 		static readonly Dictionary<string, Type> Renamed = new Dictionary<string, Type>
 		{
-			{ "PremiumbuttonWidget", typeof(PremiumButton) }, { "TradeBackResourcesRow", typeof(TradeResourcesRow) }, { "DividerWidget", typeof(Divider) },
+			{ "PremiumbuttonWidget", typeof(PremiumButton) }, { "LevelUpMessage", typeof(LevelUp) }, { "TradeBackResourcesRow", typeof(TradeResourcesRow) }, { "DividerWidget", typeof(Divider) },
 		};
 
 		/// <summary>A prefab named after a screen class: a GameObject carrying that component. A queue row keeps its
@@ -85,6 +91,10 @@ namespace Belvevik.Tests
 				return null;
 			}
 			GameObject prefab = new GameObject(name);
+			if (component == typeof(ProducerDistrictMenu))
+			{
+				prefab.AddComponent<TweenGroup>();
+			}
 			prefab.AddComponent(component);
 			if (typeof(Belvevik.StateManager.API.IUIManaged).IsAssignableFrom(component))
 			{
@@ -173,8 +183,8 @@ namespace Belvevik.Tests
 			_net.Await<Belvevik.RoboPuppy.Event>(type, () => { });
 		}
 
-		/// <summary>The settlement scene's objects its root looks up by name and tag.</summary>
-		static SettlementManager OpenSettlement()
+		/// <summary>The settlement scene's objects its root looks up by name and tag, and the given districts.</summary>
+		static SettlementManager OpenSettlement(params (string id, Type kind)[] districts)
 		{
 			Tagged("BackgroundTouch").AddComponent<SettlementTouchCapture>();
 			new GameObject("CameraSettlement").AddComponent<Camera>();
@@ -184,6 +194,13 @@ namespace Belvevik.Tests
 			Tagged("ErrorReporter").AddComponent<ErrorReporter>();
 			new GameObject("OverlayIcons");
 			SettlementManager settlement = new GameObject("settlement").AddComponent<SettlementManager>();
+			foreach (var d in districts)
+			{
+				DistrictMediatedUi district = (DistrictMediatedUi)new GameObject(d.id).AddComponent(d.kind);
+				district._DistrictId = d.id;
+				district.transform.parent = settlement._districtsHolder.transform;
+				settlement._districts.Add(district);
+			}
 			EngineLoop.RunFrames(2);
 			return settlement;
 		}
@@ -207,6 +224,31 @@ namespace Belvevik.Tests
 			Assert.Equal("750", resources.transform.Find("_silverResource").GetComponent<ResourceUI>()._label.text);
 		}
 	
+		/// <summary>
+		/// The settlement shows the keep, civic and timber districts with their menus; the timber menu shows
+		/// the district's stock, and its collect button harvests it (the spinner runs until the gain comes back).
+		/// </summary>
+		[Fact]
+		public void DistrictsAreShownAndAProducerIsHarvestedFromItsMenu()
+		{
+			Localization.instance.Load("SettlementTest", System.Text.Encoding.UTF8.GetBytes("production_cap = {0}/{1}\n"));
+			Localization.instance.SetCurrentLanguage("SettlementTest", false);
+			Player["districts"]["TIMBER_PRODUCTION"]["item_count"] = 120.0;
+			_net.Sync();
+			Configure("KEEP", "CIVIC", "TIMBER_PRODUCTION");
+			SettlementManager settlement = OpenSettlement(("KEEP", typeof(KeepDistrictMediatedUi)), ("CIVIC", typeof(CivicDistrictMediatedUi)), ("TIMBER_PRODUCTION", typeof(ProducerDistrictMediatedUi)));
+			Assert.NotNull(settlement.GetDistrictUi("KEEP").GetComponentInChildren<KeepDistrictMenu>());
+			Assert.NotNull(settlement.GetDistrictUi("CIVIC").GetComponentInChildren<CivicDistrictMenu>());
+			ProducerDistrictMenu timber = settlement.GetDistrictUi("TIMBER_PRODUCTION").GetComponentInChildren<ProducerDistrictMenu>();
+			Assert.Equal("120/1,000", timber._producedTotal.text);
+
+			Click(timber._collectButton);
+			Assert.True(timber._spinnerWheel.activeSelf);
+			Reply("HARVEST_RESPONSE");
+			Assert.Equal("0/1,000", timber._producedTotal.text);
+			Assert.False(timber._spinnerWheel.activeSelf);
+		}
+
 		/// <summary>The queue window of a player with gold to spend and nothing queued; gold is spent unasked.</summary>
 		QueueWindow OpenQueue()
 		{
@@ -350,6 +392,87 @@ namespace Belvevik.Tests
 			Assert.True(Get<UIPanel>(gold, "_spinnerPanel").gameObject.activeSelf);
 			Reply("BUY_RES_R");
 			Assert.False(Get<UIPanel>(gold, "_spinnerPanel").gameObject.activeSelf);
+
+			// Selling silver has no button: the screen's mediator sends it for the trade quantity.
+			var sold = _net.Await<ResponseEvent>("SELL_SILVER_RESPONSE", () => Get<Belvevik.Kotr.View.Hud.Mediators.MarketTradeScreenMediator>(market, "_mediator").SellSilver(ResourceTypes.TIMBER, market.TradeQty));
+			Assert.False(sold.Error);
+		}
+
+		/// <summary>
+		/// A level-up the server reports is shown once the player, past the tutorial, first zooms the
+		/// settlement: the popup shows the new level and the reward; collecting the silver claims it and closes it.
+		/// </summary>
+		[Fact]
+		public void LevelUpPopupClaimsTheReward()
+		{
+			Player["kingdom"]["tutorial_stage"] = int.MaxValue;
+			Player["kingdom"]["unclaimed_rewards"] = System.Text.Json.Nodes.JsonNode.Parse("{\"lv2\":{\"uuid\":\"lv2\",\"choices\":{" +
+				"\"premium\":{\"premium_amount\":5,\"silver_amount\":0,\"xp_amount\":0,\"food_amount\":0,\"wood_amount\":0,\"stone_amount\":0,\"ore_amount\":0}," +
+				"\"silver\":{\"premium_amount\":0,\"silver_amount\":300,\"xp_amount\":0,\"food_amount\":0,\"wood_amount\":0,\"stone_amount\":0,\"ore_amount\":0}}}}");
+			Player["notifications"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"id\":\"level_up\",\"uuid\":\"n1\",\"message\":\"\",\"timestamp\":\"" + Servers.State.Now +
+				"\",\"attributes\":{\"reward_id\":\"lv2\",\"level\":\"2\"}}]");
+			_net.Sync();
+			// The tutorial manager reads the player's stage once per session, from the services of the
+			// context it was made with (another test's session and context may have come before).
+			ClientSingleton.Instance.TutorialManager.SetupServices();
+			ClientSingleton.Instance.TutorialManager.TutorialState = -1;
+			OpenSettlement();
+			EngineLoop.RunFrames(2);
+			EngineLoop.Scroll(0.1f);
+			EngineLoop.RunSeconds(1);
+			LevelUp popup = ClientSingleton.Instance.UIStateManager.GetFromStack("LevelUpMessage").GetComponent<LevelUp>();
+			Assert.Equal("2", popup._levelDisplay.text);
+			Assert.Equal("300", popup._igcAmmount.text);
+
+			Click(popup._collectIGC);
+			Reply("CLAIM_REWARD_RESPONSE");
+			EngineLoop.RunSeconds(1);
+			Assert.Null(ClientSingleton.Instance.UIStateManager.GetFromStack("LevelUpMessage"));
+		}
+
+		/// <summary>Puts the last touch where the overlay reads it as the given point of its own space.</summary>
+		static void Touch(WorkerSettlementManager overlay, Vector3 at, bool pressed)
+		{
+			UICamera.lastTouchPosition = new Vector2(at.x, at.y) / Belvevik.Shared.Utility.Utilities.GetInputScale() + new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
+			UICamera.Notify(overlay.gameObject, "OnPress", pressed);
+		}
+
+		/// <summary>
+		/// The workers overlay, shown through the state manager, takes an idle worker dragged onto the
+		/// farm's row; once the drags stop it saves the farm's new count on the server.
+		/// </summary>
+		[Fact]
+		public void WorkerIsAssignedByDragging()
+		{
+			Player["resources"]["_population"] = 10;
+			foreach (var d in Player["districts"].AsObject()) d.Value["num_workers"] = d.Key == "FOOD_PRODUCTION" ? 2 : 0;
+			_net.Sync();
+			SettlementManager settlement = OpenSettlement();
+			GameObject slots = new GameObject("slots");
+			slots.AddComponent<UIGrid>();
+			WorkerSlots farm = Make<WorkerSlots>("farm", ("_slotHolder", slots), ("_districtID", "FOOD_PRODUCTION"));
+			slots.transform.parent = farm.transform;
+			slots.transform.position = new Vector3(100, 0, 0);
+			GameObject idle = new GameObject("idle");
+			idle.transform.position = new Vector3(-100, 0, 0);
+			WorkerSettlementManager overlay = Make<WorkerSettlementManager>("WorkerSettlementOverlay", ("_settlementManager", settlement),
+				("_districts", new List<WorkerSlots> { farm }), ("_districtSlotHolders", new List<GameObject> { slots }), ("_idlePool", idle),
+				("_panZoom", UnityEngine.Object.FindObjectOfType<SettlementTouchCapture>()), ("_workerSlotPrefab", Prefab("WorkerTeamSlot", null)));
+			overlay.gameObject.AddComponent<UIPanel>();
+			overlay.gameObject.AddComponent<BoxCollider>();
+			overlay.gameObject.AddComponent<TweenGroup>();
+			overlay.transform.parent = settlement.transform;
+			var states = ClientSingleton.Instance.UIStateManager;
+			states.ShowUI(states.InstantiateUI("DummyWorkerOverlay"));
+			EngineLoop.RunSeconds(3);
+			Assert.Equal("8", overlay._idleWorkerLabel.text);
+
+			Touch(overlay, idle.transform.position, true);
+			Touch(overlay, slots.transform.position, false);
+			Assert.Equal("7", overlay._idleWorkerLabel.text);
+			Assert.Equal(WorkerTeamSlot.SlotState.HasWorker, farm.GetSlots()[2].GetState());
+			Reply("MODIFY_WORKERS_RESPONSE");
+			Assert.Equal(3, (int)Player["districts"]["FOOD_PRODUCTION"]["num_workers"]);
 		}
 	
 		/// <summary>A speed-up the server refuses (its task is gone) is shown to the player as an error alert.</summary>

@@ -40,6 +40,8 @@ namespace Belvevik.Tests
 		{
 			EngineLoop.Reset();
 			UIStateManagerEvents.ResetEvents();
+			// A fresh context and manager, as in a new process: other tests leave UIs on the shared one.
+			typeof(UIStateManagerContext).GetField("_context", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 			UIStateManagerContext context = UIStateManagerContext.Instance;
 			_manager = (UIStateManager)context.UIStateManager();
 			_center = new GameObject("Center") { tag = "CenterAnchor" };

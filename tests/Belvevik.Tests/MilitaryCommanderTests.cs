@@ -1,0 +1,289 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using Belvevik.Kotr.Services;
+using Belvevik.Kotr.View.Shared.Mil2;
+using UnityEngine;
+using Xunit;
+using SJ = System.Text.Json.Nodes.JsonNode;
+
+namespace Belvevik.Tests
+{
+	/// <summary>Area C: the commanders screen (roster and army panels) against the server stand-in.</summary>
+	public partial class MilitaryScreenTests
+	{
+		static MilitaryScreenTests()
+		{
+			foreach (var (field, widget) in new (string, Type)[]
+			{
+				("CommandersScreen._rosterHolder", typeof(CommanderRosterPanel)), ("CommandersScreen._armyHolder", typeof(CommanderArmyPanel)),
+				("_commanderVisualsHolder", typeof(CommanderVisuals)), ("_equipmentSelectHolder", typeof(EquipmentSelectPanel)),
+				("_commanderSelectHolder", typeof(DigitScrollTabsWidget)), ("_commanderStatusHolder", typeof(CommanderStatus)),
+				("_modifySlotHolder", typeof(ModifySlotWidget)), ("_troopGridHolder", typeof(TroopGrid)), ("_armyPointsHolder", typeof(ArmyPoints)),
+				("_armyStatsHolder", typeof(StatsInfo)), ("_strongVsHolder", typeof(StrongVsWidget)),
+				("_targetInfoHolder", typeof(CommanderTargetInfo)), ("_resourceWidgetHolder", typeof(ResourcesWidget)),
+				("_healButtonHolder", typeof(TimeButton)), ("_buyResourcesHolder", typeof(BuyResourcesButton)),
+				("_premiumButtonHolder", typeof(PremiumButton)), ("_silverButtonHolder", typeof(SilverSpeedupButton)),
+				("_rosterIndicatorHolder", typeof(RosterActiveIndicatorWidget)), ("_equipSelectHolder", typeof(EquipmentSelectWidget)),
+				("TroopInfoColumn._statsHolder", typeof(StatsInfo)), ("EquipmentSelectPanel._statsHolder", typeof(StatsInfo)), ("TroopInfoColumn._infoHolder", typeof(NameInfoWidget)),
+				("MilitaryScreen._tabHolder", typeof(DigitScrollTabsWidget)), ("_recruitGroup", typeof(RecruitPanel)), ("_equipGroup", typeof(EquipmentResearchPanel)),
+				("_troopTabHolder", typeof(DigitScrollTabsWidget)), ("_troopInfoHolder", typeof(TroopInfoColumn)), ("_equipInfoHolder", typeof(EquipmentInfoColumn)),
+				("_equipGridHolder", typeof(EquipmentSelectWidget)), ("_buyResourcesButtonHolder", typeof(BuyResourcesButton)),
+				("_costWidgetHolder", typeof(ResourcesWidget)), ("_inProgressHolder", typeof(ResearchInProgress)), ("_timeButtonHolder", typeof(TimeButton)),
+				("_viewQueueButtonHolder", typeof(ViewQueuesButton)), ("_warningHolder", typeof(EquipmentWarningWidget)),
+				("_scrollListHolder", typeof(DigitScrollList)),
+			})
+				Prefabs.Widgets[field] = widget;
+			Prefabs.Dress[typeof(StrongVsWidget)] = c => Rows<UISprite>(c, 4, "_bars", "_deltas");
+			Prefabs.Dress[typeof(CommanderNextLevelPopup)] = c =>
+			{
+				foreach (string rows in new[] { "_unlockLabels", "_commanderSprites", "_troopSprites" })
+				{
+					FieldInfo f = c.GetType().GetField(rows, BindingFlags.Instance | BindingFlags.NonPublic);
+					Array row = Array.CreateInstance(f.FieldType.GetElementType(), 3);
+					for (int i = 0; i < 3; i++) row.SetValue(new GameObject(rows + i).AddComponent(f.FieldType.GetElementType()), i);
+					f.SetValue(c, row);
+				}
+			};
+			Prefabs.Dress[typeof(EquipmentSelectPanel)] = c => Prefabs.Get<UIEventListener>(c, "_confirmButton").gameObject.AddComponent<UIImageButton>();
+			Prefabs.Dress[typeof(TechTree)] = c =>
+			{
+				TechTree tree = (TechTree)c;
+				TechTreeNode node = tree._nodePrefab.AddComponent<TechTreeNode>();
+				node._image.gameObject.AddComponent<UIDragPanelContents>();
+				node._image.atlas = tree._buildingAtlas;
+				tree._buildingAtlas.spriteList.Add(new UIAtlas.Sprite { name = "building" });
+				tree._contents.gameObject.AddComponent<UIPanel>();
+				tree._contents.gameObject.AddComponent<UIDraggablePanel>();
+				(tree._normalColor, tree._notAvailableColor, tree._buildColor) = (Color.white, Color.grey, Color.green);
+			};
+			Prefabs.Dress[typeof(TroopGrid)] = c => Prefabs.Get<Transform>(c, "_buttonHolder").gameObject.AddComponent<UIGrid>();
+			Prefabs.Dress[typeof(CommanderStatsWidget)] = c => { Rows<UILabel>(c, 4, "_labels", "_values"); Prefabs.Get<GameObject>(c, "_background").AddComponent<UISprite>(); };
+		}
+
+		/// <summary>Fills the widget's lists with rows (labels with a font), as its prefab holds them.</summary>
+		static void Rows<T>(Component c, int count, params string[] lists) where T : UIWidget
+		{
+			foreach (string list in lists)
+				for (int i = 0; i < count; i++)
+				{
+					T row = new GameObject(list + i).AddComponent<T>();
+					row.transform.parent = c.transform;
+					if (row is UILabel label) label.font = row.gameObject.AddComponent<UIFont>();
+					Prefabs.Get<System.Collections.Generic.List<T>>(c, list).Add(row);
+				}
+		}
+
+		JsonObject Commander(int id) { return Player["military"]["commanders"].AsArray().Single(c => (int)c["id"] == id).AsObject(); }
+
+		/// <summary>Opens the commanders screen through the state manager in the given mode on commander 1.</summary>
+		CommandersScreen OpenCommanders(CommandersScreen.ScreenMode mode)
+		{
+			var states = ClientSingleton.Instance.UIStateManager;
+			GameObject go = states.InstantiateUI(CommandersScreen.RES_ID, new CommanderScreenArgs { mode = mode, commanderIdToShow = 1 });
+			states.ShowUI(go);
+			EngineLoop.RunSeconds(1);
+			return go.GetComponent<CommandersScreen>();
+		}
+
+		/// <summary>Healing an injured commander from its status block starts the healing; speeding it up with gold
+		/// in silver ends it, and the status shows the commander back in the roster.</summary>
+		[Fact]
+		public void HealAndSpeedUpHealing()
+		{
+			Commander(1)["is_injured"] = true;
+			_net.Sync();
+			CommanderStatus status = OpenCommanders(CommandersScreen.ScreenMode.ARMY_MANAGEMENT).GetComponentInChildren<CommanderStatus>();
+			Assert.Equal(Belvevik.Kotr.Model.CommanderState.INJURED, status.State);
+
+			UICamera.Notify(status.GetHealButtonListener().gameObject, "OnClick", null);
+			Reply("heal_army_response");
+			EngineLoop.RunSeconds(1);
+			Assert.Equal(Belvevik.Kotr.Model.CommanderState.HEALING, status.State);
+			Assert.True((bool)Commander(1)["is_healing"]);
+
+			Click(Prefabs.Get<UIEventListener>(status.GetOnSilverPremiumButton(), "_eventListener"));
+			Reply("speedup_healing_response");
+			EngineLoop.RunSeconds(1);
+			Assert.Equal(Belvevik.Kotr.Model.CommanderState.IDLE, status.State);
+		}
+
+		/// <summary>Recalling a commander that holds a tile: the status shows it idle in the roster again.</summary>
+		[Fact]
+		public void RecallCommander()
+		{
+			Commander(1)["state"] = (int)Belvevik.Kotr.Model.CommanderState.HOLDING;
+			Commander(1)["deployment_data"] = SJ.Parse("{\"travel_time\":60000,\"travel_start\":\"" + global::Servers.State.Now + "\",\"travel_path\":{\"points\":[]}," +
+				"\"battle_report\":\"\",\"deployment_type\":0,\"recalled\":false,\"target_data\":{\"target_id\":\"5:5\"}}");
+			_net.Sync();
+			CommanderStatus status = OpenCommanders(CommandersScreen.ScreenMode.ARMY_MANAGEMENT).GetComponentInChildren<CommanderStatus>();
+			Assert.Equal(Belvevik.Kotr.Model.CommanderState.HOLDING, status.State);
+
+			Click(status.GetRecallButtonListener());
+			Reply("rc_cmd_r");
+			EngineLoop.RunSeconds(1);
+			Assert.Equal(Belvevik.Kotr.Model.CommanderState.IDLE, status.State);
+		}
+
+		/// <summary>Editing an army: a slot picked in the troop grid takes the next reserve troop and the count typed
+		/// in, capped by the army points the level gives (40 of 50 in reserve); confirming saves the army, and the
+		/// grid and army points show the saved troops.</summary>
+		[Fact]
+		public void EditArmyTroopsAndSave()
+		{
+			Commander(1)["army"]["troops"] = SJ.Parse("[{\"unit_id\":0,\"count\":0,\"injured_count\":0,\"equipment\":[]}]");
+			_net.Sync();
+			CommandersScreen screen = OpenCommanders(CommandersScreen.ScreenMode.ARMY_MANAGEMENT);
+			TroopGridButton slot = screen.GetComponentInChildren<TroopGrid>().GetComponentsInChildren<TroopGridButton>(true)[0];
+			Click(Prefabs.Get<UIImageButton>(slot, "_troopButton"));
+			ModifySlotWidget modify = screen.GetComponentInChildren<ModifySlotWidget>();
+			Click(Prefabs.Get<UIEventListener>(modify, "_nextButton"));
+			EngineLoop.RunFrame();
+			Type(Prefabs.Get<UIInput>(Prefabs.Get<NumberInput>(modify, "_numberInput"), "_input"), "45");
+			Click(Prefabs.Get<UINetworkImageButton>(modify, "_confirmButton"));
+			Reply("UPDATE_SQUAD_RESPONSE");
+			EngineLoop.RunSeconds(1);
+
+			Assert.Equal(40, (int)Commander(1)["army"]["troops"][0]["count"]);
+			Assert.Equal("40", Prefabs.Get<UILabel>(slot, "_troopCount").text);
+			ArmyPoints points = screen.GetComponentInChildren<ArmyPoints>();
+			Assert.Equal(ArmyPoints.ArmyPointsState.APS_STEADY, points.State);
+			Assert.Equal("40/40", Prefabs.Get<UILabel>(points, "_pointsLabel").text);
+		}
+
+		/// <summary>The roster's commander cards: enlisting a locked commander unlocks it, adding puts it on the roster,
+		/// removing takes it off again; each card shows its buttons for the new state.</summary>
+		[Fact]
+		public void UnlockActivateAndDeactivateCommander()
+		{
+			CommandersScreen screen = OpenCommanders(CommandersScreen.ScreenMode.ROSTER);
+			Func<CommanderVisuals> card = () => screen.GetComponentsInChildren<CommanderVisuals>().Single(v => Prefabs.Get<Belvevik.Kotr.Model.CommanderData>(v, "_commanderData")?.Id == 2);
+			Func<string, GameObject> button = name => Prefabs.Get<Component>(Prefabs.Get<RosterManagementWidget>(card(), "_managementWidget"), name).gameObject;
+			Assert.True(Prefabs.Get<Belvevik.Kotr.Model.CommanderData>(card(), "_commanderData").IsLocked);
+
+			Click(Prefabs.Get<UINetworkImageButton>(Prefabs.Get<BuyCommanderWidget>(card(), "_buyCommanderWidget"), "_enlistButton"));
+			Reply("unl_cmd_r");
+			Assert.True(button("_addButton").activeSelf);
+
+			Click(button("_addButton").transform);
+			Reply("activate_cmd_r");
+			Assert.Equal(new[] { 1, 2, -1, -1, -1, -1 }, global::Servers.State.Ints(Player["military"]["commander_roster"]));
+			Assert.True(button("_removeButton").activeSelf);
+
+			Click(button("_removeButton").transform);
+			Reply("deactivate_cmd_r");
+			Assert.True(button("_addButton").activeSelf);
+		}
+
+		/// <summary>Buying a commander's next level from its card (gold confirmation turned off): the popup and the
+		/// commanders screen close, and the card shows the new level when it opens again.</summary>
+		[Fact]
+		public void BuyCommanderXp()
+		{
+			Commander(1)["exp"] = 60;
+			Commander(1)["level_up_cost"] = SJ.Parse("{\"gold_cost\":5,\"can_buy\":true,\"next_level_xp\":100}");
+			Player["resources"]["premium_currency"] = 10;
+			_net.Sync();
+			string confirm = string.Format(SettingsPanel.GOLD_CONFIRM_PLAYER_PREF_KEY, _net.UserId);
+			PlayerPrefs.SetInt(confirm, 0);
+			CommandersScreen screen = OpenCommanders(CommandersScreen.ScreenMode.ROSTER);
+			Func<CommanderInfo> info = () => screen.GetComponentsInChildren<CommanderInfo>().Single(i => Prefabs.Get<Belvevik.Kotr.Model.CommanderData>(i, "_currentCommander")?.Id == 1);
+			Assert.Equal("1", Prefabs.Get<UILabel>(info(), "_currentLevelLabel").text);
+
+			Click(Prefabs.Get<UIEventListener>(info(), "_nextLevelButton"));
+			EngineLoop.RunSeconds(1);
+			CommanderNextLevelPopup popup = UnityEngine.Object.FindObjectOfType<CommanderNextLevelPopup>();
+			Click(Prefabs.Get<UIEventListener>(Prefabs.Get<PremiumButton>(popup, "_purchaseButton"), "_eventListener"));
+			Reply("buy_xp_r");
+			EngineLoop.RunSeconds(1);
+
+			Assert.False(popup != null && popup.gameObject.activeInHierarchy);
+			Assert.False(ClientSingleton.Instance.UIStateManager.IsShowing(CommandersScreen.RES_ID));
+			screen = OpenCommanders(CommandersScreen.ScreenMode.ROSTER);
+			Assert.Equal("2", Prefabs.Get<UILabel>(info(), "_currentLevelLabel").text);
+			PlayerPrefs.DeleteKey(confirm);
+		}
+
+		/// <summary>Researching equipment from the military screen's equipment tab: the first item of the troop is
+		/// picked, its research is queued with the keep's researcher and the column shows it in progress.</summary>
+		[Fact]
+		public void ResearchEquipment()
+		{
+			var states = ClientSingleton.Instance.UIStateManager;
+			GameObject go = states.InstantiateUI("MilitaryScreen");
+			states.ShowUI(go);
+			EngineLoop.RunSeconds(1);
+			Click(go.GetComponentsInChildren<DigitTabWidget>().Single(t => t.Data.id == MilitaryScreen.View.EQUIPMENT.ToString()));
+			EngineLoop.RunSeconds(1);
+			EquipmentInfoColumn info = go.GetComponentInChildren<EquipmentInfoColumn>();
+
+			Click(Prefabs.Get<PrefabInstantiator>(info, "_timeButtonHolder").Object.GetComponent<TimeButton>().GetEventListener());
+			Reply("s_res");
+			EngineLoop.RunSeconds(1.5f);
+
+			Assert.Equal(11, (int)Player["pending_tasks"].AsObject().Single().Value["item_id"]);
+			Assert.Equal("IN_PROGRESS", Prefabs.Get<object>(info, "_mode").ToString());
+		}
+
+		/// <summary>Equipping a troop slot: the slot's equipment button opens the equipment panel, the researched
+		/// level-two weapon replaces the base one, and confirming saves the army with it.</summary>
+		[Fact]
+		public void EquipTroops()
+		{
+			Commander(1)["army"]["troops"] = SJ.Parse("[{\"unit_id\":1,\"count\":10,\"injured_count\":0,\"equipment\":[11]}]");
+			Player["military"]["available_equipment"] = SJ.Parse("[11,12]");
+			_net.Sync();
+			CommandersScreen screen = OpenCommanders(CommandersScreen.ScreenMode.ARMY_MANAGEMENT);
+			TroopGridButton slot = screen.GetComponentInChildren<TroopGrid>().GetComponentsInChildren<TroopGridButton>(true)[0];
+			Click(Prefabs.Get<UIImageButton>(slot, "_equipmentButton"));
+			EngineLoop.RunFrame();
+			EquipmentSelectPanel panel = screen.GetComponentInChildren<EquipmentSelectPanel>();
+			StatusButton weapon = panel.GetComponentsInChildren<Belvevik.Kotr.View.Shared.Mil2.EquipmentStatusButton>().Single(b => b.Equipment?.Id == 12).GetComponent<StatusButton>();
+			Click(Prefabs.Get<UIEventListener>(weapon, "_touchEventListener"));
+			Click(Prefabs.Get<UIEventListener>(panel, "_confirmButton"));
+			Reply("UPDATE_SQUAD_RESPONSE");
+
+			Assert.Equal(new[] { 12 }, global::Servers.State.Ints(Commander(1)["army"]["troops"][0]["equipment"]));
+			Assert.True(panel == null || !panel.gameObject.activeInHierarchy);
+		}
+
+		/// <summary>The keep's tech tree shows the built upgrade in the built colour, the one it unlocks as available
+		/// and the one after that as not yet available.</summary>
+		[Fact]
+		public void TechTreeShowsWhatIsUnlocked()
+		{
+			Player["districts"]["KEEP"]["completed_upgrades"] = SJ.Parse("[\"KEEP_1\"]");
+			_net.Sync();
+			var states = ClientSingleton.Instance.UIStateManager;
+			GameObject go = states.InstantiateUI("TechTree");
+			states.ShowUI(go);
+			EngineLoop.RunSeconds(1);
+			TechTree tree = go.GetComponent<TechTree>();
+			Func<string, Color> border = id => tree._contents.Find(id).GetComponent<TechTreeNode>()._border.color;
+
+			Assert.Equal(Color.green, border("KEEP_1"));
+			Assert.Equal(Color.white, border("KEEP_2"));
+			Assert.Equal(Color.grey, border("KEEP_3"));
+		}
+
+		/// <summary>An army slot steps only through reserve troops the commander's level commands: at level 1 unit 2
+		/// (commanded from level 2) is passed over.</summary>
+		[Fact]
+		public void ArmySlotOffersOnlyTroopsTheLevelCommands()
+		{
+			Commander(1)["army"]["troops"] = SJ.Parse("[{\"unit_id\":0,\"count\":0,\"injured_count\":0,\"equipment\":[]}]");
+			Player["military"]["troop_pool"]["2"] = SJ.Parse("{\"count\":50,\"unlocked\":true}");
+			_net.Sync();
+			CommandersScreen screen = OpenCommanders(CommandersScreen.ScreenMode.ARMY_MANAGEMENT);
+			Click(Prefabs.Get<UIImageButton>(screen.GetComponentInChildren<TroopGrid>().GetComponentsInChildren<TroopGridButton>(true)[0], "_troopButton"));
+			ModifySlotWidget modify = screen.GetComponentInChildren<ModifySlotWidget>();
+			string unit1 = Belvevik.Shared.Utility.Locale.L10NUtils.Localize("unit_TRINITY_UNIT_short_1");
+
+			Click(Prefabs.Get<UIEventListener>(modify, "_nextButton"));
+			Assert.Equal(unit1, Prefabs.Get<UILabel>(modify, "_troopLabel").text);
+			Click(Prefabs.Get<UIEventListener>(modify, "_nextButton"));
+			Assert.Equal(unit1, Prefabs.Get<UILabel>(modify, "_troopLabel").text);
+		}
+	}
+}
