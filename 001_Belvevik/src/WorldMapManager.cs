@@ -157,6 +157,7 @@ public class WorldMapManager : MediatedUi
 		_stateManager.SceneComponents["Camera"] = _mapCamera;
 		_stateManager.SceneComponents["CameraController"] = _mapControl;
 		_stateManager.SceneComponents["WorldMapManager"] = this;
+		_stateManager.SceneComponents["MapCommanderBar"] = GameObject.FindGameObjectWithTag("WorldCommanderRow").GetComponent<HudCommandersBar>();
 
 		DigitKingdomTile.InfluenceMaterial = _influenceMaterial;
 		DigitBaseTile.ParticleAdditiveMaterial = _particleAdditiveMaterial;

@@ -26,7 +26,7 @@ namespace Servers
 				R("set_kingdom_race", (r, p) => State.StaticModel["race_specs"][(string)r.Json["race_id"]] == null ? State.NotFound("race") : Set(p["kingdom"], "race_spec", r.Json["race_id"])),
 				R("set_kingdom_gender", (r, p) => Set(p["kingdom"], "gender_id", r.Json["gender_id"])),
 				R("update_sigil", (r, p) => Set(p["kingdom"], "sigil", r.Json["sigil"])),
-				R("skip_tutorial", (r, p) => Set(p["kingdom"], "tutorial_stage", -1)),
+				R("skip_tutorial", (r, p) => Set(p["kingdom"], "tutorial_stage", int.MaxValue)), // every step done (the client's MAX_TUTORIAL_SERVER_STATE)
 				// settlement
 				R("harvest_district", (r, p) => Changed(Harvest(r, p), p, "districts", "resources")),
 				R("modify_workers", (r, p) => Changed(ModifyWorkers(r, p), p, "districts", "resources")),
@@ -216,12 +216,12 @@ namespace Servers
 			return State.Ok();
 		}
 
-		/// <summary>Healing takes a fixed minute; the commander stays injured until it is done or sped up.</summary>
+		/// <summary>Healing takes a fixed hour; the commander stays injured until it is done or sped up.</summary>
 		static void StartHealing(JsonObject c)
 		{
 			c["is_healing"] = true;
 			c["heal_start_time"] = State.Now;
-			c["heal_finish_time"] = State.Time(DateTime.UtcNow.AddMinutes(1));
+			c["heal_finish_time"] = State.Time(DateTime.UtcNow.AddHours(1));
 		}
 
 		static object Heal(Req r, JsonObject p)
@@ -315,6 +315,8 @@ namespace Servers
 					if (x / ChunkSize == cx && y / ChunkSize == cy)
 						tiles[x + ":" + y] = new JsonObject { ["type"] = 1, ["kingdom_tile"] = new JsonObject { ["user_id"] = State.Id(p) } };
 				}
+				foreach (var t in s.MapTiles.Where(t => (int)Point(t.Key)["x"] / ChunkSize == cx && (int)Point(t.Key)["y"] / ChunkSize == cy))
+					tiles[t.Key] = Occupied(s, t.Key, t.Value);
 				string corner = cx * ChunkSize + ":" + cy * ChunkSize;
 				if (!tiles.ContainsKey(corner)) tiles[corner] = new JsonObject { ["type"] = 7 };
 			}
@@ -323,6 +325,18 @@ namespace Servers
 				["server_time"] = State.Now, ["grid"] = new JsonObject { ["tiles"] = tiles },
 				["open_regions"] = new JsonArray(new JsonObject { ["x"] = 0, ["y"] = 0 })
 			};
+		}
+
+		/// <summary>A resource or conquerable tile with its holder (a squad that holds it), as TileOccupier reads it.</summary>
+		static JsonNode Occupied(State s, string key, JsonObject tile)
+		{
+			JsonObject t = tile.DeepClone().AsObject();
+			JsonObject o = (t["resource_tile"] ?? t["conquerable_tile"]).AsObject();
+			s.HeldTiles.TryGetValue(key, out JsonObject h);
+			o["user_id"] = (string)h?["user_id"] ?? "";
+			o["commander_id"] = h == null ? 0 : (int)h["squad_id"];
+			foreach (string f in new[] { "squad_ap", "current_ap", "commander_lvl" }) o[f] ??= 1;
+			return t;
 		}
 
 		static JsonNode PublicPath(JsonObject b)

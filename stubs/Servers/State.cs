@@ -23,6 +23,7 @@ namespace Servers
 		public List<JsonObject> Battles = new List<JsonObject>();
 		public Dictionary<string, JsonObject> Alliances = new Dictionary<string, JsonObject>();
 		public Dictionary<string, JsonObject> HeldTiles = new Dictionary<string, JsonObject>(); // "x:y" -> {user_id, squad_id, shrine}
+		public Dictionary<string, JsonObject> MapTiles = new Dictionary<string, JsonObject>(); // "x:y" -> live grid tile (resource, conquerable)
 		public Dictionary<string, JsonObject> Tournaments = new Dictionary<string, JsonObject>(); // config id -> config (schedule, name, source, desc)
 		int _next = 1;
 

@@ -10,7 +10,8 @@ using SJ = System.Text.Json.Nodes.JsonNode;
 
 namespace Belvevik.Tests
 {
-	/// <summary>Area C: the commanders screen (roster and army panels) against the server stand-in.</summary>
+	/// <summary>Area C: the commanders screen (roster and army panels), the equipment tab, the defences screen and the
+	/// tech tree against the server stand-in.</summary>
 	public partial class MilitaryScreenTests
 	{
 		static MilitaryScreenTests()
@@ -35,17 +36,8 @@ namespace Belvevik.Tests
 				("_scrollListHolder", typeof(DigitScrollList)),
 			})
 				Prefabs.Widgets[field] = widget;
-			Prefabs.Dress[typeof(StrongVsWidget)] = c => Rows<UISprite>(c, 4, "_bars", "_deltas");
-			Prefabs.Dress[typeof(CommanderNextLevelPopup)] = c =>
-			{
-				foreach (string rows in new[] { "_unlockLabels", "_commanderSprites", "_troopSprites" })
-				{
-					FieldInfo f = c.GetType().GetField(rows, BindingFlags.Instance | BindingFlags.NonPublic);
-					Array row = Array.CreateInstance(f.FieldType.GetElementType(), 3);
-					for (int i = 0; i < 3; i++) row.SetValue(new GameObject(rows + i).AddComponent(f.FieldType.GetElementType()), i);
-					f.SetValue(c, row);
-				}
-			};
+			Prefabs.Dress[typeof(StrongVsWidget)] = c => Fill(c, 4, "_bars", "_deltas");
+			Prefabs.Dress[typeof(CommanderNextLevelPopup)] = c => Fill(c, 3, "_unlockLabels", "_commanderSprites", "_troopSprites");
 			Prefabs.Dress[typeof(EquipmentSelectPanel)] = c => Prefabs.Get<UIEventListener>(c, "_confirmButton").gameObject.AddComponent<UIImageButton>();
 			Prefabs.Dress[typeof(TechTree)] = c =>
 			{
@@ -58,21 +50,40 @@ namespace Belvevik.Tests
 				tree._contents.gameObject.AddComponent<UIDraggablePanel>();
 				(tree._normalColor, tree._notAvailableColor, tree._buildColor) = (Color.white, Color.grey, Color.green);
 			};
+			Prefabs.Dress[typeof(DefensesScreen)] = c =>
+			{
+				Fill(c, 5, "_statusPositions", "_districtSlotSpinnerWheels", "_wallLevelLabels", "_wallDamageIcons", "_wallsStatsHolder", "_wallsDamagedLabel");
+				c.gameObject.AddComponent<TweenScale>();
+			};
+			Prefabs.Dress[typeof(HudCommandersBar)] = c =>
+			{
+				Prefabs.Set(c, "_statusButtonPrefab", Prefabs.Load("HUDCommanderStatusButton", typeof(GameObject)));
+				Prefabs.Set(c, "_commanderActionTabPrefab", null);
+			};
 			Prefabs.Dress[typeof(TroopGrid)] = c => Prefabs.Get<Transform>(c, "_buttonHolder").gameObject.AddComponent<UIGrid>();
-			Prefabs.Dress[typeof(CommanderStatsWidget)] = c => { Rows<UILabel>(c, 4, "_labels", "_values"); Prefabs.Get<GameObject>(c, "_background").AddComponent<UISprite>(); };
+			Prefabs.Dress[typeof(CommanderStatsWidget)] = c => { Fill(c, 4, "_labels", "_values"); Prefabs.Get<GameObject>(c, "_background").AddComponent<UISprite>(); };
 		}
 
-		/// <summary>Fills the widget's lists with rows (labels with a font), as its prefab holds them.</summary>
-		static void Rows<T>(Component c, int count, params string[] lists) where T : UIWidget
+		/// <summary>Fills the component's lists or arrays with entries (children carrying the element type; labels
+		/// get a font), as its prefab holds them.</summary>
+		static void Fill(Component c, int count, params string[] fields)
 		{
-			foreach (string list in lists)
+			foreach (string name in fields)
+			{
+				FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+				Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+				Array entries = Array.CreateInstance(element, count);
 				for (int i = 0; i < count; i++)
 				{
-					T row = new GameObject(list + i).AddComponent<T>();
-					row.transform.parent = c.transform;
-					if (row is UILabel label) label.font = row.gameObject.AddComponent<UIFont>();
-					Prefabs.Get<System.Collections.Generic.List<T>>(c, list).Add(row);
+					if (element == typeof(Vector3)) continue;
+					GameObject go = new GameObject(name + i);
+					go.transform.parent = c.transform;
+					Component entry = element == typeof(GameObject) ? null : go.AddComponent(element);
+					if (entry is UILabel label) label.font = go.AddComponent<UIFont>();
+					entries.SetValue(entry != null ? entry : (object)go, i);
 				}
+				f.SetValue(c, f.FieldType.IsArray ? entries : Activator.CreateInstance(f.FieldType, entries));
+			}
 		}
 
 		JsonObject Commander(int id) { return Player["military"]["commanders"].AsArray().Single(c => (int)c["id"] == id).AsObject(); }
@@ -87,8 +98,8 @@ namespace Belvevik.Tests
 			return go.GetComponent<CommandersScreen>();
 		}
 
-		/// <summary>Healing an injured commander from its status block starts the healing; speeding it up with gold
-		/// in silver ends it, and the status shows the commander back in the roster.</summary>
+		/// <summary>Healing an injured commander from its status block starts the healing; speeding it up in silver
+		/// ends it, and the status shows the commander back in the roster.</summary>
 		[Fact]
 		public void HealAndSpeedUpHealing()
 		{
@@ -97,7 +108,7 @@ namespace Belvevik.Tests
 			CommanderStatus status = OpenCommanders(CommandersScreen.ScreenMode.ARMY_MANAGEMENT).GetComponentInChildren<CommanderStatus>();
 			Assert.Equal(Belvevik.Kotr.Model.CommanderState.INJURED, status.State);
 
-			UICamera.Notify(status.GetHealButtonListener().gameObject, "OnClick", null);
+			Click(status.GetHealButtonListener());
 			Reply("heal_army_response");
 			EngineLoop.RunSeconds(1);
 			Assert.Equal(Belvevik.Kotr.Model.CommanderState.HEALING, status.State);
@@ -107,6 +118,18 @@ namespace Belvevik.Tests
 			Reply("speedup_healing_response");
 			EngineLoop.RunSeconds(1);
 			Assert.Equal(Belvevik.Kotr.Model.CommanderState.IDLE, status.State);
+		}
+
+		/// <summary>Healing the kingdom cannot pay for is not offered: the status shows the buy-resources button.</summary>
+		[Fact]
+		public void HealingBeyondTheResources_OffersToBuyThem()
+		{
+			Commander(1)["is_injured"] = true;
+			Commander(1)["healing_costs"]["food_cost"] = 1000;
+			_net.Sync();
+			CommanderStatus status = OpenCommanders(CommandersScreen.ScreenMode.ARMY_MANAGEMENT).GetComponentInChildren<CommanderStatus>();
+
+			Assert.True(Prefabs.Get<BuyResourcesButton>(status, "_buyResourcesButton").gameObject.activeSelf);
 		}
 
 		/// <summary>Recalling a commander that holds a tile: the status shows it idle in the roster again.</summary>
@@ -284,6 +307,29 @@ namespace Belvevik.Tests
 			Assert.Equal(unit1, Prefabs.Get<UILabel>(modify, "_troopLabel").text);
 			Click(Prefabs.Get<UIEventListener>(modify, "_nextButton"));
 			Assert.Equal(unit1, Prefabs.Get<UILabel>(modify, "_troopLabel").text);
+		}
+
+		/// <summary>Setting the kingdom's defences: with the commander bar's idle commander picked, the keep's slot on
+		/// the defences screen assigns it there, and the slot then shows it with a remove button.</summary>
+		[Fact]
+		public void SetDefenses()
+		{
+			var states = ClientSingleton.Instance.UIStateManager;
+			states.SceneComponents["MapCommanderBar"] = Prefabs.Make<HudCommandersBar>();
+			EngineLoop.RunSeconds(0.5f);
+			GameObject go = states.InstantiateUI("DefensesScreen");
+			states.ShowUI(go);
+			EngineLoop.RunSeconds(1);
+			CommanderStateView keep = Prefabs.Get<System.Collections.Generic.List<CommanderStateView>>(go.GetComponent<DefensesScreen>(), "_statusButtons").Single(v => v.name == "KEEP");
+			Assert.Equal(CommanderStateView.ButtonState.Assign, keep.ActionState);
+
+			Click(Prefabs.Get<UIEventListener>(keep.GetComponent<StatusButton>(), "_touchEventListener"));
+			Reply("activate_cmd_r");
+			EngineLoop.RunSeconds(1);
+
+			Assert.Equal(new[] { 1, 0, 0, 0, 0 }, global::Servers.State.Ints(Player["military"]["defences"]["commander_roster"]));
+			Assert.Equal(1, keep.CommanderId);
+			Assert.Equal(CommanderStateView.ButtonState.Remove, keep.ActionState);
 		}
 	}
 }

@@ -22,6 +22,10 @@ namespace Belvevik.Tests
 		readonly NetworkFixture _net;
 		readonly HashSet<UnityEngine.Object> _before = new HashSet<UnityEngine.Object>(UnityEngine.Resources.FindObjectsOfTypeAll(typeof(GameObject)));
 
+		// The server stand-in's static model is one per process: the specs below are put back after each test.
+		static readonly SJ Race = global::Servers.State.StaticModel["race_specs"]["TRINITY"].DeepClone();
+		static readonly SJ Keep = global::Servers.State.StaticModel["district_specs"]["KEEP"].DeepClone();
+
 		public MilitaryScreenTests(NetworkFixture net)
 		{
 			_net = net;
@@ -53,7 +57,8 @@ namespace Belvevik.Tests
 			_net.Sync();
 		}
 
-		/// <summary>Hides the screens the test showed and drops the objects it made (the singleton and the prefabs stay).</summary>
+		/// <summary>Hides the screens the test showed and drops the objects it made, and the scene components among them
+		/// (the singleton and the prefabs stay).</summary>
 		public void Dispose()
 		{
 			var states = ClientSingleton.Instance.UIStateManager;
@@ -63,6 +68,10 @@ namespace Belvevik.Tests
 			foreach (GameObject go in UnityEngine.Resources.FindObjectsOfTypeAll(typeof(GameObject)))
 				if (!_before.Contains(go) && go.transform.parent == null && go.GetComponent<ClientSingleton>() == null && go.name != "prefabs" && !go.name.EndsWith("Anchor"))
 					UnityEngine.Object.DestroyImmediate(go);
+			foreach (var scene in states.SceneComponents.Where(kv => kv.Value == null).ToList())
+				states.SceneComponents.Remove(scene.Key);
+			global::Servers.State.StaticModel["race_specs"]["TRINITY"] = Race.DeepClone();
+			global::Servers.State.StaticModel["district_specs"]["KEEP"] = Keep.DeepClone();
 		}
 
 		JsonObject Player { get { return _net.Servers.State.PlayerById(_net.UserId); } }
@@ -93,8 +102,8 @@ namespace Belvevik.Tests
 			Assert.Equal("50", Prefabs.Get<UILabel>(row, "_reserveLabel").text);
 
 			Click(Prefabs.Get<UIImageButton>(row, "_disbandButton"));
-			DisbandTroopPopup popup = UnityEngine.Object.FindObjectOfType<DisbandTroopPopup>();
 			EngineLoop.RunSeconds(1);
+			DisbandTroopPopup popup = UnityEngine.Object.FindObjectOfType<DisbandTroopPopup>();
 			Type(Prefabs.Get<UIInput>(Prefabs.Get<NumberInput>(popup, "_numberInput"), "_input"), "20");
 			Click(Prefabs.Get<UINetworkImageButton>(popup, "_disbandButton"));
 			Reply("DISBAND_MILITARY_UNITS_RESPONSE");
@@ -168,7 +177,7 @@ namespace Belvevik.Tests
 		{
 			{ "DividerWidget", new[] { typeof(Divider) } }, { "PremiumbuttonWidget", new[] { typeof(PremiumButton) } },
 			{ "PremiumButtonWidget", new[] { typeof(PremiumButton) } }, { "CommanderStats", new[] { typeof(CommanderStatsWidget) } },
-			{ "CommanderStatusButton", new[] { typeof(StatusButton), typeof(CommanderStateView) } }, { "SmallTroopStatusButton", new[] { typeof(StatusButton) } },
+			{ "CommanderStatusButton", new[] { typeof(StatusButton), typeof(CommanderStateView), typeof(CommanderBottom) } }, { "SmallTroopStatusButton", new[] { typeof(StatusButton) } },
 			{ "BuyCommanderWidget", new[] { typeof(BuyCommanderWidget), typeof(UIPanel) } },
 		};
 
@@ -259,6 +268,7 @@ namespace Belvevik.Tests
 			GameObject go = new GameObject(typeof(T).Name);
 			go.SetActive(false);
 			T screen = go.AddComponent<T>();
+			if (Dress.TryGetValue(typeof(T), out Action<Component> dress)) dress(screen);
 			Wire(go);
 			go.SetActive(true);
 			return screen;

@@ -529,6 +529,51 @@ namespace Belvevik.Tests
 				_net.Servers.State.Tournaments.Clear();
 			}
 		}
+		// ---------------------------------------------------------------- tutorial
+
+		/// <summary>The tutorial of a new player (stage 0): its overlay opens the welcome page, the window's continue
+		/// button moves it on a page and then closes it, showing the skip button (debug builds); skipping tells the
+		/// game server, which records every step done, and clears the overlay.</summary>
+		[Fact]
+		public void TutorialAdvancesThroughTheWelcomeAndIsSkipped()
+		{
+			Player["kingdom"]["tutorial_stage"] = 0;
+			_net.Sync();
+			// a new session's tutorial manager, on this context's services
+			ClientSingleton client = ClientSingleton.Instance;
+			var saved = client.TutorialManager;
+			var tutorial = new Belvevik.Kotr.Services.Tutorial.TutorialManager(client.GameConfig);
+			tutorial.SetUIStateManager(client.UIStateManager);
+			tutorial.SetMetricsManager(client.MetricsManager);
+			Prefabs.Set(client, "_tutorialManager", tutorial);
+			Prefabs.Set(client.GameConfig, "_isDebug", true);
+			TutorialWindow.LastCompletedState = TutorialWindow.TutorialWindowState.TWS_NONE;
+			try
+			{
+				var holder = Prefabs.Make<TutorialHolder>();
+				client.SettlementHasBeenLoaded = true;
+				var window = Prefabs.Get<TutorialWindow>(holder, "_tutorialWindow");
+				Func<TutorialWindow.TutorialWindowState> page = () => Prefabs.Get<TutorialWindow.TutorialWindowState>(window, "_state");
+				Until(() => window.gameObject.activeSelf && page() == TutorialWindow.TutorialWindowState.TWS_WELCOME, "welcome shown");
+
+				EngineLoop.RunFrames(1);
+				UICamera.Notify(Prefabs.Get<GameObject>(window, "_continueButton"), "OnClick", null);
+				Until(() => page() == TutorialWindow.TutorialWindowState.TWS_WELCOME_1, "next page");
+				UICamera.Notify(Prefabs.Get<GameObject>(window, "_continueButton"), "OnClick", null);
+				GameObject skip = Prefabs.Get<GameObject>(holder, "_skipButton");
+				Until(() => !window.gameObject.activeSelf && skip.activeSelf, "cinematic closed, skip shown");
+
+				UICamera.Notify(skip, "OnClick", null);
+				Until(() => (int)Player["kingdom"]["tutorial_stage"] == int.MaxValue, "skip sent");
+				Assert.True(tutorial.TutorialComplete);
+				Assert.False(skip.activeSelf);
+			}
+			finally
+			{
+				Prefabs.Set(client, "_tutorialManager", saved);
+				Prefabs.Set(client.GameConfig, "_isDebug", false);
+			}
+		}
 	}
 
 	/// <summary>A second chat connection, as another player's client makes it (identify, join channels).</summary>

@@ -31,6 +31,7 @@ namespace Belvevik.Tests
 			// Each test starts with the first commander home with troops, and no battles or held tiles.
 			_net.Servers.State.Battles.Clear();
 			_net.Servers.State.HeldTiles.Clear();
+			_net.Servers.State.MapTiles.Clear();
 			JsonObject commander = Player["military"]["commanders"][0].AsObject();
 			commander["state"] = 0;
 			commander["deployment_data"] = null;
@@ -55,6 +56,7 @@ namespace Belvevik.Tests
 		{
 			Prefabs.Widgets["_scoutingPrefabInstantiator"] = typeof(ScoutingPrefabHolder);
 			Prefabs.Widgets["_commanderSelectionWidget"] = typeof(CommanderSelection);
+			Prefabs.Widgets["_strongVsPrefab"] = typeof(StrongVsWidget);
 		}
 
 		/// <summary>Prefabs loaded under another name than their component's.</summary>
@@ -77,6 +79,8 @@ namespace Belvevik.Tests
 					prefab.AddComponent<BoxCollider>();
 					radial._appearClipName = radial._dismissClipName = "sfx/radial";
 				}
+				if (prefab.GetComponent<SendPVEAttackScreen>() != null || prefab.GetComponent<SendTileAttackScreen>() != null || prefab.GetComponent<ShrineAttackScreen>() != null)
+					prefab.AddComponent<TweenScale>();
 				if (prefab.GetComponent<AttackPlayerScreen>() is AttackPlayerScreen attack)
 				{
 					Fill<PrefabInstantiator>(attack, "_scoutReportInstantiators", 5, typeof(DistrictScoutInfo));
@@ -138,6 +142,12 @@ namespace Belvevik.Tests
 		WorldMapManager OpenMap()
 		{
 			LoadGrid();
+			GameObject row = new GameObject("WorldCommanderRow") { tag = "WorldCommanderRow" };
+			row.SetActive(false);
+			HudCommandersBar bar = row.AddComponent<HudCommandersBar>();
+			Prefabs.Set(bar, "_statusButtonPrefab", Load("HUDCommanderStatusButton", typeof(GameObject)));
+			Prefabs.Set(bar, "_commanderActionTabPrefab", null);
+			row.SetActive(true);
 			GameObject scene = new GameObject("worldmap");
 			scene.SetActive(false);
 			WorldMapManager map = scene.AddComponent<WorldMapManager>();

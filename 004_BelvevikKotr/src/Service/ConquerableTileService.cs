@@ -109,7 +109,7 @@ namespace Belvevik.Kotr.Service
         /// </summary>
         public void SendCommander ( MapPoint pos, int commanderId, TravelPath path )
         {
-            Context.Dispatch ( new ConquerResourceTileEvent ( commanderId, path ) );
+            Context.Dispatch ( new Belvevik.Kotr.ShrineTiles.Events.ConquerTileEvent ( commanderId, path ) );
         }
 
         public void RecallCommander ( int commanderId )
