@@ -45,6 +45,8 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
     [SerializeField]
     private UIEventListener _viewShrinesButton = null;
     [SerializeField]
+    private UIEventListener _returnButtonEL = null;
+    [SerializeField]
     private UISprite _mainTowerSprite = null;
     [SerializeField]
     private UISprite _gateHouseSprite = null;
@@ -336,6 +338,7 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
         _tileAttackButton3.GetComponent<UIEventListener>().onClick += AttackPressed; 
         _viewPlayerButton.onClick += ViewPlayer;
         _viewShrinesButton.onClick += ViewShrines;
+        _returnButtonEL.onClick += ReturnPressed;
 
         // The commander view is created once per Awake and reused for every target shown.
         _commanderView = Utilities.InstantiatePrefab("CommanderStatusButton", _commanderViewPos, true).GetComponent<CommanderStateView>();

@@ -92,6 +92,9 @@ namespace Servers
 		{
 			var o = new JsonObject { ["server_time"] = State.Now };
 			foreach (string part in ModelParts) o[part] = p[part].DeepClone();
+			// with the reports of the battles its battle_complete notifications tell of
+			var told = p["notifications"].AsArray().Where(n => (string)n["id"] == "battle_complete").Select(n => (string)n["attributes"]["battle_id"]).ToList();
+			if (told.Count > 0) o["battle_results"] = new JsonArray(p["battle_results"].AsArray().Where(b => told.Contains((string)b["_id"])).Select(b => b.DeepClone()).ToArray());
 			return o;
 		}
 

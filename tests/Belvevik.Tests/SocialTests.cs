@@ -107,6 +107,12 @@ namespace Belvevik.Tests
 					foreach (string radio in new[] { "_longDescriptionRadio", "_longDescriptionCloseRadio" })
 						Prefabs.Get<RadioButton>(go.GetComponent<TournamentInfoWidget>(), radio).gameObject.AddComponent<UIEventListener>();
 				} },
+			{ "LoginDefenseReportScreen", go => Instantiators(go.GetComponent<LoginDefenseReportScreen>(),
+				("_titleHolder", "DefenseReportTitle"), ("_defeatedHolder", "LoginDefenseReportWidget"), ("_commandersAndReportListHolder", "CommandersAndReportListWidget")) },
+			{ "CommandersAndReportListWidget", go => Instantiators(go.GetComponent<CommandersAndReportListWidget>(), ("_reportsListHolder", "DigitScrollList"),
+				("_keepCommanderHolder", "DefenseReportCommanderButton"), ("_timberCommanderHolder", "DefenseReportCommanderButton"), ("_stoneCommanderHolder", "DefenseReportCommanderButton"),
+				("_oreCommanderHolder", "DefenseReportCommanderButton"), ("_foodCommanderHolder", "DefenseReportCommanderButton")) },
+			{ "DefenceSigilButton", go => Instantiators(go.GetComponent<DefenceSigilButton>(), ("_sigilHolder", "SigilButton")) },
 			{ "TournamentRankingView", go =>
 				{
 					var view = go.GetComponent<TournamentRankingView>();
@@ -116,6 +122,11 @@ namespace Belvevik.Tests
 						Prefabs.Set(Prefabs.Get<PrefabInstantiator>(view, holder.Item1), "_prefabToInstantiate", Load(holder.Item2, typeof(GameObject)));
 				} },
 		};
+		static void Instantiators(Component owner, params (string holder, string prefab)[] holders)
+		{
+			foreach (var h in holders) Prefabs.Set(Prefabs.Get<PrefabInstantiator>(owner, h.holder), "_prefabToInstantiate", Load(h.prefab, typeof(GameObject)));
+		}
+
 		static readonly HashSet<GameObject> Finished = new HashSet<GameObject>();
 
 		static UnityEngine.Object Load(string path, Type type)
@@ -503,6 +514,58 @@ namespace Belvevik.Tests
 			list.InitUI();
 			Assert.False(Prefabs.Get<GameObject>(item, "_newMarkerGroup").activeSelf);
 		}
+		/// <summary>The login defense report: a battle the player defended, told of by a battle_complete notification
+		/// in a sync, is shown in the settlement once its notifications are on; hiding the report acknowledges the
+		/// notification on the game server.</summary>
+		[Fact]
+		public void LoginDefenseReportShowsADefendedBattleAndAcknowledgesItWhenHidden()
+		{
+			// a new session's notifications: no login report made yet
+			var notes = Ctx.Model.NotificationProcessor;
+			notes.Enabled = false;
+			typeof(Belvevik.Kotr.Utility.NotificationProcessor).GetProperty("LoginReport").SetValue(notes, new Belvevik.Kotr.Model.LoginReportData());
+			string id = "br" + Guid.NewGuid().ToString("N");
+			JsonObject raid = Raid(id);
+			raid["attacker_result"]["user_id"] = NetworkFixture.Rival;
+			raid["defender_result"]["user_id"] = _net.UserId;
+			Player["battle_results"].AsArray().Add(raid);
+			Player["notifications"].AsArray().Add(new JsonObject { ["id"] = "battle_complete", ["message"] = "", ["uuid"] = "n" + id,
+				["timestamp"] = global::Servers.State.Now, ["attributes"] = new JsonObject { ["battle_id"] = id } });
+			_net.Sync();
+			Until(() => notes.LoginReport.Finalized, "login report made");
+
+			Tagged("BackgroundTouch").AddComponent<SettlementTouchCapture>();
+			new GameObject("CameraSettlement").AddComponent<Camera>();
+			new GameObject("ChatScreen").AddComponent<ObjectivesAndChat>();
+			Tagged("UIBackground").AddComponent<UIBackgroundImageController>();
+			Tagged("WorldCommanderRow").AddComponent<HudCommandersBar>();
+			Tagged("ErrorReporter").AddComponent<ErrorReporter>();
+			new GameObject("settlement").AddComponent<SettlementManager>();
+			EngineLoop.RunFrames(2);
+			// a player past the tutorial; the scene's opening zoom ends and turns notifications on
+			var tutorial = ClientSingleton.Instance.TutorialManager;
+			bool done = tutorial.TutorialComplete;
+			Prefabs.Set(tutorial, "_isComplete", true);
+			try
+			{
+				PanZoom camera = (PanZoom)ClientSingleton.Instance.UIStateManager.SceneComponents["CameraController"];
+				camera.SetTargetZoom(camera.GetZoom());
+				var screen = Shown<LoginDefenseReportScreen>();
+				var list = Prefabs.Get<CommandersAndReportListWidget>(screen, "_commandersReportsWidget");
+				Assert.Equal(id, Assert.Single(notes.LoginReport.Reports).Id);
+				Assert.True(Prefabs.Get<UILabel>(list, "_defendedAgainstLabel").gameObject.activeSelf);
+				Assert.False(Prefabs.Get<UILabel>(list, "_noAttacksLabel").gameObject.activeSelf);
+
+				ClientSingleton.Instance.UIStateManager.HideUI(screen.gameObject);
+				Until(() => Player["notifications"].AsArray().All(n => (string)n["uuid"] != "n" + id), "notification acknowledged");
+			}
+			finally
+			{
+				Prefabs.Set(tutorial, "_isComplete", done);
+			}
+		}
+
+		static GameObject Tagged(string tag) { return new GameObject(tag) { tag = tag }; }
 		// ---------------------------------------------------------------- tournaments
 
 		/// <summary>Tournaments: the leaderboards' tournament tab lists the running tournament held by the platform

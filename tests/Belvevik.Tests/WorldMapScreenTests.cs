@@ -57,6 +57,7 @@ namespace Belvevik.Tests
 			Prefabs.Widgets["_scoutingPrefabInstantiator"] = typeof(ScoutingPrefabHolder);
 			Prefabs.Widgets["_commanderSelectionWidget"] = typeof(CommanderSelection);
 			Prefabs.Widgets["_strongVsPrefab"] = typeof(StrongVsWidget);
+			Prefabs.Widgets["_belvevikContainerHolder"] = typeof(DigitWidgetContainer);
 		}
 
 		/// <summary>Prefabs loaded under another name than their component's.</summary>
@@ -239,7 +240,7 @@ namespace Belvevik.Tests
 		}
 	
 		/// <summary>A kingdom's attack on ours shows on the map as an incoming path, marked detected once within the
-		/// warning time the server gives for our watch tower.</summary>
+		/// warning time the server gives for our watch tower; its marker's info panel (MapPlayerInfo) shows the attacker.</summary>
 		[Fact]
 		public void WatchTower_ShowsTheIncomingAttack()
 		{
@@ -253,6 +254,11 @@ namespace Belvevik.Tests
 
 			Assert.True(EngineLoop.RunUntil(() => map.PathManager.GetPath("raid")?.GetMarker() != null, 5));
 			Assert.Equal(UIPath.PathType.IncomingDetected, map.PathManager.GetPath("raid").PathDisplayType);
+
+			// Its marker tapped, the info panel shows the marching kingdom.
+			map.PathManager.ShowInfo(map.PathManager.GetPath("raid").GetMarker().gameObject);
+			MapPlayerInfo info = Find<MapPlayerInfo>();
+			Assert.True(EngineLoop.RunUntil(() => Prefabs.Get<UILabel>(info, "_playerName").text == "New Kingdom", 5));
 		}
 	
 		/// <summary>Moving the kingdom from the map's pull-out panel: in moving mode an occupied tile is refused, an empty

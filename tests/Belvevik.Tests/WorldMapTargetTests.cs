@@ -64,5 +64,32 @@ namespace Belvevik.Tests
 			Assert.Empty(_net.Servers.State.HeldTiles);
 		}
 
+		const string ShrineTile = "{\"type\":9,\"conquerable_tile\":{\"cid\":\"12:9\",\"ctype\":2,\"occupy_time\":null}}";
+
+		/// <summary>A free shrine's screen, once the shrine's info has come, sends the picked commander to hold it.</summary>
+		[Fact]
+		public void Shrine_SendsTheCommanderToHoldIt()
+		{
+			ShrineAttackScreen screen = OpenTarget<ShrineAttackScreen>(12, 9, ShrineTile);
+			_net.Wait(() => Prefabs.Get<Belvevik.Kotr.Model.Info.ShrineInfo>(screen, "_shrineInfo"));
+			EngineLoop.RunSeconds(2);
+			Click(Prefabs.Get<UINetworkImageButton>(screen, "_tileAttackButton"));
+			Reply("CONQUER_SHRINE_TILE_RESPONSE");
+
+			Assert.Equal((_net.UserId, 1), ((string)_net.Servers.State.HeldTiles["12:9"]["user_id"], (int)_net.Servers.State.HeldTiles["12:9"]["squad_id"]));
+		}
+
+		/// <summary>Our own shrine's screen shows the commander holding it and recalls it.</summary>
+		[Fact]
+		public void Shrine_RecallsTheCommanderHoldingIt()
+		{
+			_net.Servers.State.HeldTiles["12:9"] = new JsonObject { ["user_id"] = _net.UserId, ["squad_id"] = 1, ["shrine"] = true };
+			ShrineAttackScreen screen = OpenTarget<ShrineAttackScreen>(12, 9, ShrineTile);
+			Assert.True(Prefabs.Get<GameObject>(screen, "_mine").activeSelf);
+			Click(Prefabs.Get<UIEventListener>(screen, "_returnButtonEL"));
+			Reply("RECALL_STATIONED_SQUAD_RESPONSE");
+
+			Assert.Empty(_net.Servers.State.HeldTiles);
+		}
 	}
 }

@@ -114,7 +114,7 @@ namespace Belvevik.Kotr.Service
 
         public void RecallCommander ( int commanderId )
         {
-            Context.Dispatch ( new RecallStationedCommanderEvent ( commanderId ) );
+            EventBus.Dispatch ( new RecallStationedCommanderEvent ( commanderId ) );
         }
 
         public bool IsShrineTileAtPos ( int x, int y )
