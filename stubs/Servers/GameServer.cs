@@ -522,6 +522,8 @@ namespace Servers
 			string tile = State.PathEnd(r.Json["path"]);
 			if (tile == null) return State.NotFound("path");
 			Travel(State.Commander(p, (int)r.Json["squad_id"]), r, 2, tile);
+			// A shrine's squad names the shrine's conquerable tile id (its cid) as the client's CommanderInfo reads it.
+			if (shrine) State.Commander(p, (int)r.Json["squad_id"])["deployment_data"]["target_data"]["cid"] = tile;
 			s.HeldTiles[tile] = new JsonObject { ["user_id"] = State.Id(p), ["squad_id"] = (int)r.Json["squad_id"], ["shrine"] = shrine };
 			return State.Ok();
 		}

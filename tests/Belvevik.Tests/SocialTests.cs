@@ -469,6 +469,33 @@ namespace Belvevik.Tests
 				_net.Sync();
 			}
 		}
+		/// <summary>Alliance rankings: the ranked alliance's row shows its info from the game server; viewing its
+		/// members opens the members view with the alliance's name and a row for each member.</summary>
+		[Fact]
+		public void AllianceRankingShowsTheAllianceInfoAndListsItsMembers()
+		{
+			var alliances = _net.Servers.State.Alliances;
+			alliances["a_wolves"] = new JsonObject { ["name"] = "Wolves", ["sigil"] = null, ["members"] = new JsonArray(NetworkFixture.Rival, _net.UserId),
+				["pending_members"] = new JsonArray(), ["shrines"] = new JsonArray() };
+			try
+			{
+				var screen = Open<LeaderboardsScreen>("LeaderboardsScreen", new LeaderboardsScreen.LeaderboardsScreenArgs { mode = LeaderboardsScreen.CurrentViewMode.ALLIANCES });
+				var view = screen.GetComponentInChildren<AlliancesRankingView>();
+				var rows = Prefabs.Get<FixedSizeList<object[]>>(view, "_topThreeData");
+				Until(() => rows.Count > 0 && ((AllianceRowData)rows[0][0]).gotAllianceInfo, "alliance info");
+				var row = (AllianceRowData)rows[0][0];
+				Assert.Equal(("Wolves", 2), (row.playerName, row.currentSize));
+
+				Assert.Equal("a_wolves", row.rowId);
+				row.viewMembersCallback(row.rowId);
+				var members = screen.GetComponentInChildren<AllianceMembersView>();
+				Until(() => Prefabs.Get<FixedSizeList<object[]>>(members, "_rankingsData").Count == 2, "members listed");
+				Assert.Equal("Wolves", Prefabs.Get<UILabel>(Prefabs.Get<AllianceMembersHeader>(members, "_membersHeader"), "_allianceName").text);
+				var ids = Prefabs.Get<FixedSizeList<object[]>>(members, "_rankingsData").Select(r => ((AllianceMembersRowData)r[0]).rowId);
+				Assert.Equal(new[] { NetworkFixture.Rival, _net.UserId }.OrderBy(i => i), ids.OrderBy(i => i));
+			}
+			finally { alliances.Remove("a_wolves"); }
+		}
 		// ---------------------------------------------------------------- battle reports
 
 		static SJ Commander(int level, int xp)

@@ -38,17 +38,32 @@ namespace Belvevik.Tests
 			return screen;
 		}
 
-		const string OreTile = "{\"type\":4,\"resource_tile\":{\"level\":1,\"rtype\":1,\"count\":100,\"collectable_amount\":0,\"production_start_time\":null}}";
+		const string FoodTile = "{\"type\":4,\"resource_tile\":{\"level\":1,\"rtype\":1,\"count\":100,\"collectable_amount\":0,\"production_start_time\":null}}";
 
-		/// <summary>A free resource tile's screen sends the picked commander to hold it.</summary>
+		/// <summary>A free resource tile's screen sends the picked commander to hold it; the marching commander's info panel names the tile.</summary>
 		[Fact]
 		public void ResourceTile_SendsTheCommanderToHoldIt()
 		{
-			SendTileAttackScreen screen = OpenTarget<SendTileAttackScreen>(11, 8, OreTile);
+			SendTileAttackScreen screen = OpenTarget<SendTileAttackScreen>(11, 8, FoodTile);
 			Click(Prefabs.Get<UIEventListener>(screen, "_attackButtonEL"));
 			Reply("CONQUER_RESOURCE_TILE_RESPONSE");
 
 			Assert.Equal((_net.UserId, 1), ((string)_net.Servers.State.HeldTiles["11:8"]["user_id"], (int)_net.Servers.State.HeldTiles["11:8"]["squad_id"]));
+			Assert.Equal("conquerable_tile_food", Prefabs.Get<UILabel>(InfoPanel(), "_title").text);
+		}
+
+		/// <summary>The marching commander's info panel (MapNonPlayerTargetInfo), filled from its map data.</summary>
+		MapNonPlayerTargetInfo InfoPanel()
+		{
+			var commanders = (Belvevik.Kotr.Api.ICommanderService)_net.Context.Services.GetService(Belvevik.Kotr.Context.KotrContext.ServiceType.COMMANDER_SERVICE);
+			// The service keeps a travelling commander's info from an earlier test; ask the server afresh.
+			Prefabs.Get<System.Collections.IDictionary>(commanders, "CommanderInfoCache").Clear();
+			Belvevik.Kotr.Api.CommanderMapData data = null;
+			commanders.GetCommanderInfo(_net.UserId, 1, new Belvevik.Kotr.Utility.CallbackContainer<Belvevik.Kotr.Api.CommanderMapData>(d => data = d, () => { }));
+			_net.Wait(() => data);
+			MapNonPlayerTargetInfo info = Prefabs.Make<MapNonPlayerTargetInfo>();
+			info.SetData(data, data.ResTile);
+			return info;
 		}
 
 		/// <summary>Our own held tile's screen shows it as ours and recalls the commander holding it.</summary>
@@ -56,7 +71,7 @@ namespace Belvevik.Tests
 		public void ResourceTile_RecallsTheCommanderHoldingIt()
 		{
 			_net.Servers.State.HeldTiles["11:8"] = new JsonObject { ["user_id"] = _net.UserId, ["squad_id"] = 1, ["shrine"] = false };
-			SendTileAttackScreen screen = OpenTarget<SendTileAttackScreen>(11, 8, OreTile);
+			SendTileAttackScreen screen = OpenTarget<SendTileAttackScreen>(11, 8, FoodTile);
 			Assert.Equal("conquerable_tiles_title_owned", Prefabs.Get<UILabel>(screen, "_title").text);
 			Click(Prefabs.Get<UIEventListener>(screen, "_returnButtonEL"));
 			Reply("RECALL_STATIONED_SQUAD_RESPONSE");
@@ -66,7 +81,7 @@ namespace Belvevik.Tests
 
 		const string ShrineTile = "{\"type\":9,\"conquerable_tile\":{\"cid\":\"12:9\",\"ctype\":2,\"occupy_time\":null}}";
 
-		/// <summary>A free shrine's screen, once the shrine's info has come, sends the picked commander to hold it.</summary>
+		/// <summary>A free shrine's screen, once the shrine's info has come, sends the picked commander to hold it; its info panel names the shrine.</summary>
 		[Fact]
 		public void Shrine_SendsTheCommanderToHoldIt()
 		{
@@ -77,6 +92,7 @@ namespace Belvevik.Tests
 			Reply("CONQUER_SHRINE_TILE_RESPONSE");
 
 			Assert.Equal((_net.UserId, 1), ((string)_net.Servers.State.HeldTiles["12:9"]["user_id"], (int)_net.Servers.State.HeldTiles["12:9"]["squad_id"]));
+			Assert.Equal("shrine_title_0", Prefabs.Get<UILabel>(InfoPanel(), "_title").text);
 		}
 
 		/// <summary>Our own shrine's screen shows the commander holding it and recalls it.</summary>
