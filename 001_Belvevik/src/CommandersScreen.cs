@@ -39,11 +39,6 @@ public class CommandersScreen : MonoBehaviour, IUIManaged
 	private ScreenMode _mode = ScreenMode.ROSTER;
 	private int _pendingCommanderId;
 
-	public ScreenMode CurrentScreenMode
-	{
-		get { return _mode; }
-	}
-
 	void Awake()
 	{
 		_stateManager = ClientSingleton.Instance.UIStateManager;

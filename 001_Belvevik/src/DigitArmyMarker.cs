@@ -29,11 +29,6 @@ public class DigitArmyMarker : DigitBaseTile
 		}
 	}
 
-	public UIPath Path
-	{
-		get { return _path; }
-	}
-
 	public override void GenerateMeshData(Material material, float zoomLevel, float zoomLevelNormalized,
 										  ref Vector3[] vertBuffer, ref Color[] colorBuffer, ref Vector2[] UvBuffer,
 										  ref int index, int maxIndex)

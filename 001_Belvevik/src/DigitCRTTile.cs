@@ -49,11 +49,6 @@ public class DigitCRTTile : DigitBaseTile
 		}
 	}
 
-	public bool Occupied
-	{
-		get { return _occupied; }
-	}
-
 	public void KingdomInfoRecievedCallback(string userId, KingdomInfo kingdomInfo)
 	{
 		if (string.IsNullOrEmpty(userId) || kingdomInfo == null || (!string.IsNullOrEmpty(UserID) && userId != UserID))

@@ -78,7 +78,6 @@ namespace UnityEngine
 		public void StopCoroutine(IEnumerator routine) { EngineLoop.StopCoroutines(this, co => co.root == routine); }
 		public void StopCoroutine(Coroutine routine) { EngineLoop.StopCoroutines(this, co => co == routine); }
 		public void StopCoroutine(string methodName) { EngineLoop.StopCoroutines(this, co => co.methodName == methodName); }
-		public void StopAllCoroutines() { EngineLoop.StopCoroutines(this, co => true); }
 
 		public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time, -1f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.AddInvoke(this, methodName, time, repeatRate); }
@@ -103,7 +102,6 @@ namespace UnityEngine
 		internal object wait;
 		internal float resumeAt;
 		internal int steppedFrame = -1;
-		internal int steppedEndFrame = -1;
 		internal bool done;
 	}
 

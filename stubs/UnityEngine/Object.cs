@@ -13,7 +13,6 @@ namespace UnityEngine
 		readonly int _id = ++s_nextId;
 		string _name = "";
 		internal bool destroyed;
-		internal bool destroyScheduled;
 
 		public virtual string name { get { return _name; } set { _name = value; } }
 

@@ -210,7 +210,6 @@ namespace UnityEngine
 	public class AudioListener : Behaviour
 	{
 		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
 	}
 
 	public struct LayerMask
@@ -265,7 +264,6 @@ namespace UnityEngine
 		public TextAnchor alignment { get; set; }
 		public int fontSize { get; set; }
 		public float fixedWidth { get; set; }
-		public float fixedHeight { get; set; }
 	}
 
 	public class GUISkin : Object

@@ -67,7 +67,7 @@ namespace Belvevik.Kotr.Services
         #region Application hooks
 
         /// <summary>
-        /// The mapping is not one to one by name: library DEBUG becomes VERBOSE, INFO becomes WARN
+        /// The mapping is not one to one by name: library DEBUG stays DEBUG, INFO becomes WARN
         /// and WARN becomes INFO. FATAL and unknown values fall back to DEBUG.
         /// </summary>
         private LogLevel ToAppLogLevel(SMLogLevel libLogLevel)

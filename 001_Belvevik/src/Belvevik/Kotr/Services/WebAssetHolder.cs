@@ -13,7 +13,6 @@ namespace Belvevik.Kotr.Services
 		public class WebItem
 		{
 			public string Url;
-			public int Version;
 			public object Item;
 		}
 
@@ -54,7 +53,7 @@ namespace Belvevik.Kotr.Services
 					}
 					yield return null;
 				}
-				WebItem item = new WebItem { Url = url, Version = version };
+				WebItem item = new WebItem { Url = url };
 				bool success = string.IsNullOrEmpty(www.error);
 				if (success)
 				{

@@ -20,10 +20,5 @@ namespace Belvevik.Kotr.View.Settlement.Mediators
 		{
 			_ui.SetAll(DistrictService.GetTree(districtId));
 		}
-
-		public string GetRootLevelId(string upgradeId)
-		{
-			return DistrictService.GetRootLevelId(upgradeId);
-		}
 	}
 }

@@ -1,8 +1,5 @@
-/// <summary>
-/// Calls from the game into the device's native side (Android and iOS: store, partner ids, Google
-/// sign-in tokens, local notifications). Outside a device there is no native side: queries answer
-/// empty or false and requests do nothing.
-/// </summary>
+// Stand-in for the device's native side (CrossComs, Android and iOS: store, partner ids, sign-in tokens,
+// local notifications): there is no device here, so queries answer empty or false and requests do nothing.
 public static class CrossComs
 {
 	public static string GetPrivetorNaid()
