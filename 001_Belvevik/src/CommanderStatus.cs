@@ -143,7 +143,7 @@ public class CommanderStatus : MonoBehaviour
 
         _rosterGroup.SetActive(_state == CommanderState.IDLE);
         _defendingGroup.SetActive(_state == CommanderState.DEFENDING);
-        _targetInfoHolder.gameObject.SetActive(_state == CommanderState.TRAVELLING || _state == CommanderState.TRAVELLING
+        _targetInfoHolder.gameObject.SetActive(_state == CommanderState.ATTACKING || _state == CommanderState.TRAVELLING
                                                || _state == CommanderState.RETURNING || _state == CommanderState.GATHERING
                                                || _state == CommanderState.HOLDING);
         _injuredGroup.SetActive(_state == CommanderState.INJURED);
@@ -217,7 +217,7 @@ public class CommanderStatus : MonoBehaviour
         {
             _defenseInfo.SetData(data.commanderData.DefendingDistrict);
         }
-        else if (_state == CommanderState.TRAVELLING || _state == CommanderState.TRAVELLING
+        else if (_state == CommanderState.ATTACKING || _state == CommanderState.TRAVELLING
             || _state == CommanderState.RETURNING || _state == CommanderState.GATHERING
             || _state == CommanderState.HOLDING)
         {
@@ -242,7 +242,7 @@ public class CommanderStatus : MonoBehaviour
     {
         // Each branch must match the state kept from the last SetData; if the state is roster or
         // defense slot, nothing changes here.
-        if (_state == CommanderState.TRAVELLING || _state == CommanderState.TRAVELLING
+        if (_state == CommanderState.ATTACKING || _state == CommanderState.TRAVELLING
             || _state == CommanderState.RETURNING || _state == CommanderState.GATHERING
             || _state == CommanderState.HOLDING)
         {
@@ -321,7 +321,7 @@ public class CommanderStatus : MonoBehaviour
     private float CalculateProgress(CommanderStatusData data)
     {
         float progress = 0.0f;
-        if (_state == CommanderState.TRAVELLING || _state == CommanderState.TRAVELLING)
+        if (_state == CommanderState.ATTACKING || _state == CommanderState.TRAVELLING)
         {
             progress = data.commanderData.Commander.JourneyCompletion;
         }
@@ -346,7 +346,7 @@ public class CommanderStatus : MonoBehaviour
 
         string finalText = string.Empty;
 
-        if (_state == CommanderState.TRAVELLING || _state == CommanderState.TRAVELLING)
+        if (_state == CommanderState.ATTACKING || _state == CommanderState.TRAVELLING)
         {
             finalText = L10NUtils.LocalizeTime(data.commanderData.Commander.TravelTimeRemaining.TotalMilliseconds);
             //Time is up, but we might not have known. request an update.

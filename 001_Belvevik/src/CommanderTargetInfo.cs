@@ -165,7 +165,7 @@ public class CommanderTargetInfo : MonoBehaviour
 
             _stateLabel.text = L10NUtils.Localize(string.Format(COMMANDER_STATE_LOC_KEY, state.ToString()));
 
-            if (state == CommanderState.TRAVELLING
+            if (state == CommanderState.ATTACKING
                 || state == CommanderState.TRAVELLING)
             {
                 SetForTravelling(data, state);

@@ -60,6 +60,7 @@ namespace Belvevik.Tests
 				Prefabs.Set(c, "_statusButtonPrefab", Prefabs.Load("HUDCommanderStatusButton", typeof(GameObject)));
 				Prefabs.Set(c, "_commanderActionTabPrefab", null);
 			};
+			Prefabs.Dress[typeof(ArmyStatus)] = c => Prefabs.Get<UISprite>(c, "_icon").gameObject.AddComponent<SigilSpriteController>();
 			Prefabs.Dress[typeof(TroopGrid)] = c => Prefabs.Get<Transform>(c, "_buttonHolder").gameObject.AddComponent<UIGrid>();
 			Prefabs.Dress[typeof(CommanderStatsWidget)] = c => { Fill(c, 4, "_labels", "_values"); Prefabs.Get<GameObject>(c, "_background").AddComponent<UISprite>(); };
 		}
@@ -132,14 +133,20 @@ namespace Belvevik.Tests
 			Assert.True(Prefabs.Get<BuyResourcesButton>(status, "_buyResourcesButton").gameObject.activeSelf);
 		}
 
+		/// <summary>Sends commander 1 out to the tile 5:5 a minute away, in the given state.</summary>
+		void Deploy(Belvevik.Kotr.Model.CommanderState state)
+		{
+			Commander(1)["state"] = (int)state;
+			Commander(1)["deployment_data"] = SJ.Parse("{\"travel_time\":60,\"travel_start\":\"" + global::Servers.State.Now + "\",\"travel_path\":{\"points\":[]}," +
+				"\"battle_report\":\"\",\"deployment_type\":0,\"recalled\":false,\"target_data\":{\"target_id\":\"5:5\"}}");
+			_net.Sync();
+		}
+
 		/// <summary>Recalling a commander that holds a tile: the status shows it idle in the roster again.</summary>
 		[Fact]
 		public void RecallCommander()
 		{
-			Commander(1)["state"] = (int)Belvevik.Kotr.Model.CommanderState.HOLDING;
-			Commander(1)["deployment_data"] = SJ.Parse("{\"travel_time\":60000,\"travel_start\":\"" + global::Servers.State.Now + "\",\"travel_path\":{\"points\":[]}," +
-				"\"battle_report\":\"\",\"deployment_type\":0,\"recalled\":false,\"target_data\":{\"target_id\":\"5:5\"}}");
-			_net.Sync();
+			Deploy(Belvevik.Kotr.Model.CommanderState.HOLDING);
 			CommanderStatus status = OpenCommanders(CommandersScreen.ScreenMode.ARMY_MANAGEMENT).GetComponentInChildren<CommanderStatus>();
 			Assert.Equal(Belvevik.Kotr.Model.CommanderState.HOLDING, status.State);
 
@@ -147,6 +154,34 @@ namespace Belvevik.Tests
 			Reply("rc_cmd_r");
 			EngineLoop.RunSeconds(1);
 			Assert.Equal(Belvevik.Kotr.Model.CommanderState.IDLE, status.State);
+		}
+
+		/// <summary>A commander attacking a kingdom: its status shows the target info with the time left, and its army
+		/// status names the target. A commander holding a tile shows no assignment but the view button.</summary>
+		[Fact]
+		public void AttackingAndHoldingCommanders_ShowTheirTargets()
+		{
+			_net.Servers.State.Battles.Add(new JsonObject { ["_id"] = "raid", ["attacker_id"] = _net.UserId, ["defender_id"] = NetworkFixture.Rival, ["battle_type"] = 0,
+				["created"] = global::Servers.State.Now, ["attacker_travel_duration"] = 60, ["defender_warning_delta"] = 0, ["attacking_commanders"] = new JsonArray(1) });
+			_net.Await<Belvevik.RoboPuppy.Event>("GET_PENDING_BATTLES_RESPONSE", new Belvevik.Kotr.Context.Events.Battle.GetPendingBattlesEvent("incoming"));
+			_net.Servers.State.Battles.Clear();
+			Deploy(Belvevik.Kotr.Model.CommanderState.ATTACKING);
+			CommanderStatus status = OpenCommanders(CommandersScreen.ScreenMode.ARMY_MANAGEMENT).GetComponentInChildren<CommanderStatus>();
+			CommanderTargetInfo target = Prefabs.Get<CommanderTargetInfo>(status, "_targetInfoWidget");
+			Assert.True(target.gameObject.activeInHierarchy);
+			Assert.Matches("^00:0[01]:", Prefabs.Get<UILabel>(target, "_progressText").text);
+			Assert.InRange(Prefabs.Get<SimpleProgressBar>(target, "_progressBar").Progress, 0.01f, 0.5f);
+			Assert.False(Prefabs.Get<UISprite>(target, "_icon").gameObject.activeSelf);
+
+			ArmyStatus army = Prefabs.Make<ArmyStatus>();
+			army.InitWidgetMediator();
+			army.SelectedCommanderId = 1;
+			Assert.Equal("5:5", Prefabs.Get<UILabel>(army, "_assignmentLabel").text);
+			Assert.True(Prefabs.Get<UILabel>(army, "_assignmentLabel").gameObject.activeSelf);
+			Deploy(Belvevik.Kotr.Model.CommanderState.HOLDING);
+			army.SelectedCommanderId = 1;
+			Assert.False(Prefabs.Get<UILabel>(army, "_assignmentLabel").gameObject.activeSelf);
+			Assert.True(Prefabs.Get<UIImageButton>(army, "_viewButton").gameObject.activeSelf);
 		}
 
 		/// <summary>Editing an army: a slot picked in the troop grid takes the next reserve troop and the count typed

@@ -346,13 +346,13 @@ namespace Belvevik.Kotr.View.Shared.Mil2
 			SetTitleLabel(state);
 
 			_icon.gameObject.SetActive(state != CommanderState.IDLE && state != CommanderState.HEALING && state != CommanderState.INJURED);
-			_assignmentLabel.gameObject.SetActive(state != CommanderState.IDLE && state != CommanderState.HEALING && state != CommanderState.INJURED && state != CommanderState.ATTACKING);
+			_assignmentLabel.gameObject.SetActive(state != CommanderState.IDLE && state != CommanderState.HEALING && state != CommanderState.INJURED && state != CommanderState.HOLDING);
 			_divider.gameObject.SetActive(state != CommanderState.IDLE && state != CommanderState.INJURED && state != CommanderState.DEFENDING);
 			_armyProgressBar.gameObject.SetActive(state == CommanderState.ATTACKING || state == CommanderState.RETURNING || state == CommanderState.HEALING);
 			_resourcesProgressBar.gameObject.SetActive(state == CommanderState.GATHERING);
 			_progressLabel.gameObject.SetActive(state == CommanderState.ATTACKING || state == CommanderState.RETURNING || state == CommanderState.HEALING || state == CommanderState.GATHERING);
 			_infoLabel.gameObject.SetActive(state == CommanderState.ATTACKING || state == CommanderState.RETURNING || state == CommanderState.GATHERING || state == CommanderState.HEALING);
-			_viewButton.gameObject.SetActive(state == CommanderState.ATTACKING || state == CommanderState.GATHERING || state == CommanderState.ATTACKING);
+			_viewButton.gameObject.SetActive(state == CommanderState.ATTACKING || state == CommanderState.GATHERING || state == CommanderState.HOLDING);
 
 			_speedUpButton.gameObject.SetActive(state == CommanderState.HEALING);
 		}
