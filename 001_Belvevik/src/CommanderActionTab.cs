@@ -118,7 +118,7 @@ public class CommanderActionTab : MonoBehaviour {
 
 			// Ambushing, Returning and Needs_Rally also match the recall check below, so they get
 			// both map and recall. States outside all lists show only the first button.
-			if( data.Commander.State == CommanderState.RETURNING || data.Commander.State == CommanderState.ATTACKING || data.Commander.State == CommanderState.IDLE || data.Commander.State == CommanderState.TRAVELLING || data.Commander.State == CommanderState.IDLE ) {
+			if( data.Commander.State == CommanderState.RETURNING || data.Commander.State == CommanderState.ATTACKING || data.Commander.State == CommanderState.HOLDING || data.Commander.State == CommanderState.TRAVELLING || data.Commander.State == CommanderState.IDLE ) {
 				// Divider
 				AddDivider (rowItems);
 
@@ -131,7 +131,7 @@ public class CommanderActionTab : MonoBehaviour {
 				pixelWidth += 78;
 			}
 
-			if( data.Commander.State == CommanderState.ATTACKING || data.Commander.State == CommanderState.RETURNING || data.Commander.State == CommanderState.IDLE ) {
+			if( data.Commander.State == CommanderState.ATTACKING || data.Commander.State == CommanderState.RETURNING || data.Commander.State == CommanderState.HOLDING ) {
 				// Divider
 				AddDivider (rowItems);
 

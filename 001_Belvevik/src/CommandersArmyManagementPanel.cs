@@ -657,7 +657,7 @@ public class CommandersArmyManagementPanel : MediatedUi , IMediatedWidget {
 
 						// Slots can be edited only for commanders in the Main or Scout state whose
 						// army is neither injured nor healing. Any other selection is ignored.
-						bool unlocked = (_currentCommander.Commander.State == CommanderState.IDLE) || (_currentCommander.Commander.State == CommanderState.IDLE);
+						bool unlocked = (_currentCommander.Commander.State == CommanderState.IDLE) || (_currentCommander.Commander.State == CommanderState.DEFENDING);
 						bool armyReady = !_currentCommander.Commander.IsHealing && !_currentCommander.Commander.IsInjured;
 						unlocked &= armyReady;
 						if (unlocked) {
@@ -900,7 +900,7 @@ public class CommandersArmyManagementPanel : MediatedUi , IMediatedWidget {
 				// injured and not yet healing. This keeps the countdown and affordability current.
 				if (_currentCommander.Commander.IsInjured && !_currentCommander.Commander.IsHealing) {
 					if ((_currentCommander.Commander.State == CommanderState.IDLE) ||
-						(_currentCommander.Commander.State == CommanderState.IDLE)) {
+						(_currentCommander.Commander.State == CommanderState.DEFENDING)) {
 						CommanderHealingCost healingCost = CommanderService.GetHealingCost(_currentCommander.Id);
 						long healTimeLeft = CommanderService.GetCommanderHealTime(_currentCommander.Id);
 
@@ -950,7 +950,7 @@ public class CommandersArmyManagementPanel : MediatedUi , IMediatedWidget {
 						_armyStatus.SelectedCommanderId = commander.Id;
 						//Troop grid UI
 						_troopsGrid.SetGridInteractable(((commander.Commander.State == CommanderState.IDLE) ||
-								(commander.Commander.State == CommanderState.IDLE))
+								(commander.Commander.State == CommanderState.DEFENDING))
 								&& !commander.Commander.IsHealing
 								&& !commander.Commander.IsInjured);
 
@@ -1030,7 +1030,7 @@ public class CommandersArmyManagementPanel : MediatedUi , IMediatedWidget {
 								// commander in the Main or Scout state, the same rule Update uses.
 								if (commander.Commander.IsInjured && !commander.Commander.IsHealing) {
 										if ((commander.Commander.State == CommanderState.IDLE) ||
-												(commander.Commander.State == CommanderState.IDLE)) {
+												(commander.Commander.State == CommanderState.DEFENDING)) {
 											_armyInfoCol.SetWidgetsActive(_armyInfoColumnStatsPointsAndHeal, true);
 										} else {
 											_armyInfoCol.SetWidgetsActive(_armyInfoColumnStatsAndPoints, true);

@@ -184,6 +184,19 @@ namespace Belvevik.Tests
 			Assert.True(Prefabs.Get<UIImageButton>(army, "_viewButton").gameObject.activeSelf);
 		}
 
+		/// <summary>A squad holding a tile: its commander's action tab offers it on the map and a recall.</summary>
+		[Fact]
+		public void HoldingCommander_ActionTabOffersMapAndRecall()
+		{
+			Deploy(Belvevik.Kotr.Model.CommanderState.HOLDING);
+			CommanderActionTab tab = Prefabs.Make<CommanderActionTab>();
+			Prefabs.Get<GameObject>(tab, "_centeredBackground").AddComponent<UISprite>();
+			tab.SetCommanderData(((Belvevik.Kotr.Api.ICommanderService)_net.Context.Services.GetService(Belvevik.Kotr.Context.KotrContext.ServiceType.COMMANDER_SERVICE)).GetCommander(1));
+
+			Assert.Equal(new[] { CommanderActionButton.CommanderActions.ShowInCommandersScreen, CommanderActionButton.CommanderActions.ViewOnMap, CommanderActionButton.CommanderActions.Recall },
+				tab.GetComponentsInChildren<CommanderActionButton>(true).Select(b => b.GetAction()));
+		}
+
 		/// <summary>Editing an army: a slot picked in the troop grid takes the next reserve troop and the count typed
 		/// in, capped by the army points the level gives (40 of 50 in reserve); confirming saves the army, and the
 		/// grid and army points show the saved troops.</summary>
