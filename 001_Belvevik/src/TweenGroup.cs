@@ -10,13 +10,25 @@ public class TweenGroup : MonoBehaviour
 
 	public AllTweensCompleted onFinished;
 
+	private int _playing;
+
 	public void Play(bool forward = true)
 	{
-		foreach (UITweener tween in GetComponentsInChildren<UITweener>(true))
+		UITweener[] tweens = GetComponentsInChildren<UITweener>(true);
+		// Play counts as one more, so a group with no tweens finishes at once.
+		_playing = tweens.Length + 1;
+		foreach (UITweener tween in tweens)
 		{
+			tween.onFinished -= TweenFinished;
+			tween.onFinished += TweenFinished;
 			tween.Play(forward);
 		}
-		if (onFinished != null)
+		TweenFinished(null);
+	}
+
+	private void TweenFinished(UITweener tween)
+	{
+		if (--_playing == 0 && onFinished != null)
 		{
 			onFinished(this);
 		}

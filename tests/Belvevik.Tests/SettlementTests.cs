@@ -94,6 +94,7 @@ namespace Belvevik.Tests
 			if (component == typeof(ProducerDistrictMenu))
 			{
 				prefab.AddComponent<TweenGroup>();
+				prefab.AddComponent<TweenAlpha>();
 			}
 			prefab.AddComponent(component);
 			if (typeof(Belvevik.StateManager.API.IUIManaged).IsAssignableFrom(component))
@@ -226,7 +227,8 @@ namespace Belvevik.Tests
 	
 		/// <summary>
 		/// The settlement shows the keep, civic and timber districts with their menus; the timber menu shows
-		/// the district's stock, and its collect button harvests it (the spinner runs until the gain comes back).
+		/// the district's stock, and its collect button harvests it (the spinner runs until the gain comes back, which
+		/// shows until its tweens have played).
 		/// </summary>
 		[Fact]
 		public void DistrictsAreShownAndAProducerIsHarvestedFromItsMenu()
@@ -247,6 +249,9 @@ namespace Belvevik.Tests
 			Reply("HARVEST_RESPONSE");
 			Assert.Equal("0/1,000", timber._producedTotal.text);
 			Assert.False(timber._spinnerWheel.activeSelf);
+			Assert.EndsWith(" +120", timber._resourceLabel.text);
+			EngineLoop.RunFrame();
+			Assert.Equal("", timber._resourceLabel.text);
 		}
 
 		/// <summary>The queue window of a player with gold to spend and nothing queued; gold is spent unasked.</summary>
