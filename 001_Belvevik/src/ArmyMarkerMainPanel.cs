@@ -1,6 +1,7 @@
 using UnityEngine;
 using Belvevik.Kotr.Api;
 using Belvevik.Kotr.Context;
+using Belvevik.Kotr.Model.Info;
 using Belvevik.Kotr.Model.KingdomInfo;
 
 /// <summary>
@@ -52,7 +53,7 @@ public class ArmyMarkerMainPanel : MonoBehaviour, IMapPanelColumn
 	}
 
 	/// <summary>
-	/// Asks for the marching kingdom's info; an army not yet perceived needs none.
+	/// Asks for the marching kingdom's info, then its alliance's; an army not yet perceived needs none.
 	/// </summary>
 	public void RequestData()
 	{
@@ -72,10 +73,21 @@ public class ArmyMarkerMainPanel : MonoBehaviour, IMapPanelColumn
 
 	private void KingdomInfoReceived(string userId, KingdomInfo info)
 	{
+		if (info != null && !string.IsNullOrEmpty(info.Alliance))
+		{
+			IInfoService<AllianceInfo> allianceInfoService = (IInfoService<AllianceInfo>)KotrContext.Instance.Services.GetService(KotrContext.ServiceType.ALLIANCE_INFO_SERVICE);
+			allianceInfoService.Request(info.Alliance, (allianceId, alliance) => InfoReceived(userId, info, alliance), false);
+			return;
+		}
+		InfoReceived(userId, info, null);
+	}
+
+	private void InfoReceived(string userId, KingdomInfo info, AllianceInfo alliance)
+	{
 		_kingdomInfo = info;
 		if (info != null)
 		{
-			_playerInfo.SetData(userId, info, null, userId != KotrContext.Instance.Model.Kingdom.UserId);
+			_playerInfo.SetData(userId, info, alliance, userId != KotrContext.Instance.Model.Kingdom.UserId);
 		}
 		if (_dataReceived != null)
 		{

@@ -39,6 +39,7 @@ namespace Belvevik.Tests
 			JsonObject rival = _net.Servers.State.PlayerById(NetworkFixture.Rival)["kingdom"].AsObject();
 			rival["level"] = 1;
 			rival["shield_expiry"] = "2000-01-01T00:00:00";
+			rival["alliance"] = null;
 			_net.Sync();
 			FreshInfo(NetworkFixture.Rival);
 		}
@@ -240,10 +241,15 @@ namespace Belvevik.Tests
 		}
 	
 		/// <summary>A kingdom's attack on ours shows on the map as an incoming path, marked detected once within the
-		/// warning time the server gives for our watch tower; its marker's info panel (MapPlayerInfo) shows the attacker.</summary>
+		/// warning time the server gives for our watch tower; its marker's info panel (MapPlayerInfo) shows the attacker
+		/// and its alliance.</summary>
 		[Fact]
 		public void WatchTower_ShowsTheIncomingAttack()
 		{
+			_net.Servers.State.Alliances["wolves"] = new JsonObject { ["name"] = "Wolves", ["sigil"] = null, ["members"] = new JsonArray(NetworkFixture.Rival),
+				["pending_members"] = new JsonArray(), ["shrines"] = new JsonArray() };
+			_net.Servers.State.PlayerById(NetworkFixture.Rival)["kingdom"]["alliance"] = "wolves";
+			FreshInfo(NetworkFixture.Rival);
 			_net.Servers.State.Battles.Add(new JsonObject
 			{
 				["_id"] = "raid", ["attacker_id"] = NetworkFixture.Rival, ["defender_id"] = _net.UserId, ["battle_type"] = 0, ["created"] = global::Servers.State.Now,
@@ -259,6 +265,7 @@ namespace Belvevik.Tests
 			map.PathManager.ShowInfo(map.PathManager.GetPath("raid").GetMarker().gameObject);
 			MapPlayerInfo info = Find<MapPlayerInfo>();
 			Assert.True(EngineLoop.RunUntil(() => Prefabs.Get<UILabel>(info, "_playerName").text == "New Kingdom", 5));
+			Assert.Equal("Wolves", Prefabs.Get<UILabel>(info, "_allianceName").text);
 		}
 	
 		/// <summary>Moving the kingdom from the map's pull-out panel: in moving mode an occupied tile is refused, an empty
