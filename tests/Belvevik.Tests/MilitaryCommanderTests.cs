@@ -133,11 +133,11 @@ namespace Belvevik.Tests
 			Assert.True(Prefabs.Get<BuyResourcesButton>(status, "_buyResourcesButton").gameObject.activeSelf);
 		}
 
-		/// <summary>Sends commander 1 out to the tile 5:5 a minute away, in the given state.</summary>
+		/// <summary>Commander 1 half way through its minute's journey to the tile 5:5, in the given state.</summary>
 		void Deploy(Belvevik.Kotr.Model.CommanderState state)
 		{
 			Commander(1)["state"] = (int)state;
-			Commander(1)["deployment_data"] = SJ.Parse("{\"travel_time\":60,\"travel_start\":\"" + global::Servers.State.Now + "\",\"travel_path\":{\"points\":[]}," +
+			Commander(1)["deployment_data"] = SJ.Parse("{\"travel_time\":60,\"travel_start\":\"" + global::Servers.State.Time(DateTime.UtcNow.AddSeconds(-30)) + "\",\"travel_path\":{\"points\":[]}," +
 				"\"battle_report\":\"\",\"deployment_type\":0,\"recalled\":false,\"target_data\":{\"target_id\":\"5:5\"}}");
 			_net.Sync();
 		}
@@ -156,8 +156,9 @@ namespace Belvevik.Tests
 			Assert.Equal(Belvevik.Kotr.Model.CommanderState.IDLE, status.State);
 		}
 
-		/// <summary>A commander attacking a kingdom: its status shows the target info with the time left, and its army
-		/// status names the target. A commander holding a tile shows no assignment but the view button.</summary>
+		/// <summary>A commander attacking a kingdom: its status shows the target info with its progress and the time
+		/// left, and its army status names the target. A commander holding a tile shows no assignment but the view
+		/// button.</summary>
 		[Fact]
 		public void AttackingAndHoldingCommanders_ShowTheirTargets()
 		{
@@ -169,8 +170,8 @@ namespace Belvevik.Tests
 			CommanderStatus status = OpenCommanders(CommandersScreen.ScreenMode.ARMY_MANAGEMENT).GetComponentInChildren<CommanderStatus>();
 			CommanderTargetInfo target = Prefabs.Get<CommanderTargetInfo>(status, "_targetInfoWidget");
 			Assert.True(target.gameObject.activeInHierarchy);
-			Assert.Matches("^00:0[01]:", Prefabs.Get<UILabel>(target, "_progressText").text);
-			Assert.InRange(Prefabs.Get<SimpleProgressBar>(target, "_progressBar").Progress, 0.01f, 0.5f);
+			Assert.StartsWith("00:00:", Prefabs.Get<UILabel>(target, "_progressText").text);
+			Assert.InRange(Prefabs.Get<SimpleProgressBar>(target, "_progressBar").Progress, 0.25f, 0.75f);
 			Assert.False(Prefabs.Get<UISprite>(target, "_icon").gameObject.activeSelf);
 
 			ArmyStatus army = Prefabs.Make<ArmyStatus>();
