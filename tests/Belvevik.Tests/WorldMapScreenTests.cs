@@ -140,9 +140,11 @@ namespace Belvevik.Tests
 
 		static void Click(Component button) { UICamera.Notify(button.gameObject, "OnClick", null); }
 
-		/// <summary>The map scene, run until its grid has come and every kingdom on it has its name.</summary>
+		/// <summary>The map scene (with the screens cache its load sets up), run until its grid has come and every kingdom
+		/// on it has its name.</summary>
 		WorldMapManager OpenMap()
 		{
+			((Belvevik.StateManager.Manager.UIStateManager)ClientSingleton.Instance.UIStateManager).SetupSceneCache();
 			LoadGrid();
 			GameObject row = new GameObject("WorldCommanderRow") { tag = "WorldCommanderRow" };
 			row.SetActive(false);
@@ -194,10 +196,11 @@ namespace Belvevik.Tests
 			Assert.Equal(("20", "30"), (Prefabs.Get<UIInput>(panel, "_xTargetTile").text, Prefabs.Get<UIInput>(panel, "_yTargetTile").text));
 		}
 	
-		/// <summary>Taps the rival's kingdom and picks the segment of its menu (1 attack, 2 scout), which opens the attack screen.</summary>
-		AttackPlayerScreen OpenAttackScreen(WorldMapManager map, int segment)
+		/// <summary>Taps the kingdom (the rival's unless named) and picks the segment of its menu (1 attack, 2 scout), which
+		/// opens the attack screen.</summary>
+		AttackPlayerScreen OpenAttackScreen(WorldMapManager map, int segment, string target = NetworkFixture.Rival)
 		{
-			Tap(map, Location(NetworkFixture.Rival));
+			Tap(map, Location(target));
 			RemoteKingdomRadialMenu menu = Find<RemoteKingdomRadialMenu>();
 			EngineLoop.RunSeconds(1);
 			Click(menu.GetComponentsInChildren<RadialSegment>()[segment]);
@@ -224,20 +227,36 @@ namespace Belvevik.Tests
 			Assert.Equal(UIPath.PathType.Travelling, map.PathManager.GetPath("1_TRAVELLING").PathDisplayType);
 		}
 	
-		/// <summary>Scouting a kingdom from its menu: the report that comes back shows what each district holds.</summary>
+		/// <summary>Scouting a kingdom from its menu: the report that comes back shows what each district holds. The
+		/// screen closed and opened again for another kingdom (the state manager hands back the same screen) scouts that
+		/// one.</summary>
 		[Fact]
 		public void ScoutKingdom_ShowsTheReportOfWhatItHolds()
 		{
 			_net.Servers.State.PlayerById(NetworkFixture.Rival)["resources"]["ore"] = 432;
+			JsonObject other = _net.Servers.State.PlayerById("other", true);
+			(other["resources"]["ore"], other["kingdom"]["level"], other["kingdom"]["shield_expiry"]) = (77, 1, "2000-01-01T00:00:00");
 			WorldMapManager map = OpenMap();
+			Assert.True(EngineLoop.RunUntil(() => KingdomAt(map, Location("other"))?.KingdomInfo != null));
 			AttackPlayerScreen screen = OpenAttackScreen(map, 2);
-			Assert.True(EngineLoop.RunUntil(() => Prefabs.Get<bool>(screen, "_canAffordToScout")));
-			Click(Prefabs.Get<ScoutingPrefabHolder>(screen, "_scoutingPrefab").SendScoutButton);
+			Assert.Equal("432", Scout(screen));
+
+			Click(Prefabs.Get<UIEventListener>(screen, "_closeButton"));
+			EngineLoop.RunSeconds(1);
+			Assert.Same(screen, OpenAttackScreen(map, 2, "other"));
+			Assert.Equal("77", Scout(screen));
+		}
+
+		/// <summary>Sends a scout once the button takes clicks (the target's scout cost has come back); gives the ore the
+		/// report shows.</summary>
+		string Scout(AttackPlayerScreen screen)
+		{
+			UINetworkImageButton send = Prefabs.Get<ScoutingPrefabHolder>(screen, "_scoutingPrefab").SendScoutButton;
+			Assert.True(EngineLoop.RunUntil(() => send.GetComponent<Collider>().enabled && Prefabs.Get<bool>(screen, "_canAffordToScout")));
+			Click(send);
 			Reply("SEND_SCOUT_RESPONSE");
 			EngineLoop.RunFrame();
-
-			DistrictScoutInfo ore = Prefabs.Get<List<DistrictScoutInfo>>(screen, "_scoutReports")[0];
-			Assert.Equal("432", Prefabs.Get<UILabel>(ore, "_resourceCount").text);
+			return Prefabs.Get<UILabel>(Prefabs.Get<List<DistrictScoutInfo>>(screen, "_scoutReports")[0], "_resourceCount").text;
 		}
 	
 		/// <summary>A kingdom's attack on ours shows on the map as an incoming path, marked detected once within the
@@ -246,16 +265,16 @@ namespace Belvevik.Tests
 		[Fact]
 		public void WatchTower_ShowsTheIncomingAttack()
 		{
-			_net.Servers.State.Alliances["wolves"] = new JsonObject { ["name"] = "Wolves", ["sigil"] = null, ["members"] = new JsonArray(NetworkFixture.Rival),
-				["pending_members"] = new JsonArray(), ["shrines"] = new JsonArray() };
-			_net.Servers.State.PlayerById(NetworkFixture.Rival)["kingdom"]["alliance"] = "wolves";
-			FreshInfo(NetworkFixture.Rival);
 			_net.Servers.State.Battles.Add(new JsonObject
 			{
 				["_id"] = "raid", ["attacker_id"] = NetworkFixture.Rival, ["defender_id"] = _net.UserId, ["battle_type"] = 0, ["created"] = global::Servers.State.Now,
 				["attacker_travel_duration"] = 60, ["defender_warning_delta"] = 60, ["attacking_commanders"] = new JsonArray(1),
 				["attacker_path"] = System.Text.Json.Nodes.JsonNode.Parse("{\"points\":[{\"x\":5,\"y\":5},{\"x\":6,\"y\":5},{\"x\":7,\"y\":5},{\"x\":8,\"y\":5}]}")
 			});
+			_net.Servers.State.Alliances["wolves"] = new JsonObject { ["name"] = "Wolves", ["sigil"] = null, ["members"] = new JsonArray(NetworkFixture.Rival),
+				["pending_members"] = new JsonArray(), ["shrines"] = new JsonArray() };
+			_net.Servers.State.PlayerById(NetworkFixture.Rival)["kingdom"]["alliance"] = "wolves";
+			FreshInfo(NetworkFixture.Rival);
 			WorldMapManager map = OpenMap();
 
 			Assert.True(EngineLoop.RunUntil(() => map.PathManager.GetPath("raid")?.GetMarker() != null, 5));
