@@ -153,6 +153,20 @@ namespace Belvevik.Tests
 			Assert.Equal(4, (int)Player["pending_tasks"].AsObject().Single().Value["item_count"]);
 			Assert.Equal(Belvevik.Kotr.View.Shared.Mil2.TroopStateButton.Mode.QUEUE_FULL, state.TroopMode);
 		}
+
+		/// <summary>The recruit panel opens on the static model as shipped (kept in Race and Keep before any test changed it):
+		/// the keep has a first upgrade, and the first commander level commands unit 1.</summary>
+		[Fact]
+		public void RecruitPanelOpensOnTheShippedModel()
+		{
+			global::Servers.State.StaticModel["race_specs"]["TRINITY"] = Race.DeepClone();
+			global::Servers.State.StaticModel["district_specs"]["KEEP"] = Keep.DeepClone();
+			_net.Await<ResponseEvent>("STATIC_SYNC_RESPONSE", new StaticSyncEvent());
+			RecruitPanel panel = Prefabs.Make<RecruitPanel>();
+			panel.InitWidgetMediator();
+			var state = Prefabs.Get<Belvevik.Kotr.View.Shared.Mil2.TroopStateButton>(panel.GetComponentsInChildren<RecruitColumn>().Single(c => c.UnitId == 1), "_troopStateButton");
+			Assert.Equal(Belvevik.Kotr.View.Shared.Mil2.TroopStateButton.Mode.RECRUIT, state.TroopMode);
+		}
 	}
 
 	/// <summary>

@@ -24,29 +24,14 @@ namespace Belvevik.Tests
 		readonly NetworkFixture _net;
 		readonly HashSet<UnityEngine.Object> _before = new HashSet<UnityEngine.Object>(UnityEngine.Resources.FindObjectsOfTypeAll(typeof(GameObject)));
 
-		/// <summary>The farm's first building (id 7) in the static model the server hands out, and its art in the client config.</summary>
+		/// <summary>The static model and client config as shipped: the farm's first building is FARM_1 (id 7).</summary>
 		public SettlementTests(NetworkFixture net)
 		{
 			_net = net;
-			JsonObject farm = global::Servers.State.StaticModel["district_specs"]["FOOD_PRODUCTION"].AsObject();
-			if (farm["upgrades"]["FARM_1"] == null)
-			{
-				farm["upgrade_dag"]["FARM_1"] = null;
-				farm["upgrades"]["FARM_1"] = System.Text.Json.Nodes.JsonNode.Parse("{\"id\":7,\"duration\":60,\"wood_cost\":10,\"ore_cost\":0,\"stone_cost\":0,\"silver_cost\":0,\"description\":\"\",\"mods\":[],\"abilities\":[]}");
-				_net.Await<ResponseEvent>("STATIC_SYNC_RESPONSE", new StaticSyncEvent());
-			}
 			EngineLoop.ResourceLoader = Prefab;
 			_net.Sync();
-			Configure("FOOD_PRODUCTION");
-		}
-
-		/// <summary>The client config of the given districts, each flagged by the farm's building.</summary>
-		static void Configure(params string[] districts)
-		{
-			ClientSingleton.Instance.UiModel.UpdateConfig(ClientConfig.FromJson(new global::JsonNode(
-				"{\"districts\":[" + string.Join(",", districts.Select(d => "{\"name\":\"" + d + "\",\"flag_x\":0,\"flag_y\":0,\"flag_building\":\"FARM_1\"}")) + "]," +
-				"\"upgrades\":[{\"name\":\"FARM_1\",\"icon_x\":10,\"icon_y\":10,\"scaffolding\":[],\"plot\":[],\"show\":[{\"type\":\"mesh\",\"layer_name\":\"barn\"," +
-				"\"asset_name\":\"barn\",\"mesh_name\":\"barn\",\"top_left_x\":0,\"top_left_y\":0,\"width\":10,\"height\":10,\"z_pos\":0}]}]}")));
+			var config = (TextAsset)ClientSingleton.Instance.AssetBundleManager.ResourcesLoad("client-config");
+			ClientSingleton.Instance.UiModel.UpdateConfig(ClientConfig.FromJson(new global::JsonNode(config.text)));
 		}
 
 		/// <summary>Drops the objects the test made (the singleton the client made stays).</summary>
@@ -220,7 +205,7 @@ namespace Belvevik.Tests
 			SettlementManager settlement = OpenSettlement();
 			ResourcesNGUI resources = new GameObject("resources").AddComponent<ResourcesNGUI>();
 			EngineLoop.RunSeconds(3);
-			Assert.NotNull(settlement.transform.Find("Visuals Holder/FARM_1/barn"));
+			Assert.NotNull(settlement.transform.Find("Visuals Holder/FARM_1/FARM_1"));
 			Assert.Equal("750", resources.transform.Find("_silverResource").GetComponent<ResourceUI>()._label.text);
 		}
 	
@@ -235,7 +220,6 @@ namespace Belvevik.Tests
 			Localization.instance.SetCurrentLanguage("SettlementTest", false);
 			Player["districts"]["TIMBER_PRODUCTION"]["item_count"] = 120.0;
 			_net.Sync();
-			Configure("KEEP", "CIVIC", "TIMBER_PRODUCTION");
 			SettlementManager settlement = OpenSettlement(("KEEP", typeof(KeepDistrictMediatedUi)), ("CIVIC", typeof(CivicDistrictMediatedUi)), ("TIMBER_PRODUCTION", typeof(ProducerDistrictMediatedUi)));
 			Assert.NotNull(settlement.GetDistrictUi("KEEP").GetComponentInChildren<KeepDistrictMenu>());
 			Assert.NotNull(settlement.GetDistrictUi("CIVIC").GetComponentInChildren<CivicDistrictMenu>());
