@@ -1,8 +1,10 @@
 // Stand-in for the game server: each path a BaseNetCommand of 004 posts to (BaseUrl + GetPath()) answers in
-// the shape its GetResponseEvent reads, built from the request and the caller's player state. Battle outcomes,
-// production and costs are not rebuilt; a settlement reply also carries the parts of the player's state it
-// changed. A request naming a district, commander, task, unit or user the player does not have answers an
-// "errors" array.
+// the shape its GetResponseEvent reads, built from the request and the caller's player state. Battle outcomes
+// and production are not rebuilt; what it keeps is the bookkeeping a request names, with the numbers the static
+// model holds: a task's duration and costs, a finished task's upgrade or troops, a harvest, a queue slot's gold,
+// a wall's repair and troops, a market trade, a claimed reward, a commander's level and army breakdown. A
+// settlement reply also carries the parts of the player's state it changed. A request naming a district,
+// commander, task, unit, offer or user the player does not have answers an "errors" array.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,14 +33,14 @@ namespace Servers
 				R("harvest_district", (r, p) => Changed(Harvest(r, p), p, "districts", "resources")),
 				R("modify_workers", (r, p) => Changed(ModifyWorkers(r, p), p, "districts", "resources")),
 				R("repair_district", (r, p) => Changed(RepairDistrict(r, p), p, "districts")),
-				R("repair_wall", (r, p) => District(p, r.Json["district_id"]) == null ? State.NotFound("district") : State.Ok()),
-				R("start_task", (r, p) => Changed(StartTask(s, r, p), p, "pending_tasks")),
-				R("speedup_task", (r, p) => Changed(CompleteTask(r, p), p, "pending_tasks")),
-				R("awk_task", (r, p) => Changed(CompleteTask(r, p), p, "pending_tasks")),
-				R("unlock_queue_slot", (r, p) => Changed(UnlockQueueSlot(r, p), p, "kingdom")),
+				R("repair_wall", (r, p) => Changed(p["military"]["walls"][(string)r.Json["district_id"] ?? ""] is JsonObject w ? Set(w, "online", true) : State.NotFound("wall"), p, "military")),
+				R("start_task", (r, p) => Changed(StartTask(s, r, p), p, "pending_tasks", "resources")),
+				R("speedup_task", (r, p) => Changed(CompleteTask(r, p), p, "pending_tasks", "districts", "military")),
+				R("awk_task", (r, p) => Changed(CompleteTask(r, p), p, "pending_tasks", "districts", "military")),
+				R("unlock_queue_slot", (r, p) => Changed(UnlockQueueSlot(r, p), p, "kingdom", "resources")),
 				// military and commanders
 				R("update_squad", (r, p) => Changed(UpdateSquad(r, p), p, "military")),
-				R("update_defenses", (r, p) => State.Ok()),
+				R("update_defenses", (r, p) => Changed(UpdateDefenses(r, p), p, "military")),
 				R("disband_troops", Disband),
 				R("heal_army", (r, p) => Changed(WithCommander(p, r, StartHealing), p, "military")),
 				R("speedup_healing", (r, p) => Changed(Heal(r, p), p, "military")),
@@ -77,10 +79,10 @@ namespace Servers
 				R("recall_stationed_squad", (r, p) => Unhold(s, r, p)),
 				// market, rewards, notifications
 				R("get_prices", (r, p) => State.Ok(State.StaticModel["market_config"]["prices"].DeepClone())),
-				R("buy_silver", (r, p) => Resource(p, (string)r.Json["resource"]) == null ? State.NotFound("resource") : State.Ok()),
-				R("sell_silver", (r, p) => Resource(p, (string)r.Json["resource"]) == null ? State.NotFound("resource") : State.Ok()),
-				R("buy_res", (r, p) => r.Json["resources"].AsObject().All(kv => Resource(p, kv.Key) != null) ? State.Ok() : State.NotFound("resource")),
-				R("claim_reward", (r, p) => Changed(ClaimReward(r, p), p, "kingdom")),
+				R("buy_silver", (r, p) => Changed(Trade(p, (string)r.Json["resource"], (int)r.Json["amount"], true), p, "resources")),
+				R("sell_silver", (r, p) => Changed(Trade(p, (string)r.Json["resource"], (int)r.Json["denomination"], false), p, "resources")),
+				R("buy_res", (r, p) => Changed(BuyResources(r, p), p, "resources")),
+				R("claim_reward", (r, p) => Changed(ClaimReward(r, p), p, "kingdom", "resources")),
 				R("acknowledge_notifications", Acknowledge),
 			};
 		}
@@ -123,7 +125,16 @@ namespace Servers
 			return name == null ? null : p["resources"][name == "timber" ? "wood" : name];
 		}
 
-		/// <summary>Each district gives what it holds (item_count) and is emptied.</summary>
+		/// <summary>Adds the amount (takes it when negative) to the player's resource of that name ("timber" is the
+		/// wood, "premium" the gold), or to the kingdom's experience for "xp".</summary>
+		static void Credit(JsonObject p, string name, int amount)
+		{
+			JsonNode holder = name == "xp" ? p["kingdom"] : p["resources"];
+			string key = name == "timber" ? "wood" : name == "premium" ? "premium_currency" : name;
+			holder[key] = (int)holder[key] + amount;
+		}
+
+		/// <summary>Each district gives what it holds (item_count) to the resource it makes and is emptied.</summary>
 		static object Harvest(Req r, JsonObject p)
 		{
 			var result = new JsonObject();
@@ -132,6 +143,7 @@ namespace Servers
 				JsonObject d = District(p, kv.Key);
 				if (d == null || d["item_count"] == null) return State.NotFound("producer district " + kv.Key);
 				result[kv.Key] = new JsonObject { ["harvest_amount"] = (int)(double)d["item_count"] };
+				Credit(p, kv.Key.Replace("_PRODUCTION", "").ToLowerInvariant(), (int)(double)d["item_count"]);
 				d["item_count"] = 0;
 			}
 			return State.Ok(result);
@@ -159,21 +171,45 @@ namespace Servers
 			return State.Ok(result);
 		}
 
-		/// <summary>Queues a task under "queue:task_id"; its duration is a fixed minute, not the game's build time.</summary>
+		static readonly string[] Stock = { "food", "wood", "stone", "ore", "silver" };
+
+		/// <summary>Queues a task under "queue:task_id" for the item its spec names: each of the amount takes the spec's
+		/// time (an equipment's research_time, else its build points at ms_per_build_point) and costs.</summary>
 		static object StartTask(State s, Req r, JsonObject p)
 		{
-			int queue = (int)r.Json["queue_id"];
+			int queue = (int)r.Json["queue_id"], amount = (int)r.Json["amount"];
+			JsonNode spec = TaskSpec(p, queue, (int)r.Json["item_id"], (string)r.Json["district_id"]);
+			if (spec == null) return State.NotFound("item " + r.Json["item_id"]);
+			foreach (string res in Stock) Credit(p, res, -amount * ((int?)spec[res + "_cost"] ?? 0));
+			int seconds = (int?)spec["research_time"] ?? (int)(spec["duration"] ?? spec["build_points"]) * (int)State.StaticModel["config"]["ms_per_build_point"] / 1000;
 			int taskId = int.Parse(s.NewId(""));
 			var task = new JsonObject
 			{
-				["task_id"] = taskId, ["item_id"] = (int)r.Json["item_id"], ["item_count"] = (int)r.Json["amount"],
-				["district_name"] = (string)r.Json["district_id"], ["duration"] = 60, ["start_time"] = State.Now
+				["task_id"] = taskId, ["item_id"] = (int)r.Json["item_id"], ["item_count"] = amount,
+				["district_name"] = (string)r.Json["district_id"], ["duration"] = seconds * amount, ["start_time"] = State.Now
 			};
 			p["pending_tasks"][queue + ":" + taskId] = task;
 			return State.Ok(new JsonObject { ["new_task"] = task.DeepClone(), ["queue"] = queue });
 		}
 
-		/// <summary>Speed-up and acknowledge both finish the task and hand it back as completed.</summary>
+		/// <summary>The district's upgrades by name, as the static model holds them.</summary>
+		static IEnumerable<KeyValuePair<string, JsonNode>> Upgrades(string district)
+		{
+			return State.StaticModel["district_specs"][district ?? ""]?["upgrades"]?.AsObject() ?? Enumerable.Empty<KeyValuePair<string, JsonNode>>();
+		}
+
+		/// <summary>What a task makes: the district's upgrade (builder queue), the worker (recruiter queue, item 0), or the
+		/// race's unit (recruiter) or equipment (researcher) with that id; null if there is none.</summary>
+		static JsonNode TaskSpec(JsonObject p, int queue, int item, string district)
+		{
+			if (queue == 1 && item == 0) return State.StaticModel["worker_spec"];
+			JsonNode military = State.StaticModel["race_specs"][(string)p["kingdom"]["race_spec"] ?? ""]?["military"];
+			IEnumerable<JsonNode> specs = queue == 3 ? Upgrades(district).Select(u => u.Value) : military?[queue == 1 ? "unit_specs" : "equipment"]?.AsArray();
+			return specs?.FirstOrDefault(x => (int)x["id"] == item);
+		}
+
+		/// <summary>Speed-up and acknowledge both finish the task and hand it back as completed: a built upgrade joins its
+		/// district's completed upgrades, recruited troops the troop pool.</summary>
 		static object CompleteTask(Req r, JsonObject p)
 		{
 			string key = (int)r.Json["queue_id"] + ":" + (int)r.Json["task_id"];
@@ -181,14 +217,27 @@ namespace Servers
 			if (!tasks.ContainsKey(key)) return State.NotFound("task " + key);
 			JsonNode task = tasks[key];
 			tasks.Remove(key);
-			return State.Ok(new JsonObject { ["completed_task"] = task, ["queue"] = (int)r.Json["queue_id"] });
+			int item = (int)task["item_id"], queue = (int)r.Json["queue_id"];
+			string upgrade = Upgrades((string)task["district_name"]).FirstOrDefault(u => (int)u.Value["id"] == item).Key;
+			if (queue == 3 && upgrade != null && District(p, task["district_name"])?["completed_upgrades"] is JsonArray built && !built.Any(u => (string)u == upgrade))
+				built.Add(upgrade);
+			if (queue == 1 && item != 0)
+			{
+				JsonNode troops = p["military"]["troop_pool"][item.ToString()] ??= new JsonObject { ["count"] = 0, ["unlocked"] = true };
+				troops["count"] = (int)troops["count"] + (int)task["item_count"];
+			}
+			return State.Ok(new JsonObject { ["completed_task"] = task, ["queue"] = queue });
 		}
 
+		/// <summary>A queue's next slot costs the gold queue_slot_pricing lists for the slots it has.</summary>
 		static object UnlockQueueSlot(Req r, JsonObject p)
 		{
 			string field = (int)r.Json["queue_id"] switch { 1 => "num_recruiters", 2 => "num_researchers", 3 => "num_builders", _ => null };
-			if (field == null) return State.NotFound("queue");
-			p["kingdom"][field] = (int)p["kingdom"][field] + 1;
+			JsonArray prices = State.StaticModel["config"]["queue_slot_pricing"].AsArray();
+			int slots = field == null ? prices.Count : (int)p["kingdom"][field];
+			if (slots >= prices.Count) return State.NotFound("queue slot");
+			Credit(p, "premium", -(int)prices[slots]);
+			p["kingdom"][field] = slots + 1;
 			return State.Ok();
 		}
 
@@ -209,6 +258,17 @@ namespace Servers
 					troops.Add(new JsonObject { ["unit_id"] = (int)t["unit_id"], ["count"] = (int)t["count"], ["injured_count"] = 0, ["equipment"] = t["equipment"].DeepClone() });
 				c["army"]["troops"] = troops;
 			}, "squad_id");
+		}
+
+		/// <summary>Each district's wall holds the troops deployed on it.</summary>
+		static object UpdateDefenses(Req r, JsonObject p)
+		{
+			foreach (var d in r.Json["deployment_data"].AsObject())
+			{
+				if (p["military"]["walls"][d.Key] is not JsonObject wall) return State.NotFound("wall " + d.Key);
+				wall["troop_count"] = d.Value.AsArray().Sum(t => (int)t["amount"]);
+			}
+			return State.Ok();
 		}
 
 		static object Disband(Req r, JsonObject p)
@@ -282,14 +342,22 @@ namespace Servers
 			JsonObject owner = s.PlayerById((string)r.Json["user_id"]);
 			JsonObject c = owner == null ? null : State.Commander(owner, (int)r.Json["commander_id"]);
 			if (c == null) return State.NotFound("commander");
-			int size = c["army"]["troops"].AsArray().Sum(t => (int)t["count"]);
+			JsonNode race = State.StaticModel["race_specs"][(string)owner["kingdom"]["race_spec"]];
+			JsonArray troops = c["army"]["troops"].AsArray(), specs = race["military"]["unit_specs"].AsArray();
+			int size = troops.Sum(t => (int)t["count"]);
+			// Each type's share of the army (types in the order of the client's UnitSpec.UnitType), by its units' specs.
+			var breakdown = new JsonObject { ["army_size"] = size };
+			string[] types = { "infantry", "ranged", "cavalry", "monster", "hunter" };
+			for (int i = 0; i < types.Length; i++)
+				breakdown[types[i]] = size == 0 ? 0 : (double)troops.Where(t => (int?)specs.FirstOrDefault(u => (int)u["id"] == (int)t["unit_id"])?["type"] == i).Sum(t => (int)t["count"]) / size;
+			// The level is the last one whose required_xp the commander's exp has reached.
+			JsonNode level = race["commander_levels"].AsArray().LastOrDefault(l => (int)l["required_xp"] <= (int)c["exp"]);
 			return new JsonObject
 			{
 				["commander_info"] = new JsonObject
 				{
-					["user_id"] = State.Id(owner), ["commander_id"] = (int)c["id"], ["state"] = (int)c["state"], ["level"] = 1,
-					["deployment_data"] = c["deployment_data"]?.DeepClone(),
-					["breakdown"] = new JsonObject { ["infantry"] = 0, ["ranged"] = 0, ["cavalry"] = 0, ["monster"] = 0, ["hunter"] = 0, ["army_size"] = size }
+					["user_id"] = State.Id(owner), ["commander_id"] = (int)c["id"], ["state"] = (int)c["state"], ["level"] = (int?)level?["id"] ?? 1,
+					["deployment_data"] = c["deployment_data"]?.DeepClone(), ["breakdown"] = breakdown
 				}
 			};
 		}
@@ -536,11 +604,39 @@ namespace Servers
 			return State.Ok();
 		}
 
+		/// <summary>The market: sells the amount of a resource for silver (toSilver) or buys it with silver, at the exchange
+		/// of the market rate listing that amount (the silver truncated, as the client's GetSilverValue reckons it).</summary>
+		static object Trade(JsonObject p, string resource, int amount, bool toSilver)
+		{
+			JsonNode rate = State.StaticModel["market_config"]["rates"].AsArray().FirstOrDefault(x => State.Ints(x["amounts"]).Contains(amount));
+			if (Resource(p, resource) == null || rate == null) return State.NotFound(rate == null ? "rate for " + amount : "resource");
+			int silver = (int)(amount * (double)rate["exchange"]);
+			Credit(p, resource, toSilver ? -amount : amount);
+			Credit(p, "silver", toSilver ? silver : -silver);
+			return State.Ok();
+		}
+
+		/// <summary>Each named resource gets the chosen gold_purchase offer's amount for its gold cost.</summary>
+		static object BuyResources(Req r, JsonObject p)
+		{
+			foreach (var kv in r.Json["resources"].AsObject())
+			{
+				JsonNode offer = p["resources"]["gold_purchase"][kv.Key]?.AsArray().ElementAtOrDefault((int)kv.Value);
+				if (offer == null) return State.NotFound("offer " + kv.Key);
+				Credit(p, kv.Key, (int)offer["resources_to_fill"]);
+				Credit(p, "premium", -(int)offer["gold_cost"]);
+			}
+			return State.Ok();
+		}
+
+		/// <summary>The chosen reward's amounts (premium, silver, food, wood, stone, ore, xp) are credited.</summary>
 		static object ClaimReward(Req r, JsonObject p)
 		{
 			JsonObject rewards = p["kingdom"]["unclaimed_rewards"].AsObject();
 			string id = r.Json["reward_id"].ToString();
 			if (!rewards.ContainsKey(id)) return State.NotFound("reward");
+			if (rewards[id]["choices"][r.Json["reward_choice"].ToString()] is not JsonObject choice) return State.NotFound("reward choice");
+			foreach (var kv in choice) Credit(p, kv.Key.Replace("_amount", ""), (int)kv.Value);
 			rewards.Remove(id);
 			// The objective that gave the reward is done.
 			if (p["kingdom"]["current_objectives"]?["objectives"] is JsonObject objectives)

@@ -55,7 +55,6 @@ namespace Belvevik.Tests
 		{
 			Assert.Equal(new[] { "CIVIC", "FOOD_PRODUCTION", "KEEP", "ORE_PRODUCTION", "STONE_PRODUCTION", "TIMBER_PRODUCTION", "WATCHTOWER" }, Ctx.Model.StaticModel.DistrictSpecs.Keys.OrderBy(k => k));
 			Assert.Equal(_net.UserId, Ctx.Model.Kingdom.UserId);
-			Assert.Equal(500, Ctx.Model.Resources.Food);
 			Assert.IsType<ContinuousProducer>(Ctx.Model.Districts.getDistrict("FOOD_PRODUCTION"));
 
 			_net.Servers.State.PlayerById(_net.UserId)["resources"]["food"] = 321;
@@ -63,48 +62,64 @@ namespace Belvevik.Tests
 			Assert.Equal(321, Ctx.Model.Resources.Food);
 		}
 
+		/// <summary>Each reply carries what it changed: the harvest credited, the wall back online, a build's and a
+		/// recruit's time and costs from the static model, the finished upgrade and troops, the queue slot's gold.</summary>
 		[Fact]
 		public void SettlementJobs()
 		{
+			Resources res = Ctx.Model.Resources;
 			var harvest = _net.Await<HarvestResponseEvent>("HARVEST_RESPONSE", new HarvestEvent(new Dictionary<string, int> { { "FOOD_PRODUCTION", 1 } }));
 			Assert.Equal(120, harvest.HarvestResult["FOOD_PRODUCTION"].Amount);
+			Assert.Equal(res.Food + 120, Ctx.Model.Resources.Food);
 
 			var workers = _net.Await<ModifyWorkersResponseEvent>("MODIFY_WORKERS_RESPONSE",
 				new ModifyWorkersEvent(new List<KeyValuePair<string, int>> { new KeyValuePair<string, int>("FOOD_PRODUCTION", 5) }));
 			Assert.Equal((2, 5), (workers.ModifiedWorkers.Single().from, workers.ModifiedWorkers.Single().to));
 
 			Assert.False(_net.Await<ResponseEvent>("REPAIR_DISTRICT_RESPONSE", new RepairDistrictEvent("KEEP", "wall_1")).Error);
+			_net.Servers.State.PlayerById(_net.UserId)["military"]["walls"]["KEEP"]["online"] = false; // as a lost battle leaves it
+			_net.Sync();
 			Assert.False(_net.Await<ResponseEvent>("REPAIR_WALL_RESPONSE", new RepairWallEvent("KEEP")).Error);
+			Assert.True(Ctx.Model.Military.Walls["KEEP"].Online);
 
+			res = Ctx.Model.Resources;
 			var started = _net.Await<UpgradeStartedResponse>("s_upg", new AsyncTaskEvent(QueueData.QueueType.BUILDER, 7, "FOOD_PRODUCTION", 1));
 			Assert.Equal((7, "FOOD_PRODUCTION"), (started.Id, started.DistrictId));
-			int taskId = (int)_net.Servers.State.PlayerById(_net.UserId)["pending_tasks"].AsObject().Single().Value["task_id"];
-			var done = _net.Await<UpgradeCollectedResponse>("c_upg", new SpeedupTaskEvent(QueueData.QueueType.BUILDER, taskId));
+			PendingTask build = Ctx.Model.PendingTasks.Upgrades.Single();
+			Assert.Equal((30, res.Timber - 10, res.Stone - 10), (build.Duration, Ctx.Model.Resources.Timber, Ctx.Model.Resources.Stone));
+			var done = _net.Await<UpgradeCollectedResponse>("c_upg", new SpeedupTaskEvent(QueueData.QueueType.BUILDER, build.TaskId));
 			Assert.Equal(7, done.Id);
+			Assert.Contains("FARM_1", Ctx.Model.Districts.getDistrict("FOOD_PRODUCTION").CompletedUpgrades);
 
-			var recruit = _net.Await<TroopRecruitmentStartedResponse>("s_t_rec", new AsyncTaskEvent(QueueData.QueueType.RECRUITER, 1, "KEEP", 4));
-			int recruitId = (int)_net.Servers.State.PlayerById(_net.UserId)["pending_tasks"].AsObject().Single().Value["task_id"];
-			Assert.IsType<TroopsCollectedResponse>(_net.Await<ResponseEvent>("c_tro", new AwkTaskEvent(QueueData.QueueType.RECRUITER, recruitId)));
+			res = Ctx.Model.Resources;
+			int pool = Ctx.Model.Military.TroopPool.Single(u => u.Id == 1).Count;
+			_net.Await<TroopRecruitmentStartedResponse>("s_t_rec", new AsyncTaskEvent(QueueData.QueueType.RECRUITER, 1, "KEEP", 4));
+			PendingTask recruit = Ctx.Model.PendingTasks.MilitaryRecruitment.Single();
+			Assert.Equal((40, res.Food - 4, res.Silver - 4), (recruit.Duration, Ctx.Model.Resources.Food, Ctx.Model.Resources.Silver));
+			Assert.IsType<TroopsCollectedResponse>(_net.Await<ResponseEvent>("c_tro", new AwkTaskEvent(QueueData.QueueType.RECRUITER, recruit.TaskId)));
+			Assert.Equal(pool + 4, Ctx.Model.Military.TroopPool.Single(u => u.Id == 1).Count);
 
+			int gold = Ctx.Model.Resources.PremiumCurrency;
 			Assert.False(_net.Await<ResponseEvent>("unl_q_slot_r", new UnlockQueueSlotEvent(QueueData.QueueType.BUILDER)).Error);
-			_net.Sync();
-			Assert.Equal(2, Ctx.Model.Kingdom.NumBuilders);
+			Assert.Equal((2, gold - 10), (Ctx.Model.Kingdom.NumBuilders, Ctx.Model.Resources.PremiumCurrency));
 		}
 
 		[Fact]
 		public void MilitaryJobs()
 		{
 			var layout = new List<IUnitSlot> { new UnitSlot(1, 10, 0) };
+			int pool = Ctx.Model.Military.TroopPool.Single(u => u.Id == 1).Count;
 			Assert.False(_net.Await<ResponseEvent>("UPDATE_SQUAD_RESPONSE", new UpdateArmyEvent(1, layout)).Error);
 			Assert.False(_net.Await<ResponseEvent>("UPDATE_DEF_RESPONSE",
 				new UpdateDefensesEvent(new Dictionary<string, List<IUnitSlot>> { { "KEEP", layout } })).Error);
+			Assert.Equal(10, Ctx.Model.Military.Walls["KEEP"].TroopCount);
 			Assert.False(_net.Await<ResponseEvent>("DISBAND_MILITARY_UNITS_RESPONSE", new DisbandMilitaryEvent(1, 20)).Error);
 			Assert.False(_net.Await<ResponseEvent>("heal_army_response", new HealArmyEvent(1)).Error);
 			Assert.False(_net.Await<ResponseEvent>("speedup_healing_response", new SpeedupHealingEvent(1, 5)).Error);
 
 			_net.Sync();
 			Assert.Equal(10, Ctx.Model.Military.Commanders.Single(c => c.Id == 1).Army.TotalTroops);
-			Assert.Equal(30, Ctx.Model.Military.TroopPool.Single(u => u.Id == 1).Count);
+			Assert.Equal(pool - 20, Ctx.Model.Military.TroopPool.Single(u => u.Id == 1).Count);
 		}
 
 		[Fact]
@@ -116,9 +131,12 @@ namespace Belvevik.Tests
 			Assert.False(_net.Await<ResponseEvent>("set_army_n_r", new SetArmyNameEvent(2, "Second")).Error);
 			Assert.False(_net.Await<ResponseEvent>("buy_xp_r", new BuyCommanderXpEvent(2)).Error);
 			Assert.False(_net.Await<ResponseEvent>("rc_cmd_r", new RecallCommanderEvent(2)).Error);
+			Assert.False(_net.Await<ResponseEvent>("UPDATE_SQUAD_RESPONSE", new UpdateArmyEvent(2, new List<IUnitSlot> { new UnitSlot(1, 8, 0) })).Error);
 
+			// The bought exp (100) reaches level 2; unit 1 is infantry.
 			var info = _net.Await<CommanderInfoResponseEvent>("cmd_info_r", new CommanderInfoEvent(_net.UserId, 2)).CommanderInfo;
-			Assert.Equal((_net.UserId, 2, 0), (info.UserId, info.CommanderId, info.ArmySize));
+			Assert.Equal((_net.UserId, 2, 8), (info.UserId, info.CommanderId, info.ArmySize));
+			Assert.Equal((2, 100, 0), (info.Level, info.Breakdown.Infantry, info.Breakdown.Ranged));
 			_net.Sync();
 			Assert.Equal("Second", Ctx.Model.Military.Commanders.Single(c => c.Id == 2).Army.Name);
 		}
@@ -198,13 +216,26 @@ namespace Belvevik.Tests
 			Assert.Equal(_net.UserId, _net.Wait(() => shrine).UserId);
 		}
 
+		/// <summary>Trades move the amounts at the market's rate (1 silver a unit) and the gold offer's price; a claimed
+		/// reward's amounts are credited.</summary>
 		[Fact]
-		public void MarketJobs()
+		public void MarketAndRewardJobs()
 		{
 			Assert.False(_net.Await<ResponseEvent>("GET_MARKETPRICES_RESPONSE", new Belvevik.RoboPuppy.Event("GET_MARKET_PRICES")).Error);
+			Resources res = Ctx.Model.Resources;
 			Assert.False(_net.Await<ResponseEvent>("BUY_SILVER_RESPONSE", new BuySilverEvent(ResourceTypes.TIMBER, 100)).Error);
+			Assert.Equal((res.Timber - 100, res.Silver + 100), (Ctx.Model.Resources.Timber, Ctx.Model.Resources.Silver));
 			Assert.False(_net.Await<ResponseEvent>("SELL_SILVER_RESPONSE", new SellSilverEvent("ore", 100)).Error);
+			Assert.Equal((res.Ore + 100, res.Silver), (Ctx.Model.Resources.Ore, Ctx.Model.Resources.Silver));
 			Assert.False(_net.Await<ResponseEvent>("BUY_RES_R", new BuyResourcesEvent(ResourceTypes.FOOD, 1)).Error);
+			Assert.Equal((res.Food + 500, res.PremiumCurrency - 20), (Ctx.Model.Resources.Food, Ctx.Model.Resources.PremiumCurrency));
+
+			_net.Servers.State.PlayerById(_net.UserId)["kingdom"]["unclaimed_rewards"] = System.Text.Json.Nodes.JsonNode.Parse("{\"r1\":{\"uuid\":\"r1\",\"choices\":{\"c1\":" +
+				"{\"premium_amount\":0,\"silver_amount\":50,\"food_amount\":0,\"wood_amount\":0,\"stone_amount\":0,\"ore_amount\":0,\"xp_amount\":10}}}}");
+			_net.Sync();
+			(res, int xp) = (Ctx.Model.Resources, Ctx.Model.Kingdom.XP);
+			Assert.False(_net.Await<ResponseEvent>("CLAIM_REWARD_RESPONSE", new ClaimRewardEvent("r1", "c1")).Error);
+			Assert.Equal((res.Silver + 50, xp + 10), (Ctx.Model.Resources.Silver, Ctx.Model.Kingdom.XP));
 		}
 
 		[Fact]
