@@ -2,7 +2,8 @@
 // "identify" and "join_channel"/"leave_channel" by echoing them with "result":"ok", relays "channel_message"
 // to every other connection on that channel and "broadcast" to every other connection, and delivers
 // "private_message" to the connections that joined the channel named dest_name (a kingdom's own channel), each
-// stamped with a "timestamp". Channel history is not kept.
+// stamped with a "timestamp": the server's UTC time in ticks, as the client's ChannelBase reads it and its
+// ChatMediators count a message's age from it. Channel history is not kept.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -69,7 +70,7 @@ namespace Servers
 					break;
 				default: return;
 			}
-			cmd["timestamp"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+			cmd["timestamp"] = DateTime.UtcNow.Ticks;
 			foreach (Conn c in to) await Send(c, cmd.ToJsonString());
 		}
 

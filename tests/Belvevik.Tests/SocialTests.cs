@@ -257,6 +257,7 @@ namespace Belvevik.Tests
 
 				rival.Say("global", "welcome");
 				WaitForLog(screen, NetworkFixture.Rival + ": welcome");
+				Assert.StartsWith("0m ", screen.ChatEntries.Last().Age); // stamped just now
 			}
 		}
 
