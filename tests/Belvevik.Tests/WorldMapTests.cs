@@ -33,7 +33,7 @@ namespace Belvevik.Tests
 		public void ShieldedPanel_ShowsTheShieldTimeLeftUntilItRunsOut()
 		{
 			JsonObject kingdom = _net.Servers.State.PlayerById(_net.UserId)["kingdom"].AsObject();
-			kingdom["shield_expiry"] = DateTime.UtcNow.AddHours(2).ToString("s");
+			kingdom["shield_expiry"] = DateTime.UtcNow.AddMinutes(119.5).ToString("s");
 			_net.Sync();
 
 			ShieldedPanel panel = new GameObject("shield").AddComponent<ShieldedPanel>();
