@@ -133,7 +133,7 @@ shrines = leaderboard.Leaderboard.LeaderboardEntries[shrinesKey];
 LeaderboardEntry leader = battle != null ? battle : shrines;
 // When the server returns positions above the first one loaded, one trailing row is dropped for
 // each row received.
-if(leader != null && leader.Rankings[0].Position < GetFirstLoadedPosition()){
+if(leader != null && leader.Rankings.Count > 0 && leader.Rankings[0].Position < GetFirstLoadedPosition()){
 //We got stuff we didn't ask for
 for(int i = 0; i < leader.Rankings.Count; i++){
 _rankingsData.RemoveAt(_rankingsData.Count - 1);

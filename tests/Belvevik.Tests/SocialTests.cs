@@ -497,6 +497,19 @@ namespace Belvevik.Tests
 			}
 			finally { alliances.Remove("a_wolves"); }
 		}
+
+		/// <summary>With no alliance ranked yet the alliance rankings load empty.</summary>
+		[Fact]
+		public void AllianceRankingWithNoAllianceLoadsEmpty()
+		{
+			_net.Servers.State.Alliances.Clear();
+			LeaderboardsScreen screen = null;
+			_net.Await<Belvevik.RoboPuppy.Event>("LEADERBOARD_RESPONSE", () => screen = Open<LeaderboardsScreen>("LeaderboardsScreen",
+				new LeaderboardsScreen.LeaderboardsScreenArgs { mode = LeaderboardsScreen.CurrentViewMode.ALLIANCES }));
+			var view = screen.GetComponentInChildren<AlliancesRankingView>();
+			Assert.False(view.RefreshInProgress);
+			Assert.Empty(Prefabs.Get<FixedSizeList<object[]>>(view, "_topThreeData"));
+		}
 		// ---------------------------------------------------------------- battle reports
 
 		static SJ Commander(int level, int xp)
