@@ -99,6 +99,10 @@ public class AttackPlayerScreenMediator : Belvevik.Kotr.View.Mediators.BaseMedia
 	
 	private void OnScouted(ScoutReportData report)
 	{
+		if (!report.TargetId.Equals(_ui.TargetKingdomId))
+		{
+			return;
+		}
 		_ui.SendScoutComplete();
 		_ui.ScoutInfoUpdated(report);
 		_reportTime = report.ScoutTime;

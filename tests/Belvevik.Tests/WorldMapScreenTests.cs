@@ -247,6 +247,22 @@ namespace Belvevik.Tests
 			Assert.Equal("77", Scout(screen));
 		}
 
+		/// <summary>A scout report on another kingdom that comes back while the screen is open on this one leaves the
+		/// screen as it was.</summary>
+		[Fact]
+		public void ScoutKingdom_LeavesTheScreenAsItWasForAReportOnAnotherKingdom()
+		{
+			JsonObject other = _net.Servers.State.PlayerById("other", true);
+			(other["resources"]["ore"], other["kingdom"]["level"], other["kingdom"]["shield_expiry"]) = (77, 1, "2000-01-01T00:00:00");
+			AttackPlayerScreen screen = OpenAttackScreen(OpenMap(), 2);
+			UILabel ore = Prefabs.Get<UILabel>(Prefabs.Get<List<DistrictScoutInfo>>(screen, "_scoutReports")[0], "_resourceCount");
+			string shown = ore.text;
+			var scouting = (IScoutingService)_net.Context.Services.GetService(KotrContext.ServiceType.SCOUTING_SERVICE);
+			_net.Await<Event>("SEND_SCOUT_RESPONSE", () => scouting.SendScout("other"));
+			EngineLoop.RunFrame();
+			Assert.Equal(shown, ore.text);
+		}
+
 		/// <summary>Sends a scout once the button takes clicks (the target's scout cost has come back); gives the ore the
 		/// report shows.</summary>
 		string Scout(AttackPlayerScreen screen)

@@ -67,6 +67,10 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
 
 		private void OnScouted(ScoutReportData report)
 		{
+			if (!report.TargetId.Equals(_ui.TargetKingdomId))
+			{
+				return;
+			}
 			_ui.SendScoutComplete();
 			_ui.ScoutInfoUpdated(report);
 			// The cost is fetched again after each report.
