@@ -183,6 +183,7 @@ namespace Belvevik.Gripeclient.Service
 			// Make sure the user gets the chat service string for private messages no matter what
 			if(name == "__privatemessages__" || name == Belvevik.Kotr.Context.KotrContext.Instance.Model.Kingdom.Name)
 			{
+				name = Belvevik.Kotr.Context.KotrContext.Instance.Model.Kingdom.Name;
 				if(!_channels.ContainsKey(Belvevik.Kotr.Context.KotrContext.Instance.Model.Kingdom.Name))
 				{
 					_privateMessageChannel = Belvevik.Kotr.Context.KotrContext.Instance.Model.Kingdom.Name;
@@ -196,8 +197,8 @@ namespace Belvevik.Gripeclient.Service
 			// indexer below does not throw a KeyNotFoundException.
 			ConnectToChannel(name);
 			
-			// For the placeholder name when the channel already exists, name is still the
-			// placeholder here and this lookup fails.
+			// For the placeholder name, name has already been mapped to the kingdom name here,
+			// so this lookup finds the private message channel.
 			return _channels[name];
 		}
 		
