@@ -50,12 +50,18 @@ namespace Belvevik.Kotr.Services
 			while(string.IsNullOrEmpty(VersionUrl)){
 				yield return new WaitForSeconds(1);
 			}
+			bool fetched;
 			using(WWW www = new WWW(VersionUrl)){
 				yield return www;
+				fetched = string.IsNullOrEmpty(www.error);
 				// Trimmed so a trailing newline in the version file does not cause a mismatch.
-				Version = www.text.Trim();
+				if(fetched) {
+					Version = www.text.Trim();
+				}
 			}
-			CheckVersion();
+			if(fetched) {
+				CheckVersion();
+			}
 			yield return new WaitForSeconds(300);
 			// Restarts as a new coroutine rather than looping, one poll per 300 s.
 			ClientSingleton.Instance.StartCoroutine(UpdateVersion());
