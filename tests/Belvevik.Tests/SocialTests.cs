@@ -444,6 +444,19 @@ namespace Belvevik.Tests
 			Assert.Contains("lifetime_spend=0", data);
 			Assert.Contains("language=en", data);
 		}
+
+		/// <summary>Music plays at the saved music volume, applied once, and the saved volume stays as it was.</summary>
+		[Fact]
+		public void MusicPlaysAtTheSavedVolumeAndKeepsIt()
+		{
+			AudioManager audio = ClientSingleton.Instance.AudioManager;
+			Prefabs.Scene("music");
+			EngineLoop.ResourceLoader = (path, type) => type == typeof(AudioClip) ? new AudioClip() : Load(path, type);
+			audio.MusicSourceManager.Volume = 0.5f;
+			audio.PlayMusic("music/theme", true);
+			Assert.Equal(0.5f, audio.MusicSourceManager.Source.volume);
+			Assert.Equal(0.5f, PlayerPrefs.GetFloat("music_volume"));
+		}
 		// ---------------------------------------------------------------- alliances
 
 		/// <summary>Creating an alliance from the alliance dialog: the name typed in goes to the game server,

@@ -53,9 +53,8 @@ namespace Belvevik.Kotr.Services
             var clip = ClientSingleton.Instance.AssetBundleManager.LoadAsset(clipName, typeof(AudioClip)) as AudioClip;
             if (clip != null)
             {
-                // The music path gets the music volume applied twice: once here and again inside
-                // PlaySound. At 0.75 that gives 0.5625.
-                return PlaySound(clip, MusicSourceManager.Volume, 1, false, true);
+                // The music volume is applied once, inside PlaySound.
+                return PlaySound(clip, 1, 1, false, true);
             }
 
             Belvevik.Lumberjack.Logger.LogUi(Belvevik.Lumberjack.LogLevel.WARN, string.Format("Music clip '{0}' was not loaded!", clipName));
@@ -115,9 +114,9 @@ namespace Belvevik.Kotr.Services
                         }
                         else
                         {
-                            // Looping and music playback store the scaled volume as the channel's
-                            // saved setting.
-                            manager.Volume = volume;
+                            // Looping and music playback set the scaled volume on the source only,
+                            // so the channel's saved setting is not overwritten.
+                            manager.Source.volume = volume;
                             manager.Source.clip = clip;
                             manager.Source.Play();
                         }
