@@ -67,9 +67,11 @@ namespace Belvevik.Kotr.Services
 			using (WWW req = new WWW(versionUrl))
 			{
 				yield return req;
-				// Throws if the response isn't an integer. The parsed version is what the language
-				// request below uses.
-				version = int.Parse(req.text);
+				// Keeps the previous version if the response isn't an integer. The parsed version is
+				// what the language request below uses.
+				int parsed;
+				if (string.IsNullOrEmpty(req.error) && int.TryParse(req.text, out parsed))
+					version = parsed;
 			}
 		}
 		
