@@ -62,9 +62,7 @@ namespace Belvevik.Kotr.Services
                 else
                 {
                     Logger.LogUi(LogLevel.ERROR, "MaintenanceManager::UpdateVersion Error:" + www.error);
-                    // A failed request ends the loop for good, and polling does not resume until
-                    // the app restarts.
-                    yield break;
+                    // A failed request is retried after the usual poll interval.
                 }
             }
 
