@@ -69,8 +69,9 @@ namespace Belvevik.Kotr.Services
 
                 if(!string.IsNullOrEmpty(www.error))
                 {
-                    // An error is logged but processing goes on with whatever text came back.
+                    // An error is logged and whatever text came back is not processed.
                     Logger.LogUi(LogLevel.ERROR, "Error returned from server in GetReleaseNotesCoroutine :" + www.error + " " + www.url);
+                    yield break;
                 }
 
                 string releaseNotes = www.text;
