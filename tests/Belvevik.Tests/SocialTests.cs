@@ -691,6 +691,22 @@ namespace Belvevik.Tests
 				Prefabs.Set(client.GameConfig, "_isDebug", false);
 			}
 		}
+
+		/// <summary>Handlers on one field are told apart by their additional info: one with info, registered behind one
+		/// without, leaves the tutorial's blackboard when it is unregistered.</summary>
+		[Fact]
+		public void TutorialUnregistersAHandlerWithInfoBehindOneWithout()
+		{
+			var tutorial = new Belvevik.Kotr.Services.Tutorial.TutorialManager(ClientSingleton.Instance.GameConfig);
+			var plain = new GameObject("plain").AddComponent<BaseTutorialStateHandler>();
+			var flag = new GameObject("flag").AddComponent<BaseTutorialStateHandler>();
+			plain.FieldName = flag.FieldName = "tut_district_flag";
+			flag.AdditionalInfo = "TIMBER_PRODUCTION";
+			tutorial.RegisterTutorialStateHandler(plain, false);
+			tutorial.RegisterTutorialStateHandler(flag, false);
+			tutorial.UnregisterTutorialStateHandler(flag);
+			Assert.Null(tutorial.GetBlackboardInfoFromValues("tut_district_flag", "TIMBER_PRODUCTION"));
+		}
 	}
 
 	/// <summary>A second chat connection, as another player's client makes it (identify, join channels).</summary>

@@ -211,9 +211,9 @@ namespace Belvevik.Kotr.Services.Tutorial
             {
                 TutorialBlackboardInfo acquiredInfo = _blackboard[handler.FieldName];
                 
-                // Equals is called on the head's AdditionalInfo, so a head entry with null
-                // AdditionalInfo and a handler with non-null AdditionalInfo throws here.
-                if(handler.AdditionalInfo == null || acquiredInfo.AdditionalInfo.Equals(handler.AdditionalInfo))
+                // Equals is called on the handler's AdditionalInfo, which is non-null past the
+                // first test, so a head entry with null AdditionalInfo simply does not match.
+                if(handler.AdditionalInfo == null || handler.AdditionalInfo.Equals(acquiredInfo.AdditionalInfo))
                 {
                     if(acquiredInfo.Next == null)
                     {
@@ -239,7 +239,7 @@ namespace Belvevik.Kotr.Services.Tutorial
 
                 while(acquiredInfo != null)
                 {
-                    if(acquiredInfo.AdditionalInfo.Equals(handler.AdditionalInfo))
+                    if(handler.AdditionalInfo.Equals(acquiredInfo.AdditionalInfo))
                     {
                         previous.Next = acquiredInfo.Next;
                         return;
@@ -699,8 +699,8 @@ namespace Belvevik.Kotr.Services.Tutorial
         }
         
         /// <summary>
-        /// Offsets from the camp by half the distance from the player's own location, using integer
-        /// division that truncates toward zero, e.g. 7 / 2 is 3 and -7 / 2 is -3. Returns
+        /// Offsets from the camp back toward the player's own location by half the distance, using
+        /// integer division that truncates toward zero, e.g. 7 / 2 is 3 and -7 / 2 is -3. Returns
         /// Vector3.zero when nothing is found.
         /// </summary>
         public Vector3 GetMidpointToPVECamp(int level)
@@ -718,7 +718,7 @@ namespace Belvevik.Kotr.Services.Tutorial
                     int ydist = targetInfo.Position.Y - worldMap.MyLocationPoint.Y;
 
                     // The Y value is negated before TileToWorld, as in GetWorldPositionForPVECamp.
-                    Vector3 targetPositionOnWorldMap = MapTouchCapture.TileToWorld(xdist / 2 + targetInfo.Position.X, -(ydist / 2 + targetInfo.Position.Y), 0);
+                    Vector3 targetPositionOnWorldMap = MapTouchCapture.TileToWorld(targetInfo.Position.X - xdist / 2, -(targetInfo.Position.Y - ydist / 2), 0);
                     targetPositionOnWorldMap *= 128;
                     
                     toReturn = _panZoom.panZoomGroup.TransformPoint(targetPositionOnWorldMap);
