@@ -29,6 +29,7 @@ namespace Belvevik.Kotr.Utility.BehaviourTree
 
         public void ResetState()
         {
+            _hasStarted = false;
         }
     }
 }
