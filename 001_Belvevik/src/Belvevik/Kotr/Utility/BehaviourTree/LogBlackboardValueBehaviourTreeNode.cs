@@ -24,9 +24,9 @@ namespace Belvevik.Kotr.Utility.BehaviourTree
 
 		public BehaviourState Update ()
 		{
-			// ToString throws NullReferenceException when the key has no value, so this node does
-			// not return success in that case.
-			Logger.LogUi(_level, string.Format("Value of Key({0},{1}) is:: '{2}'", _key, _additionalInfo, (_manager.GetValueFromBlackboard(_key, _additionalInfo)).ToString()));
+			// A key with no value is logged as an empty string, so this node still returns
+			// success in that case.
+			Logger.LogUi(_level, string.Format("Value of Key({0},{1}) is:: '{2}'", _key, _additionalInfo, _manager.GetValueFromBlackboard(_key, _additionalInfo)));
 			return BehaviourState.BTN_SUCCESS;
 		}
 
