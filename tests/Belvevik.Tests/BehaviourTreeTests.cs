@@ -45,7 +45,7 @@ namespace Belvevik.Tests
 		}
 
 		[Fact]
-		public void PriorityTakesTheFirstChildThatSucceedsOrRunsAndResetsItOnASwitch()
+		public void PriorityTakesTheFirstChildThatSucceedsOrRunsAndResetsTheOneItLeavesOnASwitch()
 		{
 			var first = new Scripted(F, R);
 			var second = new Scripted(R);
@@ -54,7 +54,8 @@ namespace Belvevik.Tests
 			Assert.Equal(R, prio.Update());
 			Assert.Equal(0, third.Updates);
 			Assert.Equal(R, prio.Update());
-			Assert.Equal(1, first.Resets);
+			Assert.Equal(0, first.Resets);
+			Assert.Equal(1, second.Resets);
 			Assert.Equal(F, new PriorityBehaviourTreeNode(L(new Scripted(F))).Update());
 		}
 

@@ -27,9 +27,9 @@ namespace Belvevik.Kotr.Utility.BehaviourTree {
 			for (int i = 0; i < _childNodes.Count; i++) {
 				BehaviourState result = _childNodes[i].Update();
 				if (result == BehaviourState.BTN_SUCCESS || result == BehaviourState.BTN_RUNNING) {
-					// need to reset the state of the current node if the last running is not the current
+					// need to reset the state of the last running node if the last running is not the current
 					if (_lastRunningIdx != i && _lastRunningIdx != -1) {
-						_childNodes[i].ResetState();
+						_childNodes[_lastRunningIdx].ResetState();
 					}
 					_lastRunningIdx = i;
 
