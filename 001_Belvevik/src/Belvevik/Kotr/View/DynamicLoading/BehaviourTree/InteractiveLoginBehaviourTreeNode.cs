@@ -106,6 +106,7 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 		}
 		
 		public void ResetState() {
+			_returnSuccess = false;
 		}
 	}
 }
