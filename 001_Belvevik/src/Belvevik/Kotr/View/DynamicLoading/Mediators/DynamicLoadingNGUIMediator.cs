@@ -636,7 +636,8 @@ namespace Belvevik.Kotr.View.DynamicLoading.Mediators
             // When the interactive stage is skipped, PRE_INTERACTIVE_DONE_KEY is set directly so
             // the flow moves on.
             concurrentFailIfFailerChildren.Add(new ConditionalBehaviourTreeNode<bool, IComparable>(this, SKIP_INTERACTIVE_STAGE_KEY, ConditionalTreeNodeComparisonType.EQUAL, true));
-            concurrentChildren.Add(new SetBlackboardValueBehaviourTreeNode(this, PRE_INTERACTIVE_DONE_KEY, null, (IComparable)(true)));
+            concurrentFailIfFailerChildren.Add(new SetBlackboardValueBehaviourTreeNode(this, PRE_INTERACTIVE_DONE_KEY, null, (IComparable)(true)));
+            concurrentChildren.Add(new SequenceBehaviourTreeNode(concurrentFailIfFailerChildren));
             sequenceChildren.Add(new ConcurrentBehaviourTreeNode(concurrentChildren));
 
             rootChildren.Add(new SequenceBehaviourTreeNode(sequenceChildren));
