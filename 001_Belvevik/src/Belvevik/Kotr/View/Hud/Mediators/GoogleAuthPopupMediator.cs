@@ -188,10 +188,16 @@ namespace Belvevik.Kotr.View.Hud.Mediators
 			bool passwordRetrieved = !string.IsNullOrEmpty (password);
 			if (!passwordRetrieved) {
 				// With no token, the code either waits for the intent, or closes when the intent
-				// has come back and still gave no token.
+				// has come back and still gave no token, or shows the error mode when no user
+				// interaction can help.
 				if(CrossComs.CheckIfUserInteractionRequired())
 				{
 					_userInteractionRequired = true;
+				}
+				else
+				{
+					_userInteractionRequired = false;
+					_ui.SetDisplayMode(GoogleAuthPopup.DisplayMode.ErrorOccured);
 				}
 				if(CrossComs.CheckIfUserInteractionRequired() && CrossComs.CheckIfAuthCodeIntentReturned())
 				{
