@@ -32,8 +32,8 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 			{
 				if(pendingTask.ItemId == _equipmentId)
 				{
-					// Time left is taken as Progress times Duration, e.g. 0.25 * 400 = 100.
-					timeRemaining = (int)(pendingTask.Progress*pendingTask.Duration);
+					// Time left is taken as (1 - Progress) times Duration, e.g. (1 - 0.25) * 400 = 300.
+					timeRemaining = (int)((1 - pendingTask.Progress)*pendingTask.Duration);
 				}
 			}
 			_ui.SetTimeRemaining(timeRemaining);
