@@ -89,7 +89,9 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 
 		public void RefreshTournamentData()
 		{
-			LeaderboardsService.GetTournaments();
+			if (LeaderboardsService != null) {
+				LeaderboardsService.GetTournaments();
+			}
 		}
 	}
 }
