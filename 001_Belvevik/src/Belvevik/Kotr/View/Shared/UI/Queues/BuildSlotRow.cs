@@ -52,13 +52,14 @@ namespace Belvevik.Kotr.View.Shared.UI.Queues
 		{
 			set 
 			{
-				// An empty name hides the icon; a later non-empty name does not turn it back on.
+				// An empty name hides the icon; a non-empty name shows it again.
 				if (string.IsNullOrEmpty(value))
 				{
 					_iconSprite.gameObject.SetActive(false);
 				}
 				else
 				{
+					_iconSprite.gameObject.SetActive(true);
 					Utilities.ChangeSprite(_iconSprite, value);
 				}
 			}
