@@ -401,6 +401,10 @@ namespace Belvevik.Kotr.View.WorldMap.Mediators
       // Clearing the pan target first means the region change pans by bounds shift in GetGrid and
       // does not jump to a fixed tile.
       _panTarget = null;
+      if (_lastSelectedPortal == null)
+      {
+        return;
+      }
       GoThroughPortal(_lastSelectedPortal.Region, _panTarget);
     }
 
