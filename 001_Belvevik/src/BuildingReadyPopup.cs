@@ -47,6 +47,13 @@ public class BuildingReadyPopup : MediatedUi, IPopupWidget
 		Dictionary<string, float> upgradeMods = mediator.GetUpgradeMods(districtId, buildingId);
 		foreach (KeyValuePair<string, float> pair in upgradeMods)
 		{
+			if (pair.Value > 0 && mediator.IsTroopCountMod(pair.Key))
+			{
+				troopCount = (int)pair.Value;
+			}
+		}
+		foreach (KeyValuePair<string, float> pair in upgradeMods)
+		{
 			if (pair.Value > 0)
 			{
 				int wallsUpgradeVal = 0;
@@ -58,8 +65,8 @@ public class BuildingReadyPopup : MediatedUi, IPopupWidget
 					{
 						// increasing walls attack value
 						troopCount = (int)pair.Value;
-						// troopCount is set only when the troop count mod comes first in the loop.
-						// If the HP mod is met first, GetWallsHP gets 0.
+						// troopCount is also read before the loop, so GetWallsHP gets it whatever
+						// the order of the mods.
 						wallsUpgradeVal = mediator.GetWallsAttack(troopCount) - wallStats.AttackVal;
 					}
 					else

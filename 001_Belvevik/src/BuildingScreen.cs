@@ -176,6 +176,13 @@ public class BuildingScreen : MediatedUi, IPopupWidget
 		int troopCount = 0;
 		foreach (KeyValuePair<string, float> pair in upgradeMods)
 		{
+			if (pair.Value > 0 && mediator.IsTroopCountMod(pair.Key))
+			{
+				troopCount = (int)pair.Value;
+			}
+		}
+		foreach (KeyValuePair<string, float> pair in upgradeMods)
+		{
 			if (pair.Value > 0)
 			{
 				int wallsUpgradeVal = 0;
