@@ -55,8 +55,8 @@ public class CommanderSelection : MonoBehaviour
 
     void ClickCommander(GameObject go)
     {
-        // A tap before Setup has chosen a commander opens nothing.
-        if (_commanderIndex > -1)
+        // A tap before Setup has chosen a commander, or while the list is empty, opens nothing.
+        if (_commanderIndex > -1 && _commanderIndex < _data.Count)
         {
             // The stored controller data is reused when one exists, and anchor, animation and UI
             // type are always overwritten.
@@ -79,6 +79,8 @@ public class CommanderSelection : MonoBehaviour
     void OnEnable()
     {
         _commanderIndex = -1;
+        _animatingToNewCommander = false;
+        _commanderImage.alpha = 1.0f;
     }
     
     void OnLeftArrowClick(GameObject go)
