@@ -410,13 +410,14 @@ public class CommanderStateView : MonoBehaviour
 						break;
 					case CommanderState.GATHERING:
                         _statusButton.SetBottomTextColor(_defaultStateColor);
-                        // Progress is set from inside the callback. It only reaches the button if
-                        // the callback runs before the Progress assignment at the end of this
+                        // Progress is set from inside the callback, which also applies it to the
+                        // button in case it runs after the Progress assignment at the end of this
                         // method.
                         commander.GetCarryCapacityProgress((float progresss) =>
 						{
 
 							progress = progresss;
+							_statusButton.Progress = progresss;
 						});
                         _statusButton.SetProgressColor(Utilities.KOTR_Green_Color);
                         break;

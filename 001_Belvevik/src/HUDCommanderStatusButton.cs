@@ -193,16 +193,17 @@ public class HUDCommanderStatusButton : MonoBehaviour
           colorOfBar = Utilities.KOTR_Green_Color;
           colorOfFillerBar = Utilities.KOTR_Green_Color;
           
-          // Fill and label are only set if these callbacks run before the method continues; a
-          // later callback changes locals that are never applied.
+          // A callback that runs after this method has finished applies its value itself.
           commander.GetCarryCapacityProgress((float progress) =>
           {
             primaryFillAmmount = progress;
+            _primaryProgressBar.fillAmount = progress;
           });
 
           commander.GetResourcesCollected((int collected) =>
           {
             labelContents = collected.ToString();
+            _textLabel.text = labelContents;
           });
 
           // Without a resource tile the icon keeps its previous sprite.
