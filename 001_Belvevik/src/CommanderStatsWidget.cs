@@ -134,11 +134,12 @@ public class CommanderStatsWidget : MonoBehaviour
         // top-left origin down to the bottom of the background.
         _collider.center = new Vector3(105.0f, -(float)(Utilities.Round(background) / 2.0d), -3.0f);
 
-        // The count is compared against prevNumActive, which nothing here ever updates.
+        // The count is compared against prevNumActive, then stored for the next call.
         if (cur == prevNumActive)
         {
             same = true;
         }
+        prevNumActive = cur;
 
         // Rows left over from a longer previous list are hidden. _values is indexed with the same
         // bounds as _labels, so it must be at least as long.
