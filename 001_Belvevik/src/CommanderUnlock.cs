@@ -36,6 +36,7 @@ public class CommanderUnlock : MediatedUi, IMediatedWidget
             this.GetEventListener().onClick -= this.UnlockHandler;
             this.GetEventListener().onClick += this.UnlockHandler;
             this._costLabel.color = Color.white;
+            this._unlockButton.enabled = true;
             this._unlockButton.SetState(UINetworkImageButton.State.kNormal);
         }
         else
