@@ -536,6 +536,10 @@ public class CommandersArmyManagementPanel : MediatedUi , IMediatedWidget {
 										// A newly picked unit starts at one troop with base
 										// equipment, and exactly one is taken from the pool to
 										// match.
+										if (currentSlot.UnitId != 0) {
+												int oldIndex = _modifiedTroopPool.FindIndex(obj => obj.Id == currentSlot.UnitId);
+												_modifiedTroopPool[oldIndex] = new UnitInfo (_modifiedTroopPool [oldIndex].Id, _modifiedTroopPool [oldIndex].Count + currentSlot.Count, _modifiedTroopPool [oldIndex].Unlocked);
+										}
 										currentSlot.Count = 1;
 																currentSlot.Equipment = mediator.GetBaseEquipmentForUnit(unitId);
 																currentSlot.Modified = true;
@@ -836,7 +840,11 @@ public class CommandersArmyManagementPanel : MediatedUi , IMediatedWidget {
 												//army service has trouble updating the model after an army change
 												if ((_modifiedTroopPool [primIndex].Count + diff) < 0) {
 														//reset the panel and update all UI
-														_modifiedArmy.Slots = _currentCommander.Commander.Army.TroopSlots;
+														List<IUnitSlot> resetSlots = new List<IUnitSlot>();
+														foreach (var slot in _currentCommander.Commander.Army.TroopSlots) {
+																resetSlots.Add(new MutableUnitSlot(slot));
+														}
+														_modifiedArmy.Slots = resetSlots;
 														_hasArmyChanged = false;
 														SetMode (ViewMode.ShowingCommanderAndArmyStatus);
 
