@@ -424,7 +424,7 @@ public class DefensesPlayerScreen : MediatedUi, IUIManaged
                     _districtPads[index].Enabled = true;
                 }
 
-            } else {
+            } else if (_districtPads[index].CommanderId > -1) {
 
                 ClientSingleton.Instance.AudioManager.PlaySound(ClientSingleton.Instance.AssetBundleManager.LoadAsset("sfx/defense_place_troop", typeof(AudioClip)) as AudioClip);
                 _defenseScreenMediator.RemoveCommander(_selectedCommanderId);
