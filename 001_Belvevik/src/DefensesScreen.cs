@@ -158,7 +158,7 @@ public class DefensesScreen : MediatedUi, IUIManaged
     {
         if (view.ActionState == CommanderStateView.ButtonState.Assign)
         {
-            if (OnAssignment != null)
+            if (OnAssignment != null && _idleCommanderSelected != null)
             {
                 // The spinner for this slot stays on until the next UpdateDefendingCommanders
                 // turns all spinners off.
@@ -166,8 +166,6 @@ public class DefensesScreen : MediatedUi, IUIManaged
                 view.ShowNoButton();
                 _districtSlotSpinnerWheels[districtSlotIndex].SetActive(true);
                 string districtId = _districtIds[_statusButtons.IndexOf(view)];
-                // The assign button is only shown while a healthy idle commander is selected, so
-                // _idleCommanderSelected is expected to be set here.
                 OnAssignment(_idleCommanderSelected.Commander.Id, districtId);
                 Belvevik.Kotr.Events.Commander.TriggerOnCommanderStateChangeRequest(_idleCommanderSelected.Commander.Id);
             }
