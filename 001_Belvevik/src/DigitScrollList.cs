@@ -133,9 +133,9 @@ public class DigitScrollList : MonoBehaviour
     /// </summary>
     public void ForceReposition()
     {
-        // Passing the full pool size resets every widget to its starting slot, so the panel starts
-        // again from the top of the data.
-        EnableScrollLock(widgetCount, widgetCount);
+        // Passing the pool size, capped at the data rows, resets every widget to its starting slot,
+        // so the panel starts again from the top of the data.
+        EnableScrollLock(widgetCount, Mathf.Min(widgetCount, dataList.Count));
 
         // Never more pool widgets than data rows, so the loop can't index past either list.
         var max = Mathf.Min(widgetCount, dataList.Count);
@@ -568,7 +568,7 @@ public class DigitScrollList : MonoBehaviour
             }
 
             var diffScrollValue = Mathf.Abs(targetValue - scrollBarGoToValue);
-            var dirModifier = targetValue > scrollBarGoToValue ? 1f : -1f;
+            var dirModifier = (targetValue > scrollBarGoToValue ? 1f : -1f) * (ScrollDirection == Direction.Vertical ? -1f : 1f);
             // Fakes a drag step toward the bar target, with a speed that shrinks as the gap
             // closes.
             diff = (new Vector3(100, 100, 100) * dirModifier) * Utilities.LinearMap(diffScrollValue, textureScrollValue * 2, 0f, 1f, 0.1f);
