@@ -153,9 +153,9 @@ public class DigitShrineTile : DigitBaseTile
 				sigilSpriteData = null;	
 		}
 		
-		if(_occupier != null && userInfo != null)
+		if(userInfo != null)
 		{
-			if( _occupier.UserId != userInfo.UserId)
+			if(_occupier == null || _occupier.UserId != userInfo.UserId)
 			{		
 				_occupier = userInfo;
 				
@@ -168,7 +168,7 @@ public class DigitShrineTile : DigitBaseTile
 				}
 				
 				sigilSpriteData = null;
-				UserID = null;
+				_kingdomInfo = null;
 			}
 		}
 		
@@ -279,7 +279,7 @@ public class DigitShrineTile : DigitBaseTile
 		}
 		
 		if(material == DigitKingdomTile.InfluenceMaterial) {
-			if(inAlliance && ownAlliance && isMember && allianceInfluence != null) {
+			if(inAlliance && ownAlliance && isMember && allianceInfluence != null && index + _cachedDiskData.vertices.Length < maxIndex) {
 				// Fades in over 0.6 s after activation and out over the last 2 s before
 				// TimeDisabled. For example, 1 s before disable (long after activation) t = 0.5.
 				// The disk alpha peaks at 0.2 of the tile alpha.
@@ -343,9 +343,9 @@ public class DigitShrineTile : DigitBaseTile
 		}
 		else if(material == SigilMaterial)
 		{
-			if(_occupier != null)
+			if(_occupied && _occupier != null)
 			{
-				// The request is made on every sigil pass while there is an occupier. The quad
+				// The request is made on every sigil pass while the shrine is occupied. The quad
 				// appears only after SetSigilCallBack has filled sigilSpriteData.
 				ClientSingleton.Instance.SigilManager.RequestSigil(_occupier.UserId, SetSigilCallBack);
 				
