@@ -1134,7 +1134,7 @@ public partial class EquipmentGrid : MediatedUi, IMediatedWidget
 			SetEquipmentResearching(equipmentId, false);
 
 
-			if (!Equipping)
+			if (!Equipping && _currentEquipment != null && _currentEquipment.Id == equipmentId)
 			{
 				// In equipping mode the stats view stays, and only the button's researching state
 				// changes.
