@@ -67,8 +67,8 @@ public class EquipmentSelectPanel : MonoBehaviour
     #endregion
 
     /// <summary>
-    /// Compares each saved item with the same index in the current list; extra items added beyond
-    /// the saved count are not seen as a change.
+    /// Compares the saved and current list lengths, then each saved item with the same index in the
+    /// current list.
     /// </summary>
     public bool HasArmyChanged { get { return HasChangeOccurred(); } }
     public bool ValidSelection { get { return _validSelection; } }
@@ -128,14 +128,14 @@ public class EquipmentSelectPanel : MonoBehaviour
 
     private bool HasChangeOccurred()
     {
-        bool changed = false;
+        bool changed = _oldAssignedEquipment != null &&
+            _oldAssignedEquipment.Count != _equipSelectWidget.AssignedEquipmentList.Count;
         
-        // With no saved equipment this always reports no change.
+        // A differing length is a change; otherwise items are compared one by one.
         if (_oldAssignedEquipment != null && _oldAssignedEquipment.Count > 0)
         {
             for (int i = 0; !changed && i < _oldAssignedEquipment.Count; i++)
             {
-                // Index access assumes the current list is at least as long as the saved one.
                 changed = _oldAssignedEquipment[i] != _equipSelectWidget.AssignedEquipmentList[i];
             }
         }                        
@@ -201,12 +201,9 @@ public class EquipmentSelectPanel : MonoBehaviour
         _equipSelectWidget.AssignedEquipmentList = new List<int>(_data.unitSlot.Equipment);
         _equipSelectWidget.UnitId = _data.unitSlot.UnitId;
         
-        // With no equipment the weight bar, warning and stats are not refreshed until something is
-        // selected.
-        if (_data.unitSlot.Equipment.Count > 0)
-        {
-            UpdateData();
-        }
+        // The weight bar, warning and stats are refreshed for every slot, including one with no
+        // equipment.
+        UpdateData();
     }
 
     private void OnEquipmentSelected(bool unlocked, bool researching, bool upgradeable, Equipment equipment)
