@@ -580,14 +580,21 @@ public partial class EquipmentSelectWidget : MediatedUi, IMediatedWidget
 	}
 	
 	/// <summary>
-	/// Swaps the old id for the new one at the same list position; the old id must already be in
-	/// the list, or the index is -1 and the write throws.
+	/// Swaps the old id for the new one at the same list position; if the old id is not in the
+	/// list, the new id is appended instead.
 	/// </summary>
 	private void UpdateAssignedEquipment(ref int equipmentId, int newEquipmentId)
 	{
 		int ind = _assignedEquipment.IndexOf(equipmentId);
 		equipmentId = newEquipmentId;
-		_assignedEquipment[ind] = newEquipmentId;
+		if (ind < 0)
+		{
+			_assignedEquipment.Add(newEquipmentId);
+		}
+		else
+		{
+			_assignedEquipment[ind] = newEquipmentId;
+		}
 	}
 	
 	/// <summary>

@@ -320,6 +320,29 @@ namespace Belvevik.Tests
 			Assert.True(panel == null || !panel.gameObject.activeInHierarchy);
 		}
 
+		/// <summary>Equipping a troop slot with a kind of equipment it holds none of yet: the picked armour is saved
+		/// beside its weapon.</summary>
+		[Fact]
+		public void EquipTroopsWithANewKindOfEquipment()
+		{
+			global::Servers.State.StaticModel["race_specs"]["TRINITY"]["military"]["equipment"].AsArray().Add(SJ.Parse("{\"id\":13,\"type\":3,\"attack_mod\":0," +
+				"\"hit_points_mod\":2,\"speed_mod\":0,\"carry_mod\":0,\"equipment_points\":1,\"silver_cost\":10,\"research_time\":60,\"unit_id\":1,\"prereq_id\":0}"));
+			_net.Await<Belvevik.Kotr.Context.Events.ResponseEvent>("STATIC_SYNC_RESPONSE", new Belvevik.Kotr.Context.Events.StaticSyncEvent());
+			Commander(1)["army"]["troops"] = SJ.Parse("[{\"unit_id\":1,\"count\":10,\"injured_count\":0,\"equipment\":[11]}]");
+			Player["military"]["available_equipment"] = SJ.Parse("[11,13]");
+			_net.Sync();
+			CommandersScreen screen = OpenCommanders(CommandersScreen.ScreenMode.ARMY_MANAGEMENT);
+			Click(Prefabs.Get<UIImageButton>(screen.GetComponentInChildren<TroopGrid>().GetComponentsInChildren<TroopGridButton>(true)[0], "_equipmentButton"));
+			EngineLoop.RunFrame();
+			EquipmentSelectPanel panel = screen.GetComponentInChildren<EquipmentSelectPanel>();
+			StatusButton armour = panel.GetComponentsInChildren<Belvevik.Kotr.View.Shared.Mil2.EquipmentStatusButton>().Single(b => b.Equipment?.Id == 13).GetComponent<StatusButton>();
+			Click(Prefabs.Get<UIEventListener>(armour, "_touchEventListener"));
+			Click(Prefabs.Get<UIEventListener>(panel, "_confirmButton"));
+			Reply("UPDATE_SQUAD_RESPONSE");
+
+			Assert.Equal(new[] { 11, 13 }, global::Servers.State.Ints(Commander(1)["army"]["troops"][0]["equipment"]));
+		}
+
 		/// <summary>The keep's tech tree shows the built upgrade in the built colour, the one it unlocks as available
 		/// and the one after that as not yet available.</summary>
 		[Fact]
