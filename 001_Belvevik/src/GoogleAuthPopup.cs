@@ -90,6 +90,7 @@ public class GoogleAuthPopup : MediatedUi, IUIManaged
 
                     // The accept button is shared by two modes, so each mode adds its own handler
                     // and removes the other's to keep exactly one action per click.
+                    UIEventListener.Get(_acceptButton.gameObject).onClick -= HandleLoginToExistingGameClick;
                     UIEventListener.Get(_acceptButton.gameObject).onClick += HandleLoginToExistingGameClick;
                     UIEventListener.Get(_acceptButton.gameObject).onClick -= HandleLinkAccountsClick;
 
@@ -108,6 +109,7 @@ public class GoogleAuthPopup : MediatedUi, IUIManaged
                     _errorDismissButton.gameObject.SetActive(false);
 
                     UIEventListener.Get(_acceptButton.gameObject).onClick -= HandleLoginToExistingGameClick;
+                    UIEventListener.Get(_acceptButton.gameObject).onClick -= HandleLinkAccountsClick;
                     UIEventListener.Get(_acceptButton.gameObject).onClick += HandleLinkAccountsClick;
 
                     _title.color = Color.white;
