@@ -324,13 +324,12 @@ public class HUDFPS : MonoBehaviour
 		
 		// create the button event to show the graphs
 		buttonClicked = GUI.Button(new Rect(0,0,60,30), "Graph");
-		if(buttonClicked)
+		if(buttonClicked && _hasVectorCamera)
 		{
 			// Only the vector objects are hidden; the histogram counts keep accumulating while the
 			// graph is off.
 			_showGraph = !_showGraph;
-			// This throws if Start found no main camera, because the vector lines were never
-			// created.
+			// The vector lines exist only when Start found a main camera, hence the check above.
 			_graph.vectorObject.SetActive(_showGraph);
 			
 			_barLine00.vectorObject.SetActive(_showGraph);
