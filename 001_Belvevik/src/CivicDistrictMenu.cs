@@ -16,6 +16,7 @@ public class CivicDistrictMenu : DistrictMenu, ICivicDistrictMenu
 
 	private OnPressCollectButton _pressWorkerButton;
 	private bool _showingExtras;
+	private PanZoom _zoom;
 	
 	public void ShowExtraDetails(bool show)
 	{
@@ -47,6 +48,15 @@ public class CivicDistrictMenu : DistrictMenu, ICivicDistrictMenu
 		// Removing the handler before adding it keeps it from being subscribed twice.
 		zoom.OnZoomNormalizedChanged -= ZoomChanged;
 		zoom.OnZoomNormalizedChanged += ZoomChanged;
+		_zoom = zoom;
+	}
+
+	private void OnDestroy()
+	{
+		if (_zoom != null)
+		{
+			_zoom.OnZoomNormalizedChanged -= ZoomChanged;
+		}
 	}
 
 	private void ZoomChanged(float normalizedZoomLevel)

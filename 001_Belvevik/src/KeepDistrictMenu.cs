@@ -16,6 +16,7 @@ public class KeepDistrictMenu : DistrictMenu, IDistrictMenu, IKeepRadialMenu
 
 	OnPressCollectButton _pressRecruitButton;
 	bool _showingExtras;
+	PanZoom _panZoom;
 
 	public void ShowExtraDetails( bool show ) 
 	{
@@ -45,6 +46,15 @@ public class KeepDistrictMenu : DistrictMenu, IDistrictMenu, IKeepRadialMenu
 		// Removing before adding avoids a double subscription if Awake runs on a reused instance.
 		panZoom.OnZoomNormalizedChanged -= ZoomChanged;
 		panZoom.OnZoomNormalizedChanged += ZoomChanged;
+		_panZoom = panZoom;
+	}
+
+	void OnDestroy()
+	{
+		if( _panZoom != null )
+		{
+			_panZoom.OnZoomNormalizedChanged -= ZoomChanged;
+		}
 	}
 
 	void ZoomChanged( float normalizedZoomLevel )

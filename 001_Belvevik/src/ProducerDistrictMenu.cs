@@ -36,6 +36,7 @@ public class ProducerDistrictMenu : DistrictMenu, IDistrictMenu, IProducerDistri
     private BaseTutorialStateHandler _tutorialHandler;
 
     bool _showingExtras;
+    PanZoom _panZoom;
     int _perHourRateValue;
     bool _isHarvesting;
 
@@ -101,6 +102,7 @@ public class ProducerDistrictMenu : DistrictMenu, IDistrictMenu, IProducerDistri
         var panZoom = (PanZoom)ClientSingleton.Instance.UIStateManager.SceneComponents["CameraController"];
         panZoom.OnZoomNormalizedChanged -= ZoomChanged;
         panZoom.OnZoomNormalizedChanged += ZoomChanged;
+        _panZoom = panZoom;
 
         _resourceLabel.text = string.Empty;
         _silverLabel.text = string.Empty;
@@ -108,6 +110,14 @@ public class ProducerDistrictMenu : DistrictMenu, IDistrictMenu, IProducerDistri
         // Each label is cleared when its tween finishes, so an old gain never shows again.
         _resourceLabel.transform.parent.GetComponent<TweenGroup>().onFinished += ResourceFinished;
         _silverLabel.transform.parent.GetComponent<TweenGroup>().onFinished += BonusFinished;
+    }
+
+    void OnDestroy()
+    {
+        if (_panZoom != null)
+        {
+            _panZoom.OnZoomNormalizedChanged -= ZoomChanged;
+        }
     }
 
     void ZoomChanged( float normalizedZoomLevel )
