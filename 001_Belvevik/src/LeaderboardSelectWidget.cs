@@ -27,6 +27,7 @@ public class LeaderboardSelectWidget : MonoBehaviour
 	private long _timeRemaining;
 	
 	private bool _coolingDown;
+	private bool _noTimeNotified;
 	
 	private void Awake()
 	{
@@ -52,16 +53,17 @@ public class LeaderboardSelectWidget : MonoBehaviour
 		_timeRemaining -= deltaTime;
 		
 		// Avoid negative
-		_timeRemaining = (int)Mathf.Max(_timeRemaining, 0);
+		_timeRemaining = System.Math.Max(_timeRemaining, 0L);
 
 		_timeLabel.text = L10NUtils.LocalizeTime(_timeRemaining);
 
-		if(_timeRemaining == 0 && onNoTimeRemaining != null)
+		if(_timeRemaining == 0 && onNoTimeRemaining != null && !_noTimeNotified)
 		{
 			// Only the economy and kills boards carry a countdown; on the other boards, time
 			// running out is ignored.
 			if(_currentLeaderboard == LeaderboardType.ECONOMY || _currentLeaderboard == LeaderboardType.KILLS)
 			{
+				_noTimeNotified = true;
 				onNoTimeRemaining(gameObject);
 			}
 		}
@@ -202,6 +204,7 @@ public class LeaderboardSelectWidget : MonoBehaviour
 	{
 		_coolingDown = coolingDown;
 		_timeRemaining = millis;
+		_noTimeNotified = false;
 		_timeLabel.text = L10NUtils.LocalizeTime(millis);
 		
 		// Grey marks the cooldown; blue marks an active season.
