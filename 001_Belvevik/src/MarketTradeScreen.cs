@@ -481,16 +481,15 @@ public class MarketTradeScreen : MediatedUi, IUIManaged
 		{
 			// For example, costs 50, 30, 40, 10 read from the end give 10 and then nothing more,
 			// since none is below 10.
-			for(int i = items.Count - 1; i >= 0; i--)
+			for(int i = items.Count - 1; i >= 0 && actualItemPosition < MaxFillResourceRows; i--)
 			{
 				ResourcePurchaseItem item = items[i];
 				if(item.NumResources > 0 && item.GoldCost > 0)
 				{
 					if (lastCost == -1 || item.GoldCost < lastCost)
 					{
-						// The strictly falling cost keeps this index below MaxFillResourceRows
-						// only if the items make it so; a fifth shown offer would overrun the
-						// array.
+						// The loop stops once MaxFillResourceRows offers are shown, so this index
+						// stays within the array.
 						FillResourcesRow row = _fillResourcesRows[actualItemPosition];
 						lastCost = item.GoldCost;
 						

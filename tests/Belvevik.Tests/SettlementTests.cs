@@ -387,6 +387,23 @@ namespace Belvevik.Tests
 			Assert.False(sold.Error);
 		}
 
+		/// <summary>The fill tab has four rows: of five stone offers that get dearer down the list, the four dearest show.</summary>
+		[Fact]
+		public void MarketFillTabShowsAtMostFourOffers()
+		{
+			Player["resources"]["gold_purchase"]["stone"] = new JsonArray(Enumerable.Range(1, 5).Select(i => new JsonObject { ["pct"] = 0.1 * i, ["resources_to_fill"] = 100 * i, ["gold_cost"] = 5 * i }).ToArray());
+			_net.Sync();
+			MarketTradeScreen market = Make<MarketTradeScreen>("MarketTradeScreen",
+				("_screenSelectionButtons", new List<RadioButton> { Radio(), Radio() }),
+				("_resourceTypeButtons", Enumerable.Range(0, 5).Select(i => Radio()).ToList()),
+				("_resourceTabBGs", Enumerable.Range(0, 5).Select(i => new GameObject("tab")).ToList()),
+				("_minusButton", Button().GetComponent<UIImageButton>()), ("_plusButton", Button().GetComponent<UIImageButton>()));
+			market.InitUI(1);
+			Get<List<RadioButton>>(market, "_resourceTypeButtons")[2].isChecked = true;
+
+			Assert.Equal(new[] { "500", "400", "300", "200" }, Get<FillResourcesRow[]>(market, "_fillResourcesRows").Select(r => Get<UILabel>(r, "_qtyLabel").text));
+		}
+
 		/// <summary>
 		/// A level-up the server reports is shown once the player, past the tutorial, first zooms the
 		/// settlement: the popup shows the new level and the reward; collecting the silver claims it and closes it.
