@@ -112,8 +112,8 @@ public class ObjectivesAndChat : MonoBehaviour, IUIManaged
     {
         if (callback != null)
         {
-            // Callbacks accumulate and are never removed here, so each one runs on every later
-            // appear or hide, not just the next.
+            // Callbacks accumulate until the next appear finishes, which runs them once and
+            // clears them.
             _appearCallback += callback;
         }
         Appear(null);
@@ -302,7 +302,9 @@ public class ObjectivesAndChat : MonoBehaviour, IUIManaged
 
         if (_appearCallback != null)
         {
-            _appearCallback(this);
+            OnAnimationCompleted appearCallback = _appearCallback;
+            _appearCallback = null;
+            appearCallback(this);
         }
     }
 
@@ -319,7 +321,9 @@ public class ObjectivesAndChat : MonoBehaviour, IUIManaged
 
         if (_hideCallback != null)
         {
-            _hideCallback(this);
+            OnAnimationCompleted hideCallback = _hideCallback;
+            _hideCallback = null;
+            hideCallback(this);
         }
         // Cleared after the hide callbacks run, so those callbacks still see the previous
         // full-screen flag.
@@ -357,6 +361,7 @@ public class ObjectivesAndChat : MonoBehaviour, IUIManaged
             // MinimizeFinished is removed so a reversed collapse does not also fire the minimize
             // handler when the expand ends.
             _appearTweenGroup.onFinished -= MinimizeFinished;
+            _appearTweenGroup.onFinished -= TriggerExpandChat;
             _appearTweenGroup.onFinished -= ExpandFinished;
             _appearTweenGroup.onFinished += ExpandFinished;
             _appearTweenGroup.Play(true);

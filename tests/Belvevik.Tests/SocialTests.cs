@@ -316,6 +316,36 @@ namespace Belvevik.Tests
 			Assert.False(ClientSingleton.Instance.SwearFilter.ContaintsProfanity("you x" + word + "x"));
 		}
 
+		/// <summary>The chat panel, opened full screen as saved and closed from there, opens at normal size again when its
+		/// bubble is tapped.</summary>
+		[Fact]
+		public void ChatClosedFromFullScreenReopensAtNormalSize()
+		{
+			var tutorial = ClientSingleton.Instance.TutorialManager;
+			bool done = tutorial.TutorialComplete;
+			Prefabs.Set(tutorial, "_isComplete", true);
+			PlayerPrefs.SetInt("objectives_state", 1); // full screen
+			try
+			{
+				ObjectivesAndChat chat = Prefabs.Make<ObjectivesAndChat>();
+				foreach (string button in new[] { "_collapseChatButton", "_expandChatButton", "_downChatFromTopButton", "_doubleDownChatButton", "_chatBubble" })
+					Prefabs.Get<GameObject>(chat, button).AddComponent<UIEventListener>();
+				EngineLoop.RunFrame();
+				GameObject fullScreenClose = Prefabs.Get<GameObject>(chat, "_doubleDownChatButton");
+				Assert.True(fullScreenClose.activeSelf);
+
+				Click(fullScreenClose.GetComponent<UIEventListener>());
+				Click(Prefabs.Get<GameObject>(chat, "_chatBubble").GetComponent<UIEventListener>());
+				Assert.False(fullScreenClose.activeSelf);
+				Assert.True(Prefabs.Get<GameObject>(chat, "_expandChatButton").activeSelf);
+			}
+			finally
+			{
+				Prefabs.Set(tutorial, "_isComplete", done);
+				PlayerPrefs.DeleteKey("objectives_state");
+			}
+		}
+
 		/// <summary>With the chat server gone the client retries at most MAX_CHAT_RECONNECTIONS times, then the
 		/// screen offers its reconnect button, which starts over.</summary>
 		[Fact]
