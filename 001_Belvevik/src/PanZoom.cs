@@ -1052,7 +1052,7 @@ public class PanZoom : MonoBehaviour
 
 
 		//Check for tap during screen checks - perform the tap handling if we're not dragging...						
-		if( pressed && Input.touchCount < 2 && this._possibleTap && ( Time.time - this._tapDownTime < this._maxTapTime ))
+		if( !pressed && Input.touchCount < 2 && this._possibleTap && ( Time.time - this._tapDownTime < this._maxTapTime ))
 		{
 			var p = UICamera.currentCamera.ScreenPointToRay( Input.mousePosition );
 			p.origin = new Vector3( p.origin.x, p.origin.y, UICamera.currentCamera.gameObject.transform.localPosition.z  );

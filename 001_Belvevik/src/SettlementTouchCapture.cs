@@ -27,6 +27,7 @@ public class SettlementTouchCapture : PanZoom
 		if (pressed && _ignoreNextDismissal)
 		{
 			_ignoreNextDismissal = false;
+			_possibleTap = false;
 			return;
 		}
 		base.OnPress(pressed);
