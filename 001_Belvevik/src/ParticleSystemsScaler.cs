@@ -4,7 +4,7 @@ using System.Collections.Generic;
 public class ParticleSystemsScaler : MonoBehaviour
 {	
     /// <summary>
-    /// Only the first 100 live particles of each system are rescaled.
+    /// The particle buffer starts at 100 entries and grows to hold every live particle.
     /// </summary>
     private const int _maxParticles = 100;
     
@@ -95,6 +95,11 @@ public class ParticleSystemsScaler : MonoBehaviour
                 paramSet.target.startSize = paramSet.startSize * _combinedScaleFactor;
                 paramSet.target.startSpeed = paramSet.startSpeed * _combinedScaleFactor;
 
+                if (_particleArray.Length < paramSet.target.particleCount)
+                {
+                    _particleArray = new ParticleSystem.Particle[paramSet.target.particleCount];
+                }
+
                 // Get all the particles
                 _arraySize = paramSet.target.GetParticles(_particleArray);
                 _i = 0;
@@ -103,7 +108,7 @@ public class ParticleSystemsScaler : MonoBehaviour
                     // normalized time progress of the particle (0 - fresh, 1 - about to get deleted)
                     _particleNormalizedTimeProgress = (1 - _particleArray[_i].lifetime / _particleArray[_i].startLifetime);
                     // apply scale curve, i.e. make size dependent on lifetime
-                    _particleArray[_i].size = _particleNormalizedTimeProgress * paramSet.target.startSize * _combinedScaleFactor;
+                    _particleArray[_i].size = _particleNormalizedTimeProgress * paramSet.startSize * _combinedScaleFactor;
 
                     // Rescales the lifetime too; this changes the ratio used above for the next
                     // pass.

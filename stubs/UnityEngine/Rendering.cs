@@ -147,6 +147,7 @@ namespace UnityEngine
 		public float startSize { get; set; } = 1f;
 		public float startSpeed { get; set; } = 5f;
 		public Color startColor { get; set; } = Color.white;
+		public int particleCount { get { return 0; } }
 		public int GetParticles(Particle[] particles) { return 0; }
 		public void SetParticles(Particle[] particles, int size) { }
 	}
