@@ -92,7 +92,7 @@ public class PasswordStrength : MonoBehaviour
                 return false;
 			} 
 			else 
-			if (ps >= PasswordScore.Ok) 
+			if (ps >= PasswordScore.TooWeak) 
 			{
 				if (confirmedPassword.Length < 1 || confirmedPassword.Equals (L10NUtils.Localize ("login_password_default"))) 
 				{
