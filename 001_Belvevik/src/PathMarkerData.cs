@@ -415,7 +415,7 @@ public class PathMarkerData
                 {
                     attackType = "RESOURCE_TILE";
                 }
-                else
+                else if (null != CommanderData.PendingBattle)
                 {
                     attackType = CommanderData.PendingBattle.BattleType;
                 }
