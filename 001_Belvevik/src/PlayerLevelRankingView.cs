@@ -104,6 +104,7 @@ public class PlayerLevelRankingView : RankingView
             _mediator = new PlayerLevelRankingViewMediator(this);
             _selectWidget.Init(LeaderboardType.BATTLE_RATING, RealmGlobalWidget.Mode.REALM);
             _relamGlobalWidget.Init(RealmGlobalWidget.Mode.REALM, ((PlayerLevelRankingViewMediator)_mediator).GetOurRealmId());
+            OldRealmId = ((PlayerLevelRankingViewMediator)_mediator).GetOurRealmId();
         }
     }
 
