@@ -63,7 +63,16 @@ public class ProgressBar : MonoBehaviour
     {
         // Cycles the states; from eResetting it steps to eNUMBER_STATES, which ProgressUpdate
         // treats like increasing.
-        return _state = _state >= ProgressState.eNUMBER_STATES ? ProgressState.eIncreasing : _state + 1;
+        ProgressState next = _state >= ProgressState.eNUMBER_STATES ? ProgressState.eIncreasing : _state + 1;
+        if (next == ProgressState.eNUMBER_STATES)
+        {
+            _state = next;
+        }
+        else
+        {
+            State = next;
+        }
+        return _state;
     }
 
     public ProgressState State
