@@ -320,7 +320,9 @@ public abstract class BottomMenu : MonoBehaviour, IRadialMenu {
         }
 
         if (currentPopoutDestroyed) {
-            SelectSegment(null);
+            if (_state == RadialState.kAppearedSegmentSelected) {
+                SelectSegment(null);
+            }
             _currentPopout = null;
         }
     }

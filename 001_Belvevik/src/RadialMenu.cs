@@ -324,7 +324,9 @@ public abstract class RadialMenu : MonoBehaviour, IRadialMenu {
         }
 
         if (shouldClearSegment) {
-            SelectSegment(null);
+            if (_state == RadialState.kAppearedSegmentSelected) {
+                SelectSegment(null);
+            }
             _currentPopout = null;
         }
     }
