@@ -70,7 +70,7 @@ public abstract class RankingViewMediator : BaseMediator
     /// </summary>
     protected string RealmIdToServerId(int realmId)
     {
-        if (!IsValidRelamId(realmId))
+        if (!IsValidRelamId(realmId) || WorldMapService.GetOpenRegions().Count == 0)
         {
             return string.Empty;
         }
