@@ -98,8 +98,8 @@ public class ServerSelectionNGUI : MediatedUi, IServerSelector
 			}
 			num++;
 		}
-		// Preset, local and back buttons act on press, not click, so each one can fire on press
-		// and on release.
+		// Preset, local and back buttons act on press, not click, so each one fires on press and
+		// on release; the local and submit handlers act on the press alone.
 		this._custom.gameObject.GetComponent<UIEventListener>().onPress += new UIEventListener.BoolDelegate(this.CustomSelection);
 		this._presets.gameObject.GetComponent<UIEventListener>().onPress += new UIEventListener.BoolDelegate(this.PresetSelection);
 		this._vagrant.gameObject.GetComponent<UIEventListener>().onPress += new UIEventListener.BoolDelegate(this.VagrantSelection);
@@ -136,6 +136,10 @@ public class ServerSelectionNGUI : MediatedUi, IServerSelector
 
 	private void VagrantSelection(GameObject go, bool state)
 	{
+		if (!state)
+		{
+			return;
+		}
 		// The local backend has no endpoint URL or version, so it passes empty strings for both.
 		// This throws if no listener has been added.
 		this._serverSelectionListener(ServerSelectionNGUI.VAGRANT_AUTH_URL, ServerSelectionNGUI.VAGRANT_GAME_URL, ServerSelectionNGUI.VAGRANT_CHAT_URL, ServerSelectionNGUI.VAGRANT_PAYMENTS_URL, ServerSelectionNGUI.VAGRANT_PLATFORM_SERVICES_URL, ServerSelectionNGUI.VAGRANT_ASSETS_URL, string.Empty, string.Empty);
@@ -155,6 +159,10 @@ public class ServerSelectionNGUI : MediatedUi, IServerSelector
 
 	private void PresetSubmission(GameObject go, bool state)
 	{
+		if (!state)
+		{
+			return;
+		}
 		// Throws KeyNotFoundException if the selection is not a key from build-config.
 		GameConfig gameConfig = this._configs[this._serverList.selection];
 		this._serverSelectionListener(gameConfig.AuthServerUrl, gameConfig.GameServerUrl, gameConfig.ChatServerUrl, gameConfig.PaymentsServerUrl, gameConfig.PlatformServicesServerUrl, gameConfig.AssetBundleUrl, gameConfig.EndpointUrl, gameConfig.Version);
@@ -162,6 +170,10 @@ public class ServerSelectionNGUI : MediatedUi, IServerSelector
 
 	private void CustomSubmission(GameObject go, bool state)
 	{
+		if (!state)
+		{
+			return;
+		}
 		// Custom servers always use the same assets URL as the local backend.
 		this._serverSelectionListener(this._authUrlLabel.text, this._gameUrlLabel.text, this._chatUrlLabel.text, this._paymentsUrlLabel.text, this._platformServicesUrlLabel.text, ServerSelectionNGUI.VAGRANT_ASSETS_URL, this._endpointsUrlInput.text, this._versionHashInput.text);
 	}
