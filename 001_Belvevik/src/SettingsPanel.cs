@@ -484,7 +484,7 @@ public class SettingsPanel : MediatedUi, IUIManaged
 			byte[] encodedDataAsBytes = System.Text.Encoding.UTF8.GetBytes(support_parms_verbose);
 			string returnValue = System.Convert.ToBase64String(encodedDataAsBytes);
 
-			Application.OpenURL("http://support.game.example/?data=" + returnValue);
+			Application.OpenURL("http://support.game.example/?data=" + WWW.EscapeURL(returnValue));
 		}
 		else
 		{

@@ -469,7 +469,7 @@ namespace Belvevik.Tests
 			Func<string> opened = () => ClientSingleton.Instance.UnityLogInfo.Select(l => l.name).FirstOrDefault(l => l.StartsWith("Application.OpenURL: "));
 			Until(() => opened() != null, "support page");
 			string url = opened();
-			string data = Encoding.UTF8.GetString(Convert.FromBase64String(url.Substring(url.IndexOf("data=") + 5)));
+			string data = Encoding.UTF8.GetString(Convert.FromBase64String(System.Net.WebUtility.UrlDecode(url.Substring(url.IndexOf("data=") + 5))));
 			Assert.Contains("player_name=Eastmarch", data);
 			Assert.Contains("lifetime_spend=0", data);
 			Assert.Contains("language=en", data);
