@@ -331,6 +331,7 @@ public class SettlementManager : Belvevik.Shared.UI.MediatedUi
         RemoveAllUpgradeVisuals();
 
         Dictionary< string, List< AssetConfig > > assetsToShow = new Dictionary< string, List< AssetConfig > >();
+        List<UpgradeConfig> finishedConfigs = new List<UpgradeConfig>();
 
         foreach (SettlementMediator.UpgradeHolder upgrade in upgrades)
         {
@@ -340,6 +341,7 @@ public class SettlementManager : Belvevik.Shared.UI.MediatedUi
                 UpgradeConfig upgradeConfig = config.Upgrades[upgrade.upgradeID];
 
                 UpdateAssetListFromUpgrade(upgradeConfig, ref assetsToShow);
+                finishedConfigs.Add(upgradeConfig);
             }
             else if(!config.Upgrades.ContainsKey(upgrade.upgradeID) && !upgrade.upgradeID.Contains("_lvl_"))
             {
@@ -350,6 +352,10 @@ public class SettlementManager : Belvevik.Shared.UI.MediatedUi
         }
         // Visuals are added only after all hide lists have run, so a later upgrade can still
         // remove an asset that an earlier one listed.
+        foreach (UpgradeConfig finishedConfig in finishedConfigs)
+        {
+            HideAssetsOfUpgrade(finishedConfig, assetsToShow);
+        }
         foreach (List< AssetConfig > assetIter in assetsToShow.Values)
         {
             foreach (AssetConfig asset in assetIter)
@@ -360,14 +366,10 @@ public class SettlementManager : Belvevik.Shared.UI.MediatedUi
     }
 
     /// <summary>
-    /// Adds the upgrade's assets under its name, then removes, by layer name, the assets that this
-    /// upgrade hides from other upgrades. An AssetsToHide key that is missing from config.Upgrades
-    /// throws a KeyNotFoundException.
+    /// Adds the upgrade's assets under its name.
     /// </summary>
     private void UpdateAssetListFromUpgrade(UpgradeConfig upgrade, ref Dictionary< string, List< AssetConfig > > assetsToShow)
     {
-        ClientConfig config = UiModel.ClientConfig;
-
         foreach (AssetConfig asset in upgrade.AssetsToShow)
         {
             if (!assetsToShow.ContainsKey(upgrade.Name))
@@ -376,6 +378,16 @@ public class SettlementManager : Belvevik.Shared.UI.MediatedUi
             }
             assetsToShow[upgrade.Name].Add(asset);
         }
+    }
+
+    /// <summary>
+    /// Removes, by layer name, the assets that this upgrade hides from other upgrades. An
+    /// AssetsToHide key that is missing from config.Upgrades throws a KeyNotFoundException.
+    /// </summary>
+    private void HideAssetsOfUpgrade(UpgradeConfig upgrade, Dictionary< string, List< AssetConfig > > assetsToShow)
+    {
+        ClientConfig config = UiModel.ClientConfig;
+
         foreach (KeyValuePair < string, List< string > > assetHider in upgrade.AssetsToHide)
         {
             foreach (string assetToHide in assetHider.Value)
