@@ -236,6 +236,7 @@ public class ShrineAttackScreen : MediatedUi, IUIManaged
                     _occupiedInfo.SetActive(false);
                     _occupiedOutOfRange.SetActive(true);
                     _occupiedAttack.SetActive(false);
+                    _mine.SetActive(false);
                     _mineSwap.SetActive(false);
                     _viewPlayerButton.gameObject.SetActive(true);
                     break;
