@@ -81,7 +81,7 @@ public class StatusDisplayHolder : MediatedUi, IUIManaged {
 	private bool _wasShowingIncoming;
 	/// <summary>
 	/// Starts at long.MaxValue so the first reported battle always becomes the earliest; it is
-	/// never reset, so a later, farther battle cannot replace a passed one.
+	/// reset whenever a full battle list is reported.
 	/// </summary>
 	private long _earliestIncomingTime = long.MaxValue;
 	private IBattle _earliestBattle;
@@ -254,11 +254,13 @@ public class StatusDisplayHolder : MediatedUi, IUIManaged {
 	}
 	
 	/// <summary>
-	/// Recomputes visibility from the list, but the earliest time only ever decreases across calls;
+	/// Recomputes visibility and the earliest time from the list on each call;
 	/// an empty list leaves the old label text.
 	/// </summary>
 	public void UpdateIncomingBattles(List<IBattle> battles) {
 		_showingIncoming = battles.Count > 0;
+		_earliestIncomingTime = long.MaxValue;
+		_earliestBattle = null;
 		foreach(IBattle battle in battles) {
 			long timeToAttack = battle.GetTimeTillAttack();
 			if(timeToAttack < _earliestIncomingTime) {
@@ -266,7 +268,9 @@ public class StatusDisplayHolder : MediatedUi, IUIManaged {
 				_earliestBattle = battle;
 			}
 		}
-		_incomingLabel.text = L10NUtils.LocalizeTimeToTwoDegrees(_earliestIncomingTime);
+		if(_showingIncoming) {
+			_incomingLabel.text = L10NUtils.LocalizeTimeToTwoDegrees(_earliestIncomingTime);
+		}
 	}
 	
 	public void UpdateShieldTime(long timeLeftMilliseconds) {
@@ -346,14 +350,12 @@ public class StatusDisplayHolder : MediatedUi, IUIManaged {
 		}
 
 		// update king button
-		_wasShowingKing = _showKing;
 		// The king button is shown only on the world map scene.
 		_showKing = TransitionManager.CurrentScene == "worldmap";
 		// Retries the map manager lookup each frame until it exists, since the map may load after
 		// this bar.
 		if(!_worldManager) {
 			GameObject mapManagerObject = GameObject.FindGameObjectWithTag("MapManager");
-			_wasShowingKing = _showKing;
 			if (mapManagerObject != null) {
 				_worldManager = mapManagerObject.GetComponent<WorldMapManager>();
 			} else {
@@ -408,6 +410,7 @@ public class StatusDisplayHolder : MediatedUi, IUIManaged {
 			_wasShowingIncoming = _showingIncoming;
 			_wasShowingShielded = _showingShielded;
 			_wasShowingTournament = _showingTournament;
+			_wasShowingKing = _showKing;
 		}
 	}
 
