@@ -464,6 +464,8 @@ public class TournamentRankingView : RankingView {
     public override void ResetViewOnError() {
         base.ResetViewOnError();
         _tournamentsRequestInProgress = false;
+        _leftSideNetworkSpinner.gameObject.SetActive(false);
+        FadePanelIn(_leftGroup);
         CheckReadyForInput();
     }
 
