@@ -302,6 +302,10 @@ public class UIPathManager
                 {
                     var pathFinder = _pathSystemManager.FindPathBetweenTiles(_playerLocationPoint, t.Point);
                     var travelPath = NodesToTravelPath(pathFinder, grid.BoundsUpperLeft);
+                    if (travelPath == null)
+                    {
+                        continue;
+                    }
                     // HACK - These travel paths are in the map coordinates, so adjust fo offsets (we need the relative positions)
                     for (int i = 0; i < travelPath.Points.Count; i++)
                     {
