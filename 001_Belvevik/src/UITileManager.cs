@@ -447,10 +447,14 @@ public class UITileManager
 			
 			
 			this._pveTargets = new List<Target>(pveTargets);
+			foreach (Target target in pveTargets)
+			{
+				_pveTilePositionSet.Add(target.Position);
+			}
 		}
 
 		// RESOURCE TILES
-		if (resourceTiles != null && resourceTiles.Count > 0)
+		if (resourceTiles != null)
 		{
 			_resourceTilePositionSet.Clear();
 			List<ResourceTile> addResourceTiles, noChangeTiles, removeResourceTiles;
@@ -503,6 +507,10 @@ public class UITileManager
 			}
 			// set the current resources
 			_resourceTiles = new List<ResourceTile>(resourceTiles);
+			foreach (ResourceTile resourceTile in resourceTiles)
+			{
+				_resourceTilePositionSet.Add(resourceTile.Position);
+			}
 		}
 
 		if (conquerableTiles != null)

@@ -303,12 +303,13 @@ namespace Belvevik.Tests
 			Assert.Equal("Wolves", Prefabs.Get<UILabel>(info, "_allianceName").text);
 		}
 	
-		/// <summary>Moving the kingdom from the map's pull-out panel: in moving mode an occupied tile is refused, an empty
-		/// one is confirmed with gold, and the kingdom shows at its new place.</summary>
+		/// <summary>Moving the kingdom from the map's pull-out panel: in moving mode an occupied tile and a camp's tile
+		/// are refused, an empty one is confirmed with gold, and the kingdom shows at its new place.</summary>
 		[Fact]
 		public void MoveKingdom_RelocatesItToTheTappedTile()
 		{
 			Player["resources"]["premium_currency"] = 10;
+			Player["pve_targets"]["targets"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"id\":\"camp\",\"position\":{\"x\":10,\"y\":7},\"level\":1,\"resource_type\":\"ORE\"}]");
 			_net.Sync();
 			PlayerPrefs.SetInt(string.Format(SettingsPanel.GOLD_CONFIRM_PLAYER_PREF_KEY, _net.UserId), 0);
 			WorldMapManager map = OpenMap();
@@ -320,6 +321,8 @@ namespace Belvevik.Tests
 			Click(Prefabs.Get<UIEventListener>(panel, "_showMoveKingdomListener"));
 			Tap(map, Location(NetworkFixture.Rival));
 			Assert.False(panel.ConfirmActive);
+			map.SelectTile(new MapPoint(10, 7));
+			Assert.False(panel.ConfirmActive);
 			map.SelectTile(new MapPoint(12, 12));
 			Assert.True(panel.ConfirmActive);
 			Click(Prefabs.Get<UIEventListener>(Prefabs.Get<PremiumButton>(panel, "_moveKingdomGold"), "_eventListener"));
@@ -330,7 +333,7 @@ namespace Belvevik.Tests
 			Assert.True(EngineLoop.RunUntil(() => KingdomAt(map, Location(_net.UserId))?.UserID == _net.UserId));
 			Assert.Equal(WorldMapManager.MapMode.Normal, map.Mode);
 		}
-	
+
 		/// <summary>The kingdom menu's attack refuses a shielded kingdom and one outside our level band with the reason,
 		/// and opens no attack screen.</summary>
 		[Theory]
