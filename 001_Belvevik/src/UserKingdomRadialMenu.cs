@@ -185,9 +185,11 @@ public class UserKingdomRadialMenu : WorldMapRadialMenu
                 case AllianceDialogMediatedUI.AllianceDialogType.Leave:
                     _segments[0].SetSprite(ALLIANCE_CREATE_ICON);
                     _inAlliance = false;
-                    // Depends on AllianceInfoCallback having run with non-null info first;
-                    // otherwise _allianceInfo is still null here.
-                    _allianceInfo.RemoveClientSideMember(_userId);
+                    // _allianceInfo is null until AllianceInfoCallback has run with non-null info.
+                    if (_allianceInfo != null)
+                    {
+                        _allianceInfo.RemoveClientSideMember(_userId);
+                    }
                     break;
             }
         }
