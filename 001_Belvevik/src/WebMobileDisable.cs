@@ -14,6 +14,9 @@ public class WebMobileDisable : MonoBehaviour
 		foreach(GameObject go in EnableWeb)
 		{
 			bool enable = false;
+#if (UNITY_WEBPLAYER || UNITY_WEBGL)
+			enable = true;
+#endif
 			go.SetActive(enable);
 		}
 		
