@@ -47,6 +47,7 @@ public class WorkerSlots : MonoBehaviour
         }
 
         var foundThing = false;
+        var foundLocked = false;
         _workerCount = 0;
         _openSlotCount = 0;
 
@@ -60,9 +61,10 @@ public class WorkerSlots : MonoBehaviour
                 foundThing = true;
             }
 
-            if (_openSlotCount == 0 && slot.GetState() == WorkerTeamSlot.SlotState.Locked)
+            if (!foundLocked && slot.GetState() == WorkerTeamSlot.SlotState.Locked)
             {
                 _openSlotCount = i;
+                foundLocked = true;
             }
         }
 
