@@ -97,6 +97,14 @@ namespace Belvevik.Kotr.Context
 		private KotrContext()
 		{
 			this.Init();
+			foreach (LogContextType context in Enum.GetValues(typeof(LogContextType)))
+			{
+				_logs[context] = new Dictionary<LogLevel, List<string>>();
+				foreach (LogLevel level in Enum.GetValues(typeof(LogLevel)))
+				{
+					_logs[context][level] = new List<string>();
+				}
+			}
 		}
 
 		public delegate void ParseModel(JsonNode json);
@@ -591,7 +599,7 @@ namespace Belvevik.Kotr.Context
 		private string _chatServerAddress;
 		private string _paymentsServerAddress;
 		private ServerSync _serverSync;
-		private Dictionary<LogContextType, Dictionary<LogLevel, List<string>>> _logs;
+		private Dictionary<LogContextType, Dictionary<LogLevel, List<string>>> _logs = new Dictionary<LogContextType, Dictionary<LogLevel, List<string>>>();
 		private string _lastSceneName;
 	}
 }
