@@ -25,14 +25,13 @@ namespace Belvevik.Kotr.Controller
 
         protected override ResponseEvent GetResponseEvent(JsonNode responseData, bool hasErrors, Event trigger)
         {
-            // The fields are read from "handler_response" even when hasErrors is set, so a reply
-            // missing them throws here.
+            // The fields are read from "handler_response" only when hasErrors is not set.
             JsonNode resp = responseData.GetField("handler_response");
 
-            // The two branches differ only in whether the error flag goes into the event.
+            // An error reply carries no prices, so the error event holds zeros and the error flag.
             if (hasErrors == true)
-                return new GetMarketPricesResponseEvent(resp.GetField("iron_price").i, resp.GetField("food_price").i, resp.GetField("stone_price").i, resp.GetField("wood_price").i,
-                                                      resp.GetField("sell_tax").f, resp.GetField("buy_tax").f, hasErrors);
+                return new GetMarketPricesResponseEvent(0, 0, 0, 0,
+                                                      0, 0, hasErrors);
             else
                 return new GetMarketPricesResponseEvent(resp.GetField("iron_price").i, resp.GetField("food_price").i, resp.GetField("stone_price").i, resp.GetField("wood_price").i,
                                                       resp.GetField("sell_tax").f, resp.GetField("buy_tax").f);
