@@ -33,6 +33,11 @@ namespace Belvevik.Kotr.Controller
         protected override ResponseEvent GetResponseEvent(JsonNode responseData, bool hasErrors, Event trigger)
         {
             List<ScoutReport> scoutReports = new List<ScoutReport>();
+            if (hasErrors)
+            {
+                // An error reply carries no reports, so no event is sent and the cached reports stay.
+                return null;
+            }
             // A reply without "reports" throws here, since the list is read without a check.
             ArrayList arr = responseData["reports"].list;
             // Null entries in the list are skipped, so only real reports reach
