@@ -42,7 +42,11 @@ namespace Belvevik.Kotr.Controller
 		protected void ResponseHandler(string responseBody, Dictionary<string, string> responseHeaders, string errors, params object [] values)
 		{
 
-			// The error string is ignored, so the event is dispatched even after a failed request.
+			// A failed request or an empty body is not parsed; the event reports the error instead.
+			if (!string.IsNullOrEmpty (errors) || responseBody == null) {
+				KotrContext.Instance.Dispatch (new StaticBuffResponseEvent (true));
+				return;
+			}
 			ResponseEvent responseEvent = this.GetResponseEvent (responseBody, null);
 			
 			if (responseEvent != null) {

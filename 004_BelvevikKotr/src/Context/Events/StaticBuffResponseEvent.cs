@@ -6,5 +6,6 @@ namespace Belvevik.Kotr.Context.Events
 		/// Reply to StaticBuffSyncEvent with no fields of its own.
 		/// </summary>
 		public StaticBuffResponseEvent() : base("STATIC_BUFF_RESPONSE") {}
+		public StaticBuffResponseEvent(bool hasErrors) : base("STATIC_BUFF_RESPONSE", hasErrors) {}
 	}
 }
