@@ -18,9 +18,8 @@ namespace Belvevik.Kotr.Controller
 		
 		public override void Execute(global::Belvevik.RoboPuppy.Event evt)
 		{
-			// The model is cleared before the request goes out, so it stays empty until the
-			// response event is applied.
-			Kotr.Context.KotrContext.Instance.ClearModel ();
+			// The model is cleared only once a successful response arrives, just before the
+			// response event applies the new static model.
 			context.RequestMaker.DoGet(context.BaseUrl + GetPath(),this.GetRequestBody(evt),this.GetHeaders(), new ResponseHandlerDelegate(this.ResponseHandler));
 		}
 
@@ -44,7 +43,9 @@ namespace Belvevik.Kotr.Controller
 			}else{
 				Belvevik.Lumberjack.Logger.LogCommand (Belvevik.Lumberjack.LogLevel.DEBUG, "Static Sync response received correctly");
 				// A successful reply must contain a "static_model" node.
-				return new StaticSyncResponseEvent(StaticModel.FromJson(responseData["static_model"]));
+				StaticModel staticModel = StaticModel.FromJson(responseData["static_model"]);
+				Kotr.Context.KotrContext.Instance.ClearModel ();
+				return new StaticSyncResponseEvent(staticModel);
 				
 			}
 			
