@@ -30,9 +30,8 @@ namespace Belvevik.Kotr.Controller
         protected override ResponseEvent GetResponseEvent(JsonNode responseData, bool hasErrors, Event trigger)
         {
             JsonNode handler_response = responseData.GetField("handler_response");
-            // Reads commander_id from handler_response even when hasErrors is true, so an error
-            // reply without that object throws here.
-            return new ActivateCommanderResponseEvent(handler_response["commander_id"].i, hasErrors);
+            // An error reply may carry no handler_response, so it reports a default id of 0.
+            return new ActivateCommanderResponseEvent(hasErrors ? 0 : handler_response["commander_id"].i, hasErrors);
         }
     }
 }

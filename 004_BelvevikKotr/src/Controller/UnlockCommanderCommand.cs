@@ -28,9 +28,10 @@ namespace Belvevik.Kotr.Controller
 		protected override ResponseEvent GetResponseEvent(JsonNode responseData, bool hasErrors, global::Belvevik.RoboPuppy.Event trigger)
 		{
             JsonNode handlerResponse = responseData.GetField("handler_response");
-			// The id is read even when hasErrors is set, so an error reply without
-			// handler_response.commander_id cannot produce this event.
-			return new UnlockCommanderResponseEvent(handlerResponse["commander_id"].i,hasErrors);
+			// The id is read even when hasErrors is set; an error reply without
+			// handler_response.commander_id reports a default id of 0.
+			JsonNode commanderId = handlerResponse != null ? handlerResponse.GetField("commander_id") : null;
+			return new UnlockCommanderResponseEvent(commanderId != null ? commanderId.i : 0,hasErrors);
 		}
 	}
 }
