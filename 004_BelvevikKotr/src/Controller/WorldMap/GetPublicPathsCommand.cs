@@ -33,9 +33,12 @@ namespace Belvevik.Kotr.Controller.WorldMap {
         }
 
         protected override ResponseEvent GetResponseEvent(JsonNode responseData, bool hasErrors, RoboPuppy.Event trigger) {
-            // Paths are written straight into World from here, even if the request failed, and a
-            // reply without "paths" passes null on.
-            World.UpdatePublicPaths(responseData.GetField("paths"));
+            // Paths are written straight into World from here, only when the request succeeded
+            // and the reply carries "paths".
+            var paths = hasErrors ? null : responseData.GetField("paths");
+            if(paths != null) {
+                World.UpdatePublicPaths(paths);
+            }
             return new GetPublicPathResponseEvent();
         }
     }
