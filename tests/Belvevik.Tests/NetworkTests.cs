@@ -297,6 +297,26 @@ namespace Belvevik.Tests
 			Assert.Equal((true, 11), (signIn.Error, signIn.Code));
 		}
 
+		/// <summary>A failed request still gives each job its response event, flagged as an error, and keeps the model
+		/// and the public paths loaded before.</summary>
+		[Fact]
+		public void FailedRequestsGiveErrorEventsAndKeepWhatWasLoaded()
+		{
+			var closed = new BaseNetCommand.BaseNetContext(Ctx.RequestMaker, "http://127.0.0.1:9/", "test");
+			KotrModel model = Ctx.Model;
+			Assert.True(_net.Await<ResponseEvent>("STATIC_SYNC_RESPONSE", () => new StaticSyncCommand(closed).Execute(new StaticSyncEvent())).Error);
+			Assert.Same(model, Ctx.Model);
+			Assert.True(_net.Await<ResponseEvent>("STATIC_BUFF_RESPONSE", () => new StaticBuffSyncCommand(closed).Execute(new StaticBuffSyncEvent())).Error);
+			Assert.True(_net.Await<ResponseEvent>("GET_STATIC_GRID_RESPONSE", () => new Belvevik.Kotr.Controller.WorldMap.GetStaticGridCommand(closed)
+				.Execute(new GetStaticGridEvent(new List<MapPoint> { new MapPoint(0, 0) }))).Error);
+			Assert.True(_net.Await<ResponseEvent>("GET_MARKETPRICES_RESPONSE", () => new GetMarketPricesCommand(closed).Execute(new Belvevik.RoboPuppy.Event("GET_MARKET_PRICES"))).Error);
+			Assert.True(_net.Await<ResponseEvent>("unl_cmd_r", () => new UnlockCommanderCommand(closed).Execute(new UnlockCommanderEvent(2))).Error);
+
+			var paths = World.PublicPaths;
+			_net.Await<ResponseEvent>("GET_PUBLIC_PATHS_RESPONSE", () => new Belvevik.Kotr.Controller.WorldMap.GetPublicPathsCommand(closed).Execute(new GetPublicPaths()));
+			Assert.Same(paths, World.PublicPaths);
+		}
+
 		[Fact]
 		public void AnUnreachableServerGivesTheErrorBodyAndANetworkError()
 		{

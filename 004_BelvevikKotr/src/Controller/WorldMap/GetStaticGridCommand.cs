@@ -50,9 +50,9 @@ namespace Belvevik.Kotr.Controller.WorldMap {
 		}
 
 		protected void ResponseHandler(string responseBody, Dictionary<string, string> responseHeaders, string error, params object [] values)		{			
-			// The error argument is ignored and false is passed, so failures still reach
-			// UpdateStaticGrid with whatever body arrived.
-			ResponseEvent responseEvent = this.GetResponseEvent (responseBody,false);
+			// A non-empty error argument is passed on as hasErrors, so failures do not reach
+			// UpdateStaticGrid.
+			ResponseEvent responseEvent = this.GetResponseEvent (responseBody,!string.IsNullOrEmpty(error));
             if (responseEvent != null)
             {
                 KotrContext.Instance.Dispatch(responseEvent);
