@@ -200,6 +200,10 @@ namespace Belvevik.Kotr.Model
 			CustomDateTime created = Context.KotrContext.Instance.DateTimeFactory.Parse(json["created"].str);
 			int attackerTravelDuration = (int)json[ "attacker_travel_duration" ].n;
 			int defenderWarningDelta = (int)json[ "defender_warning_delta" ].n;
+            JsonNode jAttackerNameField = json.GetNullableField("attacker_name");
+            string attackerName = jAttackerNameField != null ? jAttackerNameField.str : null;
+            JsonNode jDefenderNameField = json.GetNullableField("defender_name");
+            string defenderName = jDefenderNameField != null ? jDefenderNameField.str : null;
 			Model.Battles.BattleArmies armyList = Model.Battles.BattleArmies.FromJson(json["attacking_commanders"]);
             WorldMap.TravelPath path = null;
             WorldMap.MapPoint attackerPointPosition = null;
@@ -222,8 +226,8 @@ namespace Belvevik.Kotr.Model
                 created,
                 attackerTravelDuration,
                 defenderWarningDelta,
-                "attacker_name",
-                "defender_name",
+                attackerName,
+                defenderName,
                 attackerPointPosition,
                 path
             );
