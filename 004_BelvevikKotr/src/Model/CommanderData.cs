@@ -242,7 +242,7 @@ namespace Belvevik.Kotr.Model
             get
             {
                 // The TotalCarry > 0 check keeps this from dividing by zero; the callback version
-                // below has no such check.
+                // below makes the same check.
                 if (Commander != null && Commander.State == CommanderState.GATHERING && CommanderStats.TotalCarry > 0)
                 {
                     return (float)ResourcesCollected / (float)CommanderStats.TotalCarry;
@@ -260,8 +260,12 @@ namespace Belvevik.Kotr.Model
         {
             GetResourcesCollected((collected) =>
             {
-                // With a TotalCarry of zero this float division gives NaN or infinity instead of
-                // 0.
+                // Without stats or with a TotalCarry of zero the progress is 0.
+                if (CommanderStats == null || CommanderStats.TotalCarry <= 0)
+                {
+                    callback(0.0f);
+                    return;
+                }
                 callback(((float)collected / (float)CommanderStats.TotalCarry));
             });
         }
