@@ -73,7 +73,7 @@ namespace Belvevik.Kotr.Model
 
             CommanderRosterSlot b = (CommanderRosterSlot)rhs;
             // Equality ignores Index, so identical slots at different positions compare equal.
-            // GetHashCode is still based on the reference, so equal slots can hash differently in
+            // GetHashCode uses the same fields, so equal slots hash alike in
             // dictionaries.
             return CommanderId == b.CommanderId &&
                 IsLocked == b.IsLocked &&
@@ -82,7 +82,7 @@ namespace Belvevik.Kotr.Model
  
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return unchecked((CommanderId * 397) ^ IsLocked.GetHashCode());
         }
     }
 }
