@@ -46,8 +46,8 @@ namespace Belvevik.Kotr.Model
  
         public override int GetHashCode()
         {
-            // Hashing stays reference based even though Equals compares content.
-            return base.GetHashCode();
+            // Hashing uses the roster size, which rosters that compare equal always share.
+            return CommanderRoster == null ? 0 : CommanderRoster.Count;
         }
 
         public static Defenses FromJson(JsonNode json)
