@@ -91,18 +91,17 @@ namespace Belvevik.Kotr.Model{
                 return false;
             }
             DeploymentData other = (DeploymentData)obj;
-            // Throws when this deployment has no target name, because Equals is called on a null
-            // reference.
-            return this.TargetName.Equals (other.TargetName);
+            // Two deployments without a target name compare as equal to each other.
+            return string.Equals (this.TargetName, other.TargetName);
         }
 
         /// <summary>
-        /// Uses the reference hash, so two objects that Equals calls equal can still hash
-        /// differently in a dictionary or set.
+        /// Hashes the target name, so two objects that Equals calls equal hash the same
+        /// in a dictionary or set.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode ();
+            return this.TargetName == null ? 0 : this.TargetName.GetHashCode ();
         }
     }
 }
