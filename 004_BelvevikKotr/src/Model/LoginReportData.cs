@@ -131,9 +131,9 @@ namespace Belvevik.Kotr.Model
 				GriefShieldNotifications.Sort(new GriefShieldNotificationComparer());
 
 				AttackerInfo = new LastKeepAttackerInfo();
-				// After sorting from most to least time left, the last entry is the shield with
-				// the least time remaining.
-				AttackerInfo.griefShieldData = GriefShieldNotifications[GriefShieldNotifications.Count - 1];
+				// After sorting from most to least time left, the first entry is the shield with
+				// the most time remaining.
+				AttackerInfo.griefShieldData = GriefShieldNotifications[0];
 
 				IWorldMapService worldmapService = (IWorldMapService)KotrContext.Instance.Services.GetService(KotrContext.ServiceType.WORLDMAP_SERVICE);
 
