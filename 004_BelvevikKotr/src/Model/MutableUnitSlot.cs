@@ -26,11 +26,9 @@ namespace Belvevik.Kotr.Model
         public int Count { get; set; }
         public float Injured { get; set; }
 
-        private float _InjuredPercentage;
-        public float InjuredPercentage { get { return this._InjuredPercentage; } }
+        public float InjuredPercentage { get { return this.Count == 0 ? 0 : this.Injured / this.Count; } }
 
-        private bool _IsOutOfAction;
-        public bool IsOutOfAction { get { return this._IsOutOfAction; } }
+        public bool IsOutOfAction { get { return this.Count != 0 && this.Injured == this.Count; } }
 
         public List<int> Equipment { get; set; }
         public UnitSlotState State { get; set; }
