@@ -1190,9 +1190,9 @@ public partial class EquipmentGrid : MediatedUi, IMediatedWidget
 					//if theres a match that its selected..
 					if (_currentEquipment != null && _currentEquipment.Id == task.ItemId)
 					{
-						// This is progress times duration, truncated to int. For example, 0.25 ×
-						// 60000 gives 15000 ms.
-						int timeInMs = (int)(task.Progress * task.Duration);
+						// This is the share left times duration, truncated to int. For example,
+						// (1 - 0.75) × 60000 gives 15000 ms.
+						int timeInMs = (int)((1 - task.Progress) * task.Duration);
 						_researchInProgress.SetData(timeInMs, task.Progress, (_mediator as EquipmentGridMediator).GetSpeedupCost(task.ItemId));
 					}
 				}

@@ -59,6 +59,15 @@ namespace Belvevik.Tests
 		}
 
 		[Fact]
+		public void PendingTaskProgressRunsFromZeroToOne()
+		{
+			// 15 s left of a 60 s task: three quarters done.
+			_ = KotrSetup.Context;
+			var task = PendingTask.FromJson(new JsonNode("{\"task_id\":1,\"item_id\":0,\"item_count\":1,\"district_name\":\"FARM\",\"duration\":60,\"start_time\":\"2020-01-01T11:59:15Z\"}"));
+			Assert.Equal(0.75f, task.Progress, 3);
+		}
+
+		[Fact]
 		public void SparseMatrixKeepsOneCellPerPosition()
 		{
 			var m = new SparseSquareMatrix<string>(10);

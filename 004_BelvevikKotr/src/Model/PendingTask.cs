@@ -41,9 +41,9 @@ namespace Belvevik.Kotr.Model
                 // if there is time left (not 0) then return a value from 0-1
                 if (timeLeft.Ticks > 0)
                 {
-                    // This is the fraction of time still left, going from 1 down toward 0, e.g. 30
-                    // s left of 120 s gives 0.25; PercentComplete gives the share done.
-                    float progress = Math.Min(1.0f, (float)timeLeft.TotalMilliseconds / 1000 / this.Duration);
+                    // This is the fraction of time already passed, going from 0 up toward 1, e.g. 30
+                    // s left of 120 s gives 0.75; PercentComplete gives the share done.
+                    float progress = 1.0f - Math.Min(1.0f, (float)timeLeft.TotalMilliseconds / 1000 / this.Duration);
                     return progress;
                 }
                 // if there is no time left then return 1.0 (100%)
