@@ -289,7 +289,7 @@ public class TournamentRankingView : RankingView {
             
             for (int index = 0, count = tournaments.TournamentList.Count, i = 0; index < count; index++) {
                 tournament = tournaments.TournamentList[index];
-                int segmentCount = tournament.Segments.Segments.Count;
+                int segmentCount = (tournament.Segments == null) ? 0 : tournament.Segments.Segments.Count;
                 // k and i advance together at the bottom so i keeps counting across tournaments.
                 for (int k = 0; k < segmentCount; ) {
                     TournamentSegment segment = tournament.Segments.Segments[k];

@@ -86,7 +86,7 @@ namespace Belvevik.Kotr.Model.Platform
 
         /// <summary>
         /// Sums the segment counts over all tournaments. A tournament parsed without a "segments"
-        /// field has null Segments, and reading it here throws.
+        /// field has null Segments and adds nothing to the count.
         /// </summary>
         public int TotalSegmentCount
         {
@@ -96,7 +96,7 @@ namespace Belvevik.Kotr.Model.Platform
 
                 foreach(var tourney in TournamentList)
                 {
-                    count += tourney.Segments.Segments.Count;
+                    count += (tourney.Segments == null) ? 0 : tourney.Segments.Segments.Count;
                 }
 
                 return count;
