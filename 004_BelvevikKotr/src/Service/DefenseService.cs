@@ -150,6 +150,11 @@ namespace Belvevik.Kotr.Service {
             DefensiveCommanders = model.Military.DefensiveCommanders;
             Defenses = model.Military.Defenses;
 
+            // The sibling services are fetched on every update, before any notification, so the
+            // stats methods can be used from the first update onwards.
+            CommanderService = (CommanderService)global::Belvevik.Kotr.Context.KotrContext.Instance.Services.GetService(global::Belvevik.Kotr.Context.KotrContext.ServiceType.COMMANDER_SERVICE);
+            MilitaryService = (MilitaryService)global::Belvevik.Kotr.Context.KotrContext.Instance.Services.GetService(global::Belvevik.Kotr.Context.KotrContext.ServiceType.MILITARY_SERVICE);
+
             // If the old ones were null this is the first update, and we should update regardless
             if (oldDefenses == null || oldDefensiveCommanders == null) {
                 if (DefensiveCommanders != null || Defenses != null) {
@@ -159,7 +164,7 @@ namespace Belvevik.Kotr.Service {
             }
 
             bool commandersChanged = false;
-            if (oldDefensiveCommanders.Count != DefensiveCommanders.Count) {
+            if (DefensiveCommanders == null || oldDefensiveCommanders.Count != DefensiveCommanders.Count) {
                 commandersChanged = true;
             } else {
                 for (int i = 0; i < oldDefensiveCommanders.Count; i++) {
@@ -177,11 +182,6 @@ namespace Belvevik.Kotr.Service {
             if (oldDefenses != Defenses || commandersChanged) {
                 NotifyModelChange();
             }
-
-            // The sibling services are fetched only after a non-first update, so the stats methods
-            // need at least two updates before these properties are set.
-            CommanderService = (CommanderService)global::Belvevik.Kotr.Context.KotrContext.Instance.Services.GetService(global::Belvevik.Kotr.Context.KotrContext.ServiceType.COMMANDER_SERVICE);
-            MilitaryService = (MilitaryService)global::Belvevik.Kotr.Context.KotrContext.Instance.Services.GetService(global::Belvevik.Kotr.Context.KotrContext.ServiceType.MILITARY_SERVICE);
         }
 
         private void NotifyModelChange() {
