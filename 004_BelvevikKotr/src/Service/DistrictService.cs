@@ -406,14 +406,14 @@ namespace Belvevik.Kotr.Service {
         }
 
         public List<IUpgradeQuery> GetLevels(string districtId, string upgradeId) {
-            // The given upgrade is always included, so if upgradeId is itself a level it appears
-            // twice.
+            // The given upgrade is always included, and the loop below does not add it a second
+            // time.
             List<IUpgradeQuery> colection = new List<IUpgradeQuery>() { GetUpgrade(districtId, upgradeId) };
 
             DistrictSpec district = GetDistrictSpec(districtId);
             if (district != null) {
                 foreach (string key in district.UpgradeDag.Keys) {
-                    if (key.StartsWith(GetParentId(districtId, upgradeId) + "_lvl_")) {
+                    if (key.StartsWith(GetParentId(districtId, upgradeId) + "_lvl_") && key != upgradeId) {
                         colection.Add(GetUpgrade(districtId, key));
                     }
                 }
