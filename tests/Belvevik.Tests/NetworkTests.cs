@@ -174,6 +174,33 @@ namespace Belvevik.Tests
 
 		IInfoService<T> Info<T>(KotrContext.ServiceType type) { return (IInfoService<T>)Ctx.Services.GetService(type); }
 
+		class PlainInfo : IInfo { public bool IsFresh() { return true; } }
+
+		/// <summary>Records the ids each batch asks for instead of sending them.</summary>
+		class InfoProbe : BaseNetCommand
+		{
+			public readonly List<string> Sent = new List<string>();
+			public InfoProbe() : base(null) { }
+			public override void Execute(Belvevik.RoboPuppy.Event evt) { Sent.AddRange(((GetInfoEvent)evt).Ids); }
+			public override string GetPath() { return ""; }
+			public override string GetRequestBody(Belvevik.RoboPuppy.Event evt) { return ""; }
+			protected override ResponseEvent GetResponseEvent(JsonNode responseData, bool hasErrors, Belvevik.RoboPuppy.Event trigger) { return null; }
+		}
+
+		/// <summary>An id that a batch's reply left out is asked for again by the next request for it.</summary>
+		[Fact]
+		public void AnInfoLeftOutOfAReplyIsRequestedAgain()
+		{
+			var probe = new InfoProbe();
+			var infos = new InfoService<PlainInfo>(Ctx, "PLAIN_INFO", "PLAIN_INFO_RESPONSE", probe);
+			infos.Request("a", (id, i) => { });
+			infos.Request("b", (id, i) => { });
+			Assert.True(UnityEngine.EngineLoop.RunUntil(() => probe.Sent.Count == 2, 10f));
+			Ctx.Dispatch(new GetInfoResponseEvent<PlainInfo>("PLAIN_INFO_RESPONSE", new Dictionary<string, PlainInfo> { { "a", new PlainInfo() } }));
+			infos.Request("b", (id, i) => { });
+			Assert.True(UnityEngine.EngineLoop.RunUntil(() => probe.Sent.Count == 3, 10f));
+		}
+
 		[Fact]
 		public void BattleJobs()
 		{

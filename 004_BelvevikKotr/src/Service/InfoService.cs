@@ -36,6 +36,10 @@ namespace Belvevik.Kotr.Service
         /// ID first.
         /// </summary>
         private Stack<string> requestedIds = new Stack<string>();
+        /// <summary>
+        /// IDs with waiting callbacks that a handled response did not include.
+        /// </summary>
+        private HashSet<string> unansweredIds = new HashSet<string>();
         private static ICoroutineStarter _coroutineStarter;
         private bool acceptCallbacks = true;
         private string _requestEventType;
@@ -84,6 +88,14 @@ namespace Belvevik.Kotr.Service
             if (requests.ContainsKey(user_id))
             {
                 requests[user_id].Add(callback);
+                if (unansweredIds.Remove(user_id))
+                {
+                    requestedIds.Push(user_id);
+                    if (!requestInProgress)
+                    {
+                        scheduleRequest();
+                    }
+                }
                 return;
             }
             var listeners = new List<InfoRecievedCallback<T>>();
@@ -149,6 +161,7 @@ namespace Belvevik.Kotr.Service
 
             foreach (KeyValuePair<string, T> playerInfo in resp.Infos)
             {
+                unansweredIds.Remove(playerInfo.Key);
                 // Every returned entry replaces the cached one, even if nobody is waiting for that
                 // ID.
                 if (!Cache.ContainsKey(playerInfo.Key))
@@ -191,6 +204,13 @@ namespace Belvevik.Kotr.Service
                     {
                         scheduleRequest();
                     }
+                }
+            }
+            foreach (string pendingId in requests.Keys)
+            {
+                if (!requestedIds.Contains(pendingId))
+                {
+                    unansweredIds.Add(pendingId);
                 }
             }
             // Sends IDs that were queued while this response was outstanding.
