@@ -34,12 +34,11 @@ namespace Belvevik.Kotr.Service
 		public string GameSessionId { get; set; }
 
 		/// <summary>
-		/// This is true for an empty id too, because only null counts as no session; the header
-		/// checks below use IsNullOrEmpty instead.
+		/// This is false for a null or empty id, matching the header checks below.
 		/// </summary>
 		public bool HasSession
 		{
-			get { return (GameSessionId != null); }
+			get { return !string.IsNullOrEmpty(GameSessionId); }
 		}
 
 		public void DoPost(string url, string requestBody, Dictionary<string, string> headers,
@@ -134,22 +133,25 @@ namespace Belvevik.Kotr.Service
         }
 
 		/// <summary>
-		/// The parameter string is only logged here, never sent, and the caller's headers are
-		/// ignored.
+		/// The parameter string is sent as the body, and the caller's headers are sent with the
+		/// session header.
 		/// </summary>
 		private IEnumerator GetCoroutine(string url, string paramString, Dictionary<string, string> headers,
 			ResponseHandlerDelegate responseHandler)
 		{
 			Hashtable tableHeaders = new Hashtable();
+			foreach (KeyValuePair<string, string> header in headers)
+			{
+				tableHeaders.Add(header.Key, header.Value);
+			}
 			if (!string.IsNullOrEmpty(GameSessionId))
 			{
 				tableHeaders.Add(AUTH_HEADER, GameSessionId);
 			}
 
 			// A body is attached, so WWW sends this as a POST despite the method name.
-			string emptyBody = "{}";
 			UTF8Encoding encoding = new UTF8Encoding();
-            WWW www = new WWW(url, encoding.GetBytes(emptyBody), tableHeaders);
+            WWW www = new WWW(url, encoding.GetBytes(paramString), tableHeaders);
 
 			yield return www;
 
@@ -172,8 +174,8 @@ namespace Belvevik.Kotr.Service
 		}
 
 		/// <summary>
-		/// Resetting to empty stops the auth header being sent, though HasSession still reports
-		/// true.
+		/// Resetting to empty stops the auth header being sent, and HasSession then reports
+		/// false.
 		/// </summary>
 		public void InvalidateSession()
 		{
