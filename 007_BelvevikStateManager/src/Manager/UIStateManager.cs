@@ -294,6 +294,16 @@ namespace Belvevik.StateManager.Manager
             }
 
             UICacheObject candidate = GetFirstAttachedLRU();
+            if (force && candidate == null)
+            {
+                foreach (UICacheObject obj in CacheDict.Values)
+                {
+                    if (candidate == null || obj < candidate)
+                    {
+                        candidate = obj;
+                    }
+                }
+            }
             if (!force && candidate == null)
             {
                 UIStateManagerContext.Instance.Log(SMLogLevel.WARN, "UICache::UnloadLRU(): Cannot unload LRU element as all elements are currently in use.");
