@@ -493,7 +493,7 @@ public class CommandersRow : MediatedUi, IMediatedWidget
             if (!rosterSlot.IsLocked)
             {
                 // if the roster slot has an injured commander (not selectable),
-                // show the 'NoButton' state (don't replace/remove injured commanders - PD-12016)
+                // show the 'NoButton' state (don't replace/remove injured commanders)
                 if (inRosterCommander != null && (inRosterCommander.IsInjured || inRosterCommander.IsHealing))
                 {
                     commanderState.ShowNoButton();

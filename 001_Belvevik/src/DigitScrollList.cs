@@ -378,7 +378,7 @@ public class DigitScrollList : MonoBehaviour
 
             b = new Bounds(new Vector3(panel.clipRange.x, panel.clipRange.y, 0), new Vector3(panel.clipRange.z, panel.clipRange.w));
         }
-        // STL-11653 cheesy hack to get around the issue of the profile bounds not scaling down the children scale.
+        // Cheesy hack to get around the issue of the profile bounds not scaling down the children scale.
         else if (tmp.GetComponent<DigitWidgetContainerBounds>() != null)
         {
             b = new Bounds(new Vector3(tmp.GetComponent<DigitWidgetContainerBounds>().Extents.center.x, tmp.GetComponent<DigitWidgetContainerBounds>().Extents.center.y), new Vector3(tmp.GetComponent<DigitWidgetContainerBounds>().Extents.width, tmp.GetComponent<DigitWidgetContainerBounds>().Extents.height));

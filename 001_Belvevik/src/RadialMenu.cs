@@ -235,7 +235,7 @@ public abstract class RadialMenu : MonoBehaviour, IRadialMenu {
             _tweenGroup.onFinished += this.AppearedAnimationFinished;
             _tweenGroup.Play(true);
 
-            // Issue 93787: Can't touch the radial menu buttons because they are behind other scenery
+            // Can't touch the radial menu buttons because they are behind other scenery
             Vector3 localPos = gameObject.transform.localPosition;
             // Moving the menu forward on z keeps its segments in front of the map scenery so they
             // can be touched.
