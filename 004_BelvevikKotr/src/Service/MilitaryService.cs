@@ -99,12 +99,12 @@ namespace Belvevik.Kotr.Service {
 		}
 
 		public int GetTotalPooledTroops() {
-			int num = 0;
-			foreach (var current in GetTroopPool(false)) {
-				num += current.Count;
+			int total = 0;
+			foreach (var unitInfo in GetTroopPool(false)) {
+				total += unitInfo.Count;
 			}
 
-			return num;
+			return total;
 		}
 
 		/// <summary>
@@ -113,22 +113,22 @@ namespace Belvevik.Kotr.Service {
 		/// </summary>
 		public void CalculateMaxStatValues() {
 			MaxStatValues maxStatValues = new MaxStatValues();
-			foreach (var current in RaceSpecs.Values) {
-				for (int i = 0; i < current.UnitSpecs.Count; i++) {
-					var current2 = new MilitaryService.UnitStatsModifier(1f);
+			foreach (var raceSpec in RaceSpecs.Values) {
+				for (int i = 0; i < raceSpec.UnitSpecs.Count; i++) {
+					var modifier = new MilitaryService.UnitStatsModifier(1f);
 					// Unit id 10 feeds only stealth and move rate, and every other unit feeds only
 					// defense and lethal damage, so each maximum comes from one side of this
 					// split.
-					if (current.UnitSpecs[i].Id != 10) {
+					if (raceSpec.UnitSpecs[i].Id != 10) {
 						maxStatValues.Defense = Math.Max(maxStatValues.Defense,
-							(int) ((float) current.UnitSpecs[i].BattleStats.Armour*current2.DefenseMod));
+							(int) (raceSpec.UnitSpecs[i].BattleStats.Armour*modifier.DefenseMod));
 						maxStatValues.LethalDamage = Math.Max(maxStatValues.LethalDamage,
-							(int) ((float) GetLethalDamage(current.UnitSpecs[i])*current2.LethalDamageMod));
+							(int) (GetLethalDamage(raceSpec.UnitSpecs[i])*modifier.LethalDamageMod));
 					} else {
 						maxStatValues.Stealth = Math.Max(maxStatValues.Stealth,
-							(int) ((float) GetStealth(current.UnitSpecs[i])*current2.StealthMod));
+							(int) (GetStealth(raceSpec.UnitSpecs[i])*modifier.StealthMod));
 						maxStatValues.MoveRatePerSecond = Math.Max(maxStatValues.MoveRatePerSecond,
-							current.UnitSpecs[i].BattleStats.Speed*current2.MoveRateMod);
+							raceSpec.UnitSpecs[i].BattleStats.Speed*modifier.MoveRateMod);
 					}
 				}
 			}
@@ -150,9 +150,9 @@ namespace Belvevik.Kotr.Service {
 		public List<UnitInfo> GetTroopPool(bool unlockedOnly = false) {
 			if (unlockedOnly) {
 				List<UnitInfo> list = new List<UnitInfo>();
-				foreach (var current in Military.TroopPool) {
-					if (current.Unlocked) {
-						list.Add(current);
+				foreach (var unitInfo in Military.TroopPool) {
+					if (unitInfo.Unlocked) {
+						list.Add(unitInfo);
 					}
 				}
 
@@ -167,11 +167,11 @@ namespace Belvevik.Kotr.Service {
 		}
 
 		public long GetTotalTroopsRecruiting() {
-			long num = 0L;
-			foreach (var current in this._taskQueue.MilitaryRecruitment) {
-				num += current.ItemCount;
+			long total = 0L;
+			foreach (var task in this._taskQueue.MilitaryRecruitment) {
+				total += task.ItemCount;
 			}
-			return num;
+			return total;
 		}
 
 		/// <summary>
@@ -182,11 +182,11 @@ namespace Belvevik.Kotr.Service {
 			if (VirtualWorkers == 0) {
 				return null;
 			}
-			long num = 0L;
-			foreach (var current in this._taskQueue.MilitaryRecruitment) {
-				num += current.RemainingTime;
+			long total = 0L;
+			foreach (var task in this._taskQueue.MilitaryRecruitment) {
+				total += task.RemainingTime;
 			}
-			return num;
+			return total;
 
 		}
 
@@ -219,8 +219,8 @@ namespace Belvevik.Kotr.Service {
 		public List<int> GetBestEquipmentForUnit(int unitId) {
 			List<int> list = new List<int>();
 			int equipmentPoints = GetUnitSpec(unitId).EquipmentPoints;
-			int num = 0;
-			int num2 = 0;
+			int spent = 0;
+			int spentWithCandidate = 0;
 
 			var equipments = GetEquipmentForTroop(unitId, EquipmentType.WEAPON);
 			int id = -1;
@@ -228,75 +228,75 @@ namespace Belvevik.Kotr.Service {
 			// too costly, so a later affordable item is never reached; the last accepted item
 			// wins.
 			for (int i = 0; i < equipments.Count; i++) {
-				int id2 = equipments[i].Id;
-				int equipmentPoints2 = equipments[i].EquipmentPoints;
-				if (Military.AvailableEquipment.Contains(id2) && equipmentPoints2 <= equipmentPoints - num) {
-					id = id2;
-					// num2 holds the running spend including the candidate, and num takes it only
-					// once the slot is settled, so later candidates in the same slot are checked
-					// against the points left before this slot.
-					num2 = num + equipmentPoints2;
+				int candidateId = equipments[i].Id;
+				int candidatePoints = equipments[i].EquipmentPoints;
+				if (Military.AvailableEquipment.Contains(candidateId) && candidatePoints <= equipmentPoints - spent) {
+					id = candidateId;
+					// spentWithCandidate holds the running spend including the candidate, and spent
+					// takes it only once the slot is settled, so later candidates in the same slot
+					// are checked against the points left before this slot.
+					spentWithCandidate = spent + candidatePoints;
 				} else {
-					num = num2;
+					spent = spentWithCandidate;
 					break;
 				}
 			}
 
 			if (id > -1) {
 				list.Add(id);
-				num = num2;
+				spent = spentWithCandidate;
 			}
 			equipments = GetEquipmentForTroop(unitId, EquipmentType.ARMOUR);
 			id = -1;
 			for (int j = 0; j < equipments.Count; j++) {
-				int id2 = equipments[j].Id;
-				int equipmentPoints2 = equipments[j].EquipmentPoints;
-				if (Military.AvailableEquipment.Contains(id2) && equipmentPoints2 <= equipmentPoints - num) {
-					id = id2;
-					num2 = num + equipmentPoints2;
+				int candidateId = equipments[j].Id;
+				int candidatePoints = equipments[j].EquipmentPoints;
+				if (Military.AvailableEquipment.Contains(candidateId) && candidatePoints <= equipmentPoints - spent) {
+					id = candidateId;
+					spentWithCandidate = spent + candidatePoints;
 				} else {
-					num = num2;
+					spent = spentWithCandidate;
 					break;
 				}
 			}
 			if (id > -1) {
 				list.Add(id);
-				num = num2;
+				spent = spentWithCandidate;
 			}
 			equipments = GetEquipmentForTroop(unitId, EquipmentType.SHIELD);
 			id = -1;
 			for (int k = 0; k < equipments.Count; k++) {
-				int id2 = equipments[k].Id;
-				int equipmentPoints2 = equipments[k].EquipmentPoints;
-				if (Military.AvailableEquipment.Contains(id2) && equipmentPoints2 <= equipmentPoints - num) {
-					id = id2;
-					num2 = num + equipmentPoints2;
+				int candidateId = equipments[k].Id;
+				int candidatePoints = equipments[k].EquipmentPoints;
+				if (Military.AvailableEquipment.Contains(candidateId) && candidatePoints <= equipmentPoints - spent) {
+					id = candidateId;
+					spentWithCandidate = spent + candidatePoints;
 				} else {
-					num = num2;
+					spent = spentWithCandidate;
 					break;
 				}
 			}
 			if (id > -1) {
 				list.Add(id);
-				num = num2;
+				spent = spentWithCandidate;
 			}
 			equipments = GetEquipmentForTroop(unitId, EquipmentType.BAG);
 			id = -1;
 			for (int l = 0; l < equipments.Count; l++) {
-				int id2 = equipments[l].Id;
-				int equipmentPoints2 = equipments[l].EquipmentPoints;
-				if (Military.AvailableEquipment.Contains(id2) && equipmentPoints2 <= equipmentPoints - num) {
-					id = id2;
-					num2 = num + equipmentPoints2;
+				int candidateId = equipments[l].Id;
+				int candidatePoints = equipments[l].EquipmentPoints;
+				if (Military.AvailableEquipment.Contains(candidateId) && candidatePoints <= equipmentPoints - spent) {
+					id = candidateId;
+					spentWithCandidate = spent + candidatePoints;
 				} else {
-					num = num2;
+					spent = spentWithCandidate;
 
 					break;
 				}
 			}
 			if (id > -1) {
 				list.Add(id);
-				num = num2;
+				spent = spentWithCandidate;
 			}
 			return list;
 		}
@@ -310,11 +310,11 @@ namespace Belvevik.Kotr.Service {
 		}
 
 		public int GetResearchSpeedupCost(int equipmentId) {
-			foreach (var current in GetPendingResearch()) {
-				if (current.ItemId == equipmentId) {
+			foreach (var task in GetPendingResearch()) {
+				if (task.ItemId == equipmentId) {
 					// RemainingTime is turned from milliseconds to whole seconds, so 90500 becomes
 					// 90.
-					return Utils.GetSpeedupCost((int)(current.RemainingTime / 1000), Config.SpeedupConfig.EquipmentCost);
+					return Utils.GetSpeedupCost((int)(task.RemainingTime / 1000), Config.SpeedupConfig.EquipmentCost);
 				}
 			}
 
@@ -327,8 +327,8 @@ namespace Belvevik.Kotr.Service {
 		}
 
 		public bool IsEquipmentResearching(int equipmentId) {
-			foreach (var current in this._taskQueue.Research) {
-				if (current.ItemId == equipmentId) {
+			foreach (var task in this._taskQueue.Research) {
+				if (task.ItemId == equipmentId) {
 					return true;
 				}
 			}
@@ -370,13 +370,13 @@ namespace Belvevik.Kotr.Service {
 
 		public Dictionary<string, WallsStatValues> GetWallsStats() {
 			Dictionary<string, WallsStatValues> dictionary = new Dictionary<string, WallsStatValues>();
-			foreach(var current in this.Military.Walls.Keys) {
+			foreach(var districtId in this.Military.Walls.Keys) {
 
 
 				var stats = new WallsStatValues();
-			stats.AttackVal = GetWallAttack(current);
-				stats.HPVal = GetWallHp(current);
-			dictionary.Add(current, stats);
+			stats.AttackVal = GetWallAttack(districtId);
+				stats.HPVal = GetWallHp(districtId);
+			dictionary.Add(districtId, stats);
 		}
 			return dictionary;
 		}
@@ -387,14 +387,14 @@ namespace Belvevik.Kotr.Service {
 			unitStats.Armour = unitSpec.BattleStats.Armour;
 			unitStats.Speed = unitSpec.BattleStats.Speed;
 			unitStats.Carry = unitSpec.BattleStats.Carry;
-			foreach (int current in assignedEquipment) {
+			foreach (int equipmentId in assignedEquipment) {
 				// An id of 0 marks an empty slot and adds no bonus.
-				if (current != 0) {
-					Equipment equipmentFromId = this.CurrentRace.GetEquipmentFromId(current);
-					unitStats.AttackBonus += equipmentFromId.AttackMod;
-					unitStats.ArmourBonus += equipmentFromId.ArmourMod;
-					unitStats.CarryBonus += equipmentFromId.CarryMod;
-					unitStats.SpeedBonus += equipmentFromId.SpeedMod;
+				if (equipmentId != 0) {
+					Equipment equipment = this.CurrentRace.GetEquipmentFromId(equipmentId);
+					unitStats.AttackBonus += equipment.AttackMod;
+					unitStats.ArmourBonus += equipment.ArmourMod;
+					unitStats.CarryBonus += equipment.CarryMod;
+					unitStats.SpeedBonus += equipment.SpeedMod;
 				}
 			}
 			return unitStats;
@@ -408,35 +408,35 @@ namespace Belvevik.Kotr.Service {
 		public StrongVsStats GetStrongVsStats(List<IUnitSlot> slots) {
 
 			StrongVsStats stats = new StrongVsStats();
-			List<int> list = new List<int>(slots.Count);
-			int num = 0;
-			foreach (IUnitSlot current in slots) {
-				int num2 = 0;
-				if (current.UnitId > 0) {
-					UnitSpec unitSpec = this.GetUnitSpec(current.UnitId);
-					num2 = current.Count*unitSpec.ArmyPoints;
+			List<int> slotPoints = new List<int>(slots.Count);
+			int totalPoints = 0;
+			foreach (IUnitSlot slot in slots) {
+				int points = 0;
+				if (slot.UnitId > 0) {
+					UnitSpec unitSpec = this.GetUnitSpec(slot.UnitId);
+					points = slot.Count*unitSpec.ArmyPoints;
 				}
-				list.Add(num2);
-				num += num2;
+				slotPoints.Add(points);
+				totalPoints += points;
 			}
 
-			int num3 = 0;
-			float[] array = new float[4];
-			foreach (IUnitSlot current2 in slots) {
+			int slotIndex = 0;
+			float[] weighted = new float[4];
+			foreach (IUnitSlot slot in slots) {
 				// A zero total skips the division, so an empty or zero-point army gives all zeros.
-				if (current2.UnitId > 0 && current2.Count > 0 && num > 0) {
-					float num4 = (float)list[num3]/(float)num;
-					UnitSpec unitSpec2 = this.GetUnitSpec(current2.UnitId);
-					StrongVsStats strongVsStats = StrongVsStats.FromUnitSpec(unitSpec2);
-					array[0] += strongVsStats.stats[0]*num4;
-					array[1] += strongVsStats.stats[1]*num4;
-					array[2] += strongVsStats.stats[2]*num4;
-					array[3] += strongVsStats.stats[3]*num4;
+				if (slot.UnitId > 0 && slot.Count > 0 && totalPoints > 0) {
+					float share = (float)slotPoints[slotIndex]/totalPoints;
+					UnitSpec unitSpec = this.GetUnitSpec(slot.UnitId);
+					StrongVsStats strongVsStats = StrongVsStats.FromUnitSpec(unitSpec);
+					weighted[0] += strongVsStats.stats[0]*share;
+					weighted[1] += strongVsStats.stats[1]*share;
+					weighted[2] += strongVsStats.stats[2]*share;
+					weighted[3] += strongVsStats.stats[3]*share;
 				}
-				num3++;
+				slotIndex++;
 			}
 			for (var i = 0; i < 4; i++) {
-				stats.stats[i] = Mathf.CeilToInt(array[i]);
+				stats.stats[i] = Mathf.CeilToInt(weighted[i]);
 			}
 
 			return stats;
