@@ -58,19 +58,17 @@ namespace Belvevik.Kotr.Api
 			{
 				while (enumerator.MoveNext())
 				{
-					MarketRate current = enumerator.Current;
-					if (!current.ValidAmounts.Contains(resourceAmount))
+					MarketRate rate = enumerator.Current;
+					if (!rate.ValidAmounts.Contains(resourceAmount))
 					{
 						continue;
 					}
-					int num = (int)((float)resourceAmount * current.Exchange);
-					int num1 = num;
-					return num1;
+					return (int)(resourceAmount * rate.Exchange);
 				}
 			}
 			finally
 			{
-				((IDisposable)enumerator).Dispose();
+				enumerator.Dispose();
 			}
 			return 0;
 		}
@@ -84,31 +82,29 @@ namespace Belvevik.Kotr.Api
 
 		public int[] GetTradeQuantities()
 		{
-			int[] array;
 			// Built once and then cached. Later changes to the rates from Update are not
 			// reflected, and the shared array goes back to every caller.
 			if (this._tradeQuantities == null)
 			{
-				List<int> nulls = new List<int>();
+				List<int> amounts = new List<int>();
 				List<MarketRate>.Enumerator enumerator = this._marketConfig.Rates.GetEnumerator();
 				try
 				{
 					while (enumerator.MoveNext())
 					{
-						MarketRate current = enumerator.Current;
+						MarketRate rate = enumerator.Current;
 						// Amounts are appended in rate order, and duplicates across rates are
 						// kept.
-						nulls.AddRange(current.ValidAmounts);
+						amounts.AddRange(rate.ValidAmounts);
 					}
 				}
 				finally
 				{
-					((IDisposable)enumerator).Dispose();
+					enumerator.Dispose();
 				}
-				this._tradeQuantities = nulls.ToArray();
+				this._tradeQuantities = amounts.ToArray();
 			}
-			array = this._tradeQuantities;
-			return array;
+			return this._tradeQuantities;
 		}
 
 		public override void Update(KotrModel model)
