@@ -15,10 +15,9 @@ namespace Belvevik.Kotr.Api.Extensions
 		/// </summary>
 		public static void AcceptAllianceMember<T>(this IInfoService<T> service, string userId) where T: AllianceInfo
 		{
-			string str = userId;
 			// The user id goes into the NewUserId slot. The alliance id and name stay null because
 			// the request concerns the current alliance.
-			KotrContext.Instance.Dispatch(new ModifyAllianceEvent(AllianceRequest.ACCEPT_MEMBER, null, null, str));
+			KotrContext.Instance.Dispatch(new ModifyAllianceEvent(AllianceRequest.ACCEPT_MEMBER, null, null, userId));
 		}
 
 		public static bool CanJoinAlliance<T>(this IInfoService<T> service) where T: AllianceInfo
@@ -30,8 +29,7 @@ namespace Belvevik.Kotr.Api.Extensions
 
 		public static void CreateAlliance<T>(this IInfoService<T> service, string allianceName) where T: AllianceInfo
 		{
-			string str = allianceName;
-			KotrContext.Instance.Dispatch(new ModifyAllianceEvent(AllianceRequest.CREATE, null, str, null));
+			KotrContext.Instance.Dispatch(new ModifyAllianceEvent(AllianceRequest.CREATE, null, allianceName, null));
 		}
 
 		public static void JoinAlliance<T>(this IInfoService<T> service, string allianceId) where T: AllianceInfo
@@ -42,8 +40,7 @@ namespace Belvevik.Kotr.Api.Extensions
 
 		public static void KickFromAlliance<T>(this IInfoService<T> service, string userId) where T: AllianceInfo
 		{
-			string str = userId;
-			KotrContext.Instance.Dispatch(new ModifyAllianceEvent(AllianceRequest.KICK_MEMBER, null, null, str));
+			KotrContext.Instance.Dispatch(new ModifyAllianceEvent(AllianceRequest.KICK_MEMBER, null, null, userId));
 		}
 
 		public static void LeaveAlliance<T>(this IInfoService<T> service) where T: AllianceInfo
@@ -53,8 +50,7 @@ namespace Belvevik.Kotr.Api.Extensions
 
 		public static void RejectAllianceMember<T>(this IInfoService<T> service, string userId) where T: AllianceInfo
 		{
-			string str = userId;
-			KotrContext.Instance.Dispatch(new ModifyAllianceEvent(AllianceRequest.REJECT_MEMBER, null, null, str));
+			KotrContext.Instance.Dispatch(new ModifyAllianceEvent(AllianceRequest.REJECT_MEMBER, null, null, userId));
 		}
 	}
 }
