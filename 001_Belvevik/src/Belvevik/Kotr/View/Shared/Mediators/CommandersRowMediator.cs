@@ -217,14 +217,14 @@ namespace Belvevik.Kotr.View.Shared.Mediators
 		/// </summary>
 		public int GetNumRosteredCommanders()
 		{
-			int num = 0;
+			int count = 0;
 			List<CommanderRosterSlot> roster = CommanderService.GetCommanderRoster();
 			foreach (var slot in roster)
 			{
 			    if (slot.CommanderId > 0)
-			        num += 1;
+			        count += 1;
 			}
-			return num;
+			return count;
 		}
 	}
 }
