@@ -36,8 +36,8 @@ public class BuildingScreenMediator : BaseMediator
 
 	public bool IsWorkerMod(string modId)
 	{
-		string text = modId.ToLower();
-		return text.Equals(BuildingScreenMediator.WORKER_CAP_MOD_ID) || text.Equals(BuildingScreenMediator.WORKER_SLOT_MOD_ID);
+		string lowerModId = modId.ToLower();
+		return lowerModId.Equals(BuildingScreenMediator.WORKER_CAP_MOD_ID) || lowerModId.Equals(BuildingScreenMediator.WORKER_SLOT_MOD_ID);
 	}
 
 	public IUpgradeQuery GetUpgrade(string districtId, string buildingId)
@@ -121,15 +121,15 @@ public class BuildingScreenMediator : BaseMediator
 	public int GetCollectSlotsCount()
 	{
 		QueueData queueData = base.SettlementService.GetQueueData();
-		int num = 0;
+		int count = 0;
 		for (int i = 0; i < queueData.BuilderQueue.Count; i++)
 		{
 			QueueItem queueItem = queueData.BuilderQueue[i];
 			if (queueItem.TimeRemaining == 0L)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 }
