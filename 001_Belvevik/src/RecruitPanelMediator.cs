@@ -27,24 +27,24 @@ public class RecruitPanelMediator : BaseMediator
         _requiredBuildings.Clear();
         _requiredBuildingIds.Clear();
         List<List<UpgradeQuery>> upgradeTree = DistrictService.GetUpgradeTree(Utilities.DISTRICT_KEEP);
-        foreach (List<UpgradeQuery> item in upgradeTree)
+        foreach (List<UpgradeQuery> tier in upgradeTree)
         {
-            foreach (UpgradeQuery item2 in item)
+            foreach (UpgradeQuery upgrade in tier)
             {
-                List<string> upgradeAbilities = DistrictService.GetUpgradeAbilities(Utilities.DISTRICT_KEEP, item2.Id);
-                foreach (string item3 in upgradeAbilities)
+                List<string> upgradeAbilities = DistrictService.GetUpgradeAbilities(Utilities.DISTRICT_KEEP, upgrade.Id);
+                foreach (string ability in upgradeAbilities)
                 {
-                    int num = -1;
+                    int unitId = -1;
                     // Abilities are read as "UNIT" plus one separator character plus a number, so
                     // "UNIT_12" maps to unit 12; int.Parse throws if the rest is not numeric.
-                    if (item3.StartsWith("UNIT"))
+                    if (ability.StartsWith("UNIT"))
                     {
-                        num = int.Parse(item3.Substring(5));
+                        unitId = int.Parse(ability.Substring(5));
                     }
                     // A later upgrade in the tree that lists the same unit replaces the earlier
                     // entry.
-                    _requiredBuildings[num] = CreateLocalisableID(item2.Id, Utilities.DISTRICT_KEEP);
-                    _requiredBuildingIds[num] = item2.Id;
+                    _requiredBuildings[unitId] = CreateLocalisableID(upgrade.Id, Utilities.DISTRICT_KEEP);
+                    _requiredBuildingIds[unitId] = upgrade.Id;
                 }
             }
         }
@@ -91,9 +91,9 @@ public class RecruitPanelMediator : BaseMediator
         List<UnitInfo> troopPool = base.MilitaryService.GetTroopPool(false);
         troopPool.Sort(delegate(UnitInfo lhs, UnitInfo rhs)
         {
-            int id = base.CommanderService.GetRequiredLevelToCommandTroop(lhs.Id).Id;
-            int id2 = base.CommanderService.GetRequiredLevelToCommandTroop(rhs.Id).Id;
-            return (id != id2) ? id.CompareTo(id2) : lhs.Id.CompareTo(rhs.Id);
+            int lhsLevel = base.CommanderService.GetRequiredLevelToCommandTroop(lhs.Id).Id;
+            int rhsLevel = base.CommanderService.GetRequiredLevelToCommandTroop(rhs.Id).Id;
+            return (lhsLevel != rhsLevel) ? lhsLevel.CompareTo(rhsLevel) : lhs.Id.CompareTo(rhs.Id);
         });
         _ui.UpdateTroopPanels(troopPool, base.SettlementService.GetCurrentResources(), _requiredBuildings, _requiredBuildingIds, maxBattalionSize, false);
     }
@@ -127,11 +127,11 @@ public class RecruitPanelMediator : BaseMediator
     public int GetReserveCount(int unitId)
     {
         List<UnitInfo> troopPool = base.MilitaryService.GetTroopPool(false);
-        foreach (UnitInfo item in troopPool)
+        foreach (UnitInfo unitInfo in troopPool)
         {
-            if (item.Id == unitId)
+            if (unitInfo.Id == unitId)
             {
-                return item.Count;
+                return unitInfo.Count;
             }
         }
         return 0;
@@ -142,22 +142,22 @@ public class RecruitPanelMediator : BaseMediator
         // Only commanders that have units count; slots of the same unit id are summed across all
         // armies.
         List<CommanderData> allCommanders = base.CommanderService.GetAllCommanders(CommanderSpec.Platform.ALL);
-        int num = 0;
-        foreach (CommanderData item in allCommanders)
+        int assignedCount = 0;
+        foreach (CommanderData commanderData in allCommanders)
         {
-            if (item.Commander != null && item.Commander.TotalUnits > 0)
+            if (commanderData.Commander != null && commanderData.Commander.TotalUnits > 0)
             {
-                List<IUnitSlot> troopSlots = item.Commander.Army.TroopSlots;
-                foreach (IUnitSlot item2 in troopSlots)
+                List<IUnitSlot> troopSlots = commanderData.Commander.Army.TroopSlots;
+                foreach (IUnitSlot slot in troopSlots)
                 {
-                    if (item2.UnitId == unitId)
+                    if (slot.UnitId == unitId)
                     {
-                        num += item2.Count;
+                        assignedCount += slot.Count;
                     }
                 }
             }
         }
-        return num;
+        return assignedCount;
     }
 
     public int GetFreeSlotsCount()
@@ -170,16 +170,16 @@ public class RecruitPanelMediator : BaseMediator
     public int GetCollectSlotsCount()
     {
         QueueData queueData = base.SettlementService.GetQueueData();
-        int num = 0;
+        int count = 0;
         for (int i = 0; i < queueData.RecruiterQueue.Count; i++)
         {
             QueueItem queueItem = queueData.RecruiterQueue[i];
             // Items with no time left are finished and waiting to be collected.
             if (queueItem.TimeRemaining == 0L)
             {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
 }
