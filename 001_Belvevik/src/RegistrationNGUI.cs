@@ -172,8 +172,7 @@ public class RegistrationNGUI : MonoBehaviour
 	/// </summary>
 	public bool CheckEmailOk(bool handleNow = true)
 	{
-		bool flag = this._emailValidator.CheckFormatOk(this._email.text);
-		return flag;
+		return this._emailValidator.CheckFormatOk(this._email.text);
 	}
 
 	public bool CheckPasswordsOk()
@@ -184,16 +183,16 @@ public class RegistrationNGUI : MonoBehaviour
 	public void Submit()
 	{
 		this._errorPanel.DismissPanel();
-		// Each failing check sets the flag, and no check stops the others from running, so every
+		// Each failing check sets hasError, and no check stops the others from running, so every
 		// check runs before the early return.
-		bool flag = !this.CheckEmailOk(false);
-		flag |= !this.CheckUsernameFormat();
+		bool hasError = !this.CheckEmailOk(false);
+		hasError |= !this.CheckUsernameFormat();
 		// The terms toggle is looked up two parents above the terms label, so moving that label in
 		// the hierarchy breaks this lookup.
-		GameObject gameObject = this._terms.transform.parent.parent.gameObject;
-		flag |= !gameObject.GetComponent<UIToggle>().isChecked;
-		bool flag2 = this._strengthChecker.CheckPasswordsOk(this._password.text, this._confirmedPassword.text);
-		if (!flag2 || flag)
+		GameObject termsToggleObject = this._terms.transform.parent.parent.gameObject;
+		hasError |= !termsToggleObject.GetComponent<UIToggle>().isChecked;
+		bool passwordsOk = this._strengthChecker.CheckPasswordsOk(this._password.text, this._confirmedPassword.text);
+		if (!passwordsOk || hasError)
 		{
 			return;
 		}
