@@ -85,18 +85,18 @@ public class ServerSelectionNGUI : MediatedUi, IServerSelector
 		this._configs = new Dictionary<string, GameConfig>();
 		this._serverList.items.Clear();
 		JsonNode jsonNode = new JsonNode(textAsset.text);
-		int num = 0;
-		foreach (object current in jsonNode.keys)
+		int index = 0;
+		foreach (object key in jsonNode.keys)
 		{
-			string text = current.ToString();
-			GameConfig value = GameConfig.FromJson(jsonNode.GetField(text));
-			this._configs.Add(text, value);
-			this._serverList.items.Add(text);
-			if (num == 0)
+			string configName = key.ToString();
+			GameConfig config = GameConfig.FromJson(jsonNode.GetField(configName));
+			this._configs.Add(configName, config);
+			this._serverList.items.Add(configName);
+			if (index == 0)
 			{
-				this._serverList.selection = text;
+				this._serverList.selection = configName;
 			}
-			num++;
+			index++;
 		}
 		// Preset, local and back buttons act on press, not click, so each one fires on press and
 		// on release; the local and submit handlers act on the press alone.
@@ -149,12 +149,12 @@ public class ServerSelectionNGUI : MediatedUi, IServerSelector
 	{
 		// The input may leave a "|" caret character in its text, and it is removed so it does not
 		// end up in the URLs.
-		string text2 = this._baseUrlLabel.text.Replace("|", string.Empty);
-		this._authUrlLabel.text = string.Format(ServerSelectionNGUI.CUSTOM_AUTH_URL, text2);
-		this._platformServicesUrlLabel.text = string.Format(ServerSelectionNGUI.CUSTOM_PLATFORM_SERVICES_URL, text2);
-		this._gameUrlLabel.text = string.Format(ServerSelectionNGUI.CUSTOM_GAME_URL, text2);
-		this._chatUrlLabel.text = string.Format(ServerSelectionNGUI.CUSTOM_CHAT_URL, text2);
-		this._paymentsUrlLabel.text = string.Format(ServerSelectionNGUI.CUSTOM_PAYMENTS_URL, text2);
+		string host = this._baseUrlLabel.text.Replace("|", string.Empty);
+		this._authUrlLabel.text = string.Format(ServerSelectionNGUI.CUSTOM_AUTH_URL, host);
+		this._platformServicesUrlLabel.text = string.Format(ServerSelectionNGUI.CUSTOM_PLATFORM_SERVICES_URL, host);
+		this._gameUrlLabel.text = string.Format(ServerSelectionNGUI.CUSTOM_GAME_URL, host);
+		this._chatUrlLabel.text = string.Format(ServerSelectionNGUI.CUSTOM_CHAT_URL, host);
+		this._paymentsUrlLabel.text = string.Format(ServerSelectionNGUI.CUSTOM_PAYMENTS_URL, host);
 	}
 
 	private void PresetSubmission(GameObject go, bool state)
