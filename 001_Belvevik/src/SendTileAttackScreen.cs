@@ -216,8 +216,7 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 		// Resets with autoSelect, so the commander bar picks a valid attacker for the new target
 		// before the explicit selection below runs.
 		ResetUI(true);
-		string s = resourceType.ToString();
-		Utilities.ChangeSprite(_resourceIcon, "icon_28px_" + s.ToLower());
+		Utilities.ChangeSprite(_resourceIcon, "icon_28px_" + resourceType.ToString().ToLower());
 		_commandersRow.SelectValidAttackCommander();
 	}
 
@@ -226,11 +225,11 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 		CommanderScreenArgs commanderScreenArgs = new CommanderScreenArgs();
 		commanderScreenArgs.commanderIdToShow = commanderId;
 		commanderScreenArgs.mode = CommandersScreen.ScreenMode.ARMY_MANAGEMENT;
-		GameObject uI = ClientSingleton.Instance.UIStateManager.InstantiateUI("CommandersScreen", new object[]
+		GameObject commandersScreen = ClientSingleton.Instance.UIStateManager.InstantiateUI("CommandersScreen", new object[]
 		{
 			commanderScreenArgs
 		});
-		_stateManager.ShowUI(uI);
+		_stateManager.ShowUI(commandersScreen);
 	}
 
 	/// <summary>
@@ -258,13 +257,13 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 		// that receives the remaining shield time and calls ContinueWithAttack to proceed.
 		if (SettlementService.GetShieldTimeRemaining() > 0L)
 		{
-			GameObject uI = _stateManager.InstantiateUI("ShieldAttackPopup", new object[]
+			GameObject shieldPopup = _stateManager.InstantiateUI("ShieldAttackPopup", new object[]
 			{
 				SettlementService.GetShieldTimeRemaining(),
 				new UIEventListener.VoidDelegate(ContinueWithAttack),
 				false
 			});
-			_stateManager.ShowUI(uI);
+			_stateManager.ShowUI(shieldPopup);
 		}
 		else
 		{
@@ -304,8 +303,8 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 			// Travel time depends on the number of path points, so a longer path gives a longer
 			// displayed time for the same commander.
 			int count = _travelPath.Points.Count;
-			long ticks = _idleCommanderSelected.TravelTimeMiliseconds(count);
-			_attackTravelTimeLabel.text = string.Format(L10NUtils.Localize("send_attack_travel_time"), L10NUtils.LocalizeTime(ticks));
+			long travelTimeMs = _idleCommanderSelected.TravelTimeMiliseconds(count);
+			_attackTravelTimeLabel.text = string.Format(L10NUtils.Localize("send_attack_travel_time"), L10NUtils.LocalizeTime(travelTimeMs));
 		}
 		else
 		{
@@ -321,12 +320,12 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 	/// </summary>
 	private void RefreshAttackOptions()
 	{
-		bool flag = _resourceTile != null && _idleCommanderSelected != null && _idleCommanderSelected.CanAttack;
+		bool canAttack = _resourceTile != null && _idleCommanderSelected != null && _idleCommanderSelected.CanAttack;
 		if (_resourceTile != null)
 		{
 			if (_resourceTile.State == ResourceTileState.OCCUPIEDBYME)
 			{
-				flag = false;
+				canAttack = false;
 				_title.text = L10NUtils.Localize("conquerable_tiles_title_owned");
 				// When the bar's selection is the commander already on the tile, only return is
 				// offered; any other commander gets swap instead.
@@ -363,12 +362,12 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 				}
 			}
 		}
-		_tileAttackButton.SetState((!flag) ? UINetworkImageButton.State.kDisabled : UINetworkImageButton.State.kNormal);
-		_attackButtonGroup.SetActive(flag);
+		_tileAttackButton.SetState((!canAttack) ? UINetworkImageButton.State.kDisabled : UINetworkImageButton.State.kNormal);
+		_attackButtonGroup.SetActive(canAttack);
 		// The commander chooser is shown when no tile is known yet, or when attacking isn't
 		// possible on a tile that is not occupied, prompting the player to pick a commander.
-		bool flag2 = _resourceTile == null || (!flag && _resourceTile.State != ResourceTileState.OCCUPIEDBYME);
-		_chooseCommanderGroup.SetActive(flag2);
+		bool showCommanderChooser = _resourceTile == null || (!canAttack && _resourceTile.State != ResourceTileState.OCCUPIEDBYME);
+		_chooseCommanderGroup.SetActive(showCommanderChooser);
 	}
 
 	private void ControllerInfoCallback(string userId, KingdomInfo kingdomInfo)
@@ -423,13 +422,13 @@ public class SendTileAttackScreen : MediatedUi, IUIManaged
 			// fired, _controllerInfo still holds the previous value or null, so the name may lag
 			// by one refresh.
 			KingdomInfoService.Request(_resourceTile.UserInfo.UserId, ControllerInfoCallback, false);
-			string text = string.Empty;
+			string ownerName = string.Empty;
 			if (_controllerInfo != null)
 			{
-				text = _controllerInfo.Name;
+				ownerName = _controllerInfo.Name;
 			}
-			_sigilController.SetupSigilOwner(_resourceTile.UserInfo.UserId, text, true);
-			_occupyingPlayerName.text = text;
+			_sigilController.SetupSigilOwner(_resourceTile.UserInfo.UserId, ownerName, true);
+			_occupyingPlayerName.text = ownerName;
 			_occupyingCommanderName.text = L10NUtils.Localize("commander_name_CMD_" + _resourceTile.UserInfo.CommanderId);
 			_occupyingCommanderLvlQty.text = L10NUtils.LocalizeNumber(_resourceTile.UserInfo.CommanderLevel);
 			_occupyingArmyPointsQty.text = L10NUtils.LocalizeNumber(_resourceTile.UserInfo.ArmyPoints);
