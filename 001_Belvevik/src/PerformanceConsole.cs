@@ -35,8 +35,8 @@ public class PerformanceConsole : PopoutPanel {
 	{
 		// Looks the panel up by the name set in Appear, so it relies on no other object sharing
 		// that name.
-		GameObject gameObject = GameObject.Find(NAME);
-		Destroy(gameObject);
+		GameObject panel = GameObject.Find(NAME);
+		Destroy(panel);
 	}
 	
 	private float memoryForUnityObjectArray(UnityEngine.Object[] objects)
