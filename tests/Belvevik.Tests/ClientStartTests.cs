@@ -116,6 +116,40 @@ namespace Belvevik.Tests
 			Assert.Equal(userId, KotrContext.Instance.Model.Kingdom.UserId);
 		}
 
+		/// <summary>A debug build's account screen signs in to an account with a name and password; the
+		/// name is kept on the device, the password is not.</summary>
+		[Fact]
+		public void SigningInWithANameAndPasswordKeepsTheNameButNotThePassword()
+		{
+			Configure(false);
+			string config = Path.Combine(_resources, "game-config.json");
+			// The account screen shows in debug builds.
+			File.WriteAllText(config, File.ReadAllText(config).Replace("\"debug\": false", "\"debug\": true"));
+			DynamicLoadingNGUI ui = StartClient();
+			Assert.True(RunUntil(() => Shown(ui, "_startNewGameButton") && !Shown(ui, "_progressBarHolder")), "no new-game button");
+			UICamera.Notify(Part(ui, "_startNewGameButton"), "OnClick", null);
+			Assert.True(RunUntil(() => _scenes.Contains("settlement")), "settlement not requested");
+			// The account also gets a name-and-password login, as adding one on the accounts server does.
+			Account device = _servers.State.Accounts[0];
+			_servers.State.Accounts.Add(new Account { MasterId = device.MasterId, AccountId = device.AccountId, Name = device.Name, InstanceId = device.InstanceId, Username = "ann", Password = "secret" });
+
+			Restart();
+			ui = StartClient();
+			Assert.True(RunUntil(() => Shown(ui, "_continueWithManage") && !Shown(ui, "_continueOnlyOption")), "no account button");
+			UICamera.Notify(Part(ui, "_accountButton"), "OnClick", null);
+			LoginNGUI login = ui.transform.Find("_debugLoginArea").GetComponent<LoginNGUI>();
+			Assert.True(RunUntil(() => login.gameObject.activeInHierarchy && !Shown(ui, "_accountManagementGO")), "no sign-in area");
+			foreach (var (input, typed) in new[] { (login._username, "ann"), (login._password, "secret") })
+			{
+				input.text = "";
+				UICamera.Notify(input.gameObject, "OnInput", typed);
+			}
+			login.Submit();
+			Assert.True(RunUntil(() => _scenes.Contains("settlement")), "settlement not requested again");
+			Assert.Equal("ann", PlayerPrefs.GetString("username"));
+			Assert.False(PlayerPrefs.HasKey("password"));
+		}
+
 		[Fact]
 		public void WithTheAccountsServerDownTheScreenShowsTheErrorAndItsRetryButtonReloadsTheScene()
 		{

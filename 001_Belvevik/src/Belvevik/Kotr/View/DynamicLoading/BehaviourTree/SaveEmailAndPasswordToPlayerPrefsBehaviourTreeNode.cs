@@ -15,7 +15,8 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 		public BehaviourState Update() 
 		{
 			PlayerPrefs.SetString("username", _manager.AccountInfo.EMail);
-			PlayerPrefs.SetString("password", _manager.AccountInfo.Password);
+			// The password is not kept on the device; one kept by an earlier run is removed.
+			PlayerPrefs.DeleteKey("password");
 			
 			return BehaviourState.BTN_SUCCESS;
 		}
