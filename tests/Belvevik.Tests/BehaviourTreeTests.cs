@@ -127,5 +127,23 @@ namespace Belvevik.Tests
 			Assert.Equal(F, gaveUp.Update());
 			Assert.Equal(F, new RetryNTimesBehaviourTreeNode(null, 5, 0f, new Scripted(BehaviourState.BTN_FAILURE_DONT_RETRY)).Update());
 		}
+
+		/// <summary>A network step whose reply comes back while the request is being made.</summary>
+		class AnsweredAtOnce : RetryableNetworkNode
+		{
+			public AnsweredAtOnce() : base(null) { }
+			protected override void RegisterChildEvents() { }
+			protected override void UnregisterChildEvents() { }
+			protected override void MakeRequest() { HandleChildCallback(true, 0, string.Empty); }
+			protected override void HandleChildCallback(bool successful, int code, string msg) { _state = InnerState.completed_ok; UnregisterEvents(); }
+		}
+
+		[Fact]
+		public void ANetworkStepAnsweredDuringItsRequestSucceeds()
+		{
+			var step = new AnsweredAtOnce();
+			Assert.Equal(R, step.Update());
+			Assert.Equal(S, step.Update());
+		}
 	}
 }

@@ -70,10 +70,10 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
 			{
 			case InnerState.todo:
 				RegisterEvents();
-				// Events are registered before the request so a callback that fires at once is not
-				// missed.
-				MakeRequest();
+				// Events are registered and the state set to waiting before the request, so a
+				// callback that fires at once is neither missed nor overwritten.
 				_state = InnerState.waiting;
+				MakeRequest();
 				return BehaviourState.BTN_RUNNING;
 
 			case InnerState.waiting:
