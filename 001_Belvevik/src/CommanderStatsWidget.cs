@@ -118,12 +118,12 @@ public class CommanderStatsWidget : MonoBehaviour
 			cur++;
         }
 
-        // Sizing is measured from the row at index cur, the first one past the last bonus, so
-        // _labels and _values need at least one more entry than there are bonuses.
-        Vector2 size = _labels[cur].font.CalculatePrintedSize(_labels[cur].text, true, UIFont.SymbolStyle.None);
+        // Sizing is measured from the last bonus row (the first row when there are none).
+        int last = Mathf.Max(cur - 1, 0);
+        Vector2 size = _labels[last].font.CalculatePrintedSize(_labels[last].text, true, UIFont.SymbolStyle.None);
         // The rows sit below the origin at negative local y, so negating y gives the depth of that
         // row's top. For example, y = -120 with a text height of 20 gives 120 + 20 + 15 = 155.
-        float h = -_labels[cur].gameObject.transform.localPosition.y + size.y + BOTTOM_PAD;
+        float h = -_labels[last].gameObject.transform.localPosition.y + size.y + BOTTOM_PAD;
         // BOTTOM_PAD is added a second time for the background, so the example above becomes 170.
         float background = h + BOTTOM_PAD;
 		 

@@ -224,6 +224,20 @@ namespace Belvevik.Tests
 			Assert.Equal("40/40", Prefabs.Get<UILabel>(points, "_pointsLabel").text);
 		}
 
+		/// <summary>A commander's card lists its troop bonuses, as many as the card has rows, and fits its
+		/// background to the last of them (one text line at the top, and the padding twice).</summary>
+		[Fact]
+		public void CommanderCardListsAFullRowOfBonuses()
+		{
+			global::Servers.State.StaticModel["race_specs"]["TRINITY"]["commanders"][0]["troop_bonuses"] = SJ.Parse("[" + string.Join(",", Enumerable.Repeat("{\"unit_id\":1,\"multiplier\":0.1}", 4)) + "]");
+			_net.Await<Belvevik.Kotr.Context.Events.ResponseEvent>("STATIC_SYNC_RESPONSE", new Belvevik.Kotr.Context.Events.StaticSyncEvent());
+			_net.Sync();
+			CommandersScreen screen = OpenCommanders(CommandersScreen.ScreenMode.ROSTER);
+			CommanderStatsWidget stats = screen.GetComponentsInChildren<CommanderVisuals>().Single(v => Prefabs.Get<Belvevik.Kotr.Model.CommanderData>(v, "_commanderData")?.Id == 1).GetComponentInChildren<CommanderStatsWidget>();
+			Assert.Equal("+10%", Prefabs.Get<System.Collections.Generic.List<UILabel>>(stats, "_values")[3].text);
+			Assert.Equal(31, Prefabs.Get<GameObject>(stats, "_background").GetComponent<UISprite>().height);
+		}
+
 		/// <summary>The roster's commander cards: enlisting a locked commander unlocks it, adding puts it on the roster,
 		/// removing takes it off again; each card shows its buttons for the new state.</summary>
 		[Fact]
