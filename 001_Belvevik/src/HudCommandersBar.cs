@@ -334,7 +334,6 @@ public class HudCommandersBar : MediatedUi, IUIManaged, Belvevik.Shared.UI.API.I
         }
 
         _spaceForNumCommanders = currentNumberOfCommanders;
-        CullStatusButtons();
 
         //width of statusbuttons and spacing
         //this is the visible size
@@ -350,6 +349,8 @@ public class HudCommandersBar : MediatedUi, IUIManaged, Belvevik.Shared.UI.API.I
         if(_grid != null) {
             _grid.transform.localPosition = Vector3.zero;
         }
+        // Culled after the reset, so the slots shown are the left view's.
+        CullStatusButtons();
 
         // The grid was just reset to the left view, so only the right arrow can be needed.
         _leftButton.gameObject.SetActive(false);

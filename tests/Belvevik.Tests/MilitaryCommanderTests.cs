@@ -395,6 +395,21 @@ namespace Belvevik.Tests
 			Assert.Equal(unit1, Prefabs.Get<UILabel>(modify, "_troopLabel").text);
 		}
 
+		/// <summary>The commander bar paged to its right view goes back to the left view when the roster changes,
+		/// showing the slots on the left.</summary>
+		[Fact]
+		public void CommanderBarShowsItsLeftViewAgainWhenTheRosterChanges()
+		{
+			HudCommandersBar bar = Prefabs.Make<HudCommandersBar>();
+			EngineLoop.RunSeconds(0.5f);
+			Click(Prefabs.Get<UIImageButton>(bar, "_rightButton"));
+			Assert.False(bar.GetCommanderButtons()[0].gameObject.activeSelf);
+
+			bar.SetNumCommandersRostered(2);
+			Assert.True(bar.GetCommanderButtons()[0].gameObject.activeSelf);
+			Assert.False(bar.GetCommanderButtons()[5].gameObject.activeSelf);
+		}
+
 		/// <summary>Setting the kingdom's defences: with the commander bar's idle commander picked, the keep's slot on
 		/// the defences screen assigns it there, and the slot then shows it with a remove button.</summary>
 		[Fact]
