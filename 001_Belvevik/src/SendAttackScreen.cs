@@ -194,13 +194,13 @@ public class SendAttackScreen : MediatedUi, IUIManaged
 			//Stone
 			else
 			{
-				if (_selectedDistricsIds.Contains(_districtIds[2]))
+				if (_selectedDistricsIds.Contains(_districtIds[1]))
 				{
-					_selectedDistricsIds.Remove(_districtIds[2]);
+					_selectedDistricsIds.Remove(_districtIds[1]);
 				}
 				else
 				{
-					_selectedDistricsIds.Add(_districtIds[2]);
+					_selectedDistricsIds.Add(_districtIds[1]);
 
 				}
 			}
@@ -208,13 +208,13 @@ public class SendAttackScreen : MediatedUi, IUIManaged
 		//Ore
 		else if (hitPosition.y > 0)
 		{
-			if (_selectedDistricsIds.Contains(_districtIds[1]))
+			if (_selectedDistricsIds.Contains(_districtIds[2]))
 			{
-				_selectedDistricsIds.Remove(_districtIds[1]);
+				_selectedDistricsIds.Remove(_districtIds[2]);
 			}
 			else
 			{
-				_selectedDistricsIds.Add(_districtIds[1]);
+				_selectedDistricsIds.Add(_districtIds[2]);
 			}
 		}
 		//Food
