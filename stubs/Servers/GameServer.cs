@@ -402,7 +402,8 @@ namespace Servers
 		static JsonNode Occupied(State s, string key, JsonObject tile)
 		{
 			JsonObject t = tile.DeepClone().AsObject();
-			JsonObject o = (t["resource_tile"] ?? t["conquerable_tile"]).AsObject();
+			JsonObject o = (t["resource_tile"] ?? t["conquerable_tile"])?.AsObject();
+			if (o == null) return t;
 			s.HeldTiles.TryGetValue(key, out JsonObject h);
 			o["user_id"] = (string)h?["user_id"] ?? "";
 			o["commander_id"] = h == null ? 0 : (int)h["squad_id"];

@@ -95,6 +95,14 @@ namespace Belvevik.Tests
 			Assert.Equal("shrine_title_0", Prefabs.Get<UILabel>(InfoPanel(), "_title").text);
 		}
 
+		/// <summary>A shrine entry that comes without its tile data is left empty, and the rest of the region loads.</summary>
+		[Fact]
+		public void Shrine_WithoutItsTileDataLeavesTheRegionLoading()
+		{
+			_net.Servers.State.MapTiles["13:9"] = new JsonObject { ["type"] = 9 };
+			Assert.NotNull(OpenTarget<ShrineAttackScreen>(12, 9, ShrineTile));
+		}
+
 		/// <summary>Our own shrine's screen shows the commander holding it and recalls it.</summary>
 		[Fact]
 		public void Shrine_RecallsTheCommanderHoldingIt()

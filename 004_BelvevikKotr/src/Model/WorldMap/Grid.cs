@@ -87,8 +87,9 @@ namespace Belvevik.Kotr.Model.WorldMap
             
             tileCache.Add(key,(JsonNode)tilesJson.list[i]);
             // Counts conquerable resource tiles up front so the matrix builder knows how many
-            // async info requests must finish before the grid is marked updated.
-            if(((JsonNode)tilesJson.list[i])["type"].i == (int)TileTypes.Conquerable) {
+            // async info requests must finish before the grid is marked updated. Like the matrix
+            // builder, it skips shrine entries without a "conquerable_tile" field.
+            if(((JsonNode)tilesJson.list[i])["type"].i == (int)TileTypes.Conquerable && ((JsonNode)tilesJson.list[i]).HasField("conquerable_tile")) {
                 string[] parts = key.Split(':');
                 Utils.Assert(parts.Length == 2);
 
