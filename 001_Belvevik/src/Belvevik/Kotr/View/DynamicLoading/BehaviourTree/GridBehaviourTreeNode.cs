@@ -115,12 +115,12 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
                     // Handlers are added before the requests go out so a fast reply is not missed.
                     AddContextHandler("GET_GRID_RESPONSE", HandleGetGridResponse);
                     AddContextHandler("ERROR_RESPONSE", HandleErrorResponse);
+                    // Stays here until a reply handler changes the state; there is no timeout in
+                    // this node. Set before the requests, so a reply during them keeps its result.
+                    _state = InnerState.waiting;
                     // Requests every chunk covered by the static grid region.
                     Dispatch(new GetGridEvent(WorldMapService.GetMapController().RegionToChunks(WorldMapService.GetStaticGrid().Region)));
                     Dispatch(new SyncEvent(true));
-                    // Stays here until a reply handler changes the state; there is no timeout in
-                    // this node.
-                    _state = InnerState.waiting;
                     return BehaviourState.BTN_RUNNING;
 
                 case InnerState.waiting:

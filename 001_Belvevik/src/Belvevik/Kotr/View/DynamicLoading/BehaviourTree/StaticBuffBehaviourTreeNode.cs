@@ -114,10 +114,10 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
                     AddContextHandler("STATIC_BUFF_RESPONSE", HandleStaticBuffResponse);
                     AddContextHandler("ERROR_RESPONSE", HandleErrorResponse);
                     AddContextHandler("NETWORK_ERROR", HandleNetworkError);
-                    // The state moves to waiting after Dispatch; a response delivered during the
-                    // dispatch call would have its result overwritten by waiting.
-                    Dispatch(new StaticBuffSyncEvent());
+                    // The state moves to waiting before Dispatch, so a response delivered during the
+                    // dispatch call keeps its result.
                     _state = InnerState.waiting;
+                    Dispatch(new StaticBuffSyncEvent());
                     return BehaviourState.BTN_RUNNING;
                 case InnerState.waiting:
                     return BehaviourState.BTN_RUNNING;

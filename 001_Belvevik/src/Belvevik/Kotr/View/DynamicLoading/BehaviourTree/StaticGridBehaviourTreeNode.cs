@@ -114,10 +114,10 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
                     AddContextHandler("NETWORK_ERROR", HandleNetworkError);
                     // The request goes through WorldMapService rather than a dispatched event, but
                     // the response still arrives as GET_STATIC_GRID_RESPONSE.
-                    WorldMapService.RequestOurStaticGrid();
-                    // Set after the request call; a reply that arrives during the call would be
-                    // overwritten by waiting.
+                    // Set before the request call, so a reply that arrives during the call keeps
+                    // its result.
                     _state = InnerState.waiting;
+                    WorldMapService.RequestOurStaticGrid();
                     return BehaviourState.BTN_RUNNING;
                 case InnerState.waiting:
                     return BehaviourState.BTN_RUNNING;

@@ -133,10 +133,10 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
                     AddContextHandler("STATIC_SYNC_RESPONSE", HandleStaticSyncResponse);
                     AddContextHandler("ERROR_RESPONSE", HandleErrorResponse);
                     AddContextHandler("NETWORK_ERROR", HandleNetworkError);
-                    // Only after the handlers above are registered, so a fast response is not
-                    // missed.
-                    Dispatch(new StaticSyncEvent());
+                    // Only after the handlers above are registered and the state set to waiting, so
+                    // a fast response is neither missed nor overwritten.
                     _state = InnerState.waiting;
+                    Dispatch(new StaticSyncEvent());
                     return BehaviourState.BTN_RUNNING;
                 case InnerState.waiting:
                     return BehaviourState.BTN_RUNNING;

@@ -91,8 +91,8 @@ namespace Belvevik.Kotr.View.DynamicLoading.BehaviourTree
                         AddContextHandler("NETWORK_ERROR", HandleNetworkError);
 
                         SyncEvent evt = new SyncEvent(true);
-                        Dispatch(evt);
                         _state = InnerState.waiting;
+                        Dispatch(evt);
                     } return BehaviourState.BTN_RUNNING;
 
                 case InnerState.waiting:
