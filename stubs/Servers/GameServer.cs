@@ -398,7 +398,8 @@ namespace Servers
 			};
 		}
 
-		/// <summary>A resource or conquerable tile with its holder (a squad that holds it), as TileOccupier reads it.</summary>
+		/// <summary>A resource or conquerable tile with its holder (a squad that holds it), as TileOccupier reads it; an entry
+		/// with neither tile field goes out as it is.</summary>
 		static JsonNode Occupied(State s, string key, JsonObject tile)
 		{
 			JsonObject t = tile.DeepClone().AsObject();
